@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DoomChildStar : Star {
+	// Runtime methods
+    protected override void Awake()
+    {
+    	base.Awake();
+
+        _type = StarType.DoomChild;
+    }
+}

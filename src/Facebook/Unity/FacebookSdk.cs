@@ -1,0 +1,37 @@
+/*
+ * Enums naming the runtime platform, HTTP verbs for requests, OGActionType request actions and
+ * share dialog modes, with AUTOMATIC listed first.
+ */
+namespace Facebook.Unity
+{
+    public enum FacebookUnityPlatform
+    {
+        Unknown,
+        Android,
+        IOS,
+        WebGL,
+        WebPlayer
+    }
+
+    public enum HttpMethod
+    {
+        GET,
+        POST,
+        DELETE
+    }
+
+    public enum OGActionType
+    {
+        SEND,
+        ASKFOR,
+        TURN
+    }
+
+    public enum ShareDialogMode
+    {
+        AUTOMATIC,
+        NATIVE,
+        WEB,
+        FEED
+    }
+}

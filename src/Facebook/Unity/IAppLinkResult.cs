@@ -1,0 +1,18 @@
+/*
+ * App link result: the link URL, target URL, ref value and extra data.
+ */
+namespace Facebook.Unity
+{
+    using System.Collections.Generic;
+
+    public interface IAppLinkResult : IResult
+    {
+        string Url { get; }
+
+        string TargetUrl { get; }
+
+        string Ref { get; }
+
+        IDictionary<string, object> Extras { get; }
+    }
+}

@@ -1,0 +1,10 @@
+/*
+ * Login result that carries the AccessToken obtained by logging in.
+ */
+namespace Facebook.Unity
+{
+    public interface ILoginResult : IResult
+    {
+        AccessToken AccessToken { get; }
+    }
+}

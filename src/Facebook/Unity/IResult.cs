@@ -1,0 +1,18 @@
+/*
+ * Shared result contract: error text, parsed dictionary, raw response and cancellation flag.
+ */
+namespace Facebook.Unity
+{
+    using System.Collections.Generic;
+
+    public interface IResult
+    {
+        string Error { get; }
+
+        IDictionary<string, object> ResultDictionary { get; }
+
+        string RawResult { get; }
+
+        bool Cancelled { get; }
+    }
+}

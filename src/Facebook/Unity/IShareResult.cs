@@ -1,0 +1,10 @@
+/*
+ * Share result that exposes the id of the resulting post.
+ */
+namespace Facebook.Unity
+{
+    public interface IShareResult : IResult
+    {
+        string PostId { get; }
+    }
+}

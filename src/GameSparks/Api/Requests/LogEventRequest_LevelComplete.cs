@@ -1,0 +1,59 @@
+using GameSparks.Core;
+using GameSparks.Api.Requests;
+using GameSparks.Api.Responses;
+
+namespace GameSparks.Api.Requests{
+	public class LogEventRequest_LevelComplete : GSTypedRequest<LogEventRequest_LevelComplete, LogEventResponse>
+	{
+		public LogEventRequest_LevelComplete() : base("LogEventRequest"){
+			request.AddString("eventKey", "LevelComplete");
+		}
+
+		protected override GSTypedResponse BuildResponse(GSObject response)
+		{
+			return new LogEventResponse((GSData)response);
+		}
+		
+		public LogEventRequest_LevelComplete Set_Stars( long value )
+		{
+			request.AddNumber("Stars", value);
+			return this;
+		}
+		
+		public LogEventRequest_LevelComplete Set_Score( long value )
+		{
+			request.AddNumber("Score", value);
+			return this;
+		}
+		
+		public LogEventRequest_LevelComplete Set_LevelNumber( long value )
+		{
+			request.AddNumber("LevelNumber", value);
+			return this;
+		}
+		
+		public LogEventRequest_LevelComplete Set_Mode( string value )
+		{
+			request.AddString("Mode", value);
+			return this;
+		}
+		
+		public LogEventRequest_LevelComplete Set_SGain( long value )
+		{
+			request.AddNumber("SGain", value);
+			return this;
+		}
+		
+		public LogEventRequest_LevelComplete Set_DataVersion( string value )
+		{
+			request.AddString("DataVersion", value);
+			return this;
+		}
+		
+		public LogEventRequest_LevelComplete Set_FailsBeforeWin( long value )
+		{
+			request.AddNumber("FailsBeforeWin", value);
+			return this;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+public class IronObstacle : Obstacle
+{
+    protected override void Awake()
+    {
+        _type = ObstacleType.Iron;
+        base.Awake();
+    }
+}

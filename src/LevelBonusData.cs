@@ -1,0 +1,24 @@
+[System.Serializable]
+public class LevelBonusData
+{
+	public BonusType type;
+	public float percentage;
+	public bool enabled = true;
+
+	public LevelBonusData(BonusType aType, float aPercantage, bool anEnabled = true)
+	{
+		type = aType;
+		percentage = aPercantage;
+		enabled = anEnabled;
+	}
+
+	public string GetXMLString(bool forLevelEditor)
+	{
+		return (int)type + "," + percentage;
+	}
+
+	public LevelBonusData Clone()
+	{
+		return new LevelBonusData(type, percentage, enabled);
+	}
+}

@@ -1,0 +1,57 @@
+using System;
+using UnityEngine;
+
+public class ShatteredObjectPiece : MonoBehaviour
+{
+    public delegate void ActionDelegate(GameObject[] objs);
+
+    public ActionDelegate onObjectsCreated;
+    public Remover.ActionDelegate onObjectDestroyed;
+
+    public Vector3 force = new Vector3(-2, 1.5f, 1);
+
+    public Vector3 torque = new Vector3(0, 0, 15);
+
+    public void PreSplit(Plane[] planes)
+    {
+    }
+
+    public void PostSplit(GameObject[] newGameObjects)
+    {
+        if (onObjectsCreated != null)
+        {
+            onObjectsCreated(newGameObjects);
+        }
+
+        int pushDir = UnityEngine.Random.Range(0, 2) == 0 ? 1 : -1;
+
+        foreach (GameObject obj in newGameObjects)
+        {
+            if (obj.transform.parent == null)
+            {
+                Rigidbody rigidbody = obj.GetComponent<Rigidbody>();
+                if (rigidbody == null)
+                {
+                    rigidbody = obj.AddComponent<Rigidbody>();
+                }
+
+                if (obj.GetComponent<Collider>() == null)
+                {
+                    obj.AddComponent<BoxCollider>();
+                }
+
+                Remover remover = obj.AddComponent<Remover>();
+                remover.onDestroyed = this.onObjectDestroyed;
+
+                //force
+                force.x *= UnityEngine.Random.Range(0.8f, 1.2f);
+                force.y *= UnityEngine.Random.Range(0.8f, 1.2f);
+                force.x *= pushDir;
+                pushDir *= -1;
+
+                rigidbody.AddForce(force, ForceMode.Impulse);
+                rigidbody.AddTorque(torque, ForceMode.Impulse);
+            }
+        }
+    }
+}
