@@ -82,12 +82,12 @@ public class BuddhaFx : MonoBehaviour {
 		ParticleSystem.EmitParams emitParams;
 
 		for (int i = 0; i < count; i++) {
-			if (Duello.Utils.PlusOrMinus() == 1f) {
-				pos.x						= w * Duello.Utils.PlusOrMinus();
+			if (Ixtefen.Utils.PlusOrMinus() == 1f) {
+				pos.x						= w * Ixtefen.Utils.PlusOrMinus();
 				pos.y						= UnityEngine.Random.Range(-h, h);
 			} else {
 				pos.x						= UnityEngine.Random.Range(-w, w);
-				pos.y						= h * Duello.Utils.PlusOrMinus();
+				pos.y						= h * Ixtefen.Utils.PlusOrMinus();
 			}
 
 			emitParams					= new ParticleSystem.EmitParams();

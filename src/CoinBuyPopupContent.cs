@@ -78,7 +78,7 @@ public class CoinBuyPopupContent : PopupContent {
         infoPopup = PopupManager.CreateItemBuyInfoPopup();
 
         ItemBuyInfoPopupContent content = (ItemBuyInfoPopupContent)infoPopup.content;
-        content.AddItem(coinPopupTitle, coinPurchaseSprite, new IconBadgeSettings(succesfully ? IconBadgeType.SmallTick : IconBadgeType.BigCross, 1), succesfully);        
+        content.AddItem(coinPopupTitle, coinPurchaseSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed, 1), succesfully);        
 
         if (succesfully) {
             RaisePurchaseCompletedEvent(infoPopup);            

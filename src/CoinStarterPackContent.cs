@@ -109,7 +109,7 @@ public class CoinStarterPackContent : PopupContent
     {
         var itemPopup = PopupManager.CreateItemBuyInfoPopup();
         var itemContent = (ItemBuyInfoPopupContent)itemPopup.content;
-        itemContent.AddItem(I2.Loc.LocalizationManager.GetTermTranslation("STARTERPACK/COIN_PACK/TITLE"), spriteStaterPackSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Purchased : IconBadgeType.Failed, 1), succesfully, null);
+        itemContent.AddItem(I2.Loc.LocalizationManager.GetTermTranslation("STARTERPACK/COIN_PACK/TITLE"), spriteStaterPackSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed, 1), succesfully, null);
 
         if (!succesfully)
         {

@@ -85,7 +85,7 @@ public class DailyChallengeButton : MonoBehaviour {
 		} else if (_status == DailyChallengeManager.DCStatus.Active) {
 
 			rendererIcon.sprite = spritePlayIcon;
-			rendererImage.sprite = _levelMode == LevelMode.Master ? spriteActive : spriteActiveNinja;
+			rendererImage.sprite = _levelMode == LevelMode.Casual ? spriteActive : spriteActiveNinja;
 			glow.SetActive (true);
 			SetNewBadgeVisible (!_dcManager.HasCurrentDailyChallengePlayed (_levelMode));	
 			StartVisualTimer (_dcManager.currentDCExpireTimeWithGapInSeconds);
@@ -103,7 +103,7 @@ public class DailyChallengeButton : MonoBehaviour {
 		} else if (_status == DailyChallengeManager.DCStatus.WaitingForNewLevels) {
 
 			rendererIcon.sprite = null;
-			rendererImage.sprite = _levelMode == LevelMode.Master ? spriteActive : spriteActiveNinja;
+			rendererImage.sprite = _levelMode == LevelMode.Casual ? spriteActive : spriteActiveNinja;
 			glow.SetActive (false);
 			SetNewBadgeVisible (false);
 			StopVisualTimer ();
@@ -129,7 +129,7 @@ public class DailyChallengeButton : MonoBehaviour {
 	void UpdateLabels () {
 
 		labelTitle1.text = LocalizationManager.GetTermTranslation ("LEVEL_MODE/DAILY_CHALLENGE/TITLE_PART_1");
-		labelTitle2.text = LocalizationManager.GetTermTranslation (_levelMode == LevelMode.Master ? "LEVEL_MODE/DAILY_CHALLENGE/TITLE_PART_2_MASTER" : "LEVEL_MODE/DAILY_CHALLENGE/TITLE_PART_2_NINJA");
+		labelTitle2.text = LocalizationManager.GetTermTranslation (_levelMode == LevelMode.Casual ? "LEVEL_MODE/DAILY_CHALLENGE/TITLE_PART_2_MASTER" : "LEVEL_MODE/DAILY_CHALLENGE/TITLE_PART_2_NINJA");
 
 	}
 
@@ -178,7 +178,7 @@ public class DailyChallengeButton : MonoBehaviour {
 	}
 
 	void UpdateTimer() {
-		long diff = visualEndTime - Duello.Utils.GetGMTInSeconds ();
+		long diff = visualEndTime - Ixtefen.Utils.GetGMTInSeconds ();
 
 		if (diff < 0) {
 			diff = 0;
@@ -187,7 +187,7 @@ public class DailyChallengeButton : MonoBehaviour {
 		int allDays;
 		int day;
 		int totalMinutes;
-		Duello.Utils.GetTimeWithDay (diff, out allDays, out day, out totalMinutes);
+		Ixtefen.Utils.GetTimeWithDay (diff, out allDays, out day, out totalMinutes);
 
 		if (allDays > 1) {
 			SetTimerLabelAsDays (allDays);
@@ -205,7 +205,7 @@ public class DailyChallengeButton : MonoBehaviour {
 	IEnumerator CheckVisualTimer () {
 		while (true) {
 			UpdateTimer ();
-			yield return StartCoroutine (Duello.Utils.WaitForSecondsIgnoreTimeScale (0.1f));
+			yield return StartCoroutine (Ixtefen.Utils.WaitForSecondsIgnoreTimeScale (0.1f));
 		}
 	}
 
@@ -247,12 +247,12 @@ public class DailyChallengeButton : MonoBehaviour {
 
 	IEnumerator CheckExpireTimer () {
 		while (true) {
-			long diff = expireTime - Duello.Utils.GetGMTInSeconds ();
+			long diff = expireTime - Ixtefen.Utils.GetGMTInSeconds ();
 
 			if (diff <= 0) {
 				DailyChallengeExpired ();
 			}
-			yield return StartCoroutine (Duello.Utils.WaitForSecondsIgnoreTimeScale (1f));
+			yield return StartCoroutine (Ixtefen.Utils.WaitForSecondsIgnoreTimeScale (1f));
 		}
 	}
 

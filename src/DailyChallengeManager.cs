@@ -105,7 +105,7 @@ public class DailyChallengeManager
         {
             // Send dailyLevelHandShake even user failed
             GSManager.Instance.DailyLevelDataHandShake(_userDailyChallengeData.currentDCId.ToString(),
-                Duello.Utils.ConvertToString(_userDailyChallengeData.levelsInCurrentDC),
+                Ixtefen.Utils.ConvertToString(_userDailyChallengeData.levelsInCurrentDC),
                 _userDailyChallengeData.rewardDataInXML, GetNextExpireTimeForDailyChallenge(),
                 result =>
                 {
@@ -159,11 +159,11 @@ public class DailyChallengeManager
                 return DCStatus.Error;
             }
         }
-        else if (Duello.Utils.GetGMTInSeconds() < this._userDailyChallengeData.currentDCExpireTimeInSeconds && this._userDailyChallengeData.IsDailyChallengeCompleted(this._userDailyChallengeData.currentDCId, levelMode))
+        else if (Ixtefen.Utils.GetGMTInSeconds() < this._userDailyChallengeData.currentDCExpireTimeInSeconds && this._userDailyChallengeData.IsDailyChallengeCompleted(this._userDailyChallengeData.currentDCId, levelMode))
         {
             return DCStatus.Completed;
         }
-        else if (Duello.Utils.GetGMTInSeconds() < this._userDailyChallengeData.currentDCExpireTimeInSeconds - this._settings.gapForNewLevelsInSeconds || GetCurrentPart(levelMode) > -1)
+        else if (Ixtefen.Utils.GetGMTInSeconds() < this._userDailyChallengeData.currentDCExpireTimeInSeconds - this._settings.gapForNewLevelsInSeconds || GetCurrentPart(levelMode) > -1)
         {
             return DCStatus.Active;
         }
@@ -218,7 +218,7 @@ public class DailyChallengeManager
 
     private bool DoesNeedCreateNewDailyChallengeData()
     {
-        if (Duello.Utils.GetGMTInSeconds() > this._userDailyChallengeData.currentDCExpireTimeInSeconds
+        if (Ixtefen.Utils.GetGMTInSeconds() > this._userDailyChallengeData.currentDCExpireTimeInSeconds
             || this._userDailyChallengeData.levelsInCurrentDC == null
             || this._userDailyChallengeData.levelsInCurrentDC.Length == 0)
         {
@@ -285,7 +285,7 @@ public class DailyChallengeManager
         }
 
         int nextDcId = this._userDailyChallengeData.currentDCId + 1;
-        GSManager.Instance.DailyLevelDataHandShake(nextDcId.ToString(), Duello.Utils.ConvertToString(dcLevelIds),
+        GSManager.Instance.DailyLevelDataHandShake(nextDcId.ToString(), Ixtefen.Utils.ConvertToString(dcLevelIds),
                         rewardInXML, GetNextExpireTimeForDailyChallenge(),
                         result =>
                         {
@@ -309,7 +309,7 @@ public class DailyChallengeManager
                 return;
             }
 
-            int[] newLevelIds = Duello.Utils.ConvertToIntArray(data.dailyLevelDescription);
+            int[] newLevelIds = Ixtefen.Utils.ConvertToIntArray(data.dailyLevelDescription);
             if (newLevelIds.Length < DailyChallengeManager.totalPart)
             {
                 Debug.LogWarning("Daily Challenge: Doesn't parse levels");
@@ -349,7 +349,7 @@ public class DailyChallengeManager
     private long GetNextExpireTimeForDailyChallenge()
     {
         DateTime now = DateTime.Now.AddHours(24);
-        return Duello.Utils.GetTimeStampInSeconds(new DateTime(now.Year, now.Month, now.Day, 0, 0, 0));
+        return Ixtefen.Utils.GetTimeStampInSeconds(new DateTime(now.Year, now.Month, now.Day, 0, 0, 0));
     }
 
     private int GetRandomLevelId(int part, List<int> expept)

@@ -1,5 +1,5 @@
 using System.Collections;
-using Duello;
+using Ixtefen;
 using UnityEngine;
 
 public class DailyChallengeParts : MonoBehaviour
@@ -9,7 +9,7 @@ public class DailyChallengeParts : MonoBehaviour
     #region Private variables
     private DailyChallengeManager dcManager;
     private Popup parentPopup;  
-    private LevelMode levelMode = LevelMode.NORMAL;
+    private LevelMode levelMode = LevelMode.Casual;
 
     private bool didFirstAnimationPlay  = false;
     private int currentPart = 0;

@@ -62,7 +62,7 @@ public class DashboardTimer : MonoBehaviour
         while(true)
         {
             // Waits before each read, so the label first changes 0.1 s after the loop starts.
-            yield return StartCoroutine(Duello.Utils.WaitForSecondsIgnoreTimeScale(0.1f));
+            yield return StartCoroutine(Ixtefen.Utils.WaitForSecondsIgnoreTimeScale(0.1f));
         
             int hour, min, sec;
             energyTimer.GetTime(out hour, out min, out sec);

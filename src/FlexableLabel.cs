@@ -51,7 +51,7 @@ public class FlexableLabel : MonoBehaviour
     {
         label.text = text;
         
-        float labelW = Duello.Utils.GetTextWidth(label, true);
+        float labelW = Ixtefen.Utils.GetTextWidth(label, true);
         
         float setW = leftW * 0.25f + rightW * 0.25f + midW;
         // The middle piece never shrinks below its sprite width. Example: label 3, caps 0.5 each

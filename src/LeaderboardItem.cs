@@ -1,5 +1,5 @@
 using UnityEngine;
-using Duello;
+using Ixtefen;
 
 /// <summary>
 /// Item wrapper of a leaderboard entry to use with a scroller

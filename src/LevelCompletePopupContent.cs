@@ -95,7 +95,7 @@ public class LevelCompletePopupContent : PopupContent {
         SetRewards(rewardAnimCoinCount);
         
         // Set Animal sprite
-        string masterSpriteName = (levelMode == LevelMode.Master ? "Master Success " : "Ninja Success ") + totalStarCount;
+        string masterSpriteName = (levelMode == LevelMode.Casual ? "Master Success " : "Ninja Success ") + totalStarCount;
         masterSpriteRenderer.sprite = assetManager.GetSprite(masterSpriteName);
         
         // Play music

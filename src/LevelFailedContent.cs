@@ -38,7 +38,7 @@ public class LevelFailedContent : PopupContent {
         buttonRestart.SetAttractionAnimation(true, true);
         
         // Animal Sprite
-        imageRenderer.sprite = (gameController.levelMode == LevelMode.Master) ? masterSprite : ninjaSprite;
+        imageRenderer.sprite = (gameController.levelMode == LevelMode.Casual) ? masterSprite : ninjaSprite;
         
         // Energy Cost
         levelStartEnergyCost = dataManager.EnergyCountForStartLevel(controller.levelSetName, controller.level);

@@ -466,7 +466,7 @@ public class LevelStageData
 
     float GetShapeTargetPercentage(LevelMode levelMode)
     {
-        if (levelMode == LevelMode.Main)
+        if (levelMode == LevelMode.Casual)
             return targetPercents[0];
         else
             return targetPercents[1] > 0 ? targetPercents[1] : targetPercents[0];
@@ -474,7 +474,7 @@ public class LevelStageData
 
     public List<LevelStarData> GetStars(LevelMode levelMode)
     {
-        if (levelMode == LevelMode.Main)
+        if (levelMode == LevelMode.Casual)
             return stars[0];
         else
             return stars[1] != null && stars[1].Count > 0 ? stars[1] : stars[0];

@@ -5,7 +5,7 @@ using UnityEngine;
 public class LevelWindBladeData : LevelObjectData
 {
 	public float angle = 0;
-	public MoveableRotateType rotateType = MoveableRotateType.None;
+	public MoveableRotateType rotateType = MoveableRotateType.DoNotRotate;
 	public float size = 1.5f;
 	public int bladeCount = 5;
 	
@@ -52,7 +52,7 @@ public class LevelWindBladeData : LevelObjectData
 		res += "<s>" + size + "</s>";
 		if (angle > 0) { res += "<a>" + angle + "</a>"; }
 		res += "<bc>" + bladeCount + "</bc>";
-		if (rotateType != MoveableRotateType.None) { res += "<rt>" + (int)rotateType + "</rt>"; }
+		if (rotateType != MoveableRotateType.DoNotRotate) { res += "<rt>" + (int)rotateType + "</rt>"; }
 		res += "</wnd>";
 		return res;
 	}

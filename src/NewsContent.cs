@@ -213,7 +213,7 @@ public class NewsContent: PopupContent
 
     ItemBuyInfoPopupContent itemBuyInfo = (ItemBuyInfoPopupContent)itemBuyInfoPopup.content;
     itemBuyInfo.AddItem(_newsItem.title, purchaseIconSprite,
-      new IconBadgeSettings(succesfully ? IconBadgeType.Inventory : IconBadgeType.Fail, 1), succesfully, null);
+      new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed, 1), succesfully, null);
 
     if (!succesfully)
     {

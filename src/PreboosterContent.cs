@@ -110,7 +110,7 @@ public class PreboosterContent : PopupContent
     {
       InGameItem item = dataManager.GetInGameItem(InGameItemKeys.GetBoosterKey(type));
 
-      if (useSpecialOfferForPreBoosters && item.settings.specialCost.coinType == CoinType.Normal)
+      if (useSpecialOfferForPreBoosters && item.settings.specialCost.coinType == CoinType.Soft)
       {
         booster.UseSoftCoin(true);
       }

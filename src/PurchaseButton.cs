@@ -289,7 +289,7 @@ public class PurchaseButton : Button
     {
         if (_price != 0 || !_useFreeText)
         {
-            float priceWidth = Duello.Utils.GetTextWidth(priceLabel, true);
+            float priceWidth = Ixtefen.Utils.GetTextWidth(priceLabel, true);
             float priceContentWidth = coinIconWidth - coinIconShadowWidth + priceWidth + _priceCoinSpace;
             
             var content = bg.sprite.bounds.size.x / transform.localScale.x;

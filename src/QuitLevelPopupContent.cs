@@ -28,7 +28,7 @@ public class QuitLevelPopupContent : PopupContent
 		titleLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TITLE");
 		descLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TEXT_ARE_YOU_SURE");
 		// Master level mode shows the Master Quit sprite, and every other mode shows Ninja Quit.
-		master.sprite = Data.currentLevelMode == DataManager.LevelMode.MASTER ? Asset.GetSprite("Master Quit") : Asset.GetSprite("Ninja Quit");
+		master.sprite = Data.currentLevelMode == LevelMode.Casual ? Asset.GetSprite("Master Quit") : Asset.GetSprite("Ninja Quit");
 
 		buttonOk.text = LocalizationManager.GetTermTranslation("BUTTON/GIVE_UP");
 		buttonCancel.text = LocalizationManager.GetTermTranslation("BUTTON/PLAY_ON");

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Duello;
+using Ixtefen;
 
 #region Score Anims classes
 

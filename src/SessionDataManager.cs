@@ -198,7 +198,7 @@ public class SessionDataManager
 
     private int minLevelForAds = -1;
     private bool adsDisabledForThisSession = false;
-    private long lastShownAdSeconds = Duello.Utils.GetGMTInSeconds();
+    private long lastShownAdSeconds = Ixtefen.Utils.GetGMTInSeconds();
     private Dictionary<string, AdLocation> adLocations = new Dictionary<string, AdLocation>();
     private Dictionary<string, AdLocationTracker> adLocationTrackers = new Dictionary<string, AdLocationTracker>();
 
@@ -238,7 +238,7 @@ public class SessionDataManager
             AdLocation metaData = adLocations[adLocation];
             if (metaData != null && tracker != null)
             {
-                long nowSeconds = Duello.Utils.GetGMTInSeconds();
+                long nowSeconds = Ixtefen.Utils.GetGMTInSeconds();
 
                 bool minSecondsAchieved = (nowSeconds - lastShownAdSeconds) >= metaData.minSeconds;
 
@@ -282,7 +282,7 @@ public class SessionDataManager
         AdLocationTracker tracker = TrackerForAdLocation(adLocation);
         tracker.currentAttempt = 0;
         tracker.numShown++;
-        lastShownAdSeconds = Duello.Utils.GetGMTInSeconds();
+        lastShownAdSeconds = Ixtefen.Utils.GetGMTInSeconds();
     }
 
     public bool ShouldCallInitialCacheForAdLocation(string adLocation)
@@ -317,7 +317,7 @@ public class SessionDataManager
 
     private void Init()
     {
-        lastShownAdSeconds = Duello.Utils.GetGMTInSeconds();
+        lastShownAdSeconds = Ixtefen.Utils.GetGMTInSeconds();
     }
 		
     public void CheckResponseForSessionData(GSTypedResponse response)

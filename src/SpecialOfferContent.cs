@@ -587,7 +587,7 @@ public class SpecialOfferContent : PopupContent
         content.AddItem(
             I2.Loc.LocalizationManager.GetTermTranslation(offerPackData.name), 
             purchaseSprite,
-            new IconBadgeSettings(succesfully ? IconBadgeType.Done : IconBadgeType.Close),
+            new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed),
             succesfully);
 
         popup.Show();

@@ -151,7 +151,7 @@ public class StarterPackBottomPopup : BottomPopup
             }
 
             // Unscaled wait so the countdown keeps running while time scale is zero.
-            yield return StartCoroutine(Duello.Utils.WaitForSecondsIgnoreTimeScale(0.1f));
+            yield return StartCoroutine(Ixtefen.Utils.WaitForSecondsIgnoreTimeScale(0.1f));
         }
     }
 
@@ -215,7 +215,7 @@ public class StarterPackBottomPopup : BottomPopup
         Popup infoPopup = PopupManager.CreateItemBuyInfoPopup();
         ItemBuyInfoPopupContent content = (ItemBuyInfoPopupContent)infoPopup.content;
         content.AddItem(I2.Loc.LocalizationManager.GetTermTranslation("STARTERPACK/COIN_PACK/TITLE"), starterPackPurchaseSprite, 
-            new IconBadgeSettings(succesfully ? IconBadgeType.Check : IconBadgeType.Wait, 1), succesfully, null);
+            new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Wait, 1), succesfully, null);
 
         // The coin store may be holding another purchase that needs coins; this decides whether to
         // keep the coin popup open.

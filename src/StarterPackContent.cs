@@ -142,7 +142,7 @@ public class StarterPackContent : PopupContent
                 StopTimer();
             }
 
-            yield return StartCoroutine(Duello.Utils.WaitForSecondsIgnoreTimeScale(0.1f));
+            yield return StartCoroutine(Ixtefen.Utils.WaitForSecondsIgnoreTimeScale(0.1f));
         }
     }
 
@@ -210,7 +210,7 @@ public class StarterPackContent : PopupContent
     {
         Popup infoPopup = PopupManager.CreateItemBuyInfoPopup();
         ItemBuyInfoPopupContent content = (ItemBuyInfoPopupContent)infoPopup.content;
-        content.AddItem(I2.Loc.LocalizationManager.GetTermTranslation(dataManager.starterPackSettings.title), spriteStaterPackSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Check : IconBadgeType.Wait, 1), succesfully, null);
+        content.AddItem(I2.Loc.LocalizationManager.GetTermTranslation(dataManager.starterPackSettings.title), spriteStaterPackSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Wait, 1), succesfully, null);
 
         // On a pending result the info popup reopens this popup after it closes, so the player can
         // retry.

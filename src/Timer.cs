@@ -6,7 +6,7 @@
  * minutes and seconds.
  */
 using UnityEngine;
-using Duello;
+using Ixtefen;
 
 public class Timer
 {

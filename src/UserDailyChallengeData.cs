@@ -34,7 +34,7 @@ public class UserDailyChallengeData
 
 		string oldFileName = GetFilename (oldPlayerId);
 		string newFileName = GetFilename (playerId);
-		if (Duello.FileUtils.IsFileExists (oldFileName))
+		if (Ixtefen.FileUtils.IsFileExists (oldFileName))
 			UserDataIO.RenameFile (oldFileName, newFileName, saveInFriendFolder: true);
 	}
 
@@ -229,7 +229,7 @@ public class UserDailyChallengeData
 
 	public static string GetDailyChallengeStringId (int id, LevelMode levelMode)
 	{
-		return (levelMode == LevelMode.Chill ? "C" : "N") + "_" + id;
+		return (levelMode == LevelMode.Casual ? "C" : "N") + "_" + id;
 	}
 
 
@@ -332,11 +332,11 @@ public class UserDailyChallengeData
 					} else if (cNodeName == "exp") {
 						_currentDCExpireTimeInSeconds = long.Parse (cNode.InnerText);
 					} else if (cNodeName == "lvls") {
-						_levelsInCurrentDC = Duello.Utils.ConvertToIntArray (cNode.InnerText);
+						_levelsInCurrentDC = Ixtefen.Utils.ConvertToIntArray (cNode.InnerText);
 					} else if (cNodeName == "reward") {
 						_currentDCRewardData = cNode.InnerText;
 					} else if (cNodeName == "played")
-						_hasCurrentDCPlayed = Duello.Utils.ConvertToBoolArray (cNode.InnerText);
+						_hasCurrentDCPlayed = Ixtefen.Utils.ConvertToBoolArray (cNode.InnerText);
 					else if (cNodeName == "dcPrgVer")
 						_dailyChallengeProgressVersion = long.Parse(cNode.InnerText);
 				}
@@ -346,7 +346,7 @@ public class UserDailyChallengeData
 					string cNodeName = cNode.Name;
 					string value = cNode.InnerText;
 					if (cNodeName.Contains ("s") && cNodeName.Length > 1 && !string.IsNullOrEmpty (value) && int.TryParse (cNodeName.Substring (1), out i)) {
-						int[] ids = Duello.Utils.ConvertToIntArray (value);
+						int[] ids = Ixtefen.Utils.ConvertToIntArray (value);
 						if (ids.Length > 0)
 							_markedLevelIds [i] = new List<int> (ids);
 					}

@@ -41,7 +41,7 @@ public class UserLevelData
 		var oldFileName = GetFilename(oldPlayerId);
 		var newFileName = GetFilename(playerId);
 
-		if(Duello.FileUtils.IsFileExists(oldFileName))
+		if(Ixtefen.FileUtils.IsFileExists(oldFileName))
 			UserDataIO.RenameFile(oldFileName, newFileName, true);
 	}
 

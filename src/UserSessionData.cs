@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;// Required when Using Dictionary.
 using System;
 using System.Xml;
-using Duello;
+using Ixtefen;
 
 
 public class UserSessionData 

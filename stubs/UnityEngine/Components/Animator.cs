@@ -1,0 +1,43 @@
+// Stand-in for UnityEngine's Animator (headless: stores its parameters and the state last played; nothing animates; see README).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        // Replaced, never changed in place, so a copied animator never shares later changes.
+        Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
+        string m_State = "";
+        float m_Speed = 1f;
+
+        public float speed { get { return m_Speed; } set { m_Speed = value; } }
+
+        void Set(string name, object value)
+        {
+            var copy = new Dictionary<string, object>(m_Parameters);
+            copy[name] = value;
+            m_Parameters = copy;
+        }
+
+        T Get<T>(string name)
+        {
+            object v;
+            return m_Parameters.TryGetValue(name, out v) && v is T ? (T)v : default(T);
+        }
+
+        public void SetTrigger(string name) { Set(name, true); }
+        public void ResetTrigger(string name) { Set(name, false); }
+        public void SetBool(string name, bool value) { Set(name, value); }
+        public bool GetBool(string name) { return Get<bool>(name); }
+        public void SetFloat(string name, float value) { Set(name, value); }
+        public float GetFloat(string name) { return Get<float>(name); }
+        public void SetInteger(string name, int value) { Set(name, value); }
+        public int GetInteger(string name) { return Get<int>(name); }
+
+        public void Play(string stateName) { Play(stateName, -1); }
+        public void Play(string stateName, int layer) { m_State = stateName ?? ""; }
+        public void Play(string stateName, int layer, float normalizedTime) { Play(stateName, layer); }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(m_State); }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine's YieldInstruction (headless; see README).
+namespace UnityEngine
+{
+    public class YieldInstruction
+    {
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class StartTests
+{
+    // Runs the start on a command file, as `mono Game.exe commands.txt` does, and returns what it printed.
+    public static string RunStart(params string[] commands)
+    {
+        Engine.Reset();
+        string file = Path.GetTempFileName();
+        File.WriteAllLines(file, commands);
+        TextWriter old = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try {
+            Program.Main(new[] { file });
+        } finally {
+            Console.SetOut(old);
+            File.Delete(file);
+        }
+        return output.ToString();
+    }
+
+    [Fact]
+    public void CommandFileRunsFramesDumpsTheScreenAndSkipsAnUnknownCommand()
+    {
+        string output = RunStart("wait 2", "jump 3", "dump", "quit", "wait 5");
+        Assert.Contains("Unknown command: jump 3", output);
+        Assert.Contains("--- screen", output);
+        Assert.InRange(Time.time, 2f, 2.2f);
+        Assert.DoesNotContain("HOTween", output);
+    }
+}
