@@ -767,10 +767,10 @@ public class BoundaryShape : DynamicShape {
       return false;
     }
     
-    BoundaryShapeState currentShapeState = null;
+    BoundaryShapeState currentShapeState;
     bool backInShapeHistorySccessfully = _history.BackInShapeHistory(out currentShapeState);
 
-    RemovedShapeState removedShapeState = null;
+    RemovedShapeState removedShapeState;
     bool backInRemovedShapeHistorySuccessfully = _history.BackInRemovedShapeHistory(out removedShapeState);
 
     if (!backInShapeHistorySccessfully && !backInRemovedShapeHistorySuccessfully) {

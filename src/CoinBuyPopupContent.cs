@@ -149,7 +149,7 @@ public class CoinBuyPopupContent : PopupContent {
     /// "Purchase:HardCoin:Pack1:Buy:Shop"; a null or empty item drops its segment, as in
     /// "Purchase:SoftCoin:Open:Shop".
     /// </summary>
-    protected void LogEvent(string eventName, string itemName) {
+    protected void LogEvent(string eventName, string itemName = null) {
         
         string eventKey = "Purchase:";
         eventKey += (coinType == CoinType.Hard ? "HardCoin" : "SoftCoin") + ":";

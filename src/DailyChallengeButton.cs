@@ -66,7 +66,7 @@ public class DailyChallengeButton : MonoBehaviour {
 			StopVisualTimer ();
 			StopExpireTimer ();
 
-		} else if (_status == DailyChallengeManager.DCStatus.None) {
+		} else if (_status == DailyChallengeManager.DCStatus.NotReady) {
 
 			rendererIcon.sprite = null;
 			rendererImage.sprite = spritePassive;

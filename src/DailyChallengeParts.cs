@@ -123,7 +123,7 @@ public class DailyChallengeParts : MonoBehaviour
 
         DailyChallengeManager.DCPartStatus status = dcManager.GetCurrentPartStatus(levelMode);
 
-        if (currentPart < 0 || status == DailyChallengeManager.DCPartStatus.None)
+        if (currentPart < 0 || status == DailyChallengeManager.DCPartStatus.NotSetted)
         {
             currentPart = 0;
             indicators[currentPart].SetStatus(DailyChallengePartIndicator.Status.Current, true);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using DecalStatus = ObstacleStatus;
 
 public class Decal : MonoBehaviour
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using miraTo;
+using DecorativeObjectStatus = ObstacleStatus;
 
 public class DecorativeObject : ObjectOnShape
 {
@@ -56,7 +57,7 @@ public class DecorativeObject : ObjectOnShape
                 Mesh mesh1 = remIHull.GetMesh();
                 Mesh mesh2 = remIHull2.GetMesh();
                 
-                meshFilter.sharedMesh = mesh1;
+                this.meshFilter.sharedMesh = mesh1;
                 shatter.SetNewHull(remIHull);
 
                 removedShape = new GameObject("Decorative_Removed");

@@ -863,7 +863,36 @@ public class EventManager : MonoBehaviour
 	public delegate void SpecialEventAssetAction(string eventName);
 	public static event SpecialEventAssetAction OnSpecialEventAssetChanged;
 	public static event SimpleAction OnSpecialOffersChanged;
+	// The same news under the name the offer manager uses: the server's offer data changed.
+	public static event SimpleAction OnOfferDataChanged { add { OnSpecialOffersChanged += value; } remove { OnSpecialOffersChanged -= value; } }
 	public static event SimpleAction OnNewsDataUpdated;
+	public static event SimpleAction OnOfferManagerReady;
+	public static event SimpleAction OnStarterPackStatusChanged;
+	public delegate void StarterPackAction(int starterPackId);
+	public static event StarterPackAction OnStarterPackExpired;
+
+	public static void OfferDataChanged()
+	{
+		SpecialOffersChanged();
+	}
+
+	public static void OfferManagerReady()
+	{
+		if (OnOfferManagerReady != null)
+			OnOfferManagerReady();
+	}
+
+	public static void StarterPackStatusChanged()
+	{
+		if (OnStarterPackStatusChanged != null)
+			OnStarterPackStatusChanged();
+	}
+
+	public static void StarterPackExpired(int starterPackId)
+	{
+		if (OnStarterPackExpired != null)
+			OnStarterPackExpired(starterPackId);
+	}
 
 	public static void SpecialEventsUserDataUpdated()
 	{

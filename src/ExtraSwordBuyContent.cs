@@ -21,7 +21,7 @@ public class ExtraSwordBuyContent : GameHelperContent
 		UserData userData = dataManager.userData;
 		bool offerFree = (userData.outOfSwordOfferLastPurchaseTime == 0 && BoosterController.extraSwordFistTimeIsFree) ||
 						 (userData.outOfSwordOfferDismissCountAfterLastUse > 0 && userData.outOfSwordOfferDismissCountAfterLastUse >= BoosterController.extraSwordFreeOfferDismissCount);
-		Init (gameCtrl, title, desc, skipText, InGameItemKeys.GetExtraSwordKey(), offerFree ? GameHelperOfferTypes.FREE : GameHelperOfferTypes.PAID, false);
+		Init (gameCtrl, title, desc, skipText, InGameItemKeys.GetExtraSwordKey(), offerFree ? GameHelperOfferTypes.Free : GameHelperOfferTypes.Standard, false);
 		popup.backgroundAlpha = 0.75f;
 
 		if (!gameCtrl.isDailyChallengeLevel)

@@ -171,7 +171,7 @@ public class GameHelperContent : PopupContent {
 			if (showTargetPercentBar) {
                 // In Movement mode the bar shows shape progress against the target; in other modes
                 // it shows the remaining hit points.
-                if(gameCtrl.gameMode == GameController.GameMode.Movement) {
+                if(gameCtrl.gameMode == GameMode.Standard) {
 					percentShowcase.InitBambooBar(gameCtrl.shapePercent, gameCtrl.targetPercent);
                 } else {
                     percentShowcase.InitHitPointBar(gameCtrl.leftPercent);

@@ -64,7 +64,7 @@ public class LevelEditor : MonoBehaviour
 			for (int i = 0; i < lenPoints; i++)
 			{
 				nextIdx = (i + 1) % lenPoints;
-				if (shapePoints[i].type == LevelShapePointData.Type.Ground)
+				if (shapePoints[i].type == miraTo.ShapePointType.Normal)
 				{
 					Gizmos.color = Color.green;
 				}

@@ -33,7 +33,31 @@ public static class Program
 	// The first scene: the game's singletons, kept across scenes, then the scene the loader is asked for.
 	static void BuildLoader()
 	{
-		Engine.LoadScene("Menu");
+		Camera camera = new GameObject("Loader Camera").AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.gameObject.tag = "MainCamera";
+		if (DataManager.Instance == null) {
+			Device.InitDeviceData();
+			Keep<DataManager>("DataManager");
+			Keep<MainTimer>("MainTimer");
+			Keep<GSManager>("GSManager");
+			Keep<SessionManager>("SessionManager");
+			Keep<SocialManager>("SocialManager");
+			Keep<NewsManager>("NewsManager");
+			Keep<AdManager>("AdManager");
+			Keep<GameSoundManager>("SoundManager");
+			MusicManager music = Keep<MusicManager>("MusicManager", typeof(AudioSource));
+			music.musics = new[] { new MusicManager.MusicItem { name = "Level Complete", sound = Resources.Load<AudioClip>("Music/Level Complete") } };
+		}
+		SceneManager.LoadScene(SceneManager.GetSceneNameToLoad() ?? "Menu");
+	}
+
+	// A root object with the component, kept across scenes.
+	static T Keep<T>(string name, params Type[] others) where T : Component
+	{
+		GameObject go = new GameObject(name, others);
+		UnityEngine.Object.DontDestroyOnLoad(go);
+		return go.AddComponent<T>();
 	}
 
 	static bool Execute(string line)
@@ -68,6 +92,10 @@ public static class Program
 					return true;
 				}
 			Touch(new Vector2(v[0], v[1]), new Vector2(v[2], v[3]), 6);
+			return true;
+		case "back":
+			EventManager.PhysicalBackButtonPressed();
+			Engine.Step();
 			return true;
 		case "wait":
 			float s;

@@ -945,7 +945,7 @@ public class MapMenu : MonoBehaviour
         {
             ShowLevelModeWaitPopup(DailyChallenge.generalSetName, selectedLevelMode, dcManager.currentDCExpireTimeInSeconds);
         }
-        else if (state == DailyChallengeManager.DCStatus.NotAvailable)
+        else if (state == DailyChallengeManager.DCStatus.NotReady)
         {
             ShowErrorPopup();
         }

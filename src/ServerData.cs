@@ -293,7 +293,7 @@ public class ServerData
 
             foreach (string key in data.Keys)
             {
-                double val = (double)data[key];
+                double val = Convert.ToDouble(data[key]);
                 int intVal = Convert.ToInt32(val);
                 vGoods[key] = intVal;
             }

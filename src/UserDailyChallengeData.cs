@@ -316,6 +316,7 @@ public class UserDailyChallengeData
 			xmlDoc.LoadXml (stringArea);
 		} catch (System.Exception er) {
 			Debug.Log ("User Daily Challenge Data XML Parse Error: " + er);
+			xmlDoc = null;
 			return false;
 		}
 

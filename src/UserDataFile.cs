@@ -99,7 +99,7 @@ public class UserDataFile
         catch (Exception e)
         {
             Debug.Log("User Stats XML Parse Error: " + e);
-            
+            xmlDoc = null;
             return false;
         }
         
@@ -167,7 +167,7 @@ public class UserDataFile
     // CHANGE FUNCTIONS
     // Changes the values of a node
     // ========================================================================================
-    private void ChangeNodeValue(XmlNode parentNode, string nodeName, string value)
+    protected void ChangeNodeValue(XmlNode parentNode, string nodeName, string value)
     {
         XmlNode node = this.FindNode(parentNode, nodeName);
         if (node != null)
@@ -180,7 +180,7 @@ public class UserDataFile
         }
     }
 
-    private void ChangeNodeValue(XmlNode parentNode, string nodeName, int value)
+    protected void ChangeNodeValue(XmlNode parentNode, string nodeName, int value)
     {
         XmlNode node = this.FindNode(parentNode, nodeName);
         if (node != null)
@@ -193,7 +193,7 @@ public class UserDataFile
         }
     }
 
-    private void ChangeNodeValue(XmlNode parentNode, string nodeName, long value)
+    protected void ChangeNodeValue(XmlNode parentNode, string nodeName, long value)
     {
         XmlNode node = this.FindNode(parentNode, nodeName);
         if (node != null)
@@ -206,7 +206,7 @@ public class UserDataFile
         }
     }
 
-    private void ChangeNodeValue(XmlNode parentNode, string nodeName, bool value)
+    protected void ChangeNodeValue(XmlNode parentNode, string nodeName, bool value)
     {
         XmlNode node = this.FindNode(parentNode, nodeName);
         if (node != null)
@@ -219,7 +219,7 @@ public class UserDataFile
         }        
     }
 
-    private XmlNode FindNode(XmlNode parentNode, string nodeName)
+    protected XmlNode FindNode(XmlNode parentNode, string nodeName)
     {
         foreach (XmlNode n in parentNode)
         {

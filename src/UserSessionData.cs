@@ -562,6 +562,7 @@ public class UserSessionData
 		catch (Exception e)
 		{
 			Debug.Log("User Stats XML Parse Error: " + e);
+			xmlDoc = null;
 			return false;
 		}
 		

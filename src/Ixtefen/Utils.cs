@@ -66,6 +66,12 @@ namespace Ixtefen
                 label.fontSize = label.fontSize * maxWidth / width;
         }
 
+        // The store's localized price, or "N/A" while the product or its price is unknown.
+        public static void SetPriceString(PurchasableItem item, TextMeshPro label)
+        {
+            label.text = item != null && !string.IsNullOrEmpty(item.localizedPriceString) ? item.localizedPriceString : "N/A";
+        }
+
         public static int[] ConvertToIntArray(string csv)
         {
             string[] parts = Split(csv);

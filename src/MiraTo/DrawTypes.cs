@@ -18,6 +18,8 @@ namespace miraTo
     public enum Direction
     {
         Forward,
-        Reverse
+        Reverse,
+        right,
+        left
     }
 }

@@ -1,0 +1,179 @@
+/*
+ * The scene's shared art by name: sprites, materials, textures, effect prefabs and the star
+ * prefabs. Each lookup searches the lists set in the inspector first. A name that is not listed
+ * gets a blank asset of that name, kept in the list for later lookups. A prefab made that way
+ * carries the component its users take from it.
+ */
+using System.Collections.Generic;
+using UnityEngine;
+
+public class AssetManager : MonoBehaviour {
+
+	private static AssetManager _instance;
+	public static AssetManager Instance {
+		get { return _instance; }
+	}
+
+	public List<Sprite> sprites;
+	public List<Material> materials;
+	public List<Texture2D> textures;
+	public List<GameObject> prefabs;
+	public List<GameObject> starPrefabs;
+
+	void Awake() {
+		if (_instance == null) {
+			_instance = this;
+		}
+	}
+
+	void OnDestroy() {
+		if (_instance == this) {
+			_instance = null;
+		}
+	}
+
+	public Sprite GetSprite(string name) {
+		Sprite sprite = Find(sprites, name);
+		if (sprite == null) {
+			sprite = new Sprite();
+			sprite.name = name;
+			sprites.Add(sprite);
+		}
+		return sprite;
+	}
+
+	public Material GetMaterial(string name) {
+		Material material = Find(materials, name);
+		if (material == null) {
+			material = new Material();
+			material.name = name;
+			materials.Add(material);
+		}
+		return material;
+	}
+
+	public Texture2D GetTexture2D(string name) {
+		Texture2D texture = Find(textures, name);
+		if (texture == null) {
+			texture = new Texture2D(64, 64);
+			texture.name = name;
+			textures.Add(texture);
+		}
+		return texture;
+	}
+
+	/// <summary>
+	/// Returns a prefab, which callers instantiate.
+	/// </summary>
+	public GameObject GetGameObject(string name) {
+		GameObject prefab = Find(prefabs, name);
+		if (prefab == null) {
+			prefab = Engine.CreatePrefab(name);
+			switch (name) {
+			case "Collected Energy Use":
+				prefab.AddComponent<SpriteRenderer>().sprite = GetSprite("Energy Icon");
+				prefab.AddComponent<CollectedEnergyUse>();
+				break;
+			case "Shape Regeneration Fx":
+				prefab.AddComponent<ShapeRegeneraionFx>();
+				break;
+			case "Doom Star Explosion":
+				prefab.AddComponent<DoomStarExplosionHelper>();
+				break;
+			case "Tutorial Ninja Mode":
+				prefab.AddComponent<TutorialMapNinjaMode>();
+				break;
+			case "Power Up Ice Block":
+				BuildIceBlock(prefab);
+				break;
+			}
+			prefabs.Add(prefab);
+		}
+		return prefab;
+	}
+
+	public GameObject GetStarPrefab(Star.StarType type) {
+		string name = type + " Star";
+		GameObject prefab = Find(starPrefabs, name);
+		if (prefab == null) {
+			prefab = Engine.CreatePrefab(name);
+			switch (type) {
+			case Star.StarType.Big:
+				prefab.AddComponent<BigStar>();
+				break;
+			case Star.StarType.Bamboo:
+				prefab.AddComponent<BambooStar>();
+				break;
+			case Star.StarType.Comet:
+				prefab.AddComponent<Comet>();
+				break;
+			case Star.StarType.CometChild:
+				prefab.AddComponent<CometChild>();
+				break;
+			case Star.StarType.Doom:
+				prefab.AddComponent<DoomStar>();
+				break;
+			case Star.StarType.DoomChild:
+				prefab.AddComponent<DoomChildStar>();
+				break;
+			default:
+				prefab.AddComponent<Star>();
+				break;
+			}
+			starPrefabs.Add(prefab);
+		}
+		return prefab;
+	}
+
+	/// <summary>
+	/// The ice block is a cube drawn around the frozen star, with a crack sprite in front, pieces
+	/// to throw when it breaks and its sounds.
+	/// </summary>
+	void BuildIceBlock(GameObject prefab) {
+		prefab.AddComponent<GameSoundPlayer>();
+		PowerUpIceBlock ice = prefab.AddComponent<PowerUpIceBlock>();
+
+		Mesh cube = new Mesh();
+		cube.name = "Ice Cube";
+		cube.bounds = new Bounds(Vector3.zero, new Vector3(0.8f, 0.8f, 0.8f));
+
+		GameObject block = Child(prefab, "Ice Block");
+		block.AddComponent<MeshFilter>().sharedMesh = cube;
+		block.AddComponent<MeshRenderer>().sharedMaterial = GetMaterial("Ice");
+		ice.iceBlock = block.transform;
+		ice.shatter = Child(prefab, "Shatter").AddComponent<SpriteRenderer>();
+
+		GameObject piece = GetGameObject("Ice Piece");
+		if (piece.GetComponent<MeshRenderer>() == null) {
+			piece.AddComponent<MeshFilter>().sharedMesh = cube;
+			piece.AddComponent<MeshRenderer>().sharedMaterial = GetMaterial("Ice");
+		}
+		ice.explodePieces = new GameObject[] { piece };
+		ice.explodeSmokePrefab = GetGameObject("Ice Explode Smoke");
+		ice.shatterSprites = new Sprite[] { GetSprite("Ice Shatter 1"), GetSprite("Ice Shatter 2"), GetSprite("Ice Shatter 3") };
+		ice.soundFreeze = Clip("Ice Freeze");
+		ice.soundCrack = Clip("Ice Crack");
+		ice.soundExplode = Clip("Ice Explode");
+	}
+
+	static GameObject Child(GameObject parent, string name) {
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	static AudioClip Clip(string name) {
+		AudioClip clip = new AudioClip();
+		clip.name = name;
+		return clip;
+	}
+
+	static T Find<T>(List<T> list, string name) where T : Object {
+		foreach (T item in list) {
+			if (item != null && item.name == name) {
+				return item;
+			}
+		}
+		return null;
+	}
+}

@@ -1,0 +1,4 @@
+// A button on the game board's HUD (the sword counter, pause).
+public class GameBoardButton : Button
+{
+}

@@ -1,0 +1,4 @@
+// An empty namespace: DailyChallengeButton imports it and uses nothing from it.
+namespace HoloUI
+{
+}

@@ -1,0 +1,7 @@
+// Which collider a shape gets: none, its mesh's box, or its mesh.
+public enum ShapeColliderType
+{
+    None,
+    BoxCollider,
+    MeshCollider
+}

@@ -1,0 +1,17 @@
+/*
+ * The store popup. Its coins tab (the only one) is the hard coin pack list with its in-app
+ * purchases, so it is that popup content with a tab; the purchase events and the
+ * ItemPurchaseSuccessfuly / ItemPurchaseFailed hand-over come from CoinBuyPopupContent.
+ */
+public class StoreContent : HardCoinBuyPopupContent
+{
+    public static string TAB_COINS = "Coins";
+
+    /// <summary>
+    /// The coins tab is the only one, so any tab (or none) opens it.
+    /// </summary>
+    public void Init(string refererInfo, string tab)
+    {
+        Init(refererInfo, 0);
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the GameSparks SDK's LeaderboardDataResponse and its row type.
+using GameSparks.Core;
+
+namespace GameSparks.Api.Responses
+{
+    public class LeaderboardDataResponse : GSTypedResponse
+    {
+        public LeaderboardDataResponse(GSData data) : base(data) {}
+
+        public class _LeaderboardData : GSTypedResponse
+        {
+            public _LeaderboardData(GSData data) : base(data) {}
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity IAP's product kinds (headless billing; see README).
+namespace UnityEngine.Purchasing
+{
+    public enum ProductType
+    {
+        Consumable,
+        NonConsumable,
+        Subscription
+    }
+}
