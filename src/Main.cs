@@ -13,12 +13,7 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		Engine.RegisterScene("Loader", BuildLoader);
-		Engine.RegisterScene("Menu", () => {});
-		Engine.RegisterScene("Game", () => {});
-		Engine.LoadScene("Loader");
-		Engine.Step();
-
+		Start();
 		using (TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In) {
 			string line;
 			while ((line = input.ReadLine()) != null) {
@@ -28,6 +23,16 @@ public static class Program
 		}
 		Engine.Quit();
 		return 0;
+	}
+
+	// Registers the scenes and loads the first one.
+	public static void Start()
+	{
+		Engine.RegisterScene("Loader", BuildLoader);
+		Engine.RegisterScene("Menu", () => {});
+		Engine.RegisterScene("Game", () => {});
+		Engine.LoadScene("Loader");
+		Engine.Step();
 	}
 
 	// The first scene: the game's singletons, kept across scenes, then the scene the loader is asked for.
@@ -60,7 +65,8 @@ public static class Program
 		return go.AddComponent<T>();
 	}
 
-	static bool Execute(string line)
+	// Runs one command line; false after quit.
+	public static bool Execute(string line)
 	{
 		string[] a = line.Split(new[] {' '}, StringSplitOptions.RemoveEmptyEntries);
 		if (a.Length == 0 || a[0].StartsWith("#"))

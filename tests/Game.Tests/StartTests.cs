@@ -10,19 +10,14 @@ public class StartTests
     // Runs the start on a command file, as `mono Game.exe commands.txt` does, and returns what it printed.
     public static string RunStart(params string[] commands)
     {
-        Engine.Reset();
+        GameRun.Fresh();
         string file = Path.GetTempFileName();
         File.WriteAllLines(file, commands);
-        TextWriter old = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
         try {
-            Program.Main(new[] { file });
+            return GameRun.Capture(() => Program.Main(new[] { file }));
         } finally {
-            Console.SetOut(old);
             File.Delete(file);
         }
-        return output.ToString();
     }
 
     [Fact]
