@@ -6,7 +6,9 @@
  */
 using System;
 using System.Globalization;
+using System.Collections.Generic;
 using System.IO;
+using TMPro;
 using UnityEngine;
 
 public static class Program
@@ -29,8 +31,8 @@ public static class Program
 	public static void Start()
 	{
 		Engine.RegisterScene("Loader", BuildLoader);
-		Engine.RegisterScene("Menu", () => {});
-		Engine.RegisterScene("Game", () => {});
+		Engine.RegisterScene("Menu", BuildMenu);
+		Engine.RegisterScene("Game", BuildGame);
 		Engine.LoadScene("Loader");
 		Engine.Step();
 	}
@@ -38,15 +40,14 @@ public static class Program
 	// The first scene: the game's singletons, kept across scenes, then the scene the loader is asked for.
 	static void BuildLoader()
 	{
-		Camera camera = new GameObject("Loader Camera").AddComponent<Camera>();
-		camera.orthographic = true;
-		camera.gameObject.tag = "MainCamera";
+		NewCamera("Loader Camera", true, -10f);
 		if (DataManager.Instance == null) {
 			Device.InitDeviceData();
 			Keep<DataManager>("DataManager");
 			Keep<MainTimer>("MainTimer");
 			Keep<GSManager>("GSManager");
 			Keep<SessionManager>("SessionManager");
+			Keep<AverageFPSChecker>("AverageFPSChecker").Init(avgFPS => AnalyticsManager.LogEvent("Performance:AverageFPS", (int)avgFPS));
 			Keep<SocialManager>("SocialManager");
 			Keep<NewsManager>("NewsManager");
 			Keep<AdManager>("AdManager");
@@ -55,6 +56,247 @@ public static class Program
 			music.musics = new[] { new MusicManager.MusicItem { name = "Level Complete", sound = Resources.Load<AudioClip>("Music/Level Complete") } };
 		}
 		SceneManager.LoadScene(SceneManager.GetSceneNameToLoad() ?? "Menu");
+	}
+
+	// The menu: title screen, map with its points, tabs, dashboard and corner buttons.
+	static void BuildMenu()
+	{
+		NewCamera("Main Camera", true, -10f);
+		AssetManager assets = Obj(null, "AssetManager").AddComponent<AssetManager>();
+		GameObject root = Obj(null, "Menu");
+		MenuController menu = root.AddComponent<MenuController>();
+		menu.mainMenu = Obj(root, "Main Menu");
+		Btn<Button>(menu.mainMenu, "Play", "Play", root);
+		GameObject mapGo = Obj(root, "Map Menu");
+		MapMenu mapMenu = mapGo.AddComponent<MapMenu>();
+		menu.mapMenu = mapMenu;
+		mapMenu.assetManager = assets;
+		mapMenu.menuController = menu;
+
+		GameObject dashGo = Obj(mapGo, "Dashboard");
+		Dashboard dash = dashGo.AddComponent<Dashboard>();
+		dash.assetManager = assets;
+		dash.board = Obj(dashGo, "Board");
+		dash.energyCell = Cell(dash.board, "Energy", dash);
+		dash.softCoinCell = Cell(dash.board, "Soft Coin", dash);
+		dash.hardCoinCell = Cell(dash.board, "Hard Coin", dash);
+		GameObject timerGo = Obj(dash.board, "Energy Timer");
+		dash.energyTimer = timerGo.AddComponent<DashboardTimer>();
+		dash.energyTimer.board = Obj(timerGo, "Board");
+		dash.energyTimer.flexLabel = Flex<FlexableLabel>(timerGo, "Time");
+		dash.storeButton = Btn<Button>(dash.board, "Store", "Store", dashGo);
+		dash.badge = Badge(dash.board);
+		dash.infiniteEnergySprite = new Sprite();
+		mapMenu.dashboard = dash;
+
+		GameObject point = Engine.CreatePrefab("Map Point");
+		point.AddComponent<SpriteRenderer>().sprite = new Sprite();
+		point.AddComponent<BoxCollider2D>().size = Vector2.one;
+		MapPoint mapPoint = point.AddComponent<MapPoint>();
+		mapPoint.label = Label(point, "Label");
+		mapPoint.bossHeadRenderer = NewSprite(point, "Boss Head");
+		mapPoint.bossHeadRenderer.gameObject.SetActive(false);
+		mapPoint.stars = new[] { Obj(point, "Star 1"), Obj(point, "Star 2"), Obj(point, "Star 3") };
+		foreach (GameObject star in mapPoint.stars)
+			star.SetActive(false);
+		mapPoint.bossSprites = new List<MapPoint.MapBossSprite>();
+		Map map = Obj(mapGo, "Main Map").AddComponent<Map>();
+		map.pointPrefab = point;
+		GameObject piece = Engine.CreatePrefab("Map Piece");
+		NewSprite(piece, "Background");
+		map.pieces.Add(new MapPieceItem(piece, "map_1"));
+		map.pieces.Add(new MapPieceItem(piece, "map_2"));
+		mapMenu.mainMap = map;
+		mapMenu.btnSettings = Btn<Button>(mapGo, "Settings", "Settings", mapGo);
+		mapMenu.btnInvite = Btn<FriendInviteButton>(mapGo, "Friend Invite", "FriendInvite", mapGo);
+		mapMenu.btnDojo = Btn<Button>(mapGo, "Dojo", "Dojo", mapGo);
+		Btn<Button>(mapGo, "Home", "Home", mapGo);
+
+		GameObject offerGo = Obj(mapGo, "Special Offer");
+		MapSpecialOfferButton offer = offerGo.AddComponent<MapSpecialOfferButton>();
+		offer.button = Btn<Button>(offerGo, "Offer Pack", "OfferPack", offerGo);
+		offer.priceTag = Obj(offerGo, "Price Tag").transform;
+		offer.priceTagLabel = Label(offer.priceTag.gameObject, "Label");
+		offer.labelTitle = Label(offerGo, "Title");
+		offer.labelTimer = Label(offerGo, "Timer");
+		offer.imageRenderer = NewSprite(offerGo, "Image");
+		offer.imageSprites = new List<SpriteListItem>();
+		mapMenu.btnSpecialOffer = offer;
+
+		GameObject dcGo = Obj(mapGo, "Daily Challenge");
+		DailyChallengeButton dc = dcGo.AddComponent<DailyChallengeButton>();
+		dc.button = Btn<Button>(dcGo, "Daily Challenge Button", "DailyChallenge", mapGo);
+		dc.rendererIcon = NewSprite(dcGo, "Icon");
+		dc.rendererImage = NewSprite(dcGo, "Image");
+		dc.labelTitle1 = Label(dcGo, "Title 1");
+		dc.labelTitle2 = Label(dcGo, "Title 2");
+		dc.labelTimer = Label(dcGo, "Timer");
+		dc.badge = Badge(dcGo);
+		dc.glow = Obj(dcGo, "Glow");
+		dc.spriteActive = dc.spriteActiveNinja = dc.spritePassive = dc.spritePlayIcon = dc.spriteLockIcon = dc.spriteCheckIcon = new Sprite();
+		mapMenu.btnDailyChallenge = dc;
+
+		GameObject tab = Engine.CreatePrefab("Level Mode Button");
+		tab.AddComponent<BoxCollider2D>().size = Vector2.one;
+		LevelModeButton tabButton = tab.AddComponent<LevelModeButton>();
+		tabButton.label = Label(tab, "Label");
+		tabButton.bgRenderer = NewSprite(tab, "Bg");
+		tabButton.iconRenderer = NewSprite(tab, "Icon");
+		tabButton.badge = Badge(tab);
+		tabButton.badge.gameObject.SetActive(false);
+		LevelModeButtonController tabs = Obj(mapGo, "Level Mode Buttons").AddComponent<LevelModeButtonController>();
+		tabs.buttonPrefab = tab;
+		tabs.mapMenu = mapMenu;
+		mapMenu.levelModeButtonCtrl = tabs;
+		mapMenu.spriteCasualLevelButtonOn = mapMenu.spriteCasualLevelButtonOff = mapMenu.spriteNinjaLevelButtonOn = mapMenu.spriteNinjaLevelButtonOff = new Sprite();
+
+		GameObject infoGo = Obj(mapGo, "Player Info");
+		MapPlayerInfo info = infoGo.AddComponent<MapPlayerInfo>();
+		GameObject avatar = Obj(infoGo, "Avatar");
+		info.playerAvatar = avatar.AddComponent<PlayerAvatar>();
+		info.playerAvatar.picRenderer = avatar.AddComponent<SpriteRenderer>();
+		info.playerBadge = (NumberBadge)Flex<NumberBadge>(infoGo, "Messages Badge");
+		info.avatarButton = Btn<Button>(infoGo, "Avatar Button", "Avatar", infoGo);
+		info.avatarButton.useSpecificalMethod = true;
+		info.avatarButton.upMethodName = "OnAvatarButtonUp";
+		info.starContainer = Obj(infoGo, "Stars").transform;
+		info.starLabel = Label(info.starContainer.gameObject, "Star Count");
+		mapMenu.playerInfo = info;
+
+		GameObject eventMap = Engine.CreatePrefab("Event Map");
+		eventMap.AddComponent<EventMap>().pointPrefab = point;
+		mapMenu.eventMapPrefab = eventMap;
+	}
+
+	// The game: the HUD camera, the board camera, the controller and the HUD.
+	static void BuildGame()
+	{
+		Camera hudCamera = NewCamera("HUD Camera", true, -10f);
+		Camera boardCamera = NewCamera("Board Camera", false, -12f);
+		Obj(null, "AssetManager").AddComponent<AssetManager>();
+		GameController game = Obj(null, "Game Controller").AddComponent<GameController>();
+		game.orthographicCamera = hudCamera;
+		game.perspectiveCamera = boardCamera;
+		game.board = Obj(null, "Board").transform;
+
+		GameObject hud = Obj(null, "HUD");
+		SliceBar slice = Obj(hud, "Slice Bar").AddComponent<SliceBar>();
+		slice.bar = Mesh(slice.gameObject, "Bar");
+		slice.bg = NewSprite(slice.gameObject, "Bg").gameObject;
+		slice.bgGlow = NewSprite(slice.gameObject, "Bg Glow").gameObject;
+		slice.bgSprite_iPhone = slice.bgSprite_iPad = new Sprite();
+		slice.barMaterial_iPhone = slice.barMaterial_iPad = slice.glowMaterial_iPhone = slice.glowMaterial_iPad = new Material();
+		game.sliceBar = slice;
+		StarBar starBar = Obj(hud, "Star Bar").AddComponent<StarBar>();
+		starBar.barBg = NewSprite(starBar.gameObject, "Bar Bg").gameObject;
+		starBar.bar = Mesh(starBar.gameObject, "Bar");
+		for (int i = 0; i < 3; i++)
+			starBar.stars[i] = NewSprite(starBar.gameObject, "Star " + (i + 1));
+		game.starBar = starBar;
+		StageBar stageBar = Obj(hud, "Stage Bar").AddComponent<StageBar>();
+		stageBar.pointPrefab = Engine.CreatePrefab("Stage Point");
+		stageBar.pointPrefab.AddComponent<SpriteRenderer>();
+		stageBar.activeSprite = stageBar.passiveSprite = stageBar.pastSprite = new Sprite();
+		stageBar.bossPointSprites = new[] {
+			new StageBar.PointBossSprite { bossType = BossType.Dragon, sprite = new Sprite() },
+			new StageBar.PointBossSprite { bossType = BossType.Demon, sprite = new Sprite() } };
+		game.stageBar = stageBar;
+		GameObject sword = Obj(hud, "Sword Button");
+		sword.AddComponent<Animator>();
+		sword.AddComponent<BoxCollider>();
+		game.swordButton = sword.AddComponent<SwordButton>();
+		game.swordButton.badgeLabel = Label(sword, "Badge");
+		game.slashCountWarning = Obj(hud, "Slash Count Warning").AddComponent<SlashCountWarning>();
+		game.slashCountWarning.material = new Material();
+	}
+
+	static Camera NewCamera(string name, bool orthographic, float z)
+	{
+		Camera camera = Obj(null, name).AddComponent<Camera>();
+		camera.orthographic = orthographic;
+		camera.orthographicSize = 5f;
+		camera.fieldOfView = 60f;
+		camera.transform.position = new Vector3(0, 0, z);
+		if (orthographic)
+			camera.gameObject.tag = "MainCamera";
+		return camera;
+	}
+
+	static GameObject Obj(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+			go.transform.parent = parent.transform;
+		return go;
+	}
+
+	static SpriteRenderer NewSprite(GameObject parent, string name)
+	{
+		SpriteRenderer sprite = Obj(parent, name).AddComponent<SpriteRenderer>();
+		sprite.sprite = new Sprite();
+		return sprite;
+	}
+
+	static GameObject Mesh(GameObject parent, string name)
+	{
+		GameObject go = Obj(parent, name);
+		go.AddComponent<MeshFilter>();
+		go.AddComponent<MeshRenderer>();
+		return go;
+	}
+
+	static TextMeshPro Label(GameObject parent, string name)
+	{
+		return Obj(parent, name).AddComponent<TextMeshPro>();
+	}
+
+	// A button that sends its messages to the receiver's components.
+	static T Btn<T>(GameObject parent, string name, string buttonName, GameObject receiver) where T : Button
+	{
+		SpriteRenderer sprite = NewSprite(parent, name);
+		sprite.sharedMaterial = new Material();
+		sprite.gameObject.AddComponent<BoxCollider2D>().size = Vector2.one;
+		T button = sprite.gameObject.AddComponent<T>();
+		button.buttonName = buttonName;
+		button.useBroadcast = true;
+		button.receiverGameObject = receiver;
+		return button;
+	}
+
+	static TextBadge Badge(GameObject parent)
+	{
+		GameObject go = Obj(parent, "Badge");
+		TextBadge badge = go.AddComponent<TextBadge>();
+		badge.label = Label(go, "Label");
+		badge.badgeRenderer = go.AddComponent<SpriteRenderer>();
+		return badge;
+	}
+
+	static FlexableLabel Flex<T>(GameObject parent, string name) where T : FlexableLabel
+	{
+		GameObject go = Obj(parent, name);
+		FlexableLabel flex = go.AddComponent<T>();
+		flex.label = Label(go, "Label");
+		flex.bgLeft = NewSprite(go, "Left");
+		flex.bgRight = NewSprite(go, "Right");
+		flex.bgMid = NewSprite(go, "Mid");
+		return flex;
+	}
+
+	static DashboardCell Cell(GameObject parent, string name, Dashboard dashboard)
+	{
+		GameObject go = Obj(parent, name);
+		DashboardCell cell = go.AddComponent<DashboardCell>();
+		cell.cellName = name;
+		cell.dashboard = dashboard;
+		cell.iconSprite = cell.iconGlowSprite = cell.bgSprite = cell.longBgSprite = new Sprite();
+		cell.icon = NewSprite(go, "Icon");
+		cell.iconGlow = NewSprite(go, "Glow");
+		cell.contentImage = NewSprite(go, "Image");
+		cell.contentLabel = Label(go, "Text");
+		cell.bg = NewSprite(go, "Bg");
+		cell.button = Btn<Button>(go, name + " Button", name, go);
+		return cell;
 	}
 
 	// A root object with the component, kept across scenes.
