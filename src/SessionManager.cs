@@ -61,6 +61,7 @@ public class SessionManager : MonoBehaviour {
 
         if (showDebugLogs) { Debug.Log("[SessionData] - New Session | Id: " + newSessionData.id); }
       } else {
+        sessionLengthLastValue = lastSession.sessionLength;
         if (showDebugLogs) { Debug.Log("[SessionData] - Continue Session | Id: " + lastSession.id); }
       }
 
@@ -106,10 +107,10 @@ public class SessionManager : MonoBehaviour {
 
   void ResetSessionLength() {
     sessionLengthLastValue = 0;
-    sessionLengthTrackTime = Ixtefen.Utils.GetGMTInSeconds();
+    sessionLengthTrackTime = (long)Time.realtimeSinceStartup;
   }
   long GetSessionLengthInSeconds() {
-    long time = Ixtefen.Utils.GetGMTInSeconds();
+    long time = (long)Time.realtimeSinceStartup;
     sessionLengthLastValue += (time - sessionLengthTrackTime);
     sessionLengthTrackTime = time;
     return sessionLengthLastValue;
@@ -303,7 +304,7 @@ public class SessionManager : MonoBehaviour {
   }
   long GetLevelPlayTime() {
     if (isLevelPlayingNow) {
-      long time = Ixtefen.Utils.GetGMTInSeconds();
+      long time = (long)Time.realtimeSinceStartup;
       levelPlayTimeLastValue += (time - levelPlayTimeTrackTime);
       levelPlayTimeTrackTime = time;
       return levelPlayTimeLastValue;
@@ -313,7 +314,7 @@ public class SessionManager : MonoBehaviour {
   }
   void ResetLevelPlayTime() {
     levelPlayTimeLastValue = 0;
-    levelPlayTimeTrackTime = Ixtefen.Utils.GetGMTInSeconds();
+    levelPlayTimeTrackTime = (long)Time.realtimeSinceStartup;
   }
 
   //IAP - VGOOD PURCHASE - VGOOD USE
@@ -577,20 +578,19 @@ public class SessionManager : MonoBehaviour {
   }
   #region Pause - Resume Events
   void OnGamePause() {
-    levelPlayTimeLastValue = Ixtefen.Utils.GetGMTInSeconds() - levelPlayTimeTrackTime;
+    GetLevelPlayTime();
   }
   void OnGameResume() {
-    levelPlayTimeTrackTime = Ixtefen.Utils.GetGMTInSeconds();
+    levelPlayTimeTrackTime = (long)Time.realtimeSinceStartup;
   }
   void OnApplicationPause(bool pauseStatus) {
     if (pauseStatus) {
-      sessionLengthLastValue = Ixtefen.Utils.GetGMTInSeconds() - sessionLengthTrackTime;
       SaveSessionLength();
 
       //Send Report to GS that game might be closed
       ReportAppMightQuit(false);
     } else {
-      sessionLengthTrackTime = Ixtefen.Utils.GetGMTInSeconds();
+      sessionLengthTrackTime = (long)Time.realtimeSinceStartup;
     }
   }
   void OnApplicationQuit() {

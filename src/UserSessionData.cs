@@ -150,13 +150,13 @@ public class UserSessionData
 		{
 			return false;
 		}
-		if (toIndex >= totalSessionCount)
+		if (toIndex > totalSessionCount)
 		{
-			toIndex = totalSessionCount-1;
+			toIndex = totalSessionCount;
 		}
 		
 		Debug.Log(" - Remove Sessions [" + fromIndex + " - " + toIndex + "]");
-		for (int i = fromIndex; i <= toIndex; i++)
+		for (int i = fromIndex; i < toIndex; i++)
 		{
 			UserSessionStatsData stats = _sessionStats[fromIndex];
 			if (stats != null && !string.IsNullOrEmpty(stats.id))
@@ -589,6 +589,8 @@ public class UserSessionData
 		{
 			return;
 		}
+		foreach (UserSessionStatsData sessionStats in _sessionStats)
+			ChangeNodeValue(sessionStatsNodes[sessionStats.id], "lat", sessionStats.lastActiveTime);
 		string xmlString = xmlDoc.InnerXml;
 		UserDataIO.SaveFile(xmlString, GetFilename(), false);
 	}

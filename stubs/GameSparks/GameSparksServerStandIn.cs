@@ -42,6 +42,7 @@ public static class GameSparksServerStandIn
         {"UseBooster", new[] {"BName", "BAmount"}},
         {"UseTempVGood", new[] {"TName"}},
         {"TMP_ADD_HARD_COIN", new[] {"HGain"}},
+        {"SettingsChange", new[] {"LanguageCode"}},
         {"TmpModuleTest", new string[0]},
     };
 
@@ -108,9 +109,7 @@ public static class GameSparksServerStandIn
             error["server"] = "UNAVAILABLE";
         else if (type == "DeviceAuthenticationRequest")
             Try(() => Authenticate(request, answer, error), error);
-        else if (type == "LogChallengeEventRequest")
-            error["challengeInstanceId"] = "INVALID";
-        else if (type != "LogEventRequest")
+        else if (type != "LogEventRequest" && type != "LogChallengeEventRequest")
             error["@class"] = "UNSUPPORTED";
         else if (playerId == null)
             error["authentication"] = "NOTAUTHORIZED";
@@ -119,6 +118,8 @@ public static class GameSparksServerStandIn
         else {
             foreach (string attribute in required)
                 if (!request.ContainsKey(attribute)) error[attribute] = "REQUIRED";
+            // No challenge is ever created here, so no challenge instance exists to log an event in.
+            if (type == "LogChallengeEventRequest") error["challengeInstanceId"] = "INVALID";
             if (error.Count == 0) Try(() => Record(key, request, answer, error), error);
         }
         if (error.Count > 0) answer["error"] = error;
