@@ -2,7 +2,7 @@
  * The scene's shared art by name: sprites, materials, textures, effect prefabs and the star
  * prefabs. Each lookup searches the lists set in the inspector first. A name that is not listed
  * gets a blank asset of that name, kept in the list for later lookups. A prefab made that way
- * carries the component its users take from it.
+ * carries the component its users take from it (and a blank sprite for a star or a dragon part).
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -86,6 +86,51 @@ public class AssetManager : MonoBehaviour {
 			case "Power Up Ice Block":
 				BuildIceBlock(prefab);
 				break;
+			case "Iron Obstacle":
+			case "FlatIron Obstacle":
+			case "Wood Obstacle":
+			case "Death Stick":
+			case "Iron Edge":
+				prefab.AddComponent<ObstacleShape>().meshSettings = new MeshCreatorSettings();
+				if (name == "Iron Obstacle") prefab.AddComponent<IronObstacle>();
+				else if (name == "Wood Obstacle") prefab.AddComponent<WoodObstacle>();
+				else if (name == "Death Stick") {
+					DeathStick stick = prefab.AddComponent<DeathStick>();
+					stick.fireMaterial = GetMaterial("Fire");
+					stick.fireAnimPrefab = GetGameObject("Death Stick Fire");
+				}
+				else if (name == "Iron Edge") prefab.AddComponent<IronEdge>();
+				else prefab.AddComponent<Obstacle>();
+				break;
+			case "Death Ring":
+				DeathRing ring = prefab.AddComponent<DeathRing>();
+				GameObject tube = Child(prefab, "Ring");
+				tube.AddComponent<MeshRenderer>().sharedMaterial = GetMaterial("Death Ring");
+				ring.ring = tube.AddComponent<PrimitivesPro.GameObjects.Tube>();
+				ring.shatter = tube.AddComponent<ShatterTool>();
+				ring.fireMaterial = GetMaterial("Fire");
+				ring.fireAnimPrefab = GetGameObject("Death Ring Fire");
+				break;
+			case "Death Ring Fire":
+				prefab.AddComponent<ParticleSystem>();
+				prefab.AddComponent<FireDeathRingAnimation>();
+				break;
+			case "Death Stick Fire":
+				prefab.AddComponent<ParticleSystem>();
+				prefab.AddComponent<FireObstacleAnimation>();
+				break;
+			case "Dragon":
+			case "Dragon Body":
+			case "Dragon Tail":
+				prefab.AddComponent<SpriteRenderer>().sprite = GetSprite(name);
+				if (name != "Dragon") {
+					prefab.AddComponent<DragonChild>();
+					break;
+				}
+				Dragon dragon = prefab.AddComponent<Dragon>();
+				dragon.prefabBody = GetGameObject("Dragon Body");
+				dragon.prefabTail = GetGameObject("Dragon Tail");
+				break;
 			}
 			prefabs.Add(prefab);
 		}
@@ -97,6 +142,7 @@ public class AssetManager : MonoBehaviour {
 		GameObject prefab = Find(starPrefabs, name);
 		if (prefab == null) {
 			prefab = Engine.CreatePrefab(name);
+			prefab.AddComponent<SpriteRenderer>().sprite = GetSprite(name);
 			switch (type) {
 			case Star.StarType.Big:
 				prefab.AddComponent<BigStar>();

@@ -98,6 +98,9 @@ public class DeathRing : MoveableObject {
 		bool isCollideEdge;
 		float iterationDelta = delta / (float) COLLIDE_ITERATION;
 
+		if (path != null)
+			UpdatePositionByPath (delta);
+		else
 		for (int i=0; i< COLLIDE_ITERATION; i++)
 			GetFreeMovementPositionAndVelocity (iterationDelta, out _position, out _velocity, out isCollideEdge);
 

@@ -1,6 +1,7 @@
 /*
  * The game scene's controller. It reads the level the map asked for (SceneManager's "level" argument
- * in DataManager's current level set and mode), builds each stage's BoundaryShape with its stars,
+ * in DataManager's current level set and mode), builds each stage's BoundaryShape with its stars
+ * and its other objects (iron edges, obstacles, death rings and sticks, dragons), which move on their own,
  * and turns the player's swipes into cuts: a swipe that crosses the shape cuts it along the line,
  * the side holding more stars stays and the other falls away. A stage is done once the shape left
  * is no bigger than the stage's target. A slash over a star (other than a sliceable one) breaks a
@@ -248,6 +249,7 @@ public class GameController : MonoBehaviour {
 				CreateStar(starData.type, starData.position, GetStartAngle(starData), starData.pathData);
 			}
 		}
+		CreateObjects(stageData);
 
 		EventManager.StageReady(levelSetName, levelMode, level, stage);
 		if (animate) {
@@ -640,6 +642,48 @@ public class GameController : MonoBehaviour {
 		star.Init(this, boundaryShape, boundaryShape.starContainer, position, angle, pathData, false, 1f);
 		AddStar(star);
 		return star;
+	}
+
+	// The stage's iron edges, obstacles, death rings and sticks and dragons, on the shape's containers.
+	private void CreateObjects(LevelStageData stageData)
+	{
+		for (int i = 0; i < boundaryShape.shapePoints.Length; i++) {
+			if (boundaryShape.shapePoints[i].type == ShapePointType.Iron) {
+				NewObject<IronEdge>("Iron Edge").Init(this, boundaryShape, boundaryShape.ironEdgeContainer, i);
+			}
+		}
+		foreach (LevelObstacleData data in stageData.obstacles ?? new List<LevelObstacleData>()) {
+			float speed = stageData.woodObstacleSpeed, turn = stageData.woodObstacleRotationSpeed;
+			if (data.type == Obstacle.ObstacleType.Iron) {
+				speed = stageData.ironObstacleSpeed;
+				turn = stageData.ironObstacleRotationSpeed;
+			} else if (data.type == Obstacle.ObstacleType.FlatIron) {
+				speed = stageData.flatIronObstacleSpeed;
+				turn = stageData.flatIronObstacleRotationSpeed;
+			}
+			Vector3[] points = data.points != null ? data.points.ToArray() : LevelEditorSettings.defaultObstacleShapePoints;
+			NewObject<Obstacle>(data.type + " Obstacle").Init(this, boundaryShape, boundaryShape.obstacleContainer, points, data.position, data.angle, data.rotateType, data.pathData, speed, turn, data.unbinded);
+		}
+		foreach (LevelDeathRingData data in stageData.deathRings ?? new List<LevelDeathRingData>()) {
+			DeathRing ring = NewObject<DeathRing>("Death Ring");
+			ring.Init(this, boundaryShape, boundaryShape.othersContainer, data.position, data.angle, data.radius, data.speed, data.pathData);
+			ring.SetObstacleSettings(data.settings);
+		}
+		foreach (LevelDeathStickData data in stageData.deathSticks ?? new List<LevelDeathStickData>()) {
+			DeathStick stick = NewObject<DeathStick>("Death Stick");
+			stick.Init(this, boundaryShape, boundaryShape.othersContainer, data.position, data.angle, data.length, data.rotationStartAngle, data.rotateType, data.speed, data.pathData);
+			stick.SetObstacleSettings(data.settings);
+		}
+		foreach (LevelDragonData data in stageData.dragons ?? new List<LevelDragonData>()) {
+			Dragon dragon = NewObject<Dragon>("Dragon");
+			dragon.Init(this, boundaryShape, boundaryShape.othersContainer, data.position, data.angle, data.pathData);
+			AddStar(dragon);
+		}
+	}
+
+	private T NewObject<T>(string prefabName) where T : Component
+	{
+		return Instantiate(assetManager.GetGameObject(prefabName)).GetComponent<T>();
 	}
 
 	// Takes the star off the board and destroys it.

@@ -83,8 +83,16 @@ public static class Program
 		GameObject timerGo = Obj(dash.board, "Energy Timer");
 		dash.energyTimer = timerGo.AddComponent<DashboardTimer>();
 		dash.energyTimer.board = Obj(timerGo, "Board");
-		dash.energyTimer.flexLabel = Flex<FlexableLabel>(timerGo, "Time");
+		dash.energyTimer.flexLabel = Flex<FlexableLabel>(dash.energyTimer.board, "Time");
+		foreach (DashboardCell cell in new[] { dash.energyCell, dash.softCoinCell, dash.hardCoinCell }) {
+			cell.button.buttonName = "Plus";
+			Animator animator = cell.gameObject.AddComponent<Animator>();
+			animator.AddClipEvents("Increase", "OnUpdateContentText");
+			animator.AddClipEvents("Decrease", "OnUpdateContentText");
+		}
 		dash.storeButton = Btn<Button>(dash.board, "Store", "Store", dashGo);
+		dash.storeButton.useSpecificalMethod = true;
+		dash.storeButton.upMethodName = "OnButtonPressed";
 		dash.badge = Badge(dash.board);
 		dash.infiniteEnergySprite = new Sprite();
 		mapMenu.dashboard = dash;
@@ -101,6 +109,8 @@ public static class Program
 			star.SetActive(false);
 		mapPoint.bossSprites = new List<MapPoint.MapBossSprite>();
 		Map map = Obj(mapGo, "Main Map").AddComponent<Map>();
+		// Behind the bars and buttons, which take the touches over it.
+		map.transform.localPosition = new Vector3(0f, 0f, 1f);
 		map.pointPrefab = point;
 		GameObject piece = Engine.CreatePrefab("Map Piece");
 		NewSprite(piece, "Background");
@@ -110,7 +120,7 @@ public static class Program
 		mapMenu.btnSettings = Btn<Button>(mapGo, "Settings", "Settings", mapGo);
 		mapMenu.btnInvite = Btn<FriendInviteButton>(mapGo, "Friend Invite", "FriendInvite", mapGo);
 		mapMenu.btnDojo = Btn<Button>(mapGo, "Dojo", "Dojo", mapGo);
-		Btn<Button>(mapGo, "Home", "Home", mapGo);
+		Btn<Button>(mapGo, "Home", "Home", mapGo).transform.localPosition = new Vector3(0f, -4.6f, 0f);
 
 		GameObject offerGo = Obj(mapGo, "Special Offer");
 		MapSpecialOfferButton offer = offerGo.AddComponent<MapSpecialOfferButton>();
@@ -137,7 +147,10 @@ public static class Program
 		mapMenu.btnDailyChallenge = dc;
 
 		GameObject tab = Engine.CreatePrefab("Level Mode Button");
-		tab.AddComponent<BoxCollider2D>().size = Vector2.one;
+		// The tab hangs below its anchor, so the row sits under the top bar.
+		BoxCollider2D tabCollider = tab.AddComponent<BoxCollider2D>();
+		tabCollider.size = new Vector2(1f, 0.8f);
+		tabCollider.offset = new Vector2(0f, -0.6f);
 		LevelModeButton tabButton = tab.AddComponent<LevelModeButton>();
 		tabButton.label = Label(tab, "Label");
 		tabButton.bgRenderer = NewSprite(tab, "Bg");
@@ -192,6 +205,7 @@ public static class Program
 		starBar.bar = Mesh(starBar.gameObject, "Bar");
 		for (int i = 0; i < 3; i++)
 			starBar.stars[i] = NewSprite(starBar.gameObject, "Star " + (i + 1));
+		starBar.starOnSprite = starBar.starOffSprite = new Sprite();
 		game.starBar = starBar;
 		StageBar stageBar = Obj(hud, "Stage Bar").AddComponent<StageBar>();
 		stageBar.pointPrefab = Engine.CreatePrefab("Stage Point");
@@ -202,6 +216,7 @@ public static class Program
 			new StageBar.PointBossSprite { bossType = BossType.Demon, sprite = new Sprite() } };
 		game.stageBar = stageBar;
 		GameObject sword = Obj(hud, "Sword Button");
+		sword.transform.position = new Vector3(-2.2f, -4.3f, 0f);
 		sword.AddComponent<Animator>();
 		sword.AddComponent<BoxCollider>();
 		game.swordButton = sword.AddComponent<SwordButton>();

@@ -4,7 +4,8 @@
  * object that a vertical drag scrolls. SetMap shows a mode: it fills every point from the player's
  * progress, scrolls to the level to show, streams in the pieces near the view and, once they are
  * loaded, tells the ready receiver. When start popups are allowed and the level to show is the one
- * just opened, that point plays its unlock, framed by OnMapActionStart and OnMapActionDidFinish.
+ * just opened, that point plays its unlock, framed by OnMapActionStart and OnMapActionDidFinish, as
+ * is the fade of a change of mode.
  * A tap on an open point starts its level, or asks for energy when the player has too little.
  */
 using System.Collections;
@@ -116,6 +117,21 @@ public class Map : MonoBehaviour
         ScrollTo(GetCurrentLevel());
         UpdatePieces();
         SetDarknessMode(true);
+        StartCoroutine(ModeChangeAction());
+    }
+
+    /// <summary>
+    /// The change of darkness is a map action: the menu and the top bar wait for its second.
+    /// </summary>
+    IEnumerator ModeChangeAction()
+    {
+        if (OnMapActionStart != null)
+            OnMapActionStart();
+
+        yield return new WaitForSeconds(1f);
+
+        if (OnMapActionDidFinish != null)
+            OnMapActionDidFinish();
     }
 
     public virtual void ClearCameraEffects()

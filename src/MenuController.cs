@@ -2,7 +2,7 @@
  * Runs the "Menu" scene: the title screen (mainMenu) and the level map (mapMenu). A scene loaded
  * with SceneManager.LoadMap arguments ("show" = "map") opens the map at once with them; otherwise
  * the title screen shows, and its "Play" button opens the map on a game start. The map's Home
- * button comes back here through ShowMainMenu.
+ * button comes back here through ShowMainMenu. The top bar shows with the map and hides with it.
  */
 using System.Collections;
 using UnityEngine;
@@ -33,6 +33,7 @@ public class MenuController : MonoBehaviour
 
     public void ShowMainMenu()
     {
+        mapMenu.dashboard.Hide(false);
         mapMenu.SetVisibility(false);
         mainMenu.SetActive(true);
     }
@@ -44,6 +45,8 @@ public class MenuController : MonoBehaviour
     {
         mainMenu.SetActive(false);
         mapMenu.SetVisibility(true);
+        // The top bar slides in with the map and refreshes its counts as it does.
+        mapMenu.dashboard.Show();
         mapMenu.ShowMap(levelToShow, openNewLevel, showReason);
     }
 

@@ -435,7 +435,7 @@ public class MoveableObject : ObjectOnShape {
 			oPercentOnPath2 = percent;
 			percent = oPercentOnPath;
 			time = oTimeOnPath;
-		} while (oTimeOnPath < this.durationOnPath);
+		} while (oTimeOnPath < this.durationOnPath && this._speed > 0f);
 
 		worldPosition = this.isSpline ? iTween.PointOnPath(this.path, percent) : miraTo.Math.PointOnLine(this.path, this.pathTotalLength, percent);
 		if (_rotateType == MoveableRotateType.ByDirection) {

@@ -506,9 +506,9 @@ public class NewScoreKeeper
 		{
 			NewScore newScore = new NewScore();
 
-			// Adds (divider + 1) / 2 before integer division: with divider 2, 7 gives 4; with
-			// divider 3, 10 gives 4 and 9 gives 3.
-			int halfDivider = (divider + 1) / 2;
+			// Adds divider / 2 before integer division: with divider 2, 7 gives 4; with
+			// divider 3, 10 gives 3 and 11 gives 4.
+			int halfDivider = divider / 2;
 			newScore.sliceScore = (n1.sliceScore + halfDivider) / divider;
 			newScore.comboExtraSliceScore = (n1.comboExtraSliceScore + halfDivider) /divider;
 			newScore.comboBaseScore = (n1.comboBaseScore + halfDivider) /divider;

@@ -205,7 +205,7 @@ public class Star : MoveableObject {
 		Rigidbody body = gameObject.AddComponent<Rigidbody>();
 		body.AddForce(force, ForceMode.Impulse);
 		body.AddTorque(torque, ForceMode.Impulse);
-		gameObject.AddComponent<Remover>();
+		gameObject.AddComponent<Remover>().model = gameObject;
 	}
 
 	public void Destroy()

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 // Starts the program as `mono Game.exe` does, in a data folder of the test's own.
@@ -14,11 +15,15 @@ public static class GameRun
         Restart();
     }
 
-    // Ends whatever runs and clears the engine and the server stand-in's pending answers; the data folder stays.
+    // Ends whatever runs and clears the engine, the server stand-in's pending answers and the game's statics that a
+    // new process would not have (the scene left for the loader, the server's news); the data folder stays.
     public static void Restart()
     {
         Engine.Reset();
         GameSparksServerStandIn.Reset();
+        SessionDataManager.Instance?.newsItems.Clear();
+        foreach (string field in new[] { "sceneNameToLoad", "sceneArguments", "_currentSceneName" })
+            typeof(SceneManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     public static void Start(float seconds = 0.5f)

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's Animator (headless: stores its parameters and the state last played; nothing animates; see README).
+// Stand-in for UnityEngine's Animator (headless: stores its parameters and the state last played; nothing animates,
+// but the events of the clip a trigger starts are sent to the object's scripts at once; see README).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,6 +10,7 @@ namespace UnityEngine
         Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
         string m_State = "";
         float m_Speed = 1f;
+        Dictionary<string, string[]> m_Events = new Dictionary<string, string[]>();
 
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
 
@@ -25,7 +27,22 @@ namespace UnityEngine
             return m_Parameters.TryGetValue(name, out v) && v is T ? (T)v : default(T);
         }
 
-        public void SetTrigger(string name) { Set(name, true); }
+        // Host API (not Unity's): the functions that the events of the clip started by the trigger call, as the
+        // scene's animator controller holds them.
+        public void AddClipEvents(string trigger, params string[] functions)
+        {
+            var copy = new Dictionary<string, string[]>(m_Events);
+            copy[trigger] = functions;
+            m_Events = copy;
+        }
+
+        public void SetTrigger(string name)
+        {
+            Set(name, true);
+            string[] functions;
+            if (isActiveAndEnabled && m_Events.TryGetValue(name, out functions))
+                foreach (string f in functions) SendMessage(f, SendMessageOptions.DontRequireReceiver);
+        }
         public void ResetTrigger(string name) { Set(name, false); }
         public void SetBool(string name, bool value) { Set(name, value); }
         public bool GetBool(string name) { return Get<bool>(name); }

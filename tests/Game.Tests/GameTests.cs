@@ -1,0 +1,310 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+// The game scene as a player runs it through the start: cutting, stages, the end popups, reports and the level's objects.
+public class GameTests : IDisposable
+{
+    static GameController Game => UnityEngine.Object.FindObjectOfType<GameController>();
+    static BoundaryShape Shape => UnityEngine.Object.FindObjectOfType<BoundaryShape>();
+    static DataManager Data => DataManager.Instance;
+    static int cutAxis;
+    static float cutAt;
+
+    static void Run(params string[] commands) => Array.ForEach(commands, c => Program.Execute(c));
+    static string Screen() => GameRun.Capture(() => Program.Execute("dump"));
+
+
+    public void Dispose()
+    {
+        Program.Execute("quit");
+    }
+
+    static void Fresh()
+    {
+        GameRun.Fresh();
+        GameRun.Start();
+    }
+
+    // A new player with the first main levels finished goes from the map into the level.
+    static void Open(int level, int finished = 0, bool ninja = false, int swords = 3)
+    {
+        Fresh();
+        Data.basicSettings.maxFailedCountInLevel = swords;
+        for (int i = 1; i <= finished; i++)
+            Data.LevelCompleted(Level.mainLevelSetName, LevelMode.Casual, i, 1);
+        if (ninja)
+            Data.userData.LevelSetUnlocked(Level.mainLevelSetName, LevelMode.Ninja, true);
+        Run("wait 1", "tap Play", "wait 2", ninja ? "tap Tab Main Ninja" : "", "wait 1", "tap Level - " + level, "wait 3");
+        Assert.Equal(level, Game.level);
+    }
+
+    // A swipe between two points of the shape's plane.
+    static string Swipe(Vector2 a, Vector2 b)
+    {
+        Func<Vector2, Vector2> screen = p => GameController.cameraPerspective.WorldToScreenPoint(Shape.transform.TransformPoint(new Vector3(p.x, p.y, Shape.frontZ)));
+        Vector2 from = screen(a), to = screen(b);
+        return string.Format("swipe {0} {1} {2} {3}", (int)from.x, (int)from.y, (int)to.x, (int)to.y);
+    }
+
+    // A swipe across the shape along x or y = cutAt, missing every star by 0.6; it cuts off the most or the least.
+    static string Cut(bool most = true)
+    {
+        Vector2 min = new Vector2(Shape.shapePoints.Min(p => p.x), Shape.shapePoints.Min(p => p.y));
+        Vector2 max = new Vector2(Shape.shapePoints.Max(p => p.x), Shape.shapePoints.Max(p => p.y));
+        List<Vector2> stars = Game.stars.Select(s => (Vector2)s.position).ToList();
+        float best = -1f;
+        string swipe = null;
+        for (int axis = 0; axis < 2; axis++)
+            for (float t = 0.05f; t < 0.96f; t += 0.05f) {
+                float c = Mathf.Lerp(min[axis], max[axis], t);
+                int below = stars.Count(s => s[axis] < c);
+                float off = below * 2 < stars.Count ? t : below * 2 > stars.Count ? 1f - t : Mathf.Min(t, 1f - t);
+                if (stars.Any(s => Mathf.Abs(s[axis] - c) < 0.6f) || (most ? off : 1f - off) <= best)
+                    continue;
+                best = most ? off : 1f - off;
+                cutAxis = axis;
+                cutAt = c;
+                Vector2 a = min - Vector2.one * 0.5f, b = max + Vector2.one * 0.5f;
+                a[axis] = b[axis] = c;
+                swipe = Swipe(a, b);
+            }
+        Assert.NotNull(swipe);
+        return swipe;
+    }
+
+    // A swipe across the shape through the first star, where it will be when the cut is made.
+    static string Hit()
+    {
+        Star star = Game.stars.First();
+        float y = star.position.y + star.velocity.y * 0.08f;
+        return Swipe(new Vector2(-4f, y), new Vector2(4f, y));
+    }
+
+    static void CutToTarget()
+    {
+        int stage = Game.stage;
+        for (int i = 0; i < 8 && Game.stage == stage && !Screen().Contains("Level Complete Popup"); i++)
+            Run(Cut(), "wait 0.3");
+    }
+
+    static GSData LastEvent(string key) => GameSparksServerStandIn.ReadEvents().Last(e => e.GetString("eventKey") == key).GetGSData("attributes");
+
+    [Fact]
+    public void ASwipeAcrossTheShapeCutsOffThePieceWithFewerStarsAndScoresWhileAMissCutsNothing()
+    {
+        Open(1);
+        Assert.Equal(0, NewScoreKeeper.current.score.totalScore);
+        Run("swipe 40 1250 700 1200", "wait 0.2");
+        Assert.Equal(1f, Game.shapePercent);
+
+        MeshFilter bar = GameObject.Find("Slice Bar/Bar").GetComponent<MeshFilter>();
+        float barEnd = bar.sharedMesh.vertices[2].x;
+        int stars = Game.stars.Count();
+        Run(Cut(false));
+        bool lowStays = Shape.shapePoints.All(p => (cutAxis == 0 ? p.x : p.y) < cutAt + 0.02f);
+        Assert.True(lowStays || Shape.shapePoints.All(p => (cutAxis == 0 ? p.x : p.y) > cutAt - 0.02f));
+        Assert.Equal(lowStays ? (cutAt + 2.5f) / 5f : (2.5f - cutAt) / 5f, Game.shapePercent, 2);
+        Assert.Equal((Game.shapePercent - 0.3f) / 0.7f, Game.leftPercent, 4);
+        Assert.True(Game.stars.Count() * 2 >= stars);
+        Assert.All(Game.stars, s => Assert.True(Shape.PointIsInside(s.position)));
+        Assert.Contains("Board/Shape_Removed_0", Screen());
+        Assert.Contains("RemovedSliceBar_0", Screen());
+        Assert.True(bar.sharedMesh.vertices[2].x < barEnd);
+        int score = NewScoreKeeper.current.score.totalScore;
+        Assert.True(score > 0);
+
+        float left = Game.shapePercent;
+        Run("wait 2");
+        Run(Cut(), "wait 3");
+        Assert.True(Game.shapePercent < left);
+        Assert.True(NewScoreKeeper.current.score.totalScore > score);
+        string screen = Screen();
+        Assert.DoesNotContain("Shape_Removed_0", screen);
+        Assert.Equal(Game.stars.Count(), screen.Split('\n').Count(l => l.EndsWith("/Stars/Gold Star(Clone)")));
+    }
+
+    [Fact]
+    public void ReachingTheTargetFinishesTheStageAndBringsTheNextAndTheLastStageCompletesTheLevel()
+    {
+        Open(4, 3);
+        Assert.Equal(0.4f, Game.targetPercent);
+        CutToTarget();
+        Assert.Equal(1, Game.stage);
+        Run("wait 2");
+        string screen = Screen();
+        Assert.Contains("Board/Boundary Shape 2/Shape", screen);
+        Assert.DoesNotContain("Boundary Shape 1", screen);
+        Assert.Equal(new[] { 1f, 0.6f }, new[] { Game.shapePercent, (float)Math.Round(Game.targetPercent, 4) });
+        Assert.Equal(2, screen.Split('\n').Count(l => l == "HUD/Stage Bar/Stage Point(Clone)"));
+
+        CutToTarget();
+        Run("wait 2");
+        Assert.Contains("Level Complete Popup", Screen());
+        Assert.True(Data.IsLevelFinished(Level.mainLevelSetName, LevelMode.Casual, 4));
+    }
+
+    [Fact]
+    public void LevelCompleteShowsTheScorePartsAndStarsCreditsCoinsSavesProgressAndNextOpensTheNextLevel()
+    {
+        Open(1);
+        CutToTarget();
+        var titles = new List<string>();
+        for (int i = 0; i < 400; i++, Engine.Step()) {
+            GameObject title = GameObject.Find("Level Complete Popup/Window/Score Title");
+            if (title != null && titles.LastOrDefault() != title.GetComponent<TMPro.TextMeshPro>().text)
+                titles.Add(title.GetComponent<TMPro.TextMeshPro>().text);
+        }
+        Assert.Equal(new[] { "LEVEL_COMPLETE/SLASH", "LEVEL_COMPLETE/TOTAL" }, new[] { titles.First(), titles.Last() });
+        Assert.Empty(titles.Intersect(new[] { "LEVEL_COMPLETE/BONUS_CATCH", "LEVEL_COMPLETE/EXTRA_MOVE" }));
+
+        int stars = Data.GetLevelStars(Level.mainLevelSetName, LevelMode.Casual, 1);
+        Assert.Equal(NewScoreKeeper.current.numStars, stars);
+        Assert.InRange(stars, 1, 3);
+        string screen = Screen();
+        Assert.Contains("Score: " + NewScoreKeeper.current.score.totalScore.ToString("n0"), screen);
+        Assert.Contains("Coin Reward: " + 10 * stars, screen);
+        for (int i = 1; i <= 3; i++)
+            Assert.Equal(i <= stars, screen.Contains("Star Bg " + i + "/Star " + i));
+        Assert.Equal(100 + 10 * stars, Data.softCoin);
+
+        Run("tap Next", "wait 3");
+        screen = Screen();
+        Assert.Contains("Level - 1/Star " + stars, screen);
+        Assert.DoesNotContain("Level - 1/Star " + (stars + 1), screen);
+        Assert.Contains("Level - 2/Map Point Current", screen);
+        Run("quit");
+
+        GameRun.Restart();
+        GameRun.Start();
+        Assert.Equal(100 + 10 * stars, Data.softCoin);
+        Assert.Equal(stars, Data.GetLevelStars(Level.mainLevelSetName, LevelMode.Casual, 1));
+        Run("tap Play", "wait 2", "tap Level - 2", "wait 3");
+        Assert.Equal(2, Game.level);
+    }
+
+    [Fact]
+    public void RunningOutOfSlashesFailsTheStageAndTheLastSwordLeadsToTheFailedPopupWhichTakesEnergyAndRetries()
+    {
+        Open(1, 0, true, 2);
+        Assert.Equal(0.2f, Game.targetPercent);
+        Run("swipe 40 1250 700 1200", "wait 0.2");
+        for (int i = 0; i < 5; i++)
+            Run(Cut(false), "wait 0.3");
+        Assert.InRange(Game.shapePercent, 0.21f, 0.99f);
+        Assert.Contains("Stage Fail | Total Damage: 1", GameRun.Capture(() => Run(Cut(false))));
+        Run("wait 2");
+        Assert.Equal(1f, Game.shapePercent);
+        Assert.DoesNotContain("Extra Sword Buy Popup", Screen());
+
+        Run(Hit(), "wait 2");
+        Assert.Contains("Extra Sword Buy Popup", Screen());
+        Assert.Equal(5, Data.energyItem.count);
+        Run("back", "wait 2");
+        Assert.Contains("Level Failed Popup/Window/Restart/Label: BUTTON/RETRY", Screen());
+        Run("wait 3");
+        Assert.Equal(4, Data.energyItem.count);
+        Run("tap Restart", "wait 3");
+        Assert.DoesNotContain("Level Failed Popup", Screen());
+        Assert.Equal(1f, Game.shapePercent);
+        Run(Cut(false), "wait 0.1");
+        Assert.True(Game.shapePercent < 1f);
+    }
+
+    [Fact]
+    public void AFreeSwordRestartsTheStageAndWithoutEnoughEnergyRetryIsRefusedAndCancelReturnsToTheMap()
+    {
+        Open(1, 0, false, 1);
+        Data.ChangeInGameItemCount(Data.energyItem, 1, true);
+        Run(Hit(), "wait 2");
+        Assert.Contains("Extra Sword Buy Popup/Window/Purchase/Price: BUTTON/FREE", Screen());
+        Run("tap Purchase", "wait 3");
+        Assert.DoesNotContain("Extra Sword Buy Popup", Screen());
+        Assert.Equal(1f, Game.shapePercent);
+        for (int i = 0; i < BoosterController.extraSwordCount; i++)
+            Run(Hit(), "wait 2");
+        Assert.Contains("Extra Sword Buy Popup", Screen());
+        Run("back", "wait 4");
+        Assert.Equal(0, Data.energyItem.count);
+        Run("tap Restart", "wait 1");
+        Assert.Contains("Out Of Energy Popup", Screen());
+        Run("back", "wait 1", "tap Cancel", "wait 3");
+        Assert.Null(Game);
+        Assert.Contains("Menu/Map Menu/Main Map/Content/Level - 1", Screen());
+    }
+
+    [Fact]
+    public void TheLevelsStatsReachTheSessionManagerAndTheServerAtLevelStartAndEnd()
+    {
+        Open(1);
+        Assert.Equal(1, Data.userData.levelData.GetLevelStats(Level.mainLevelSetName, LevelMode.Casual, 1).playCount);
+        Assert.Equal(new object[] { "Casual", 1L }, new object[] { LastEvent("LevelStarted").GetString("Mode"), LastEvent("LevelStarted").GetNumber("LevelNumber") });
+
+        Run(Hit(), "wait 2");
+        Assert.Equal(1, Data.userData.levelData.GetLevelStats(Level.mainLevelSetName, LevelMode.Casual, 1).totalDamageCount);
+        CutToTarget();
+        Run("wait 1");
+        UserLevelStatsData stats = Data.userData.levelData.GetLevelStats(Level.mainLevelSetName, LevelMode.Casual, 1);
+        Assert.Equal(new int?[] { 1, 1 }, new[] { stats.completeCount, stats.damageCountBeforeFinishLevel });
+        Assert.Equal(new long?[] { 1, 0 }, new[] { LastEvent("LevelComplete").GetNumber("LevelNumber"), LastEvent("LevelComplete").GetNumber("FailsBeforeWin") });
+        GSData report = LastEvent("UpdateMiscData").GetGSData("UserInfo");
+        Assert.Equal("LevelComplete", report.GetString("report"));
+        Assert.Equal(1L, report.GetGSData("levelStats").GetNumber("totalDamage"));
+    }
+
+    [Fact]
+    public void ALevelShowsAndRunsItsObstaclesIronEdgesDeathRingsSticksAndDragons()
+    {
+        Fresh();
+        LevelStageData first = Data.GetLevels(Level.mainLevelSetName)[0].stages[0];
+        first.dragons = new List<LevelDragonData> { new LevelDragonData("Dragon", Vector2.zero, 30f) };
+        var path = new PathData { points = new List<Vector3> { new Vector3(1f, 1f, 0f), new Vector3(-1f, 1f, 0f) }, positionOnPath = 0.5f };
+        var fire = new LevelObjectActionSettings(LevelObjectActionSettings.ActionMode.Fire, 1f, 0f, true);
+        first.deathRings = new List<LevelDeathRingData> { new LevelDeathRingData("Still", Vector2.one, 0.5f, 0f, 0f) { pathData = path, settings = fire } };
+        Run("tap Play", "wait 2", "tap Level - 1", "wait 3");
+        string screen = Screen();
+        Assert.Contains("Board/Boundary Shape 1/Others/Death Ring(Clone)/Death Ring Fire(Clone)", screen);
+        Assert.Contains("Board/Boundary Shape 1/Others/Dragon(Clone) - Tail", screen);
+        Assert.Equal(4, Game.stars.Count());
+
+        Open(3, 2);
+        screen = Screen();
+        Assert.Contains("Board/Boundary Shape 1/Iron Edges/Iron Edge(Clone)", screen);
+        Assert.Contains("Board/Boundary Shape 1/Others/Death Stick(Clone)", screen);
+        DeathRing ring = UnityEngine.Object.FindObjectOfType<DeathRing>();
+        DeathStick stick = UnityEngine.Object.FindObjectOfType<DeathStick>();
+        Vector3 ringAt = ring.position;
+        float stickAngle = stick.rotationAngle;
+        Run("wait 0.5");
+        Assert.True(Vector3.Distance(ringAt, ring.position) > 0.3f);
+        Assert.True(Mathf.Abs(stick.rotationAngle - stickAngle) > 10f);
+
+        Open(2, 1);
+        Obstacle obstacle = UnityEngine.Object.FindObjectOfType<Obstacle>();
+        Assert.Equal(Obstacle.ObstacleType.Iron, obstacle.type);
+        Vector3 at = obstacle.position;
+        Run("wait 0.5");
+        Assert.True(Vector3.Distance(at, obstacle.position) > 0.2f);
+    }
+
+    [Fact]
+    public void ScoresAverageTheShapesRoundedAFinishedShapeGetsItsFloorAndStarsFollowTheThresholds()
+    {
+        var keeper = new NewScoreKeeper(new[] { new NewScoreKeeper.ShapeScoreParameters(false, 6, 0.3f) }, 1, null, null, null);
+        Assert.Equal(0, keeper.score.totalScore);
+        Assert.Equal(new[] { 11571, 20827, 23142 }, keeper.starScores);
+        keeper.AddSliceScore(0.9f, 0.1f, 0);
+        Assert.Equal(0, keeper.numStars);
+        keeper.AddSliceScore(0.29f, 0.01f, 0);
+        Assert.Equal(new[] { 11581, 1 }, new[] { keeper.score.totalScore, keeper.numStars });
+
+        var parts = new NewScoreKeeper.ShapeScoreParameters(true, 5, 0.2f);
+        var three = new NewScoreKeeper(new[] { parts, parts, parts }, 1, 100, null, null);
+        three.ReplaceScore(new NewScoreKeeper.NewScore { sliceScore = 10, extraMoveScore = 11 }, 1);
+        Assert.Equal(new[] { 3, 4, 7 }, new[] { three.score.sliceScore, three.score.extraMoveScore, three.score.totalScore });
+    }
+}
