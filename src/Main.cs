@@ -217,7 +217,10 @@ public static class Program
 		game.stageBar = stageBar;
 		GameObject sword = Obj(hud, "Sword Button");
 		sword.transform.position = new Vector3(-2.2f, -4.3f, 0f);
-		sword.AddComponent<Animator>();
+		Animator swordAnimator = sword.AddComponent<Animator>();
+		swordAnimator.AddClipEvents("Break", "OnChangeBadgeNumberWithAnimation");
+		swordAnimator.AddClipEvents("Count Fill", "OnChangeBadgeNumberWithAnimation");
+		swordAnimator.AddClipEvents("Count Fill From Begining", "OnChangeBadgeNumberWithAnimation");
 		sword.AddComponent<BoxCollider>();
 		game.swordButton = sword.AddComponent<SwordButton>();
 		game.swordButton.badgeLabel = Label(sword, "Badge");

@@ -200,6 +200,7 @@ public class GameTests : IDisposable
         Run("wait 2");
         Assert.Equal(1f, Game.shapePercent);
         Assert.DoesNotContain("Extra Sword Buy Popup", Screen());
+        Assert.Contains("HUD/Sword Button/Badge: 1", Screen());
 
         Run(Hit(), "wait 2");
         Assert.Contains("Extra Sword Buy Popup", Screen());
