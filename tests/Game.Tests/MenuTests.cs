@@ -99,7 +99,7 @@ public class MenuTests : IDisposable
         ToMap();
         Run("tap Tab Main Ninja", "wait 1");
         Assert.Equal(new[] { "Level Mode Requirements Popup" }, Popups());
-        Assert.Contains("LEVEL_MODE/NINJA_MODE_TO_UNLOCK_TEXT_WITH_STAR", Screen());
+        Assert.Contains("Collect " + (dm.basicSettings.ninjaModeReqLevelStars - 3) + " more stars to unlock.", Screen());
         Run("tap Ok", "wait 1", "tap Home", "wait 1");
 
         Finish(2, 4, 3);
