@@ -509,10 +509,52 @@ public class GameController : MonoBehaviour {
 				levelStats.CollidedWithObject(star.type.ToString(), 1);
 			}
 		}
+		// Hazards under the slash: a visible death ring or stick, or an obstacle's stand, hurts like a star;
+		// an invisible stick is cut with the shape
+		Vector3 hit;
+		List<DeathStick> slicedSticks = new List<DeathStick>();
+		foreach (DeathRing ring in boundaryShape.GetComponentsInChildren<DeathRing>()) {
+			if (ring.isMoving && !ring.isInvisible && ring.IsCollideWithSegment(p1, p2, out hit)) {
+				collided = true;
+				levelStats.CollidedWithObject(ring.GetType().Name, 1);
+			}
+		}
+		foreach (DeathStick stick in boundaryShape.GetComponentsInChildren<DeathStick>()) {
+			if (stick.status != DeathStick.DeathStickStatus.Normal || !stick.isMoving || !stick.IsCollideWithSegment(p1, p2, out hit)) {
+				continue;
+			}
+			if (stick.isInvisible) {
+				slicedSticks.Add(stick);
+			} else {
+				collided = true;
+				levelStats.CollidedWithObject(stick.GetType().Name, 1);
+			}
+		}
+		foreach (Obstacle obstacle in boundaryShape.GetComponentsInChildren<Obstacle>()) {
+			if (obstacle.isMoving && obstacle.StandCollideWithSegment(p1, p2, out hit)) {
+				collided = true;
+				levelStats.CollidedWithObject(obstacle.type + "Obstacle", 1);
+			}
+		}
 		if (collided) {
 			EventManager.PlayerCollided();
 			if (!powerUpContoller.UseShield()) {
 				FailStage();
+				return;
+			}
+		}
+
+		// Iron (an iron obstacle or iron edge across the slash) stops the cut; wood is cut with the shape
+		IntersectionPoint obstacleHit;
+		List<Obstacle> slicedObstacles = new List<Obstacle>();
+		foreach (BaseObstacle obstacle in boundaryShape.GetComponentsInChildren<BaseObstacle>()) {
+			if (!obstacle.isMoving || !obstacle.GetComponent<ObstacleShape>().GetSegmentIntersectionPoint(p1, p2, out obstacleHit)) {
+				continue;
+			}
+			Obstacle sliceable = obstacle as Obstacle;
+			if (sliceable != null && sliceable.type == Obstacle.ObstacleType.Wood) {
+				slicedObstacles.Add(sliceable);
+			} else {
 				return;
 			}
 		}
@@ -536,7 +578,30 @@ public class GameController : MonoBehaviour {
 		Vector3 torque = new Vector3(0f, 0f, Random.Range(-1f, 1f) * splitForce);
 		float percentBefore = shapePercent;
 
-		boundaryShape.CreateSlice(start, end, ref remaining, ref removed, firstRemains, force, torque, direction * 0.05f, slicePlanes, firstRemains, firstShapeIsToTheRightOfCut);
+		RemovedShape removedShape = boundaryShape.CreateSlice(start, end, ref remaining, ref removed, firstRemains, force, torque, direction * 0.05f, slicePlanes, firstRemains, firstShapeIsToTheRightOfCut);
+
+		// Wood and invisible sticks under the slash lose the part on the removed side
+		RemovedObstacle removedPart;
+		foreach (Obstacle obstacle in slicedObstacles) {
+			if (obstacle.GetComponent<ObstacleShape>().Slice(p1, p2, removed, true, out removedPart)) {
+				removedPart.Kick(force, torque);
+				levelStats.ObjectSliced(obstacle.type + "Obstacle", 1);
+			}
+		}
+		foreach (DeathStick stick in slicedSticks) {
+			if (stick.Slice(p1, p2, removed, true, out removedPart)) {
+				removedPart.Kick(force, torque);
+				levelStats.ObjectSliced(stick.GetType().Name, 1);
+			}
+		}
+
+		// Obstacles and iron edges on the piece that went fall with it
+		foreach (BaseObstacle obstacle in boundaryShape.GetComponentsInChildren<BaseObstacle>()) {
+			if (obstacle.isMoving && miraTo.Math.PointInPolygon(obstacle.position, removed)) {
+				obstacle.transform.parent = removedShape.transform;
+				obstacle.Detach();
+			}
+		}
 
 		// Stars on the piece that went fall with it
 		foreach (Star star in _stars.ToArray()) {

@@ -308,4 +308,41 @@ public class GameTests : IDisposable
         three.ReplaceScore(new NewScoreKeeper.NewScore { sliceScore = 10, extraMoveScore = 11 }, 1);
         Assert.Equal(new[] { 3, 4, 7 }, new[] { three.score.sliceScore, three.score.extraMoveScore, three.score.totalScore });
     }
+    [Fact]
+    public void ASlashAcrossADeathRingHurtsAndFailsTheStageWhileASlashClearOfTheHazardsCuts()
+    {
+        Open(3, 2);
+        DeathRing ring = UnityEngine.Object.FindObjectOfType<DeathRing>();
+        DeathStick stick = UnityEngine.Object.FindObjectOfType<DeathStick>();
+        Func<Vector2, Vector2, bool> near = (a, b) => {
+            Vector3 hit;
+            Vector2 side = new Vector2(b.y - a.y, a.x - b.x).normalized * 0.4f;
+            return new[] { -1f, 0f, 1f }.Any(k => ring.IsCollideWithSegment(a + side * k, b + side * k, out hit) || stick.IsCollideWithSegment(a + side * k, b + side * k, out hit))
+                || Game.stars.Any(s => Vector2.Distance(new Vector2(a.x == b.x ? a.x : s.position.x, a.y == b.y ? a.y : s.position.y), s.position) < 0.7f);
+        };
+
+        // A vertical or horizontal line clear of the stars, the ring, the stick and the iron edge cuts
+        string clear = null;
+        for (int n = 0; n < 40 && clear == null; n++, Run("wait 0.1"))
+            for (float c = -2.4f; c < 1.1f && clear == null; c += 0.1f) {
+                if (!near(new Vector2(c, -3.5f), new Vector2(c, 3.5f)) && c < -0.3f)
+                    clear = Swipe(new Vector2(c, -3.5f), new Vector2(c, 3.5f));
+                else if (!near(new Vector2(-3.5f, c), new Vector2(3.5f, c)))
+                    clear = Swipe(new Vector2(-3.5f, c), new Vector2(3.5f, c));
+            }
+        Assert.NotNull(clear);
+        Run(clear, "wait 0.2");
+        Assert.True(Game.shapePercent < 1f);
+        Assert.Empty(Game.levelStats.collidedObjectsInLevel);
+        Assert.Contains("HUD/Sword Button/Badge: 3", Screen());
+
+        // A slash through the ring's centre counts a collision with it and costs a sword
+        Vector2 at = ring.position + ring.velocity * 0.08f;
+        string output = GameRun.Capture(() => Run(Swipe(new Vector2(-3.5f, at.y), new Vector2(3.5f, at.y)), "wait 0.2"));
+        Assert.Equal(1, Game.levelStats.collidedObjectsInLevel["DeathRing"]);
+        Assert.Contains("Stage Fail", output);
+        Run("wait 2");
+        Assert.Equal(1f, Game.shapePercent);
+        Assert.Contains("HUD/Sword Button/Badge: 2", Screen());
+    }
 }
