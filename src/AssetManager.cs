@@ -87,20 +87,21 @@ public class AssetManager : MonoBehaviour {
 				BuildIceBlock(prefab);
 				break;
 			case "Iron Obstacle":
+				AddObstacle<IronObstacle>(prefab);
+				break;
 			case "FlatIron Obstacle":
+				AddObstacle<Obstacle>(prefab);
+				break;
 			case "Wood Obstacle":
-			case "Death Stick":
+				AddObstacle<WoodObstacle>(prefab);
+				break;
 			case "Iron Edge":
-				prefab.AddComponent<ObstacleShape>().meshSettings = new MeshCreatorSettings();
-				if (name == "Iron Obstacle") prefab.AddComponent<IronObstacle>();
-				else if (name == "Wood Obstacle") prefab.AddComponent<WoodObstacle>();
-				else if (name == "Death Stick") {
-					DeathStick stick = prefab.AddComponent<DeathStick>();
-					stick.fireMaterial = GetMaterial("Fire");
-					stick.fireAnimPrefab = GetGameObject("Death Stick Fire");
-				}
-				else if (name == "Iron Edge") prefab.AddComponent<IronEdge>();
-				else prefab.AddComponent<Obstacle>();
+				AddObstacle<IronEdge>(prefab);
+				break;
+			case "Death Stick":
+				DeathStick stick = AddObstacle<DeathStick>(prefab);
+				stick.fireMaterial = GetMaterial("Fire");
+				stick.fireAnimPrefab = GetGameObject("Death Stick Fire");
 				break;
 			case "Death Ring":
 				DeathRing ring = prefab.AddComponent<DeathRing>();
@@ -119,14 +120,13 @@ public class AssetManager : MonoBehaviour {
 				prefab.AddComponent<ParticleSystem>();
 				prefab.AddComponent<FireObstacleAnimation>();
 				break;
-			case "Dragon":
 			case "Dragon Body":
 			case "Dragon Tail":
 				prefab.AddComponent<SpriteRenderer>().sprite = GetSprite(name);
-				if (name != "Dragon") {
-					prefab.AddComponent<DragonChild>();
-					break;
-				}
+				prefab.AddComponent<DragonChild>();
+				break;
+			case "Dragon":
+				prefab.AddComponent<SpriteRenderer>().sprite = GetSprite(name);
 				Dragon dragon = prefab.AddComponent<Dragon>();
 				dragon.prefabBody = GetGameObject("Dragon Body");
 				dragon.prefabTail = GetGameObject("Dragon Tail");
@@ -200,6 +200,14 @@ public class AssetManager : MonoBehaviour {
 		ice.soundFreeze = Clip("Ice Freeze");
 		ice.soundCrack = Clip("Ice Crack");
 		ice.soundExplode = Clip("Ice Explode");
+	}
+
+	/// <summary>
+	/// An obstacle's shape with its mesh settings, and the obstacle's own component.
+	/// </summary>
+	static T AddObstacle<T>(GameObject prefab) where T : Component {
+		prefab.AddComponent<ObstacleShape>().meshSettings = new MeshCreatorSettings();
+		return prefab.AddComponent<T>();
 	}
 
 	static GameObject Child(GameObject parent, string name) {

@@ -164,27 +164,6 @@ public class DataManager : MonoBehaviour
 		get { return _storeOfferManager; }
 	}
 
-	// Switches to another player's saved data (the current one is saved first) and tells the screens.
-	public void ChangeUser(string playerId)
-	{
-		if (playerId == _userData.playerId)
-			return;
-
-		_userData.Save();
-		_userData = new UserData(playerId);
-		LoadPlayerItems();
-		LoadSpecialEvents();
-		RegisterTimers();
-
-		EventManager.UserChanged(_userData.playerId, _userData);
-		foreach (InGameItem item in inGameItems.Values)
-			EventManager.InGameItemChanged(item);
-		EventManager.HardCoinCountChanged();
-		EventManager.SoftCoinCountChanged();
-		EventManager.OfferDataChanged();
-		EventManager.AnyOfUserLevelStatusChanged();
-	}
-
 	// ==============================================================
 	// SETTINGS
 	// ==============================================================
@@ -485,7 +464,9 @@ public class DataManager : MonoBehaviour
 		{
 			if (oldCount >= maxAmount)
 				_energyTimer.SetEndTime(Utils.GetGMTInSeconds() + item.settings.refillTimeInSeconds);
-			_energyTimer.StartTimer();
+			// Timer's start, which keeps the end time: after a refill it is the next period's end,
+			// already in the past when the game was away longer, so those refills follow too.
+			((Timer)_energyTimer).StartTimer();
 		}
 		else if (item.count >= maxAmount && _energyTimer.isRunning)
 		{
@@ -681,8 +662,8 @@ public class DataManager : MonoBehaviour
 	}
 
 	// Records a finished level: keeps its best star count, saves, and tells the screens; the first
-	// finish of a level unlocks the next one.
-	public void LevelCompleted(string levelSetName, LevelMode levelMode, int level, int starCount)
+	// finish of a level unlocks the next one. True when it did.
+	public bool LevelCompleted(string levelSetName, LevelMode levelMode, int level, int starCount)
 	{
 		int oldStars = GetStoredStars(levelSetName, levelMode, level);
 		if (starCount > oldStars)
@@ -691,8 +672,10 @@ public class DataManager : MonoBehaviour
 
 		EventManager.UserLevelStatusChanged(levelSetName, levelMode, _userData);
 		EventManager.AnyOfUserLevelStatusChanged();
-		if (oldStars < 0 && level < GetTotalLevelCount(levelSetName))
+		bool unlocked = oldStars < 0 && level < GetTotalLevelCount(levelSetName);
+		if (unlocked)
 			EventManager.NewLevelUnlocked(levelSetName, levelMode, level + 1);
+		return unlocked;
 	}
 
 	// ==============================================================
@@ -707,16 +690,6 @@ public class DataManager : MonoBehaviour
 	public SpecialEventData GetSpecialEvent(string eventName)
 	{
 		return _specialEvents.Find(e => e.eventName == eventName);
-	}
-
-	// Replaces the known events (kept in the player's data) and tells the screens.
-	public void SetSpecialEvents(List<SpecialEventData> events)
-	{
-		_specialEvents = events != null ? new List<SpecialEventData>(events) : new List<SpecialEventData>();
-		foreach (SpecialEventData specialEvent in _specialEvents)
-			_userData.SetSpecialEvent(specialEvent, false);
-		_userData.Save();
-		EventManager.SpecialEventsChanged();
 	}
 
 	void LoadSpecialEvents()

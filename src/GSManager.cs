@@ -71,7 +71,7 @@ public class GSManager : MonoBehaviour
 			p.powerUpToRemind = data.GetString("powerUpToRemind");
 			p.damageToRemindPowerUp = data.GetLong("damageToRemindPowerUp") ?? 0;
 
-			var spem = data.GetObjectList("spem") as List<object>;
+			List<object> spem = data.GetObjectList("spem");
 			if (spem != null)
 				p.spem = spem.FindAll(GSData.IsNumber).ConvertAll(o => Convert.ToSingle(o));
 
@@ -117,11 +117,6 @@ public class GSManager : MonoBehaviour
 	public ServerData serverData
 	{
 		get { return _serverData; }
-	}
-
-	public bool isAuthenticated
-	{
-		get { return _isAuthenticated; }
 	}
 
 	// This device's id, made once and kept in PlayerPrefs; the server knows the player by it.
@@ -252,18 +247,21 @@ public class GSManager : MonoBehaviour
 	public void ReportCurrentStateAndGetAdjustments(string mode, int level, Dictionary<string, object> levelStats, string sessionId, Dictionary<string, object> sessionStats, Action<LevelStartParameters> onParameters)
 	{
 		SendReport("CurrentState", mode, level, levelStats, sessionId, sessionStats);
-		new LogEventRequest_UpdateLastLevelStatus().Set_Mode(mode).Set_LevelNumber(level).Set_NumFails(Stat(levelStats, "totalFail"))
-			.Send(response => OnLevelAnswer(response, onParameters));
+		SendLastLevelStatus(mode, level, levelStats, onParameters);
 	}
 
 	// mode is null and level -1 when no level is being played.
 	public void ReportAppMightQuit(string mode, int level, Dictionary<string, object> levelStats, string sessionId, Dictionary<string, object> sessionStats, Action<LevelStartParameters> onParameters, bool onApplicationQuit)
 	{
 		SendReport(onApplicationQuit ? "AppQuit" : "AppPause", mode, level, levelStats, sessionId, sessionStats);
-		if (mode != null) {
-			new LogEventRequest_UpdateLastLevelStatus().Set_Mode(mode).Set_LevelNumber(level).Set_NumFails(Stat(levelStats, "totalFail"))
-				.Send(response => OnLevelAnswer(response, onParameters));
-		}
+		if (mode != null)
+			SendLastLevelStatus(mode, level, levelStats, onParameters);
+	}
+
+	void SendLastLevelStatus(string mode, int level, Dictionary<string, object> levelStats, Action<LevelStartParameters> onParameters)
+	{
+		new LogEventRequest_UpdateLastLevelStatus().Set_Mode(mode).Set_LevelNumber(level).Set_NumFails(Stat(levelStats, "totalFail"))
+			.Send(response => OnLevelAnswer(response, onParameters));
 	}
 
 	void SendReport(string report, string mode, int level, Dictionary<string, object> levelStats, string sessionId, Dictionary<string, object> sessionStats)

@@ -357,12 +357,8 @@ public class GameController : MonoBehaviour {
 	{
 		isLevelCompleted = true;
 		int starCount = scoreKeeper.numStars;
-		bool finishedBefore = dataManager.IsLevelFinished(levelSetName, levelMode, level);
-
-		isNewLevelUnlocked = !finishedBefore && level < dataManager.GetTotalLevelCount(levelSetName);
-
 		levelStats.LevelComplete(dataManager.basicSettings.levelCompleteReward * starCount);
-		dataManager.LevelCompleted(levelSetName, levelMode, level, starCount);
+		isNewLevelUnlocked = dataManager.LevelCompleted(levelSetName, levelMode, level, starCount);
 		EventManager.LevelComplete(levelSetName, levelMode, level);
 		levelStats.SendStatistics();
 

@@ -229,12 +229,6 @@ public class Map : MonoBehaviour
         }
     }
 
-    void Update()
-    {
-        if (content != null && isDragging)
-            UpdatePieces();
-    }
-
     #region Point Callbacks
     public void OnMapPointButtonDown(MapPoint point)
     {
@@ -321,6 +315,7 @@ public class Map : MonoBehaviour
         var unitsPerPixel = camera.orthographicSize * 2f / Screen.height;
         var y = content.localPosition.y + gesture.deltaPosition.y * unitsPerPixel;
         content.localPosition = new Vector3(0f, Mathf.Clamp(y, -GetPointPosition(points.Count).y, -firstPointY), 0f);
+        UpdatePieces();
     }
 
     void On_TouchUp(Gesture gesture)

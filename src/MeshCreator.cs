@@ -57,9 +57,6 @@ public class MeshCreator : MonoBehaviour
 
     public List<MCMaterialType> materialTypes { get { return _materialTypes; } }
 
-    public Vector3[] outline { get { return _outline; } }
-    public Vector3[] removedOutline { get { return _removedOutline; } }
-
     public float textureScale { get { return _textureScale; } }
     public Vector2 minTextureOffset { get { return _minTextureOffset; } }
     public Vector2 maxTextureOffset { get { return _maxTextureOffset; } }

@@ -47,7 +47,6 @@ public class Popup : MonoBehaviour {
 	bool? buttonsEnabled;
 	bool destroyOnClose;
 	bool showAfterClose;
-	float _backgroundAlpha = 0.7f;
 
 	Popup nextPopup;
 	bool nextPopupAnimated;
@@ -78,9 +77,8 @@ public class Popup : MonoBehaviour {
 	}
 
 	public float backgroundAlpha {
-		get { return _backgroundAlpha; }
+		get { return background.color.a; }
 		set {
-			_backgroundAlpha = value;
 			Color c = background.color;
 			c.a = value;
 			background.color = c;

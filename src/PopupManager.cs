@@ -158,12 +158,7 @@ public static class PopupManager {
 	}
 
 	static Popup Instantiate(string name, PopupType type, Func<GameObject, Transform, PopupContent> build) {
-		GameObject prefab;
-		if (!prefabs.TryGetValue(name, out prefab) || prefab == null) {
-			prefab = BuildPopup(name, type, build);
-			prefabs[name] = prefab;
-		}
-		GameObject go = (GameObject)Object.Instantiate(prefab);
+		GameObject go = (GameObject)Object.Instantiate(Prefab(name, root => BuildPopup(root, type, build)));
 		go.name = name;
 		return go.GetComponent<Popup>();
 	}
@@ -173,8 +168,7 @@ public static class PopupManager {
 	/// of about 5.4 by 7 units holding the title, the close button at its top right and the
 	/// content's children. The content component sits on the root with the Popup.
 	/// </summary>
-	static GameObject BuildPopup(string name, PopupType type, Func<GameObject, Transform, PopupContent> build) {
-		GameObject root = Engine.CreatePrefab(name);
+	static void BuildPopup(GameObject root, PopupType type, Func<GameObject, Transform, PopupContent> build) {
 		Popup popup = root.AddComponent<Popup>();
 		popup.type = type;
 
@@ -194,7 +188,6 @@ public static class PopupManager {
 			content.popup = popup;
 			popup.content = content;
 		}
-		return root;
 	}
 
 	static GameObject Prefab(string name, Action<GameObject> build) {

@@ -4,7 +4,6 @@
  * Resources/Sounds. Nothing plays while the sound setting is off. The first instance becomes
  * Instance.
  */
-using System.Collections.Generic;
 using UnityEngine;
 
 [RequireComponent(typeof(AudioSource))]
@@ -25,8 +24,6 @@ public class SoundManager : MonoBehaviour
 	}
 
 	public SoundItem[] sounds;
-
-	private readonly Dictionary<string, AudioClip> loadedSounds = new Dictionary<string, AudioClip>();
 
 	protected virtual void Awake()
 	{
@@ -80,13 +77,8 @@ public class SoundManager : MonoBehaviour
 				return item.sound;
 		}
 
-		AudioClip clip;
-		if (!loadedSounds.TryGetValue(name, out clip) || clip == null)
-		{
-			clip = Resources.Load<AudioClip>("Sounds/" + name);
-			loadedSounds[name] = clip;
-		}
-		return clip;
+		// Resources keeps what it has loaded, so a sound is loaded once.
+		return Resources.Load<AudioClip>("Sounds/" + name);
 	}
 
 	/// <summary>

@@ -233,8 +233,7 @@ public class UserData : UserDataFile
 	{
 		if (levelSetName == Level.mainLevelSetName && levelMode == LevelMode.Casual)
 			return true;
-		XmlNode setNode = FindNode(levelSetsNode, Level.GetLevelSetId(levelSetName, levelMode));
-		XmlNode node = setNode != null ? FindNode(setNode, "u") : null;
+		XmlNode node = FindLevelSetValue(levelSetName, levelMode, "u");
 		return node != null && node.InnerText == "1";
 	}
 
@@ -253,8 +252,7 @@ public class UserData : UserDataFile
 
 	public int LastSeenLevelCount(string levelSetName, LevelMode levelMode)
 	{
-		XmlNode setNode = FindNode(levelSetsNode, Level.GetLevelSetId(levelSetName, levelMode));
-		XmlNode node = setNode != null ? FindNode(setNode, "seen") : null;
+		XmlNode node = FindLevelSetValue(levelSetName, levelMode, "seen");
 		int count;
 		if (node != null && int.TryParse(node.InnerText, out count))
 			return count;
@@ -274,6 +272,12 @@ public class UserData : UserDataFile
 		return GetOrAddNode(levelSetsNode, Level.GetLevelSetId(levelSetName, levelMode));
 	}
 
+	XmlNode FindLevelSetValue(string levelSetName, LevelMode levelMode, string name)
+	{
+		XmlNode setNode = FindNode(levelSetsNode, Level.GetLevelSetId(levelSetName, levelMode));
+		return setNode != null ? FindNode(setNode, name) : null;
+	}
+
 	// ==============================================================
 	// OFFERS
 	// ==============================================================
@@ -282,14 +286,6 @@ public class UserData : UserDataFile
 	{
 		XmlNode node = FindKeyedNode(offersNode, "k", key);
 		return node != null && node.InnerText == "1";
-	}
-
-	public void SetOfferAvailable(string key, bool available, bool save)
-	{
-		XmlNode node = FindKeyedNode(offersNode, "k", key) ?? AddKeyedNode(offersNode, "o", "k", key);
-		node.InnerText = available ? "1" : "0";
-		if (save)
-			base.Save();
 	}
 
 	// The stored state of a special offer, or null.
@@ -320,17 +316,6 @@ public class UserData : UserDataFile
 			base.Save();
 	}
 
-	public void RemoveSpecialOfferStatus(string id, bool save)
-	{
-		if (id == null || !specialOffers.Remove(id))
-			return;
-		XmlNode node = FindKeyedNode(specialOffersNode, "id", id);
-		if (node != null)
-			specialOffersNode.RemoveChild(node);
-		if (save)
-			base.Save();
-	}
-
 	SpecialOfferData ReadSpecialOffer(XmlNode node)
 	{
 		string id = GetAttribute(node, "id");
@@ -352,61 +337,9 @@ public class UserData : UserDataFile
 	// ==============================================================
 	// SPECIAL EVENTS the player has met, by event name
 	// ==============================================================
-	public SpecialEventUserData GetSpecialEvent(string eventName)
-	{
-		SpecialEventUserData specialEvent;
-		if (eventName != null && specialEvents.TryGetValue(eventName, out specialEvent))
-			return specialEvent;
-		return null;
-	}
-
 	public List<SpecialEventUserData> GetSpecialEvents()
 	{
 		return new List<SpecialEventUserData>(specialEvents.Values);
-	}
-
-	// The event's name becomes an element name in the file; a name that is no XML name is not kept.
-	public void SetSpecialEvent(SpecialEventUserData specialEvent, bool save)
-	{
-		if (specialEvent == null || string.IsNullOrEmpty(specialEvent.eventName))
-			return;
-		XmlNode newNode;
-		try
-		{
-			newNode = specialEvent.GetXMLNode(xmlDoc);
-		}
-		catch (XmlException e)
-		{
-			Debug.Log("UserData: special event name is no XML name: " + specialEvent.eventName + " " + e.Message);
-			return;
-		}
-		RemoveSpecialEventNode(specialEvent.eventName);
-		specialEventsNode.AppendChild(newNode);
-		specialEvents[specialEvent.eventName] = specialEvent;
-		if (save)
-			base.Save();
-	}
-
-	public void RemoveSpecialEvent(string eventName, bool save)
-	{
-		if (eventName == null || !specialEvents.Remove(eventName))
-			return;
-		RemoveSpecialEventNode(eventName);
-		if (save)
-			base.Save();
-	}
-
-	void RemoveSpecialEventNode(string eventName)
-	{
-		foreach (XmlNode node in specialEventsNode.ChildNodes)
-		{
-			XmlNode nameNode = FindNode(node, "n");
-			if (nameNode != null && nameNode.InnerText == eventName)
-			{
-				specialEventsNode.RemoveChild(node);
-				return;
-			}
-		}
 	}
 
 	// ==============================================================

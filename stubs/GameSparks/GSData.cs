@@ -35,7 +35,7 @@ namespace GameSparks.Core
 
         public GSData GetGSData(string key) { return Wrap(Get(key)); }
 
-        public object GetObjectList(string key) { return Get(key) as List<object>; }
+        public List<object> GetObjectList(string key) { return Get(key) as List<object>; }
 
         public List<GSData> GetGSDataList(string key)
         {

@@ -83,8 +83,6 @@ public static class GameSparksServerStandIn
     public static void SetSessionData(GSData sessionData) { Configure("SessionData", sessionData); }
     public static void SetLevelStartParameters(string mode, GSData parameters) { Configure("levelStartParameters." + mode, parameters); }
 
-    public static GSData ReadPlayer(string id) { return Load(PlayersFile).GetGSData(id); }
-
     // Each recorded event: eventKey, playerId, time (seconds, UTC) and attributes.
     public static List<GSData> ReadEvents()
     {
