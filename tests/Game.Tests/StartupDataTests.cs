@@ -117,13 +117,12 @@ public class StartupDataTests
             timer.GetTime(out h, out m, out s);
             Assert.InRange(h * 3600 + m * 60 + s, 1199, 1200);
 
-            timer.SetEndTime(Ixtefen.Utils.GetGMTInSeconds() - 1);
+            // Two refill periods have passed while the game ran: both come back, one a frame.
+            timer.SetEndTime(Ixtefen.Utils.GetGMTInSeconds() - 1201);
             Engine.Step();
             Assert.Same(timer, upTimer);
             Assert.Equal(4, dm.energyItem.count);
             Assert.True(timer.isRunning);
-
-            timer.SetEndTime(Ixtefen.Utils.GetGMTInSeconds() - 1);
             Engine.Step();
             Assert.Equal(5, dm.energyItem.count);
             Assert.False(timer.isRunning);
