@@ -46,6 +46,7 @@ public class DataManager : MonoBehaviour
 	CoinStarterPackSettings _coinStarterPackSettings;
 	StarterPackSettings _starterPackSettings;
 	XmlNodeList dailyChallengeSettingsNodes;
+	XmlNodeList storeOfferNodes;
 	List<InGameItemSettings> itemSettings;
 	List<ShapeSettingsData> shapeSettings;
 	DecalData[] _shapeDecals;
@@ -86,6 +87,7 @@ public class DataManager : MonoBehaviour
 		_dailyChallengeManager.SetSettings(dailyChallengeSettingsNodes);
 		_rewardManager = new RewardManager();
 		_storeOfferManager = new StoreOfferManager();
+		_storeOfferManager.SetSettings(storeOfferNodes);
 
 		RegisterTimers();
 		RegisterEvents();
@@ -240,6 +242,7 @@ public class DataManager : MonoBehaviour
 				item.settings = settings;
 		}
 		_dailyChallengeManager.SetSettings(dailyChallengeSettingsNodes);
+		_storeOfferManager.SetSettings(storeOfferNodes);
 		levelSets.Clear();
 
 		EventManager.GameSettingsChanged();
@@ -259,6 +262,7 @@ public class DataManager : MonoBehaviour
 		_coinStarterPackSettings = new CoinStarterPackSettings(ChildNodes(root, "coinStarterPack") ?? empty);
 		_starterPackSettings = new StarterPackSettings(ChildNodes(root, "starterPack") ?? empty);
 		dailyChallengeSettingsNodes = ChildNodes(root, "dailyChallenge") ?? empty;
+		storeOfferNodes = ChildNodes(root, "storeOffers") ?? empty;
 
 		itemSettings = new List<InGameItemSettings>();
 		foreach (XmlNode node in Elements(root, "inGameItems"))

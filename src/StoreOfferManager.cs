@@ -1,7 +1,7 @@
 /*
  * The special offers of the store. The packs come from the "storeOffers" element of the game
- * settings (read again when the settings change); the player's runs of them (id, number, end time,
- * status) are kept by UserData. The active special offer is the running one, with a pack, that ends
+ * settings, which DataManager hands over (again when the settings change); the player's runs of
+ * them (id, number, end time, status) are kept by UserData. The active special offer is the running one, with a pack, that ends
  * first. Whether the player has seen a run (its popup opened) is kept in UserData too.
  */
 using System.Collections.Generic;
@@ -10,45 +10,20 @@ using UnityEngine;
 
 public class StoreOfferManager
 {
-    const string settingsPath = "Settings/GameSettings";
     const string seenKeyPrefix = "offerSeen:";
 
     private List<StoreOfferPack> packs = new List<StoreOfferPack>();
-
-    public StoreOfferManager()
-    {
-        LoadPacks();
-        EventManager.OnGameSettingsChanged += LoadPacks;
-    }
 
     UserData userData
     {
         get { return DataManager.Instance.userData; }
     }
 
-    void LoadPacks()
+    // The packs of the settings' "storeOffers" element, handed over by DataManager with the rest of the settings.
+    public void SetSettings(XmlNodeList offers)
     {
         packs.Clear();
-
-        var asset = Resources.Load<TextAsset>(settingsPath);
-        if (asset == null)
-            return;
-
-        var doc = new XmlDocument();
-        try
-        {
-            doc.LoadXml(asset.text);
-        }
-        catch (XmlException)
-        {
-            return;
-        }
-
-        var offers = doc.DocumentElement["storeOffers"];
-        if (offers == null)
-            return;
-
-        foreach (XmlNode node in offers.ChildNodes)
+        foreach (XmlNode node in offers)
         {
             if (node.NodeType == XmlNodeType.Element && node.Name == "pack")
                 packs.Add(new StoreOfferPack(node));
