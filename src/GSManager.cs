@@ -234,7 +234,9 @@ public class GSManager : MonoBehaviour
 	public void ReportLevelComplete(string mode, int level, Dictionary<string, object> levelStats, Action<LevelStartParameters> onParameters)
 	{
 		SendReport("LevelComplete", mode, level, levelStats, null, null);
+		NewScoreKeeper scores = NewScoreKeeper.current;
 		new LogEventRequest_LevelComplete().Set_Mode(mode).Set_LevelNumber(level).Set_FailsBeforeWin(Stat(levelStats, "totalFail"))
+			.Set_Stars(scores != null ? scores.numStars : 0).Set_Score(scores != null ? scores.score.totalScore : 0)
 			.Send(response => {
 				OnLevelAnswer(response, onParameters);
 				if (response.HasErrors)

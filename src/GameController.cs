@@ -57,6 +57,7 @@ public class GameController : MonoBehaviour {
 	[System.NonSerialized] public bool hasLevelPlayed;
 	[System.NonSerialized] public GameMode gameMode;
 	[System.NonSerialized] public float shapePercent = 1f;	// the shape left, of the stage's whole shape
+	private UserLevelDifficultyData difficultyData;
 	[System.NonSerialized] public float targetPercent;		// the stage is done at or below this
 	[System.NonSerialized] public float leftPercent = 1f;	// the part still to cut, from 1 to 0
 
@@ -178,13 +179,29 @@ public class GameController : MonoBehaviour {
 		isLevelCompleted = isLevelFailed = false;
 		SetSwordCount(isDailyChallengeLevel ? dataManager.dailyChallengeManager.GetCurrentSwordCount(levelMode) : dataManager.basicSettings.maxFailedCountInLevel, false);
 
+		// The server's adjustments for this level: its difficulty goes into the reports, its multipliers into the targets.
+		string powerUpToRemind;
+		long damageToRemindPowerUp;
+		SessionManager.Instance.GetLevelAdjustments(levelSetName, levelMode, out difficultyData, out powerUpToRemind, out damageToRemindPowerUp);
+		if (difficultyData != null && difficultyData.level != level) {
+			difficultyData = null;
+		} else if (difficultyData != null) {
+			dataManager.userData.levelData.SetLastDifficulty(levelSetName, levelMode, level, difficultyData.difficulty, true);
+		}
+
 		List<LevelStageData> stages = levelData.stages;
 		NewScoreKeeper.ShapeScoreParameters[] parameters = new NewScoreKeeper.ShapeScoreParameters[stages.Count];
 		for (int i = 0; i < stages.Count; i++) {
-			parameters[i] = new NewScoreKeeper.ShapeScoreParameters(levelMode == LevelMode.Ninja, stages[i].slashCount, stages[i].GetTargetPercent(levelMode));
+			parameters[i] = new NewScoreKeeper.ShapeScoreParameters(levelMode == LevelMode.Ninja, stages[i].slashCount, TargetPercent(i));
 		}
 		scoreKeeper = new NewScoreKeeper(parameters, level, null, null, OnScoreUpdate);
 		starBar.InitWithStarScores(scoreKeeper.starScores[0], scoreKeeper.starScores[1], scoreKeeper.starScores[2]);
+	}
+
+	private float TargetPercent(int stageIndex)
+	{
+		float target = levelData.stages[stageIndex].GetTargetPercent(levelMode);
+		return difficultyData != null ? target * difficultyData.GetShapePercentageDelta(stageIndex) : target;
 	}
 
 	// Called by the end and pause popups before they close with "ReStartStage".
@@ -233,7 +250,7 @@ public class GameController : MonoBehaviour {
 		}
 
 		gameMode = stageData.gameMode;
-		targetPercent = stageData.GetTargetPercent(levelMode);
+		targetPercent = TargetPercent(stage);
 		shapePercent = leftPercent = 1f;
 		slashBudget = (levelMode == LevelMode.Ninja) ? stageData.slashCount : 0;
 		slashesLeft = slashBudget;

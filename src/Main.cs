@@ -370,6 +370,15 @@ public static class Program
 			else
 				Console.WriteLine("wait: needs seconds");
 			return true;
+		case "pause":
+			if (a.Length == 2 && float.TryParse(a[1], NumberStyles.Float, CultureInfo.InvariantCulture, out s)) {
+				Engine.ApplicationPause(true, 0f);
+				System.Threading.Thread.Sleep((int)(s * 1000));
+				Engine.ApplicationPause(false, s);
+				Engine.Step();
+			} else
+				Console.WriteLine("pause: needs seconds");
+			return true;
 		case "dump":
 			Console.WriteLine("--- screen");
 			foreach (GameObject go in Engine.ActiveObjects()) {

@@ -1059,18 +1059,21 @@ public class MapMenu : MonoBehaviour
 
     /// <summary>
     /// onCloseMethod names a method on this object that runs when the popup closes. The ninja
-    /// unlock uses it to start the tutorial.
+    /// unlock uses it to start the tutorial; without one, the map's input comes back.
     /// </summary>
     void ShowLevelModeUnlockedPopup(string levelSetName, LevelMode levelMode, string onCloseMethod = null)
     {
         var popup = PopupManager.CreateLevelModeUnlocked(this, levelSetName, levelMode);
 
-        if (!string.IsNullOrEmpty(onCloseMethod))
-        {
-            popup.SetCloseCallBack(this.gameObject, onCloseMethod);
-        }
+        popup.SetCloseCallBack(this.gameObject, string.IsNullOrEmpty(onCloseMethod) ? "OnLevelModeUnlockedPopupClosed" : onCloseMethod);
 
         popup.Show();
+    }
+
+    // The map's input, turned off before the popup, comes back when no tutorial follows it.
+    void OnLevelModeUnlockedPopupClosed()
+    {
+        mainMap.SetInputEnabled(true);
     }
 
     void ShowLevelModeWaitPopup(string levelSetName, LevelMode levelMode, long expireTime)

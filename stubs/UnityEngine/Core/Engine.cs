@@ -31,8 +31,7 @@ namespace UnityEngine
                 Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been registered");
                 return;
             }
-            pendingScene = name;
-            if (!inFrame && !loading) LoadPending();
+            pendingScene = name; // loaded at the end of the frame
         }
 
         static void LoadPending()
@@ -76,8 +75,7 @@ namespace UnityEngine
                 time += FrameTime * timeScale;
                 if (!pauseSent) {
                     pauseSent = true;
-                    foreach (MonoBehaviour b in Behaviours())
-                        if (b.awoken) Messages.Call(b, Messages.Find(b.GetType(), "OnApplicationPause", false), false);
+                    ApplicationPause(false, 0f);
                 }
                 RunStarts();
                 while (fixedDeltaTime > 0f && fixedTime + fixedDeltaTime <= time + Eps) {
@@ -106,6 +104,14 @@ namespace UnityEngine
                 inFrame = false;
             }
             if (!quit) LoadPending();
+        }
+
+        // The app goes to the background (true) or comes back (false) after secondsAway of real time.
+        public static void ApplicationPause(bool paused, float secondsAway)
+        {
+            unscaledTime += secondsAway;
+            foreach (MonoBehaviour b in Behaviours())
+                if (b.awoken) Messages.Call(b, Messages.Find(b.GetType(), "OnApplicationPause", false), paused);
         }
 
         public static void Run(float seconds)
