@@ -345,4 +345,55 @@ public class GameTests : IDisposable
         Assert.Equal(1f, Game.shapePercent);
         Assert.Contains("HUD/Sword Button/Badge: 2", Screen());
     }
+    [Fact]
+    public void AWonLevelsStarsScoreAndDifficultyReachTheServerAndTheServersTargetsApply()
+    {
+        Open(1, 0, false, 1);
+        GameSparksServerStandIn.SetLevelStartParameters("Casual", new GSData(new Dictionary<string, object> { { "spem", new List<object> { 0.5 } } }));
+        Run(Hit(), "wait 2", "back", "wait 5", "tap Restart", "wait 3");
+
+        // The server answered the failed play with difficulty 1 (one fail) and half the target.
+        Assert.Equal(Game.levelData.stages[0].GetTargetPercent(LevelMode.Casual) * 0.5f, Game.targetPercent, 3);
+        Assert.Equal(1, Data.userData.levelData.GetLevelStats(Level.mainLevelSetName, LevelMode.Casual, 1).lastDifficulty);
+        CutToTarget();
+        Run("wait 1");
+        NewScoreKeeper scores = NewScoreKeeper.current;
+        Assert.True(scores.numStars > 0 && scores.score.totalScore > 0);
+        Assert.Equal(new long?[] { scores.numStars, scores.score.totalScore }, new[] { LastEvent("LevelComplete").GetNumber("Stars"), LastEvent("LevelComplete").GetNumber("Score") });
+        Assert.Contains("<v k=\"Score\" t=\"n\">" + scores.score.totalScore + "</v>", System.IO.File.ReadAllText(System.IO.Path.Combine(GameRun.dataDir, "gs_player.xml")));
+        Assert.Equal(1L, LastEvent("UpdateMiscData").GetGSData("UserInfo").GetGSData("levelStats").GetNumber("lastDifficulty"));
+    }
+
+    [Fact]
+    public void ThePauseCommandSendsPauseAndResumeAndTheSessionLeavesOutTheTimeAway()
+    {
+        Open(1);
+        Run("wait 10", "pause 5", "wait 10");
+        GSData report = LastEvent("UpdateMiscData").GetGSData("UserInfo");
+        Assert.Equal("AppPause", report.GetString("report"));
+        Assert.Equal(1L, report.GetNumber("level"));
+        UserSessionData sessions = Data.userData.sessionData;
+        Run("quit");
+        long length = sessions.GetLastSession().sessionLength;
+        Assert.InRange(length, (long)Time.realtimeSinceStartup - 6, (long)Time.realtimeSinceStartup - 4);
+    }
+
+    [Fact]
+    public void SkippingOrBackingOutOfTheExtraSwordOfferInADailyChallengeLevelReachesTheMap()
+    {
+        foreach (string skip in new[] { "back", "tap Skip" }) {
+            Open(1, 0, false, 1);
+            Data.userData.SetOutOfSwordfLastPurchaseTime(skip == "back" ? 0 : 1, false);
+            Data.currentLevelSetName = DailyChallenge.generalSetName;
+            SceneManager.LoadGame(1);
+            Run("wait 3");
+            Assert.True(Game.isDailyChallengeLevel);
+            Run(Hit(), "wait 4");
+            Assert.Contains("Extra Sword Buy Popup", Screen());
+            string log = GameRun.Capture(() => Run(skip, "wait 3"));
+            Assert.DoesNotContain("Exception", log);
+            Assert.Null(Game);
+            Assert.Equal("Menu", SceneManager.currentSceneName);
+        }
+    }
 }

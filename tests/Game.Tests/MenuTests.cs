@@ -295,4 +295,15 @@ public class MenuTests : IDisposable
         dm.isMusicEnabled = true;
         Assert.Equal(new[] { "Level Complete" }, Playing(music.gameObject));
     }
+
+    [Fact]
+    public void AfterTheDailyChallengeUnlockPopupTheCurrentLevelOpens()
+    {
+        Start(2, 3);
+        SceneManager.LoadMap(3, true, MapMenu.ShowReason.PlayerCompleteLevel);
+        Run("wait 4");
+        Assert.Equal(new[] { "Level Mode Unlocked Popup" }, Popups());
+        Run("back", "wait 1", "tap Level - 3", "wait 3");
+        Assert.Equal(3, UnityEngine.Object.FindObjectOfType<GameController>().level);
+    }
 }
