@@ -313,6 +313,20 @@ public class DataManager : MonoBehaviour
 		return byId;
 	}
 
+	// merge: the issue-11 branch holds the full version
+	public RewardData GetReward(string rewardKey)
+	{
+		foreach (XmlNode node in Elements(LoadXml(settingsPath).DocumentElement, "rewards"))
+		{
+			if (((XmlElement)node).GetAttribute("id") == rewardKey)
+			{
+				DailyChallengeReward reward = new DailyChallengeReward(node.OuterXml);
+				return new RewardData { id = rewardKey, hardCoin = reward.hardCoinCount, softCoin = reward.softCoinCount, vGoods = reward.vGoods };
+			}
+		}
+		return null;
+	}
+
 	static XmlNode FindChild(XmlNode parent, string name)
 	{
 		return parent != null ? parent[name] : null;

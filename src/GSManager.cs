@@ -198,6 +198,9 @@ public class GSManager : MonoBehaviour
 		GSEventManager.GSAvailableChanged(true);
 		GSEventManager.GSAuthChange(true);
 		GSEventManager.HandShakeCompleted(true);
+		GSEventManager.FacebookLoginPossibleChanged(true);
+		if (IsFacebookLoggedIn())
+			ConnectFacebook();
 	}
 
 	#endregion
@@ -209,10 +212,80 @@ public class GSManager : MonoBehaviour
 		return Facebook.Unity.AccessToken.CurrentAccessToken != null;
 	}
 
-	// Facebook sign-in is never granted in this build.
+	// A sign-in is possible once the server knows the player.
 	public bool IsFacebookLoginPossible()
 	{
-		return false;
+		return _isAuthenticated;
+	}
+
+	// Signs in with Facebook; onDone gets whether the player is signed in.
+	public void FacebookLogin(Action<bool> onDone)
+	{
+		Facebook.Unity.FB.LogInWithReadPermissions(new[] {"public_profile", "user_friends"}, result => {
+			bool signedIn = result.AccessToken != null;
+			if (signedIn)
+				ConnectFacebook();
+			if (onDone != null)
+				onDone(signedIn);
+		});
+	}
+
+	public void FacebookLogout()
+	{
+		Facebook.Unity.FB.LogOut();
+		DataManager.Instance.userData.facebookId = null;
+		DataManager.Instance.userData.Save();
+		new LogEventRequest().SetEventKey("FacebookDisconnect").Send(Received);
+		SocialManager.Instance.SetSocialData(null);
+		GSEventManager.FacebookAuthChange(false);
+	}
+
+	// The player's Facebook id and name go to the server, which answers the friends and messages it holds for them.
+	void ConnectFacebook()
+	{
+		Facebook.Unity.FB.API("me", Facebook.Unity.HttpMethod.GET, me => {
+			if (me.ResultDictionary == null)
+				return;
+			var info = new SocialManager.BasicFBData { facebookId = (string)me.ResultDictionary["id"], name = (string)me.ResultDictionary["name"] };
+			DataManager.Instance.userData.facebookId = info.facebookId;
+			DataManager.Instance.userData.Save();
+			GSEventManager.BasicFBInfoUpdated(info);
+			GSEventManager.FacebookAuthChange(true);
+			new LogEventRequest().SetEventKey("FacebookConnect").SetEventAttribute("FacebookId", info.facebookId).SetEventAttribute("DisplayName", info.name)
+				.Send(response => {
+					Received(response);
+					if (!response.HasErrors)
+						SocialManager.Instance.SetSocialData(response.ScriptData);
+				});
+		});
+	}
+
+	// Sends a message (an ISMessages.MessageType, or "Invite") to friends by their Facebook ids.
+	public void SendFriendMessage(string type, List<string> facebookIds, Action<bool> onDone)
+	{
+		new LogEventRequest().SetEventKey("SendFriendMessage").SetEventAttribute("Type", type)
+			.SetEventAttribute("To", string.Join(",", facebookIds.ToArray()))
+			.Send(response => {
+				Received(response);
+				if (response.HasErrors)
+					GSEventManager.MessageSendFail();
+				else
+					GSEventManager.MessageSendSuccess();
+				if (onDone != null)
+					onDone(!response.HasErrors);
+			});
+	}
+
+	// The server takes the message out of the player's inbox; a reply type sends that message back to its sender.
+	public void ProcessMessage(ISMessages.Message message, string replyType, Action<bool> onDone)
+	{
+		LogEventRequest request = new LogEventRequest().SetEventKey("ProcessMessage").SetEventAttribute("MessageId", message.messageId);
+		if (replyType != null)
+			request.SetEventAttribute("Reply", replyType);
+		request.Send(response => {
+			Received(response);
+			onDone(!response.HasErrors);
+		});
 	}
 
 	#endregion

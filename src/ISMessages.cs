@@ -11,6 +11,7 @@ public class ISMessages
 
 	public class Message
 	{
+		public string messageId;
 		public string displayName;
 		public string fromFacebookId;
 		public MessageType type;

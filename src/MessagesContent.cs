@@ -31,7 +31,7 @@ public class MessagesContent : PopupContent
         foreach (var message in SocialManager.Instance.messages)
         {
             var item = Instantiate(itemPrefab).GetComponent<MessagesContentItem>();
-            item.transform.parent = scroller.transform;
+            item.transform.SetParent(scroller.transform, false);
             item.Init(message, this, scroller);
             item.position = new Vector3(0f, -items.Count * item.size.y, 0f);
             items.Add(item);

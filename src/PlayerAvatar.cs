@@ -1,8 +1,7 @@
 /*
- * A player's profile picture. Init asks for the picture of a Facebook id at a size in pixels and
- * clears the old one; the picture comes from the player's Facebook profile, so without a Facebook
- * sign-in no picture arrives and the avatar stays cleared. Subclasses may react to the picture's
- * arrival in SetProfilePicture.
+ * A player's profile picture. Init asks Facebook's graph for the picture of a Facebook id at a size
+ * in pixels and clears the old one; without a Facebook sign-in no picture arrives and the avatar
+ * stays cleared. Subclasses may react to the picture's arrival in SetProfilePicture.
  */
 using UnityEngine;
 
@@ -30,6 +29,12 @@ public class PlayerAvatar : MonoBehaviour {
 		this.facebookId = facebookId;
 		pictureWidth = width;
 		pictureHeight = height;
+
+		Facebook.Unity.FB.API(facebookId + "/picture?type=square&width=" + width + "&height=" + height, Facebook.Unity.HttpMethod.GET, result => {
+			if (this != null && this.facebookId == facebookId && result.Texture != null) {
+				SetProfilePicture(Sprite.Create(result.Texture, new Rect(0f, 0f, result.Texture.width, result.Texture.height), new Vector2(0.5f, 0.5f)));
+			}
+		});
 	}
 
 	/// <summary>

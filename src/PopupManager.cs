@@ -89,6 +89,11 @@ public static class PopupManager {
 		return Create<LevelFailedContent>("Level Failed Popup", PopupType.Standard, BuildLevelFailed, content => content.Init(controller));
 	}
 
+	// merge: the issue-11 branch holds the full version
+	public static Popup CreateLevelRewardPopup(RewardData reward, string source) {
+		return CreateTitled("Level Reward Popup", "LEVEL_REWARD/TITLE");
+	}
+
 	public static Popup CreateExtraSwordBuyPopup(GameController controller) {
 		return Create<ExtraSwordBuyContent>("Extra Sword Buy Popup", PopupType.Standard, BuildExtraSwordBuy, content => content.Init(controller));
 	}
@@ -116,11 +121,11 @@ public static class PopupManager {
 	}
 
 	public static Popup CreateFacebookConnect(string source) {
-		return CreateTitled("Facebook Connect Popup", "FACEBOOK/CONNECT_TITLE");
+		return Create<FacebookConnectContent>("Facebook Connect Popup", PopupType.Standard, BuildFacebookConnect, content => content.Init(source));
 	}
 
 	public static Popup CreateFriendInvite() {
-		return CreateTitled("Friend Invite Popup", "FRIENDS/INVITE_TITLE");
+		return Create<FriendListContent>("Friend Invite Popup", PopupType.Standard, BuildFriendList, content => content.Init(FriendListContent.ActionType.Invite, null, "FriendInvite"));
 	}
 
 	public static Popup CreateFriendList(FriendListContent.ActionType actionType, string[] selectedFacebookIds, string refererInfo) {
@@ -394,6 +399,26 @@ public static class PopupManager {
 		FriendListContent content = root.AddComponent<FriendListContent>();
 		content.descLabel = AddLabel(window, "Description", new Vector3(0f, 0.5f, -0.1f));
 		content.actionButton = AddButton(window, "Ok", root, new Vector3(0f, -2.6f, -0.1f), buttonSize, true);
+		content.itemPrefab = Prefab("Friend List Item", prefab => {
+			AddButton(prefab.transform, "Friend", null, Vector3.zero, new Vector2(4.4f, 0.6f), true);
+			AddSprite(prefab.transform, "Check", new Vector3(1.9f, 0f, -0.1f), "Check");
+		});
+		return content;
+	}
+
+	static PopupContent BuildFacebookConnect(GameObject root, Transform window) {
+		FacebookConnectContent content = root.AddComponent<FacebookConnectContent>();
+		content.descLabel = AddLabel(window, "Description", new Vector3(0f, 0.5f, -0.1f));
+		GameObject go = AddObject(window, "Facebook", new Vector3(0f, -2.6f, -0.1f));
+		go.AddComponent<BoxCollider2D>().size = buttonSize;
+		FacebookButton button = content.facebookButton = go.AddComponent<FacebookButton>();
+		button.buttonName = "Facebook";
+		button.useBroadcast = true;
+		button.receiverGameObject = root;
+		button.bg = AddSprite(go.transform, "Bg", Vector3.zero, "Button Facebook");
+		button.glow = AddGlow(go.transform);
+		button.label = AddLabel(go.transform, "Label", new Vector3(0f, 0f, -0.05f));
+		button.giftIcon = AddSprite(go.transform, "Gift", new Vector3(0.8f, 0f, -0.05f), "Gift").gameObject;
 		return content;
 	}
 

@@ -44,6 +44,10 @@ public static class GameSparksServerStandIn
         {"TMP_ADD_HARD_COIN", new[] {"HGain"}},
         {"SettingsChange", new[] {"LanguageCode"}},
         {"TmpModuleTest", new string[0]},
+        {"FacebookConnect", new[] {"FacebookId"}},
+        {"FacebookDisconnect", new string[0]},
+        {"SendFriendMessage", new[] {"Type", "To"}},
+        {"ProcessMessage", new[] {"MessageId"}},
     };
 
     static readonly List<Action> pending = new List<Action>();
@@ -82,6 +86,15 @@ public static class GameSparksServerStandIn
     // the level-start parameters merged into the level answers.
     public static void SetSessionData(GSData sessionData) { Configure("SessionData", sessionData); }
     public static void SetLevelStartParameters(string mode, GSData parameters) { Configure("levelStartParameters." + mode, parameters); }
+
+    // A value of a player's record, such as the Facebook friends ("friends": {id, name}) and the inbox ("messages":
+    // {id, type, from, name}) the server holds for the player.
+    public static void SetPlayerData(string id, string key, object value)
+    {
+        GSData players = Load(PlayersFile);
+        Child(players.BaseData, id)[key] = GSData.Plain(value);
+        Save(PlayersFile, players);
+    }
 
     // Each recorded event: eventKey, playerId, time (seconds, UTC) and attributes.
     public static List<GSData> ReadEvents()
@@ -229,6 +242,29 @@ public static class GameSparksServerStandIn
             Child(player, "gifts")[request.GetString("GiftCodePrefix")] = true;
             Gain(player, request, "Goods");
             break;
+        case "FacebookConnect":
+            player["facebookId"] = request.GetString("FacebookId");
+            if (request.GetString("DisplayName") != null) player["displayName"] = request.GetString("DisplayName");
+            script["friends"] = List(player, "friends");
+            script["messages"] = List(player, "messages");
+            break;
+        case "FacebookDisconnect":
+            player.Remove("facebookId");
+            break;
+        case "SendFriendMessage":
+            foreach (string to in request.GetString("To").Split(','))
+                Deliver(players, to, request.GetString("Type"), player);
+            break;
+        case "ProcessMessage":
+            List<object> inbox = List(player, "messages");
+            var message = inbox.Find(m => (m as Dictionary<string, object>)?["id"] as string == request.GetString("MessageId")) as Dictionary<string, object>;
+            if (message == null) {
+                error["MessageId"] = "INVALID";
+                break;
+            }
+            inbox.Remove(message);
+            if (request.GetString("Reply") != null) Deliver(players, message["from"] as string, request.GetString("Reply"), player);
+            break;
         case "IAPReceipt":
             Child(player, "receipts")[request.GetString("Receipt")] = request.GetString("ProductId");
             player["IAP"] = true;
@@ -276,6 +312,24 @@ public static class GameSparksServerStandIn
         parameters["difficulty"] = Number(Child(m, "fails"), level.ToString(CultureInfo.InvariantCulture));
         m["parameters"] = parameters;
         return parameters;
+    }
+
+    // A message from the sender to the player who signed in with that Facebook id, if the server knows one.
+    static void Deliver(GSData players, string facebookId, string type, Dictionary<string, object> sender)
+    {
+        foreach (object p in players.BaseData.Values) {
+            var player = p as Dictionary<string, object>;
+            if (player != null && facebookId != null && player.ContainsKey("facebookId") && (string)player["facebookId"] == facebookId)
+                List(player, "messages").Add(new Dictionary<string, object> {
+                    {"id", Guid.NewGuid().ToString("N")}, {"type", type}, {"from", sender["facebookId"]}, {"name", sender["displayName"]}});
+        }
+    }
+
+    static List<object> List(Dictionary<string, object> d, string key)
+    {
+        object v;
+        if (!d.TryGetValue(key, out v) || !(v is List<object>)) d[key] = v = new List<object>();
+        return (List<object>)v;
     }
 
     static void Gain(Dictionary<string, object> player, GSData request, string goodsKey)
