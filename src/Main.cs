@@ -117,6 +117,11 @@ public static class Program
 		map.pieces.Add(new MapPieceItem(piece, "map_1"));
 		map.pieces.Add(new MapPieceItem(piece, "map_2"));
 		mapMenu.mainMap = map;
+		map.avatarPrefab = Engine.CreatePrefab("Map Player Avatar");
+		MapPlayerAvatar friendAvatar = map.avatarPrefab.AddComponent<MapPlayerAvatar>();
+		friendAvatar.transform.localPosition = new Vector3(-0.6f, 0.4f, -0.1f);
+		friendAvatar.frameRenderer = NewSprite(map.avatarPrefab, "Frame");
+		friendAvatar.picRenderer = Obj(map.avatarPrefab, "Picture").AddComponent<SpriteRenderer>();
 		mapMenu.btnSettings = Btn<Button>(mapGo, "Settings", "Settings", mapGo);
 		mapMenu.btnInvite = Btn<FriendInviteButton>(mapGo, "Friend Invite", "FriendInvite", mapGo);
 		mapMenu.btnDojo = Btn<Button>(mapGo, "Dojo", "Dojo", mapGo);

@@ -28,6 +28,9 @@ public class Map : MonoBehaviour
     public float pointSpacing = 1.5f;
     public float pathWidth = 1.5f;
 
+    [Header("Friends")]
+    public GameObject avatarPrefab;
+
     private DataManager dataManager;
     private string _levelSetName;
     private LevelMode _levelMode;
@@ -35,6 +38,7 @@ public class Map : MonoBehaviour
     private Transform content;
     private List<MapPiece> mapPieces = new List<MapPiece>();
     private List<MapPoint> points = new List<MapPoint>();
+    private List<MapPlayerAvatar> avatars = new List<MapPlayerAvatar>();
     private LevelData[] levels;
 
     private GameObject readyReceiver;
@@ -174,6 +178,31 @@ public class Map : MonoBehaviour
             points[i].Init(this, isActive, isActive && level == currentLevel, dataManager.GetLevelStars(_levelSetName, _levelMode, level), levels[i]);
             points[i].ForceRender();
         }
+        UpdateFriendAvatars();
+    }
+
+    /// <summary>
+    /// Each friend's picture at the level they play in this map's mode (maps without an avatar
+    /// prefab show none).
+    /// </summary>
+    void UpdateFriendAvatars()
+    {
+        foreach (var avatar in avatars)
+            Destroy(avatar.gameObject);
+        avatars.Clear();
+        if (avatarPrefab == null)
+            return;
+
+        foreach (var friend in SocialManager.Instance.friendProfiles)
+        {
+            int level;
+            if (friend.levels == null || !friend.levels.TryGetValue(_levelMode.ToString(), out level) || level < 1 || level > points.Count)
+                continue;
+            var avatar = Instantiate(avatarPrefab).GetComponent<MapPlayerAvatar>();
+            avatar.transform.SetParent(points[level - 1].transform, false);
+            avatar.Init(level, _levelMode, friend.facebookId);
+            avatars.Add(avatar);
+        }
     }
 
     void SetDarknessMode(bool withAnimation)
@@ -277,6 +306,7 @@ public class Map : MonoBehaviour
         EasyTouch.On_TouchStart += On_TouchStart;
         EasyTouch.On_TouchDown += On_TouchDown;
         EasyTouch.On_TouchUp += On_TouchUp;
+        GSEventManager.OnFriendsListUpdated += UpdateFriendAvatars;
     }
 
     void OnDisable()
@@ -284,6 +314,7 @@ public class Map : MonoBehaviour
         EasyTouch.On_TouchStart -= On_TouchStart;
         EasyTouch.On_TouchDown -= On_TouchDown;
         EasyTouch.On_TouchUp -= On_TouchUp;
+        GSEventManager.OnFriendsListUpdated -= UpdateFriendAvatars;
     }
 
     /// <summary>

@@ -1,7 +1,7 @@
 /*
  * The social inbox popup: one MessagesContentItem (from itemPrefab) per message of the player, in
- * a scroller. Accepting a message hands it to whoever processes messages through
- * GSEventManager.FinishProcessingMessage; a changed item status is announced with
+ * a scroller, listed from the top of its mask down. Accepting a message hands it to whoever
+ * processes messages through GSEventManager.FinishProcessingMessage; a changed item status is announced with
  * GSEventManager.MessageStatusUpdated, so unread counts elsewhere follow.
  */
 using System.Collections.Generic;
@@ -33,7 +33,7 @@ public class MessagesContent : PopupContent
             var item = Instantiate(itemPrefab).GetComponent<MessagesContentItem>();
             item.transform.SetParent(scroller.transform, false);
             item.Init(message, this, scroller);
-            item.position = new Vector3(0f, -items.Count * item.size.y, 0f);
+            item.position = new Vector3(0f, (scroller.maskSize.y - item.size.y) * 0.5f - items.Count * item.size.y, 0f);
             items.Add(item);
         }
 

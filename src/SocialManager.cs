@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using GameSparks.Core;
 using UnityEngine;
 
@@ -11,6 +12,8 @@ public class SocialManager : MonoBehaviour
 	{
 		public string facebookId;
 		public string name;
+		// A friend's current level by level mode name, as the server knows it.
+		public Dictionary<string, int> levels;
 	}
 
 	public class ScoreEntry
@@ -64,15 +67,18 @@ public class SocialManager : MonoBehaviour
 		playerProfile = data;
 	}
 
-	// The server's "friends" ({id, name}) and "messages" ({id, type, from, name}); null clears both (signed out).
+	// The server's "friends" ({id, name, levels}) and "messages" ({id, type, from, name}); null clears both (signed out).
 	public void SetSocialData(GSData data)
 	{
 		_friendProfiles.Clear();
 		_messages.Clear();
 		if (data == null)
 			playerProfile = null;
-		foreach (GSData friend in (data != null ? data.GetGSDataList("friends") : null) ?? new List<GSData>())
-			_friendProfiles.Add(new BasicFBData { facebookId = friend.GetString("id"), name = friend.GetString("name") });
+		foreach (GSData friend in (data != null ? data.GetGSDataList("friends") : null) ?? new List<GSData>()) {
+			GSData levels = friend.GetGSData("levels");
+			_friendProfiles.Add(new BasicFBData { facebookId = friend.GetString("id"), name = friend.GetString("name"),
+				levels = levels != null ? levels.BaseData.Keys.ToDictionary(mode => mode, mode => levels.GetInt(mode) ?? 0) : null });
+		}
 		foreach (GSData message in (data != null ? data.GetGSDataList("messages") : null) ?? new List<GSData>()) {
 			ISMessages.MessageType type;
 			if (System.Enum.TryParse(message.GetString("type"), out type))

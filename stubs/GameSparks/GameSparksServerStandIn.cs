@@ -245,7 +245,7 @@ public static class GameSparksServerStandIn
         case "FacebookConnect":
             player["facebookId"] = request.GetString("FacebookId");
             if (request.GetString("DisplayName") != null) player["displayName"] = request.GetString("DisplayName");
-            script["friends"] = List(player, "friends");
+            script["friends"] = List(player, "friends").ConvertAll(f => Friend(players, (Dictionary<string, object>)f));
             script["messages"] = List(player, "messages");
             break;
         case "FacebookDisconnect":
@@ -314,15 +314,34 @@ public static class GameSparksServerStandIn
         return parameters;
     }
 
-    // A message from the sender to the player who signed in with that Facebook id, if the server knows one.
-    static void Deliver(GSData players, string facebookId, string type, Dictionary<string, object> sender)
+    // The player who signed in with that Facebook id, if the server knows one.
+    static Dictionary<string, object> PlayerWith(GSData players, string facebookId)
     {
         foreach (object p in players.BaseData.Values) {
             var player = p as Dictionary<string, object>;
             if (player != null && facebookId != null && player.ContainsKey("facebookId") && (string)player["facebookId"] == facebookId)
-                List(player, "messages").Add(new Dictionary<string, object> {
-                    {"id", Guid.NewGuid().ToString("N")}, {"type", type}, {"from", sender["facebookId"]}, {"name", sender["displayName"]}});
+                return player;
         }
+        return null;
+    }
+
+    static void Deliver(GSData players, string facebookId, string type, Dictionary<string, object> sender)
+    {
+        Dictionary<string, object> player = PlayerWith(players, facebookId);
+        if (player != null)
+            List(player, "messages").Add(new Dictionary<string, object> {
+                {"id", Guid.NewGuid().ToString("N")}, {"type", type}, {"from", sender["facebookId"]}, {"name", sender["displayName"]}});
+    }
+
+    // A friend with, when the friend plays here, the level they play in each mode (the one after the last completed).
+    static object Friend(GSData players, Dictionary<string, object> friend)
+    {
+        Dictionary<string, object> player = PlayerWith(players, friend["id"] as string);
+        if (player == null) return friend;
+        var levels = new Dictionary<string, object>();
+        foreach (var mode in Child(player, "levels"))
+            levels[mode.Key] = Number((Dictionary<string, object>)mode.Value, "completed") + 1;
+        return new Dictionary<string, object>(friend) {{"levels", levels}};
     }
 
     static List<object> List(Dictionary<string, object> d, string key)

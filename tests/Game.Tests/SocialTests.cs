@@ -105,6 +105,7 @@ public class SocialTests : IDisposable
         Assert.Equal(1, DataManager.Instance.collectedEnergyCount);
         Assert.Equal("m1", Events("ProcessMessage").Single().GetString("MessageId"));
         Assert.Contains(Info + "Messages Badge/Label: 1", Screen());
+        Assert.Single(Screen(), l => l.EndsWith("/Messages Item(Clone)/Done"));
 
         Run("tap Accept", "wait 1");
         GSData answer = Events("ProcessMessage").Last();
@@ -118,7 +119,12 @@ public class SocialTests : IDisposable
     public void TheFriendListShowsTheServersFriendsAndInvitesTheSelectedOnes()
     {
         ToMap(friends: new List<object> { D("id", "201", "name", "Ayla"), D("id", "202", "name", "Bora"), D("id", "203", "name", "Cem") });
+        // Bora plays here too and has finished casual level 2, so her picture shows at level 3.
+        GameSparksServerStandIn.SetPlayerData("bora-device", "facebookId", "202");
+        GameSparksServerStandIn.SetPlayerData("bora-device", "levels", D("Casual", D("completed", 2L)));
         SignIn();
+        Assert.Equal(new[] { "Menu/Map Menu/Main Map/Content/Level - 3/Map Player Avatar(Clone)/Picture" },
+            Screen().Where(l => l.Contains("Map Player Avatar") && l.EndsWith("/Picture")).ToArray());
         Run("tap Friend Invite", "wait 1");
         Assert.Equal(new[] { "Friend Invite Popup" }, Popups());
         HashSet<string> screen = Screen();
@@ -130,5 +136,33 @@ public class SocialTests : IDisposable
         GSData invite = Events("SendFriendMessage").Single();
         Assert.Equal("Invite", invite.GetString("Type"));
         Assert.Equal("201,203", invite.GetString("To"));
+    }
+
+    [Fact]
+    public void AMessageTheServerFailsToProcessIsReadyAgainAndCreditsNothing()
+    {
+        ToMap(messages: new List<object> { D("id", "m1", "type", "LifeSent", "from", "201", "name", "Ayla") });
+        SignIn();
+        GameSparksServerStandIn.refused.Add("ProcessMessage");
+        Run("tap Avatar Button", "wait 1", "tap Accept", "wait 1");
+        Assert.Equal(0, DataManager.Instance.collectedEnergyCount);
+        Assert.Contains("Messages Popup/Window/Mask/Scroller/Messages Item(Clone)/Accept", Screen());
+        Assert.Contains(Info + "Messages Badge/Label: 1", Screen());
+    }
+
+    [Fact]
+    public void ASignedInPlayerIsSignedInAgainAtTheNextStartAndASignedOutOneGetsTheConnectPopupFromTheInviteButton()
+    {
+        ToMap(messages: new List<object> { D("id", "m1", "type", "LifeRequest", "from", "201", "name", "Ayla") });
+        Run("tap Friend Invite", "wait 1");
+        Assert.Equal(new[] { "Facebook Connect Popup" }, Popups());
+        Run("tap Facebook", "wait 1", "back", "wait 1", "back", "wait 1", "quit");
+
+        GameRun.Restart();
+        GameRun.Start();
+        Run("wait 1", "tap Play", "wait 2");
+        Assert.True(GSManager.Instance.IsFacebookLoggedIn());
+        Assert.Contains(Info + "Messages Badge/Label: 1", Screen());
+        Assert.Equal(2, Events("FacebookConnect").Count);
     }
 }
