@@ -3,7 +3,7 @@
  * in hard coins, and keeps its info badge in step with session badge data. Each setup method
  * stores the pack key, sets icon and amount, shows the matching button and points its broadcast at
  * the popup container. The key is used as the button name. Both setup methods and the store-badge
- * event call UpdateBadges, which looks up the badge for the stored key. The event is subscribed
+ * event call UpdateBadges, which looks up the info and discount badges for the stored key. The event is subscribed
  * only while the object is enabled.
  */
 using System;
@@ -119,9 +119,16 @@ public class CoinBuyPopupItem : MonoBehaviour
         }
         else
         {
-            // With no matching badge data the info badge is hidden; discountBadge is not changed
-            // here.
+            // With no matching badge data the info badge is hidden.
             infoBadge.gameObject.SetActive(false);
+        }
+
+        // The discount badge follows the server's discount badges the same way.
+        var discount = FindBadgeData(coinKey, sd.discountBadges);
+        discountBadge.gameObject.SetActive(discount != null);
+        if (discount != null)
+        {
+            discountBadge.Init(I2.Loc.LocalizationManager.GetTermTranslation(discount.text, false, 0), discount.scale ?? 1f, discount.bgColor, discount.labelColor);
         }
     }
 

@@ -6,7 +6,7 @@ using I2.Loc;
 
 public static class CoinStarterPack
 {
-    public static string purchaseKey = "coinstarterpack";
+    public static string purchaseKey = "com.dalvelor.miraTo2.coinstarterpack";
 
     /// <summary>
     /// The coins of the pack in one line, e.g. "500 coins + 1000 yin yangs".

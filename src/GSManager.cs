@@ -140,6 +140,8 @@ public class GSManager : MonoBehaviour
 		_instance = this;
 		Unibiller.onPurchaseComplete += OnBillingPurchaseComplete;
 		Unibiller.onPurchaseCancelled += OnBillingPurchaseCancelled;
+		// The starter pack offers follow the sign-in from the start on.
+		OfferManager offerManager = OfferManager.Instance;
 		Authenticate();
 	}
 
@@ -191,6 +193,8 @@ public class GSManager : MonoBehaviour
 			userData.dailyChallengeData.Save();
 		}
 		userData.handshakeComplete = true;
+		userData.SetOffers(_serverData.offers);
+		StartSpecialOffers(userData);
 
 		// The server keeps the wallet the game reports.
 		SendUserInfo(new GSRequestData().AddString("report", "Wallet").AddNumber("hardCoins", dataManager.hardCoin).AddNumber("softCoins", dataManager.softCoin));
@@ -198,6 +202,28 @@ public class GSManager : MonoBehaviour
 		GSEventManager.GSAvailableChanged(true);
 		GSEventManager.GSAuthChange(true);
 		GSEventManager.HandShakeCompleted(true);
+		EventManager.OfferDataChanged();
+	}
+
+	// A special offer run of the operator's that the player has not had yet starts now, and the server hears of it.
+	void StartSpecialOffers(UserData userData)
+	{
+		if (_serverData.specialOffers == null)
+			return;
+		foreach (ServerData.SpecialOffer offer in _serverData.specialOffers.Values) {
+			SpecialOfferData status = userData.GetSpecialOfferStatus(offer.name);
+			if (status != null && status.number >= offer.offerId)
+				continue;
+			status = new SpecialOfferData { id = offer.name, number = (int)offer.offerId, status = SpecialOfferData.SpecialOfferStatus.Running };
+			status.endTime = offer.endTS ?? Ixtefen.Utils.GetGMTInSeconds() + offer.duration;
+			userData.SetSpecialOfferStatus(status, true);
+			new LogEventRequest_SpecialOfferStarted().Set_Name(offer.name).Set_EndTS(status.endTime).Send(Received);
+		}
+	}
+
+	public void SpecialOfferEnd(string name, string result)
+	{
+		new LogEventRequest_SpecialOfferEnd().Set_Name(name).Set_Result(result).Send(Received);
 	}
 
 	#endregion
@@ -418,7 +444,8 @@ public class GSManager : MonoBehaviour
 			Unibiller.initiatePurchase(productId);
 	}
 
-	// The server checks the receipt before the purchase counts; a hard coin pack then adds its coins.
+	// The server checks the receipt before the purchase counts; then the pack's goods are added: a hard coin pack's
+	// coins, a coin starter pack's coins, a starter pack's or a special offer pack's coins and boosters.
 	void OnBillingPurchaseComplete(PurchasableItem item, string receipt)
 	{
 		var purchase = new DLPurchase(item.Id, receipt);
@@ -427,24 +454,51 @@ public class GSManager : MonoBehaviour
 		DataManager dataManager = DataManager.Instance;
 		HardCoinPurchaseSettings pack = dataManager.hardCoinSettings != null ? HardCoinPurchaseSettings.GetCoinSettings(dataManager.hardCoinSettings, item.Id) : null;
 		int hardCoins = pack != null ? pack.amount : 0;
-		new LogEventRequest().SetEventKey("IAPReceipt").SetEventAttribute("ProductId", item.Id).SetEventAttribute("Receipt", receipt).SetEventAttribute("HGain", hardCoins)
+		int softCoins = 0;
+		var boosters = new List<KeyValuePair<BoosterType, int>>();
+		int starterPackId = Array.IndexOf(StarterPack.purchaseKeys, item.Id);
+		StoreOfferPack offerPack = dataManager.storeOfferManager.GetOfferPackForProduct(item.Id);
+		if (item.Id == CoinStarterPack.purchaseKey) {
+			hardCoins = dataManager.coinStaterPackSettings.hardCoinCount;
+			softCoins = dataManager.coinStaterPackSettings.softCoinCount;
+		} else if (starterPackId >= 0) {
+			StarterPackSettings settings = dataManager.starterPackSettings;
+			hardCoins = settings.hardCoinCount;
+			for (int i = 0; settings.boosters != null && i < settings.boosters.Length; i++)
+				boosters.Add(new KeyValuePair<BoosterType, int>(settings.boosters[i], settings.boosterCounts[i]));
+		} else if (offerPack != null) {
+			hardCoins = offerPack.hardCoinCount;
+			foreach (StoreOfferPack.BoosterItem booster in offerPack.boosters)
+				boosters.Add(new KeyValuePair<BoosterType, int>(booster.type, booster.count));
+		}
+		new LogEventRequest().SetEventKey("IAPReceipt").SetEventAttribute("ProductId", item.Id).SetEventAttribute("Receipt", receipt).SetEventAttribute("HGain", hardCoins).SetEventAttribute("SGain", softCoins)
 			.Send(response => {
 				Received(response);
 				if (response.HasErrors) {
 					GSEventManager.IAPValidationFail(purchase);
 					return;
 				}
-				if (hardCoins > 0)
-					dataManager.SetHardCoin(dataManager.hardCoin + hardCoins, true);
+				if (softCoins > 0)
+					dataManager.SetSoftCoin(dataManager.softCoin + softCoins, false);
+				foreach (KeyValuePair<BoosterType, int> booster in boosters) {
+					InGameItem inGameItem = dataManager.GetInGameItem(InGameItemKeys.GetBoosterKey(booster.Key));
+					if (inGameItem != null)
+						dataManager.ChangeInGameItemCount(inGameItem, inGameItem.count + booster.Value, false);
+				}
+				dataManager.SetHardCoin(dataManager.hardCoin + hardCoins, true);
+				if (starterPackId >= 0)
+					OfferManager.Instance.StarterPackPurchased();
 				EventManager.IAPMade(item.Id, 1);
 				GSEventManager.IAPValidationSuccess(purchase);
 			});
 	}
 
-	// A cancelled purchase has no receipt.
+	// A cancelled purchase has an empty receipt: it is received and then fails, so the screen that asked hears it.
 	void OnBillingPurchaseCancelled(PurchasableItem item)
 	{
-		GSEventManager.IAPValidationFail(new DLPurchase(item != null ? item.Id : null, null));
+		var purchase = new DLPurchase(item != null ? item.Id : null, string.Empty);
+		GSEventManager.IAPReceiptReceived(purchase);
+		GSEventManager.IAPValidationFail(purchase);
 	}
 
 	#endregion

@@ -17,6 +17,7 @@ public class HardCoinBuyPopupContent : CoinBuyPopupContent
     [Header("Hard Coin")]
     public GameObject removeAds;
     public TMPro.TextMeshPro removeAdsLabel;
+    public StarterPackBottomPopup starterPackPopup;
 
     #region Public Methods
     public void Init(string aRefererInfo, int neededCoin = 0)
@@ -68,6 +69,21 @@ public class HardCoinBuyPopupContent : CoinBuyPopupContent
             }
         }
         UpdateItemList();
+
+        // The strip below the list offers the running starter pack, else the coin starter pack.
+        var offerManager = OfferManager.Instance;
+        if (offerManager.isStarterPackActive)
+        {
+            starterPackPopup.Init(OfferManager.PackType.StarterPack, this);
+        }
+        else if (offerManager.isCoinStarterPackActive)
+        {
+            starterPackPopup.Init(OfferManager.PackType.CoinStaterPack, this);
+        }
+        else
+        {
+            starterPackPopup.gameObject.SetActive(false);
+        }
     }
     #endregion
 

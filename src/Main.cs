@@ -133,6 +133,21 @@ public static class Program
 		offer.imageSprites = new List<SpriteListItem>();
 		mapMenu.btnSpecialOffer = offer;
 
+		// Awakes when the map first shows it, with its parts linked.
+		GameObject starterGo = Obj(mapGo, "Starter Pack");
+		starterGo.SetActive(false);
+		starterGo.transform.localPosition = new Vector3(-2.5f, -2f, 0f);
+		StarterPackButton starter = starterGo.AddComponent<StarterPackButton>();
+		starter.button = Btn<Button>(starterGo, "Starter Pack Button", "StarterPack", mapGo);
+		starter.imageRenderer = NewSprite(starterGo, "Image");
+		starter.imageBgRenderer = NewSprite(starterGo, "Image Bg");
+		starter.timerLabel = Label(starterGo, "Timer");
+		starter.titleLabel = Label(starterGo, "Title");
+		starter.priceTag = Obj(starterGo, "Price Tag").transform;
+		starter.priceTagLabel = Label(starter.priceTag.gameObject, "Label");
+		starter.coinPackSprite = starter.starterPackSprite = starter.coinPackBgSprite = starter.starterPackBgSprite = new Sprite();
+		mapMenu.btnStarterPack = starter;
+
 		GameObject dcGo = Obj(mapGo, "Daily Challenge");
 		DailyChallengeButton dc = dcGo.AddComponent<DailyChallengeButton>();
 		dc.button = Btn<Button>(dcGo, "Daily Challenge Button", "DailyChallenge", mapGo);
@@ -339,7 +354,7 @@ public static class Program
 				Touch(p, p, 1);
 			} else if (a.Length >= 2) {
 				string name = line.Substring(line.IndexOf(' ') + 1).Trim();
-				GameObject go = Engine.ActiveObjects().Find(o => o.name == name);
+				GameObject go = Engine.ActiveObjects().Find(o => o.name == name && (o.GetComponent<Collider>() != null || o.GetComponent<Collider2D>() != null));
 				Collider c = go ? go.GetComponent<Collider>() : null;
 				Collider2D c2 = go ? go.GetComponent<Collider2D>() : null;
 				if ((c == null && c2 == null) || Camera.main == null) {

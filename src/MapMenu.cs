@@ -27,6 +27,7 @@ public class MapMenu : MonoBehaviour
     public Button btnSettings;
     public FriendInviteButton btnInvite;
     public MapSpecialOfferButton btnSpecialOffer;
+    public StarterPackButton btnStarterPack;
     public DailyChallengeButton btnDailyChallenge;
     public Button btnDojo;
     public LevelModeButtonController levelModeButtonCtrl;
@@ -606,6 +607,8 @@ public class MapMenu : MonoBehaviour
 
         UpdateSpecialOfferButtons();
 
+        UpdateStarterPackButton();
+
         // update dojo
 
         UpdateDojoButton();
@@ -869,6 +872,21 @@ public class MapMenu : MonoBehaviour
         }
 
         UpdateDojoButton();
+    }
+
+    /// <summary>
+    /// Shows the button of the running starter pack, else of the coin starter pack, or hides it.
+    /// </summary>
+    void UpdateStarterPackButton()
+    {
+        var starterPacks = OfferManager.Instance;
+        var packType = starterPacks.isStarterPackActive ? OfferManager.PackType.StarterPack : starterPacks.isCoinStarterPackActive ? OfferManager.PackType.CoinStaterPack : OfferManager.PackType.None;
+
+        btnStarterPack.gameObject.SetActive(packType != OfferManager.PackType.None);
+        if (packType != OfferManager.PackType.None)
+        {
+            btnStarterPack.Init(packType);
+        }
     }
 
     void ShowSpecialOfferButton(SpecialOfferData specialOfferData)
@@ -1273,6 +1291,14 @@ public class MapMenu : MonoBehaviour
         {
             DojoButtonPressed();
         }
+        else if (buttonName == "StarterPack")
+        {
+            PopupManager.CreateStarterPackPopup("Map").Show();
+        }
+        else if (buttonName == "CoinStarterPack")
+        {
+            PopupManager.CreateCoinStarterPackPopup().Show();
+        }
     }
 
     public void OnStoreOfferButtonUp(string offerId)
@@ -1592,6 +1618,7 @@ public class MapMenu : MonoBehaviour
         EventManager.OnSpecialEventAssetChanged += OnSpecialEventAssetChanged;
         EventManager.OnNewsDataUpdated += OnNewsDataUpdated;
         EventManager.OnSpecialOffersChanged += OnStoreOffersChanged;
+        EventManager.OnStarterPackStatusChanged += UpdateStarterPackButton;
         EventManager.OnDailyChallengeCompleted += OnDailyChallengeCompleted;
         EventManager.OnDailyChallengeChanged += OnDailyChallengeChanged;
         EventManager.OnDailyChallengeUserDataChanged += OnDailyChallengeUserDataChanged;
@@ -1614,6 +1641,7 @@ public class MapMenu : MonoBehaviour
         EventManager.OnSpecialEventAssetChanged -= OnSpecialEventAssetChanged;
         EventManager.OnNewsDataUpdated -= OnNewsDataUpdated;
         EventManager.OnSpecialOffersChanged -= OnStoreOffersChanged;
+        EventManager.OnStarterPackStatusChanged -= UpdateStarterPackButton;
         EventManager.OnDailyChallengeCompleted -= OnDailyChallengeCompleted;
         EventManager.OnDailyChallengeChanged -= OnDailyChallengeChanged;
         EventManager.OnDailyChallengeUserDataChanged -= OnDailyChallengeUserDataChanged;

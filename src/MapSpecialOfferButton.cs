@@ -228,10 +228,11 @@ public class MapSpecialOfferButton : MonoBehaviour
             SetTimerLabelAsMinutes(minutes);
         }
 
-        // At zero the timer stops, and StopTimer's default hides the label.
+        // At zero the time is up: the timer stops, StopTimer's default hides the label, and the
+        // map hears that the offer ended.
         if (totalSecond == 0)
         {
-            StopTimer();
+            TimeIsUp();
         }
     }
 

@@ -5,8 +5,9 @@
  * stays not ready until both the server handshake and Unibiller initialisation are done; whichever
  * finishes last triggers InitOffers, which builds the timer, caches both active flags and
  * announces readiness. Later events call UpdateStarterPack, which compares the cached flags with
- * freshly computed ones and raises a status event only when something flipped. Offer ids, start
- * times and purchase state are stored in DataManager.
+ * freshly computed ones and raises a status event only when something flipped; first they start
+ * the next starter pack when GetNewStarterPackId allows one. An ended timer or a purchase updates
+ * the same way. Offer ids, start times and purchase state are stored in DataManager.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -161,8 +162,11 @@ public class OfferManager {
     }
 
     void OnStarterPackOfferExpired(int starterPackId) {
-        // Only drops the reference, which lets GetNewStarterPackId propose the next pack.
+        // Drops the ended timer, which lets GetNewStarterPackId propose the next pack, and tells
+        // of the offer's end.
+        mainTimer.Remove(_starterPackTimer);
         _starterPackTimer = null;
+        UpdateStarterPack(false);
     }
 
     /// <summary>
@@ -239,6 +243,8 @@ public class OfferManager {
             dataManager.starterPackPurchasedOfferId = dataManager.starterPackCurrentOfferId;
             dataManager.starterPackCurrentOfferId = -1;
         }
+
+        UpdateStarterPack(false);
     }
 
     public string GetStarterPackName(int id) {
@@ -274,6 +280,12 @@ public class OfferManager {
         }
 
         bool changed = false;
+
+        // A new pack starts once the player and the time allow it.
+        int newStarterPackId = GetNewStarterPackId();
+        if (newStarterPackId != -1) {
+            SetCurrentStarterPackId(newStarterPackId);
+        }
 
         if (serverDataChanged) {
             if (HasCurrentStarterPack()) {

@@ -42,7 +42,7 @@ public static class PopupManager {
 	/// The store opens on its coins tab; the next popup, if any, shows when it closes.
 	/// </summary>
 	public static Popup CreateStorePopup(string from, string tab, Popup nextPopup = null) {
-		Popup popup = Create<StoreContent>("Store Popup", PopupType.FullScreen, BuildCoinStore<StoreContent>, content => {
+		Popup popup = Create<StoreContent>("Store Popup", PopupType.FullScreen, BuildStore, content => {
 			AddCoinSprites(content.coinSprites);
 			content.Init(from, tab);
 			NameCoinItems(content);
@@ -59,6 +59,14 @@ public static class PopupManager {
 			content.Init(referer, neededCoin);
 			NameCoinItems(content);
 		});
+	}
+
+	public static Popup CreateStarterPackPopup(string referer) {
+		return Create<StarterPackContent>("Starter Pack Popup", PopupType.Standard, BuildStarterPack, content => content.Init(referer));
+	}
+
+	public static Popup CreateCoinStarterPackPopup() {
+		return Create<CoinStarterPackContent>("Coin Starter Pack Popup", PopupType.Standard, BuildCoinStarterPack, content => content.Init());
 	}
 
 	public static Popup CreateEnergyBuyBigPopup(string from) {
@@ -216,6 +224,61 @@ public static class PopupManager {
 		content.purchasedCoinSprite = NewSprite("Hard Coin Purchased");
 		content.removeAds = AddObject(window, "Remove Ads", new Vector3(0f, -3.1f, -0.1f));
 		content.removeAdsLabel = AddLabel(content.removeAds.transform, "Label", Vector3.zero);
+		content.starterPackPopup = StarterPackStrip(window);
+		return content;
+	}
+
+	/// <summary>
+	/// The coin store with the soft coin packs under the hard coin packs, listed by a content of
+	/// their own that shares the popup.
+	/// </summary>
+	static PopupContent BuildStore(GameObject root, Transform window) {
+		StoreContent content = (StoreContent)BuildCoinStore<StoreContent>(root, window);
+		content.softCoinContent = AddObject(root.transform, "Soft Coins", new Vector3(0f, -3.6f, 0f)).AddComponent<SoftCoinBuyPopupContent>();
+		content.softCoinContent.popup = root.GetComponent<Popup>();
+		content.softCoinContent.listItemPrefab = content.listItemPrefab;
+		content.softCoinContent.purchasedCoinSprite = NewSprite("Soft Coin Purchased");
+		return content;
+	}
+
+	/// <summary>
+	/// The starter pack strip below the coin store's window.
+	/// </summary>
+	static StarterPackBottomPopup StarterPackStrip(Transform window) {
+		GameObject go = AddObject(window, "Starter Pack Strip", new Vector3(0f, -4.3f, -0.1f));
+		StarterPackBottomPopup strip = go.AddComponent<StarterPackBottomPopup>();
+		strip.imageRenderer = AddSprite(go.transform, "Image", new Vector3(-1.8f, 0f, -0.05f), null);
+		strip.labelDesc = AddLabel(go.transform, "Description", new Vector3(0f, 0.2f, -0.05f));
+		strip.labelTimer = AddLabel(go.transform, "Timer", new Vector3(0f, -0.3f, -0.05f));
+		strip.priceTag = AddObject(go.transform, "Price Tag", new Vector3(1f, 0.4f, -0.1f)).transform;
+		strip.priceTagLabel = AddLabel(strip.priceTag, "Label", Vector3.zero);
+		strip.purchaseButton = AddButton(go.transform, "Purchase", go, new Vector3(1.8f, 0f, -0.05f), new Vector2(1.4f, 0.6f), true);
+		strip.coinStarterPackSprite = NewSprite("Coin Starter Pack");
+		strip.starterPackSprite = NewSprite("Starter Pack");
+		strip.starterPackPurchaseSprite = NewSprite("Starter Pack Purchased");
+		return strip;
+	}
+
+	static PopupContent BuildStarterPack(GameObject root, Transform window) {
+		StarterPackContent content = root.AddComponent<StarterPackContent>();
+		content.titleLabel = AddLabel(window, "Goods", new Vector3(0f, 2.3f, -0.1f));
+		content.descLabel = AddLabel(window, "Description", new Vector3(0f, 1f, -0.1f));
+		content.timerLabel = AddLabel(window, "Timer", new Vector3(0f, -0.6f, -0.1f));
+		content.priceTag = AddPriceTag(window, new Vector3(0f, -1.5f, -0.1f));
+		content.purchaseButton = AddButton(window, "Purchase", root, new Vector3(0f, -2.6f, -0.1f), buttonSize, true);
+		content.discountBadge = AddTextBadge(window, "Discount Badge", new Vector3(2f, 2.6f, -0.2f));
+		content.spriteStaterPackSprite = NewSprite("Starter Pack Purchased");
+		return content;
+	}
+
+	static PopupContent BuildCoinStarterPack(GameObject root, Transform window) {
+		CoinStarterPackContent content = root.AddComponent<CoinStarterPackContent>();
+		content.titleLabel = AddLabel(window, "Goods", new Vector3(0f, 2.3f, -0.1f));
+		content.descLabel = AddLabel(window, "Description", new Vector3(0f, 1f, -0.1f));
+		content.priceTag = AddPriceTag(window, new Vector3(0f, -1.5f, -0.1f));
+		content.purchaseButton = AddButton(window, "Purchase", root, new Vector3(0f, -2.6f, -0.1f), buttonSize, true);
+		content.discountBadge = AddTextBadge(window, "Discount Badge", new Vector3(2f, 2.6f, -0.2f));
+		content.spriteStaterPackSprite = NewSprite("Coin Starter Pack Purchased");
 		return content;
 	}
 
@@ -505,6 +568,17 @@ public static class PopupManager {
 		return button;
 	}
 
+	/// <summary>
+	/// The real price above the new one, which takes the middle when there is no real price.
+	/// </summary>
+	static RealAndNewPriceTag AddPriceTag(Transform parent, Vector3 position) {
+		RealAndNewPriceTag tag = AddObject(parent, "Price Tag", position).AddComponent<RealAndNewPriceTag>();
+		tag.realPriceLabel = AddLabel(tag.transform, "Real Price", new Vector3(0f, 0.3f, 0f));
+		tag.newPriceLabel = AddLabel(tag.transform, "New Price", new Vector3(0f, -0.3f, 0f));
+		tag.priceOverLineMaterial = new Material();
+		return tag;
+	}
+
 	static SpriteRenderer AddGlow(Transform button) {
 		SpriteRenderer glow = AddSprite(button, "Glow", new Vector3(0f, 0f, 0.05f), "Button Glow");
 		glow.gameObject.SetActive(false);
@@ -581,6 +655,7 @@ public static class PopupManager {
 		foreach (CoinBuyPopupItem item in content.GetComponentsInChildren<CoinBuyPopupItem>(true)) {
 			item.name = item.coinKey;
 			item.standartButton.name = item.coinKey;
+			item.purchaseButton.name = item.coinKey;
 		}
 	}
 

@@ -169,6 +169,16 @@ public class ServerData
             }
         }
 
+        GSData offersData = scriptData.GetGSData("offers");
+        if (offersData != null)
+        {
+            this.offers = new Dictionary<string, bool>();
+            foreach (string key in offersData.BaseData.Keys)
+            {
+                this.offers[key] = this.ExtendedGetBoolean(offersData, key) ?? false;
+            }
+        }
+
         GSData specialOffersData = scriptData.GetGSData("specialOffers");
         if (specialOffersData != null)
         {

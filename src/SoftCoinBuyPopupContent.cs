@@ -223,7 +223,18 @@ public class SoftCoinBuyPopupContent : CoinBuyPopupContent {
 	}
 	
 	#region Events
+	/// <summary>
+	/// Hidden behind the hard coin store it opened, it keeps listening for that store's purchase.
+	/// </summary>
+	protected override void OnDisable() {
+		if (!isWaitingCoinPurchase) {
+			base.OnDisable();
+		}
+	}
+	
 	protected override void SubscribeEvents() {
+		// Back from waiting it is still subscribed, so no handler is added twice.
+		UnsubscribeEvents();
 		base.SubscribeEvents();
 		
 		CoinBuyPopupContent.OnPurchaseCompleted += OnCoinPurchaseCompleted;

@@ -92,7 +92,7 @@ public class SpecialOfferContent : PopupContent
         txtTimerXHours = I2.Loc.LocalizationManager.GetTermTranslation("GENERAL/SHORT_TEXT_HOUR_MIN_SEC");
         txtTimerXMinutes = I2.Loc.LocalizationManager.GetTermTranslation("GENERAL/SHORT_TEXT_MIN_SEC");
 
-        long timeLeft = _endTime - Ixtefen.Utils.GetGMTInSeconds();
+        long timeLeft = (status != null ? status.endTime : _endTime) - Ixtefen.Utils.GetGMTInSeconds();
         int day, hour, min;
         Ixtefen.Utils.GetTimeWithDay(timeLeft, out day, out hour, out min);
 

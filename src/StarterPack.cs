@@ -6,7 +6,7 @@ using I2.Loc;
 
 public static class StarterPack
 {
-    public static string[] purchaseKeys = { "starterpack_0", "starterpack" };
+    public static string[] purchaseKeys = { "com.dalvelor.miraTo2.starterpack_0", "com.dalvelor.miraTo2.starterpack" };
 
     /// <summary>
     /// The goods in one line, e.g. "500 coins + 3 power-ups".

@@ -1,11 +1,15 @@
 /*
  * The store popup. Its coins tab (the only one) is the hard coin pack list with its in-app
  * purchases, so it is that popup content with a tab; the purchase events and the
- * ItemPurchaseSuccessfuly / ItemPurchaseFailed hand-over come from CoinBuyPopupContent.
+ * ItemPurchaseSuccessfuly / ItemPurchaseFailed hand-over come from CoinBuyPopupContent. The soft
+ * coin packs, bought with hard coins, are listed beside them by their own content, which shares
+ * this popup.
  */
 public class StoreContent : HardCoinBuyPopupContent
 {
     public static string TAB_COINS = "Coins";
+
+    public SoftCoinBuyPopupContent softCoinContent;
 
     /// <summary>
     /// The coins tab is the only one, so any tab (or none) opens it.
@@ -13,5 +17,6 @@ public class StoreContent : HardCoinBuyPopupContent
     public void Init(string refererInfo, string tab)
     {
         Init(refererInfo, 0);
+        softCoinContent.Init(refererInfo);
     }
 }

@@ -35,6 +35,12 @@ public class StoreOfferManager
         return packs.Find(p => p.id == id);
     }
 
+    // The pack sold under this store product, at its own or its discounted price; null for none.
+    public StoreOfferPack GetOfferPackForProduct(string productId)
+    {
+        return packs.Find(p => p.iapKey == productId || p.iapKeyForDiscount == productId);
+    }
+
     /// <summary>
     /// A run whose end time has passed never counts. With expireIfTimeUp such a run is also marked
     /// expired (and saved), so it stays out for good.
@@ -82,6 +88,8 @@ public class StoreOfferManager
         {
             offer.status = SpecialOfferData.SpecialOfferStatus.Expired;
             userData.SetSpecialOfferStatus(offer, save);
+            if (GSManager.Instance != null)
+                GSManager.Instance.SpecialOfferEnd(id, "Expired");
         }
     }
 }

@@ -82,6 +82,10 @@ public static class GameSparksServerStandIn
     // the level-start parameters merged into the level answers.
     public static void SetSessionData(GSData sessionData) { Configure("SessionData", sessionData); }
     public static void SetLevelStartParameters(string mode, GSData parameters) { Configure("levelStartParameters." + mode, parameters); }
+    // The offers (by key, true when allowed) a player gets when first seen, kept in that player's record; and the operator's
+    // special offer runs (by key: name, offerId, duration, optional endTS) sent to every player with the profile.
+    public static void SetNewPlayerOffers(GSData offers) { Configure("offers", offers); }
+    public static void SetSpecialOffers(GSData specialOffers) { Configure("specialOffers", specialOffers); }
 
     // Each recorded event: eventKey, playerId, time (seconds, UTC) and attributes.
     public static List<GSData> ReadEvents()
@@ -147,6 +151,8 @@ public static class GameSparksServerStandIn
         if (isNew) {
             player["created"] = Now();
             player["displayName"] = "Player " + id.Substring(0, Math.Min(6, id.Length));
+            object offers;
+            if (Load(ConfigFile).BaseData.TryGetValue("offers", out offers)) player["offers"] = offers;
         }
         player["deviceOS"] = request.GetString("deviceOS") ?? "";
         player["lastSeen"] = Now();
@@ -162,15 +168,16 @@ public static class GameSparksServerStandIn
     static Dictionary<string, object> Profile(Dictionary<string, object> player)
     {
         var p = new Dictionary<string, object> {{"playerId", playerId}, {"displayName", player["displayName"]}};
-        foreach (string k in new[] {"hardCoins", "softCoins", "VGoods", "completedDailyLevels", "dailyLevelsProgressVersion", "gifts"})
+        foreach (string k in new[] {"hardCoins", "softCoins", "VGoods", "completedDailyLevels", "dailyLevelsProgressVersion", "gifts", "offers"})
             if (player.ContainsKey(k)) p[k] = player[k];
         p["segments"] = new Dictionary<string, object> {{"IAP", player.ContainsKey("IAP") ? "true" : "false"}};
         var progress = new Dictionary<string, object>();
         foreach (var mode in Child(player, "levels"))
             if (((Dictionary<string, object>)mode.Value).ContainsKey("progress")) progress[mode.Key] = ((Dictionary<string, object>)mode.Value)["progress"];
         if (progress.Count > 0) p["level_progress"] = progress;
-        object sessionData;
+        object sessionData, specialOffers;
         if (Load(ConfigFile).BaseData.TryGetValue("SessionData", out sessionData)) p["SessionData"] = sessionData;
+        if (Load(ConfigFile).BaseData.TryGetValue("specialOffers", out specialOffers)) p["specialOffers"] = specialOffers;
         return p;
     }
 
@@ -233,6 +240,7 @@ public static class GameSparksServerStandIn
             Child(player, "receipts")[request.GetString("Receipt")] = request.GetString("ProductId");
             player["IAP"] = true;
             Add(player, "hardCoins", request.GetNumber("HGain") ?? 0);
+            Add(player, "softCoins", request.GetNumber("SGain") ?? 0);
             break;
         }
         if (player.ContainsKey("hardCoins")) script["hardCoins"] = player["hardCoins"];

@@ -16,7 +16,7 @@ public static class GameRun
     }
 
     // Ends whatever runs and clears the engine, the server stand-in's pending answers and the game's statics that a
-    // new process would not have (the scene left for the loader, the server's news); the data folder stays.
+    // new process would not have (the scene left for the loader, the server's news, the offer manager); the data folder stays.
     public static void Restart()
     {
         Engine.Reset();
@@ -24,6 +24,7 @@ public static class GameRun
         SessionDataManager.Instance?.newsItems.Clear();
         foreach (string field in new[] { "sceneNameToLoad", "sceneArguments", "_currentSceneName" })
             typeof(SceneManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(OfferManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     public static void Start(float seconds = 0.5f)
