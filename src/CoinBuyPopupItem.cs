@@ -3,8 +3,8 @@
  * in hard coins, and keeps its info badge in step with session badge data. Each setup method
  * stores the pack key, sets icon and amount, shows the matching button and points its broadcast at
  * the popup container. The key is used as the button name. Both setup methods and the store-badge
- * event call UpdateBadges, which looks up the info and discount badges for the stored key. The event is subscribed
- * only while the object is enabled.
+ * event call UpdateBadges, which looks up the info and discount badges for the stored key. The
+ * event is subscribed only while the object is enabled.
  */
 using System;
 using System.Collections.Generic;

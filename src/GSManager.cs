@@ -479,13 +479,14 @@ public class GSManager : MonoBehaviour
 					return;
 				}
 				if (softCoins > 0)
-					dataManager.SetSoftCoin(dataManager.softCoin + softCoins, false);
+					dataManager.SetSoftCoin(dataManager.softCoin + softCoins, true);
 				foreach (KeyValuePair<BoosterType, int> booster in boosters) {
 					InGameItem inGameItem = dataManager.GetInGameItem(InGameItemKeys.GetBoosterKey(booster.Key));
 					if (inGameItem != null)
-						dataManager.ChangeInGameItemCount(inGameItem, inGameItem.count + booster.Value, false);
+						dataManager.ChangeInGameItemCount(inGameItem, inGameItem.count + booster.Value, true);
 				}
-				dataManager.SetHardCoin(dataManager.hardCoin + hardCoins, true);
+				if (hardCoins > 0)
+					dataManager.SetHardCoin(dataManager.hardCoin + hardCoins, true);
 				if (starterPackId >= 0)
 					OfferManager.Instance.StarterPackPurchased();
 				EventManager.IAPMade(item.Id, 1);
