@@ -113,14 +113,14 @@ public class StoreTests : IDisposable
         int[] boosters = { Boosters(BoosterType.ExtraSlash), Boosters(BoosterType.PowerSlash) };
         Run("wait 1", "tap Play", "wait 2");
         // The news welcomes the player; the offers open from their buttons on the map.
-        foreach (string[] buy in new[] { new[] { "News Popup", "tap Action" }, new[] { "Special Offer Popup", "tap Offer Pack" }, new[] { "Starter Pack Popup", "tap Starter Pack Button" } }) {
-            Run(buy[0] == "News Popup" ? "wait 0" : buy[1], "wait 1");
-            Assert.Equal(new[] { buy[0] }, Popups());
-            Run(buy[0] == "News Popup" ? buy[1] : "tap Purchase", "wait 2");
+        foreach (var (popup, open, buy) in new[] { ("News Popup", "wait 0", "tap Action"), ("Special Offer Popup", "tap Offer Pack", "tap Purchase"), ("Starter Pack Popup", "tap Starter Pack Button", "tap Purchase") }) {
+            Run(open, "wait 1");
+            Assert.Equal(new[] { popup }, Popups());
+            Run(buy, "wait 2");
             Assert.Contains("Item Buy Info Popup/Window/Description: STORE/PURCHASE_FAILED", Screen());
             Assert.Equal(new[] { 10, 100 }, new[] { dm.hardCoin, dm.softCoin });
             Run("tap Continue", "wait 1");
-            Assert.Equal(new[] { buy[0] }, Popups());
+            Assert.Equal(new[] { popup }, Popups());
             Run("tap Close", "wait 1");
         }
         Assert.Equal(boosters, new[] { Boosters(BoosterType.ExtraSlash), Boosters(BoosterType.PowerSlash) });
