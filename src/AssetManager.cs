@@ -5,6 +5,8 @@
  * carries the component its users take from it (and a blank sprite for a star or a dragon part).
  */
 using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
 using UnityEngine;
 
 public class AssetManager : MonoBehaviour {
@@ -131,6 +133,31 @@ public class AssetManager : MonoBehaviour {
 				dragon.prefabBody = GetGameObject("Dragon Body");
 				dragon.prefabTail = GetGameObject("Dragon Tail");
 				break;
+			case "Bonus":
+				prefab.AddComponent<SpriteRenderer>();
+				prefab.AddComponent<BoxCollider2D>().size = Vector2.one;
+				prefab.AddComponent<Bonus>();
+				break;
+			case "Buddha Bonus Warning":
+				prefab.AddComponent<BuddhaBonusWarning>().material = GetMaterial(name);
+				break;
+			case "Buddha Fx":
+				// BuddhaFx emits the particles itself
+				ParticleSystem.EmissionModule emission = prefab.AddComponent<ParticleSystem>().emission;
+				emission.enabled = false;
+				prefab.AddComponent<BuddhaFx>();
+				break;
+			case "Power Up Hud Timer":
+				BuildHudTimer(prefab);
+				break;
+			case "Power Up Hud Counter":
+				PowerUpHudCounter counter = prefab.AddComponent<PowerUpHudCounter>();
+				counter.icon = Child(prefab, "Icon").AddComponent<SpriteRenderer>();
+				counter.countLabel = Child(prefab, "Count").AddComponent<TextMeshPro>();
+				break;
+			case "Shield Counter Info":
+				prefab.AddComponent<ShieldCounterInfo>().label = Child(prefab, "Label").AddComponent<TextMeshPro>();
+				break;
 			}
 			prefabs.Add(prefab);
 		}
@@ -148,7 +175,10 @@ public class AssetManager : MonoBehaviour {
 				prefab.AddComponent<BigStar>();
 				break;
 			case Star.StarType.Bamboo:
-				prefab.AddComponent<BambooStar>();
+				BambooStar bamboo = prefab.AddComponent<BambooStar>();
+				SetSerialized(bamboo, "shatter", Shatterable(prefab, "Bamboo Body"));
+				SetSerialized(bamboo, "ropeShatter", Shatterable(prefab, "Bamboo Rope"));
+				SetSerialized(bamboo, "soundSlash", Clip("Bamboo Slash"));
 				break;
 			case Star.StarType.Comet:
 				prefab.AddComponent<Comet>();
@@ -157,7 +187,11 @@ public class AssetManager : MonoBehaviour {
 				prefab.AddComponent<CometChild>();
 				break;
 			case Star.StarType.Doom:
-				prefab.AddComponent<DoomStar>();
+				DoomStar doom = prefab.AddComponent<DoomStar>();
+				doom.glowPlane = Glow(prefab, "Glow Plane").AddComponent<GlowPlane>();
+				doom.glowLight = Glow(prefab, "Glow Light");
+				SetSerialized(doom, "soundBeep", Clip("Doom Star Beep"));
+				SetSerialized(doom, "soundExplode", Clip("Doom Star Explode"));
 				break;
 			case Star.StarType.DoomChild:
 				prefab.AddComponent<DoomChildStar>();
@@ -200,6 +234,50 @@ public class AssetManager : MonoBehaviour {
 		ice.soundFreeze = Clip("Ice Freeze");
 		ice.soundCrack = Clip("Ice Crack");
 		ice.soundExplode = Clip("Ice Explode");
+	}
+
+	/// <summary>
+	/// A part of a star that a ShatterTool splits into falling pieces.
+	/// </summary>
+	ShatterTool Shatterable(GameObject parent, string name) {
+		GameObject go = Child(parent, name);
+		go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+		go.AddComponent<MeshRenderer>().sharedMaterial = GetMaterial(name);
+		ShatterTool tool = go.AddComponent<ShatterTool>();
+		tool.SendPostSplitMessage = true;
+		return tool;
+	}
+
+	/// <summary>
+	/// A glow quad of the doom star, hidden until the star beeps.
+	/// </summary>
+	GameObject Glow(GameObject parent, string name) {
+		GameObject go = Child(parent, name);
+		go.AddComponent<MeshRenderer>().sharedMaterial = GetMaterial(name);
+		go.SetActive(false);
+		return go;
+	}
+
+	/// <summary>
+	/// The HUD timer of a power-up: its icon, its ring of progress, its looping sound and the animator
+	/// whose disappear clip tells the timer it is gone.
+	/// </summary>
+	void BuildHudTimer(GameObject prefab) {
+		prefab.AddComponent<AudioSource>();
+		prefab.AddComponent<Animator>().AddClipEvents("Disappear", "OnDisapearAnimDidFinish");
+		PowerUpHudTimer timer = prefab.AddComponent<PowerUpHudTimer>();
+		timer.icon = Child(prefab, "Icon").AddComponent<SpriteRenderer>();
+		GameObject progress = Child(prefab, "Progress");
+		progress.AddComponent<MeshFilter>();
+		progress.AddComponent<MeshRenderer>().sharedMaterial = GetMaterial("Power Up Timer");
+		timer.progress = progress.AddComponent<BuildCircleMesh>();
+	}
+
+	/// <summary>
+	/// Sets a private serialized field, as the prefab's file would.
+	/// </summary>
+	static void SetSerialized(Component component, string field, object value) {
+		component.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(component, value);
 	}
 
 	/// <summary>

@@ -179,6 +179,8 @@ public class BaseChainStar : Star {
 
 	public override void Kick(Vector3 force, Vector3 torque)
 	{
+		// Detaching (in Star.Kick) lets go of the child, which still falls with its mother
+		BaseChainStar child = this.child;
 		base.Kick(force, torque);
 
 		force *= UnityEngine.Random.Range(0.8f, 1.2f);

@@ -26,6 +26,7 @@ public class BaseObstacle : MoveableObject
         _parts = new GameObject[] { _shape.shape };
 
         Init(controller, boundaryShape, parent, position, angle, angle, rotationType, pathData, unbinded);
+        _rotationAngle = angle;
 
         // Without a path an obstacle stays where it is (it may still turn).
         if (!_hasPath)

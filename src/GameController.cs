@@ -65,6 +65,7 @@ public class GameController : MonoBehaviour {
 	private NewScoreKeeper scoreKeeper;
 	private BoundaryShape boundaryShape;
 	private List<Star> _stars = new List<Star>();
+	private List<LevelBonusData> bonusesToThrow = new List<LevelBonusData>();
 
 	private int swordCount;
 	private int slashBudget;	// 0: no limit
@@ -267,6 +268,7 @@ public class GameController : MonoBehaviour {
 			}
 		}
 		CreateObjects(stageData);
+		bonusesToThrow = stageData.bonuses.FindAll(bonus => bonus.enabled);
 
 		EventManager.StageReady(levelSetName, levelMode, level, stage);
 		if (animate) {
@@ -666,6 +668,26 @@ public class GameController : MonoBehaviour {
 			CompleteStage();
 		} else if (slashBudget > 0 && slashesLeft <= 0) {
 			FailStage();
+		} else {
+			ThrowBonuses();
+		}
+	}
+
+	// Throws each of the stage's bonuses once the part of the shape cut off reaches its percentage
+	// (times the server's threshold multiplier for this player).
+	private void ThrowBonuses()
+	{
+		Dictionary<BonusType, UserLevelDifficultyData.BonusModifier> modifiers = difficultyData != null ? difficultyData.GetBonusModifiers(stage) : null;
+		foreach (LevelBonusData bonus in bonusesToThrow.ToArray()) {
+			UserLevelDifficultyData.BonusModifier modifier;
+			float threshold = bonus.percentage;
+			if (modifiers != null && modifiers.TryGetValue(bonus.type, out modifier)) {
+				threshold *= modifier.thresholdMultiplier;
+			}
+			if (1f - shapePercent >= threshold) {
+				bonusesToThrow.Remove(bonus);
+				powerUpContoller.ThrowBonus(bonus.type);
+			}
 		}
 	}
 

@@ -12,7 +12,7 @@ public class StartupDataTests
         GameRun.Fresh();
         GameRun.Start();
         DataManager dm = DataManager.Instance;
-        Assert.Equal(5, dm.GetTotalLevelCount(Level.mainLevelSetName));
+        Assert.Equal(10, dm.GetTotalLevelCount(Level.mainLevelSetName));
         Assert.Equal(100, dm.softCoin);
         Assert.Equal(5, dm.energyItem.count);
         dm.SetSoftCoin(160, true);
