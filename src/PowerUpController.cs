@@ -128,6 +128,32 @@ public class PowerUpController : MonoBehaviour
 		shieldCounter.SetCount(count);
 	}
 
+	// A new play of the level starts with no bonus running and no shield.
+	private void OnGameReset()
+	{
+		if (buddhaTimer != null) {
+			buddhaTimer.StopTimer();
+		}
+		if (shieldCount > 0) {
+			shieldCount = 0;
+			EventManager.ShieldCountChanged(shieldCount);
+		}
+	}
+
+	private void OnGamePause()
+	{
+		if (buddhaTimer != null) {
+			buddhaTimer.PauseTimer();
+		}
+	}
+
+	private void OnGameResume()
+	{
+		if (buddhaTimer != null) {
+			buddhaTimer.ResumeTimer();
+		}
+	}
+
 	private T NewObject<T>(string prefabName) where T : Component
 	{
 		return Instantiate(gameController.assetManager.GetGameObject(prefabName)).GetComponent<T>();
@@ -136,10 +162,16 @@ public class PowerUpController : MonoBehaviour
 	private void OnEnable()
 	{
 		EventManager.OnShieldCountChanged += OnShieldCountChanged;
+		EventManager.OnGameReset += OnGameReset;
+		EventManager.OnGamePause += OnGamePause;
+		EventManager.OnGameResume += OnGameResume;
 	}
 
 	private void OnDisable()
 	{
 		EventManager.OnShieldCountChanged -= OnShieldCountChanged;
+		EventManager.OnGameReset -= OnGameReset;
+		EventManager.OnGamePause -= OnGamePause;
+		EventManager.OnGameResume -= OnGameResume;
 	}
 }
