@@ -40,6 +40,9 @@ public class DailyChallengeManager
     private DCPartStatus[] _currentPartStatus = new DCPartStatus[2];
     private int[] _currentSwordCount = new int[] { -1, -1 };
 
+    // The level set the map showed when a part started; the map shows it again after the part.
+    public string mapLevelSetName = Level.mainLevelSetName;
+
     #endregion
 
     #region Constructors

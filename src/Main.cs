@@ -143,7 +143,12 @@ public static class Program
 		dc.labelTimer = Label(dcGo, "Timer");
 		dc.badge = Badge(dcGo);
 		dc.glow = Obj(dcGo, "Glow");
-		dc.spriteActive = dc.spriteActiveNinja = dc.spritePassive = dc.spritePlayIcon = dc.spriteLockIcon = dc.spriteCheckIcon = new Sprite();
+		dc.spriteActive = new Sprite { name = "Daily Challenge Active" };
+		dc.spriteActiveNinja = new Sprite { name = "Daily Challenge Active Ninja" };
+		dc.spritePassive = new Sprite { name = "Daily Challenge Passive" };
+		dc.spritePlayIcon = new Sprite { name = "Daily Challenge Play" };
+		dc.spriteLockIcon = new Sprite { name = "Daily Challenge Lock" };
+		dc.spriteCheckIcon = new Sprite { name = "Daily Challenge Check" };
 		mapMenu.btnDailyChallenge = dc;
 
 		GameObject tab = Engine.CreatePrefab("Level Mode Button");

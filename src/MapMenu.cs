@@ -156,6 +156,13 @@ public class MapMenu : MonoBehaviour
         btnSpecialOffer.gameObject.SetActive(false);
 
         dcManager.Update();
+        InvokeRepeating("UpdateDailyChallenge", 1f, 1f);
+    }
+
+    // Once a second while the map is shown, so a daily challenge that expires meanwhile is replaced.
+    void UpdateDailyChallenge()
+    {
+        dcManager.Update();
     }
 
     /// <summary>
@@ -170,6 +177,9 @@ public class MapMenu : MonoBehaviour
 
         var levelSetName = dataManager.currentLevelSetName;
         var levelMode = dataManager.currentLevelMode;
+        // After a daily challenge part the map shows the set it showed before the part.
+        if (levelSetName == DailyChallenge.generalSetName)
+            levelSetName = dcManager.mapLevelSetName;
         // The tutorial is due only when ninja mode exists for the main set but the player has not
         // yet unlocked it, and the player is currently in casual mode.
         _isNinjaModeTutorialMode = (levelMode == LevelMode.Casual)
@@ -1160,7 +1170,14 @@ public class MapMenu : MonoBehaviour
     void ShowDailyChallengePopup()
     {
         var popup = PopupManager.CreateDailyChallengePopup(selectedLevelMode);
+        popup.SetCloseCallBack(this.gameObject, "OnDailyChallengePopupClosed");
         popup.Show();
+    }
+
+    // The map's input, turned off before the popup that follows a part, comes back.
+    void OnDailyChallengePopupClosed()
+    {
+        mainMap.SetInputEnabled(true);
     }
 
     Popup ShowSendEnergyToFriendPopup(string refererInfo)

@@ -108,7 +108,7 @@ public static class PopupManager {
 	}
 
 	public static Popup CreateDailyChallengePopup(LevelMode levelMode) {
-		return CreateTitled("Daily Challenge Popup", "LEVEL_MODE/DAILY_CHALLENGE/TITLE");
+		return Create<DailyChallengeContent>("Daily Challenge Popup", PopupType.Standard, BuildDailyChallenge, content => content.Init(levelMode));
 	}
 
 	public static Popup CreateMessages() {
@@ -363,6 +363,40 @@ public static class PopupManager {
 		content.spriteNinjaMode = NewSprite("Ninja Mode");
 		content.spriteSpecialEvent = NewSprite("Special Event");
 		content.prefabDailyChallengeImage = DailyChallengeImagePrefab();
+		return content;
+	}
+
+	/// <summary>
+	/// The part strip at the top, the reward icons below it and the play button at the bottom;
+	/// an item's icon is named after its key.
+	/// </summary>
+	static PopupContent BuildDailyChallenge(GameObject root, Transform window) {
+		DailyChallengeContent content = root.AddComponent<DailyChallengeContent>();
+		content.partsContainer = AddObject(window, "Parts", new Vector3(0f, 1.6f, -0.1f)).transform;
+		content.rewardContainer = AddObject(window, "Rewards", new Vector3(0f, -0.4f, -0.1f)).transform;
+		content.buttonPlay = AddButton(window, "Play", root, new Vector3(0f, -2.6f, -0.1f), buttonSize, true);
+		content.spriteHardCoin = NewSprite("Hard Coin");
+		content.spriteSoftCoin = NewSprite("Soft Coin");
+		content.itemSprites.Add(new SpriteListItem(InGameItemKeys.GetEnergyKey(), NewSprite("Energy")));
+		foreach (BoosterType type in Enum.GetValues(typeof(BoosterType))) {
+			content.itemSprites.Add(new SpriteListItem(InGameItemKeys.GetBoosterKey(type), NewSprite(type + " Booster")));
+		}
+		content.soundReward = NewClip("Reward Collect");
+		content.partsPrefab = DailyChallengePartsPrefab();
+		content.rewardIconPrefab = Prefab("Daily Challenge Reward Icon", prefab => {
+			DailyChallengeRewardIcon icon = prefab.AddComponent<DailyChallengeRewardIcon>();
+			icon.glow = AddSprite(prefab.transform, "Glow", new Vector3(0f, 0f, 0.05f), "Reward Glow").gameObject;
+			icon.glow.SetActive(false);
+			icon.iconRenderer = AddSprite(prefab.transform, "Image", Vector3.zero, null);
+			icon.iconGlowRenderer = AddSprite(prefab.transform, "Image Glow", new Vector3(0f, 0f, -0.02f), null);
+			icon.iconGlowRenderer.gameObject.SetActive(false);
+			icon.checkedIcon = AddSprite(prefab.transform, "Collected", new Vector3(0.3f, -0.3f, -0.05f), "Check").transform;
+			icon.checkedIcon.gameObject.SetActive(false);
+			icon.label = AddLabel(prefab.transform, "Count", new Vector3(0f, -0.55f, -0.05f));
+			icon.particle = AddObject(prefab.transform, "Particle", Vector3.zero);
+			icon.particle.AddComponent<ParticleSystem>();
+			icon.particle.SetActive(false);
+		});
 		return content;
 	}
 
