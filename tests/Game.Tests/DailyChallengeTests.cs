@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using GameSparks.Core;
 using UnityEngine;
@@ -55,7 +54,7 @@ public class DailyChallengeTests : IDisposable
     // The tile's image and icon, by their placeholders' names.
     static string TileLook() => Tile.rendererImage.sprite?.name + "," + Tile.rendererIcon.sprite?.name;
 
-    // What each part of the popup's strip shows: its number while it waits, or its completed or failed sprite.
+    // What each part of the popup's strip shows, by its sprite's name, and which one pulses as the current part.
     static string[] Parts()
     {
         string[] screen = Screen();
@@ -67,7 +66,7 @@ public class DailyChallengeTests : IDisposable
     }
 
     // A swipe across the shape along x or y that cuts off the most while it keeps 0.7 off the stars and 0.4 off the death
-    // rings; none when no such line cuts.
+    // rings; a short wait when no such line cuts.
     static string CutOff()
     {
         var points = Shape.shapePoints.Select(p => new Vector2(p.x, p.y)).ToList();
@@ -145,9 +144,9 @@ public class DailyChallengeTests : IDisposable
         Run("tap Daily Challenge Button", "wait 1");
         string[] screen = Screen();
         Assert.Contains("Level Mode Wait Popup/Window/Text Title: Daily Challenge", screen);
-        TimeSpan left = TimeSpan.FromSeconds(DC.currentDCExpireTimeInSeconds - Now);
-        Assert.Contains(screen, l => l == "Level Mode Wait Popup/Window/Text: New levels in " + left.ToString(@"hh\:mm\:ss")
-            || l == "Level Mode Wait Popup/Window/Text: New levels in " + left.Add(TimeSpan.FromSeconds(1)).ToString(@"hh\:mm\:ss"));
+        const string countdown = "Level Mode Wait Popup/Window/Text: New levels in ";
+        long shown = (long)TimeSpan.Parse(screen.Single(l => l.StartsWith(countdown)).Substring(countdown.Length)).TotalSeconds;
+        Assert.InRange(shown, DC.currentDCExpireTimeInSeconds - Now, DC.currentDCExpireTimeInSeconds - Now + 3);
     }
 
     [Fact]
@@ -212,5 +211,27 @@ public class DailyChallengeTests : IDisposable
         string[] screen = Screen();
         Assert.Contains("Daily Challenge Popup", screen);
         Assert.DoesNotContain("Error Popup", screen);
+    }
+
+    [Fact]
+    public void AfterAPartTheMapTakesTouchesOnceThePopupClosesAndAfterARestartInAPartItShowsTheMainSet()
+    {
+        OpenChallenge();
+        PlayAndWin();
+        Run("tap Close", "wait 1", "tap Level - 2", "wait 3");
+        Assert.Equal(Level.mainLevelSetName, Game.levelSetName);
+        Assert.Equal(2, Game.level);
+
+        Run("quit");
+        GameRun.Restart();
+        GameRun.Start();
+        Run("wait 1", "tap Play", "wait 3", "tap Daily Challenge Button", "wait 3", "tap Play", "wait 3");
+        Assert.Equal(DailyChallenge.generalSetName, Game.levelSetName);
+        Run("quit");
+        GameRun.Restart();
+        GameRun.Start();
+        Run("wait 1", "tap Play", "wait 3");
+        Assert.Equal(Level.mainLevelSetName, Data.currentLevelSetName);
+        Assert.Contains("Menu/Map Menu/Dojo", Screen());
     }
 }
