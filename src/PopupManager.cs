@@ -368,7 +368,7 @@ public static class PopupManager {
 
 	/// <summary>
 	/// The part strip at the top, the reward icons below it and the play button at the bottom;
-	/// an item's icon is named after its key.
+	/// an item's icon is looked up by the item's key.
 	/// </summary>
 	static PopupContent BuildDailyChallenge(GameObject root, Transform window) {
 		DailyChallengeContent content = root.AddComponent<DailyChallengeContent>();
