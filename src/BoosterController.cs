@@ -8,6 +8,7 @@ public static class BoosterController
 	public static int extraSwordCount = 3;
 	public static bool extraSwordFistTimeIsFree = true;
 	public static int extraSwordFreeOfferDismissCount = 3;
+	public static int extraSlashCount = 3;
 
 	// The boosters the player can take into a level: every kind the game sells as an item.
 	public static List<BoosterType> GetPreBoosters(string levelSetName, LevelMode levelMode, int level)

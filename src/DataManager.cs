@@ -47,6 +47,7 @@ public class DataManager : MonoBehaviour
 	StarterPackSettings _starterPackSettings;
 	XmlNodeList dailyChallengeSettingsNodes;
 	XmlNodeList storeOfferNodes;
+	List<XmlNode> rewardNodes;
 	List<InGameItemSettings> itemSettings;
 	List<ShapeSettingsData> shapeSettings;
 	DecalData[] _shapeDecals;
@@ -263,6 +264,7 @@ public class DataManager : MonoBehaviour
 		_starterPackSettings = new StarterPackSettings(ChildNodes(root, "starterPack") ?? empty);
 		dailyChallengeSettingsNodes = ChildNodes(root, "dailyChallenge") ?? empty;
 		storeOfferNodes = ChildNodes(root, "storeOffers") ?? empty;
+		rewardNodes = Elements(root, "rewards");
 
 		itemSettings = new List<InGameItemSettings>();
 		foreach (XmlNode node in Elements(root, "inGameItems"))
@@ -291,6 +293,16 @@ public class DataManager : MonoBehaviour
 
 		_shapeDecals = ReadDecals(root, "decals");
 		_shapeBorders = ReadDecals(root, "borders");
+	}
+
+	// The reward the settings give under the key (<rewards><reward key="...">), or null.
+	public RewardData GetReward(string rewardKey)
+	{
+		XmlNode node = rewardNodes.Find(n => n.Attributes["key"] != null && n.Attributes["key"].Value == rewardKey);
+		if (node == null)
+			return null;
+		DailyChallengeReward reward = new DailyChallengeReward(node.OuterXml);
+		return new RewardData { id = rewardKey, hardCoin = reward.hardCoinCount, softCoin = reward.softCoinCount, vGoods = reward.vGoods };
 	}
 
 	static DecalData[] ReadDecals(XmlNode root, string name)

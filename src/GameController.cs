@@ -33,6 +33,7 @@ public class GameController : MonoBehaviour {
 	public SlashCountWarning slashCountWarning;
 	public AssetManager assetManager;
 	public PowerUpController powerUpContoller;
+	public Button getBackPieceButton;		// shown while a removed piece can come back
 
 	[Header("Settings")]
 	public float minSlashLength = 0.1f;
@@ -60,6 +61,7 @@ public class GameController : MonoBehaviour {
 	private UserLevelDifficultyData difficultyData;
 	[System.NonSerialized] public float targetPercent;		// the stage is done at or below this
 	[System.NonSerialized] public float leftPercent = 1f;	// the part still to cut, from 1 to 0
+	[System.NonSerialized] public BoosterType activeBooster;	// the booster taken into the level
 
 	private DataManager dataManager;
 	private NewScoreKeeper scoreKeeper;
@@ -79,6 +81,9 @@ public class GameController : MonoBehaviour {
 	private bool isLevelFailed;
 	private bool isNewLevelUnlocked;
 	private bool isLeaving;
+	private bool isPaused;
+	private bool isPowerSlashReady;
+	private bool isGetBackReady;
 
 	private bool isTouching;
 	private Vector2 slashStart;
@@ -128,7 +133,9 @@ public class GameController : MonoBehaviour {
 		EventManager.LevelWillStart(levelSetName, levelMode, level);
 		PrepareLevel();
 		isLevelStartPending = true;
-		ReStartStage();
+		Popup preBoosterPopup = PopupManager.CreatePreBoosterPopup(this);
+		preBoosterPopup.SetCloseCallBack(gameObject, "ReStartStage");
+		preBoosterPopup.Show();
 	}
 
 	private void Update()
@@ -145,6 +152,7 @@ public class GameController : MonoBehaviour {
 		EasyTouch.On_TouchUp += OnTouchUp;
 		EventManager.OnPopupLayerVisible += OnPopupLayerVisible;
 		EventManager.OnPopupLayerInvisible += OnPopupLayerInvisible;
+		EventManager.OnPhysicalBackButtonPressed += OnPhysicalBackButtonPressed;
 	}
 
 	private void OnDisable()
@@ -167,6 +175,7 @@ public class GameController : MonoBehaviour {
 		EasyTouch.On_TouchUp -= OnTouchUp;
 		EventManager.OnPopupLayerVisible -= OnPopupLayerVisible;
 		EventManager.OnPopupLayerInvisible -= OnPopupLayerInvisible;
+		EventManager.OnPhysicalBackButtonPressed -= OnPhysicalBackButtonPressed;
 	}
 	#endregion
 
@@ -177,6 +186,8 @@ public class GameController : MonoBehaviour {
 		stage = 0;
 		hasLevelPlayed = false;
 		isLevelCompleted = isLevelFailed = false;
+		activeBooster = BoosterType.None;
+		isPowerSlashReady = isGetBackReady = false;
 		SetSwordCount(isDailyChallengeLevel ? dataManager.dailyChallengeManager.GetCurrentSwordCount(levelMode) : dataManager.basicSettings.maxFailedCountInLevel, false);
 
 		// The server's adjustments for this level: its difficulty goes into the reports, its multipliers into the targets.
@@ -202,6 +213,21 @@ public class GameController : MonoBehaviour {
 	{
 		float target = levelData.stages[stageIndex].GetTargetPercent(levelMode);
 		return difficultyData != null ? target * difficultyData.GetShapePercentageDelta(stageIndex) : target;
+	}
+
+	// The booster chosen before the level: taken from the player's items and used in the level.
+	public void UsePreBooster(BoosterType type)
+	{
+		activeBooster = type;
+		if (type == BoosterType.None) {
+			return;
+		}
+		InGameItem item = dataManager.GetInGameItem(InGameItemKeys.GetBoosterKey(type));
+		dataManager.ChangeInGameItemCount(item, item.count - 1, true);
+		isPowerSlashReady = type == BoosterType.PowerSlash;
+		isGetBackReady = type == BoosterType.GetBackPiece;
+		levelStats.BoosterUsed(stage, type);
+		EventManager.BoosterUsed(type);
 	}
 
 	// Called by the end and pause popups before they close with "ReStartStage".
@@ -245,6 +271,11 @@ public class GameController : MonoBehaviour {
 		shapeGo.transform.localPosition = Vector3.zero;
 		boundaryShape = shapeGo.AddComponent<BoundaryShape>();
 		boundaryShape.Init(this, assetManager, stageData);
+		if (activeBooster == BoosterType.GetBackPiece) {
+			boundaryShape.EnableHistory();
+			scoreKeeper.EnableHistory();
+		}
+		getBackPieceButton.gameObject.SetActive(false);
 		if (animate) {
 			boundaryShape.SwipeInAnimation(stageChangeTime, stageChangeTime * 0.5f);
 		}
@@ -253,6 +284,9 @@ public class GameController : MonoBehaviour {
 		targetPercent = TargetPercent(stage);
 		shapePercent = leftPercent = 1f;
 		slashBudget = (levelMode == LevelMode.Ninja) ? stageData.slashCount : 0;
+		if (slashBudget > 0 && activeBooster == BoosterType.ExtraSlash) {
+			slashBudget += BoosterController.extraSlashCount;
+		}
 		slashesLeft = slashBudget;
 		combo = 0;
 		sliceBar.Reset();
@@ -311,7 +345,7 @@ public class GameController : MonoBehaviour {
 		if (slashBudget > 0) {
 			scoreKeeper.AddNinjaScoreFromExtraMoves(slashBudget, slashesLeft);
 		}
-		levelStats.StageComplete(stage, slashesLeft, shapePercent, powerUpContoller.activeBonus, BoosterType.None);
+		levelStats.StageComplete(stage, slashesLeft, shapePercent, powerUpContoller.activeBonus, activeBooster);
 		EventManager.StageCompleted(levelSetName, levelMode, level, stage);
 		scoreKeeper.CurrentShapeFinished();
 
@@ -327,6 +361,15 @@ public class GameController : MonoBehaviour {
 	{
 		isStagePlaying = false;
 		isTouching = false;
+
+		// Enough of the shape cut: the save-me offer (out of slashes in ninja mode, the extra-slash offer) first
+		SaveMe.SaveMeOfferReason offerReason;
+		if (SaveMe.ShouldOffer(level, stage, leftPercent, levelStats, out offerReason)) {
+			levelStats.SaveMePopupOpened();
+			bool outOfSlashes = slashBudget > 0 && slashesLeft <= 0;
+			PopupManager.CreateSaveMePopup(this, outOfSlashes ? InGameItemKeys.GetBoosterKey(BoosterType.ExtraSlash) : InGameItemKeys.GetSaveMeKey()).Show();
+			return;
+		}
 
 		EventManager.StageFailed(levelSetName, levelMode, level, stage);
 		scoreKeeper.CurrentShapeFailed();
@@ -348,6 +391,21 @@ public class GameController : MonoBehaviour {
 	{
 		SetSwordCount(swordCount + BoosterController.extraSwordCount, true);
 		popup.SetCloseCallBack(gameObject, "ReStartStage");
+	}
+
+	// The stage goes on as it was, out of slashes with the extra slashes.
+	public void OnSaveMePurchasedOnHelperPopup(Popup popup)
+	{
+		if (slashBudget > 0 && slashesLeft <= 0) {
+			slashesLeft += BoosterController.extraSlashCount;
+			UpdateSlashCountWarning();
+		}
+		popup.SetCloseCallBack(gameObject, "ContinueStage");
+	}
+
+	private void ContinueStage()
+	{
+		isStagePlaying = true;
 	}
 
 	public void OnExtraSwordDismissedOnHelperPopup(Popup popup)
@@ -549,7 +607,8 @@ public class GameController : MonoBehaviour {
 				levelStats.CollidedWithObject(obstacle.type + "Obstacle", 1);
 			}
 		}
-		if (collided) {
+		bool powerSlash = isPowerSlashReady;
+		if (collided && !powerSlash) {
 			EventManager.PlayerCollided();
 			if (!powerUpContoller.UseShield()) {
 				FailStage();
@@ -567,7 +626,7 @@ public class GameController : MonoBehaviour {
 			Obstacle sliceable = obstacle as Obstacle;
 			if (sliceable != null && sliceable.type == Obstacle.ObstacleType.Wood) {
 				slicedObstacles.Add(sliceable);
-			} else {
+			} else if (!powerSlash) {
 				return;
 			}
 		}
@@ -616,15 +675,33 @@ public class GameController : MonoBehaviour {
 			}
 		}
 
-		// Stars on the piece that went fall with it
+		// Stars on the piece that went fall with it, and so do the stars a power slash went through
 		foreach (Star star in _stars.ToArray()) {
-			if (!star.isDetached && miraTo.Math.PointInPolygon(star.position, removed)) {
+			if (!star.isDetached && (miraTo.Math.PointInPolygon(star.position, removed) || powerSlash && star.IsCollideWithSegment(p1, p2))) {
 				star.Kick(force, torque);
 			}
 		}
 
+		isPowerSlashReady = false;
 		shapePercent = boundaryShape.areaPercentage;
 		OnShapeCut(percentBefore - shapePercent);
+		getBackPieceButton.gameObject.SetActive(isGetBackReady && isStagePlaying && boundaryShape.IsReadyForGetBackPiece());
+	}
+
+	// The get-back booster: the last removed piece comes back with the percentage, slice bar and score it took.
+	private void GetBackPiece()
+	{
+		getBackPieceButton.gameObject.SetActive(false);
+		if (!CanSlash() || !boundaryShape.GetBackRemovedPiece()) {
+			return;
+		}
+		scoreKeeper.RewindOneStepInHistory();
+		shapePercent = boundaryShape.areaPercentage;
+		float toCut = 1f - targetPercent;
+		leftPercent = toCut > 0f ? Mathf.Clamp01((shapePercent - targetPercent) / toCut) : 0f;
+		sliceBar.SetPercentage(leftPercent, 0f);
+		levelStats.BoosterUsed(stage, BoosterType.GetBackPiece);
+		isGetBackReady = false;
 	}
 
 	private int CountStarsIn(ShapePoint[] polygon)
@@ -693,6 +770,30 @@ public class GameController : MonoBehaviour {
 	private void OnPopupLayerInvisible()
 	{
 		isPopupLayerVisible = false;
+		if (isPaused) {
+			isPaused = false;
+			EventManager.GameResumed();
+		}
+	}
+
+	// The back key or the pause button, while the stage is played with no popup over it.
+	private void OnPhysicalBackButtonPressed()
+	{
+		if (!CanSlash()) {
+			return;
+		}
+		isPaused = true;
+		EventManager.GamePaused();
+		PopupManager.CreatePausePopup(level, this).Show();
+	}
+
+	private void On_ButtonUp(Button button)
+	{
+		if (button.buttonName == "Pause") {
+			OnPhysicalBackButtonPressed();
+		} else if (button.buttonName == "GetBackPiece") {
+			GetBackPiece();
+		}
 	}
 	#endregion
 

@@ -95,7 +95,8 @@ public class LevelRewardContent : PopupContent {
 	public void Init(RewardData aRewardData) {
 		rewardData = aRewardData;
 		
-		cam = GameController.cameraOrthographic;
+		// the game scene's HUD camera, or the menu's camera where the box opens on the map
+		cam = GameController.cameraOrthographic ? GameController.cameraOrthographic : Camera.main;
 		
 		dataManager = DataManager.Instance;
 		rewardManager = dataManager.rewardManager;
@@ -677,6 +678,10 @@ public class LevelRewardContent : PopupContent {
 	}
 	
 	#region Button Action
+
+	public override void OnButtonStatusChanged(bool enabled) {
+		buttonCollect.isActive = buttonOpenBox.isActive = enabled;
+	}
 	
 	private void On_ButtonUp(Button button) {
 		switch(button.buttonName) {

@@ -226,6 +226,9 @@ public static class Program
 		game.swordButton.badgeLabel = Label(sword, "Badge");
 		game.slashCountWarning = Obj(hud, "Slash Count Warning").AddComponent<SlashCountWarning>();
 		game.slashCountWarning.material = new Material();
+		Btn<Button>(hud, "Pause", "Pause", game.gameObject).transform.position = new Vector3(2.2f, 4.3f, 0f);
+		game.getBackPieceButton = Btn<Button>(hud, "Get Back Piece", "GetBackPiece", game.gameObject);
+		game.getBackPieceButton.transform.position = new Vector3(2.2f, -4.3f, 0f);
 	}
 
 	static Camera NewCamera(string name, bool orthographic, float z)

@@ -152,6 +152,11 @@ public class PausePopupContent : PopupContent
 
   void RestartGame()
   {
+    // a level played and given up costs its energy
+    if (levelStartEnergyCost > 0)
+    {
+      dataManager.GetLevelFailEnergyFromUser(gameController.levelSetName, gameController.level);
+    }
     gameController.ResetLevel();
 
     popup.SetCloseCallBack(gameController.gameObject, "ReStartStage");

@@ -29,7 +29,7 @@ public static class PopupManager {
 	}
 
 	public static Popup CreateSettings(string source) {
-		return CreateTitled("Settings Popup", "SETTINGS/TITLE");
+		return Create<SettingsContent>("Settings Popup", PopupType.Standard, BuildSettings, content => content.Init());
 	}
 
 	public static Popup CreateUpdateFeaturesPopup() {
@@ -62,21 +62,42 @@ public static class PopupManager {
 	}
 
 	public static Popup CreateEnergyBuyBigPopup(string from) {
-		return CreateTitled("Energy Buy Popup", "ENERGY/TITLE");
+		InGameItem energy = DataManager.Instance.energyItem;
+		return CreateInfo("Energy Buy Popup", Term("ENERGY/TITLE"), "Energy Item Icon", new IconBadgeSettings(IconBadgeType.ItemCount, energy.count), NextEnergyText());
 	}
 
 	public static Popup CreateOutOfEnergyPopup(int cost, string from) {
-		return CreateTitled("Out Of Energy Popup", "ENERGY/OUT_OF_ENERGY");
+		string text = string.Format(Term("ENERGY/X_ENERGY_NEEDED"), cost) + "\n" + NextEnergyText();
+		return CreateInfo("Out Of Energy Popup", Term("ENERGY/OUT_OF_ENERGY"), "Energy Item Icon", new IconBadgeSettings(IconBadgeType.ItemCount, DataManager.Instance.energyItem.count), text);
+	}
+
+	/// <summary>
+	/// The time to the next energy while the energy is below its maximum.
+	/// </summary>
+	static string NextEnergyText() {
+		DataManager dataManager = DataManager.Instance;
+		InGameItem energy = dataManager.energyItem;
+		if (energy.count >= energy.settings.maxAmount || dataManager.energyTimer == null) {
+			return Term("ENERGY/FULL");
+		}
+		int hours, minutes, seconds;
+		dataManager.energyTimer.GetTime(out hours, out minutes, out seconds);
+		return string.Format(Term("ENERGY/NEXT_IN_X"), string.Format("{0:D2}:{1:D2}", hours * 60 + minutes, seconds));
 	}
 
 	public static Popup CreateSpeicalOfferPopup(StoreOfferPack offerPack) {
 		return Create<SpecialOfferContent>("Special Offer Popup", PopupType.FullScreen, BuildSpecialOffer, content => content.Init(offerPack));
 	}
 
+	/// <summary>
+	/// The booster, the player's count of it and its price in the settings (the special price
+	/// when it is offered before a level); the game holds no purchase of boosters.
+	/// </summary>
 	public static Popup CreateBoosterBuyPopup(BoosterType type, bool isPreBooster, bool useSpecialOffer) {
-		Popup popup = CreateTitled("Booster Buy Popup", null);
-		popup.SetTitleText(Booster.GetLocalizedName(type, false));
-		return popup;
+		InGameItem item = DataManager.Instance.GetInGameItem(InGameItemKeys.GetBoosterKey(type));
+		InGameItemCost cost = isPreBooster && useSpecialOffer && item.settings.specialCost != null ? item.settings.specialCost : item.settings.cost;
+		string price = string.Format(Term(cost.coinType == CoinType.Hard ? "STORE/X_GOLD_COIN" : "STORE/X_YING_YANGS"), cost.cost);
+		return CreateInfo("Booster Buy Popup", Booster.GetLocalizedName(type, false), type + " Booster", new IconBadgeSettings(IconBadgeType.ItemCount, item.count), string.Format(Term("BOOSTER/PRICE_X"), price));
 	}
 	#endregion
 
@@ -87,6 +108,32 @@ public static class PopupManager {
 
 	public static Popup CreateLevelFailedPopup(GameController controller) {
 		return Create<LevelFailedContent>("Level Failed Popup", PopupType.Standard, BuildLevelFailed, content => content.Init(controller));
+	}
+
+	public static Popup CreatePreBoosterPopup(GameController controller) {
+		Popup popup = Create<PreboosterContent>("Pre Booster Popup", PopupType.Standard, BuildPreBooster, content => content.Init(controller));
+		foreach (PreBoosterButton button in popup.GetComponentsInChildren<PreBoosterButton>(true)) {
+			button.name = button.boosterType + " Booster";
+		}
+		return popup;
+	}
+
+	public static Popup CreatePausePopup(int level, GameController controller) {
+		return Create<PausePopupContent>("Pause Popup", PopupType.Standard, BuildPause, content => content.Init(level, controller));
+	}
+
+	/// <summary>
+	/// The save-me offer, or the extra-slash offer for that item key.
+	/// </summary>
+	public static Popup CreateSaveMePopup(GameController controller, string itemKey) {
+		return Create<SaveMeBuyContent>("Save Me Popup", PopupType.Standard, BuildSaveMe, content => content.Init(controller, itemKey));
+	}
+
+	/// <summary>
+	/// The reward box: slashed open, it shows the reward and its Collect button credits it.
+	/// </summary>
+	public static Popup CreateLevelRewardPopup(RewardData reward, string source) {
+		return Create<LevelRewardContent>("Level Reward Popup", PopupType.Standard, BuildLevelReward, content => content.Init(reward));
 	}
 
 	public static Popup CreateExtraSwordBuyPopup(GameController controller) {
@@ -100,7 +147,8 @@ public static class PopupManager {
 	}
 
 	public static Popup CreateLevelModeUnlocked(MapMenu mapMenu, string levelSetName, LevelMode levelMode) {
-		return CreateTitled("Level Mode Unlocked Popup", "LEVEL_MODE/UNLOCKED_TITLE");
+		string mode = levelSetName == DailyChallenge.generalSetName ? Term("LEVEL_MODE/DAILY_CHALLENGE/TITLE") : levelMode == LevelMode.Ninja ? Term("LEVEL_MODE/NINJA_MODE") : levelSetName;
+		return CreateInfo("Level Mode Unlocked Popup", Term("LEVEL_MODE/UNLOCKED_TITLE"), mode, new IconBadgeSettings(IconBadgeType.Ok), string.Format(Term("LEVEL_MODE/X_UNLOCKED"), mode));
 	}
 
 	public static Popup CreateLevelModeWaitPopup(string levelSetName, LevelMode levelMode, long expireTime) {
@@ -143,6 +191,17 @@ public static class PopupManager {
 		}
 		popup.HideUntilShown();
 		return popup;
+	}
+
+	/// <summary>
+	/// A popup that shows one item: its title, icon with badge and description, and an Ok button.
+	/// </summary>
+	static Popup CreateInfo(string name, string title, string spriteName, IconBadgeSettings badge, string description) {
+		return Create<ItemBuyInfoPopupContent>(name, PopupType.Standard, BuildItemBuyInfo, content => content.AddItem(title, NewSprite(spriteName), badge, true, description));
+	}
+
+	static string Term(string term) {
+		return LocalizationManager.GetTermTranslation(term);
 	}
 
 	static Popup Create<T>(string name, PopupType type, Func<GameObject, Transform, PopupContent> build, Action<T> init) where T : PopupContent {
@@ -313,18 +372,28 @@ public static class PopupManager {
 		return content;
 	}
 
+	static PopupContent BuildExtraSwordBuy(GameObject root, Transform window) {
+		ExtraSwordBuyContent content = BuildGameHelper<ExtraSwordBuyContent>(root, window);
+		content.labelDesc = AddLabel(window, "Description", new Vector3(0f, 2.1f, -0.1f));
+		content.blacksmith = AddSprite(window, "Blacksmith", new Vector3(0f, 0.4f, -0.1f), "Blacksmith").transform;
+		content.dialyChallengePartsPrefab = DailyChallengePartsPrefab();
+		return content;
+	}
+
+	static PopupContent BuildSaveMe(GameObject root, Transform window) {
+		return BuildGameHelper<SaveMeBuyContent>(root, window);
+	}
+
 	/// <summary>
 	/// The helper has its own title label, and it is left by its skip button or the back key
 	/// only, so the popup's title and close button are hidden.
 	/// </summary>
-	static PopupContent BuildExtraSwordBuy(GameObject root, Transform window) {
-		ExtraSwordBuyContent content = root.AddComponent<ExtraSwordBuyContent>();
+	static T BuildGameHelper<T>(GameObject root, Transform window) where T : GameHelperContent {
+		T content = root.AddComponent<T>();
 		Popup popup = root.GetComponent<Popup>();
 		popup.titleLabel.gameObject.SetActive(false);
 		popup.closeButton.gameObject.SetActive(false);
 		content.titleLabel = AddLabel(window, "Helper Title", new Vector3(0f, 2.6f, -0.1f));
-		content.labelDesc = AddLabel(window, "Description", new Vector3(0f, 2.1f, -0.1f));
-		content.blacksmith = AddSprite(window, "Blacksmith", new Vector3(0f, 0.4f, -0.1f), "Blacksmith").transform;
 
 		GameObject showcase = AddObject(window, "Target Percent", new Vector3(0f, -0.9f, -0.1f));
 		content.percentShowcase = showcase.AddComponent<TargetPercentShowcase>();
@@ -339,7 +408,80 @@ public static class PopupManager {
 		content.countDownLabel1 = AddLabel(content.countDownContainer, "Count", Vector3.zero);
 		content.countDownLabel2 = AddLabel(content.countDownContainer, "Count Pulse", new Vector3(0f, 0f, -0.05f));
 		content.beepSound = NewClip("Count Down Beep");
-		content.dialyChallengePartsPrefab = DailyChallengePartsPrefab();
+		return content;
+	}
+
+	static PopupContent BuildSettings(GameObject root, Transform window) {
+		SettingsContent content = root.AddComponent<SettingsContent>();
+		content.btnSound = AddSwitch(window, "Sound", root, new Vector3(-0.8f, 0.5f, -0.1f));
+		content.btnMusic = AddSwitch(window, "Music", root, new Vector3(0.8f, 0.5f, -0.1f));
+		return content;
+	}
+
+	static PopupContent BuildPause(GameObject root, Transform window) {
+		PausePopupContent content = root.AddComponent<PausePopupContent>();
+		content.btnSound = AddSwitch(window, "Sound", root, new Vector3(-0.8f, 1.8f, -0.1f));
+		content.btnMusic = AddSwitch(window, "Music", root, new Vector3(0.8f, 1.8f, -0.1f));
+		content.btnResume = AddButton(window, "Resume", root, new Vector3(0f, 0.4f, -0.1f), buttonSize, true);
+		content.btnRestart = AddButton(window, "Restart", root, new Vector3(0f, -0.6f, -0.1f), buttonSize, true);
+		content.btnRestart.text = LocalizationManager.GetTermTranslation("BUTTON/RESTART");
+		content.btnEndGame = AddButton(window, "End Game", root, new Vector3(0f, -1.6f, -0.1f), buttonSize, true);
+		return content;
+	}
+
+	/// <summary>
+	/// Three booster slots; a slot shows its booster, the player's count on its badge (a coin
+	/// mark when none is left and it sells for soft coins) and a mark while it is chosen.
+	/// </summary>
+	static PopupContent BuildPreBooster(GameObject root, Transform window) {
+		PreboosterContent content = root.AddComponent<PreboosterContent>();
+		content.labelTitle = root.GetComponent<Popup>().titleLabel;
+		content.boosterContainer = AddObject(window, "Boosters", new Vector3(0f, 1f, -0.1f)).transform;
+		content.btnOk = AddButton(window, "Play", root, new Vector3(0f, -2.6f, -0.1f), buttonSize, true);
+		content.boosterBtnPrefab = Prefab("Pre Booster Button", prefab => {
+			prefab.AddComponent<SpriteRenderer>().sprite = NewSprite("Booster Slot");
+			prefab.AddComponent<BoxCollider2D>().size = new Vector2(0.9f, 0.9f);
+			PreBoosterButton button = prefab.AddComponent<PreBoosterButton>();
+			button.icon = AddSprite(prefab.transform, "Icon", new Vector3(0f, 0f, -0.05f), null);
+			foreach (BoosterType type in Enum.GetValues(typeof(BoosterType))) {
+				button.sprites.Add(new BoosterSpriteItem(type, NewSprite(type + " Booster")));
+			}
+			GameObject badge = AddObject(prefab.transform, "Badge", new Vector3(0.35f, -0.35f, -0.1f));
+			button.badge = badge.AddComponent<BoosterButtonBadge>();
+			button.badge.label = AddLabel(badge.transform, "Count", Vector3.zero);
+			button.badge.softCoinIcon = AddSprite(badge.transform, "Soft Coin", Vector3.zero, "Soft Coin Icon").gameObject;
+			button.selectedMark = AddSprite(prefab.transform, "Selected", new Vector3(0f, 0.4f, -0.1f), "Check").gameObject;
+			button.selectedMark.SetActive(false);
+		});
+		return content;
+	}
+
+	/// <summary>
+	/// The box sits at the popup's centre, where the content's box outline is; its animator sends
+	/// the open clip's events.
+	/// </summary>
+	static PopupContent BuildLevelReward(GameObject root, Transform window) {
+		root.AddComponent<AudioSource>();
+		root.AddComponent<Animator>().AddClipEvents("Open", "OnPlayBoxOpenSound", "OnRewardWillVisible", "OnBoxOpenAnimationDidFinish");
+		LevelRewardContent content = root.AddComponent<LevelRewardContent>();
+		content.glow = AddSprite(window, "Glow", new Vector3(0f, 0f, -0.05f), "Box Glow").transform;
+		content.boxContainer = AddObject(window, "Box", new Vector3(0f, 0f, -0.1f)).transform;
+		content.boxIcon = AddSprite(content.boxContainer, "Box Icon", Vector3.zero, "Reward Box").gameObject;
+		content.rewardIcon = AddItemIcon(window, new Vector3(0f, 0.3f, -0.2f));
+		content.descLabel = AddLabel(window, "Description", new Vector3(0f, -1.5f, -0.1f));
+		content.buttonCollect = AddButton(window, "Collect", root, new Vector3(0f, -2.6f, -0.1f), buttonSize, true);
+		content.buttonOpenBox = AddButton(window, "Open", root, new Vector3(0f, -2.6f, -0.1f), buttonSize, true);
+		content.boxWhiteSprite = NewSprite("Reward Box White");
+		content.soundBoxAppear = NewClip("Box Appear");
+		content.soundBoxOpening = NewClip("Box Opening");
+		content.slashPrefab = Prefab("Reward Slash Ray", prefab => {
+			prefab.AddComponent<SpriteRenderer>().sprite = NewSprite("Slash Ray");
+			prefab.AddComponent<RewardSlashRay>();
+		});
+		content.boxOpenParticlePrefab = Prefab("Box Open Particle", prefab => prefab.AddComponent<ParticleSystem>());
+		content.tutorialPrefab = Prefab("Level Reward Tutorial", prefab => {
+			prefab.AddComponent<LevelRewardTutorial>().hand = AddSprite(prefab.transform, "Hand", Vector3.zero, "Hand").transform;
+		});
 		return content;
 	}
 
@@ -502,6 +644,26 @@ public static class PopupManager {
 		if (withLabel) {
 			button.label = AddLabel(go.transform, "Label", new Vector3(0f, 0f, -0.05f));
 		}
+		return button;
+	}
+
+	/// <summary>
+	/// A round on/off button; its off label shows while it is off.
+	/// </summary>
+	static CircleButton AddSwitch(Transform parent, string buttonName, GameObject receiver, Vector3 position) {
+		GameObject go = AddObject(parent, buttonName, position);
+		go.AddComponent<SpriteRenderer>().sprite = NewSprite("Circle Button");
+		go.AddComponent<BoxCollider2D>().size = new Vector2(0.9f, 0.9f);
+		CircleButton button = go.AddComponent<CircleButton>();
+		button.buttonName = buttonName;
+		button.useBroadcast = true;
+		button.receiverGameObject = receiver;
+		button.bg = go;
+		button.iconRenderer = AddSprite(go.transform, "Icon", new Vector3(0f, 0f, -0.05f), buttonName + " Icon");
+		button.offLabel = AddLabel(go.transform, "Off", new Vector3(0f, -0.6f, -0.05f)).gameObject;
+		button.offLabel.GetComponent<TextMeshPro>().text = LocalizationManager.GetTermTranslation("SETTINGS/OFF");
+		button.offLabel.SetActive(false);
+		button.type = CircleButton.CircleButtonType.Switch;
 		return button;
 	}
 

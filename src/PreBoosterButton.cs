@@ -6,6 +6,7 @@ public class PreBoosterButton: Button
 {
   public SpriteRenderer icon;
   public BoosterButtonBadge badge;
+  public GameObject selectedMark;
 
   public List<BoosterSpriteItem> sprites = new List<BoosterSpriteItem>();
 
@@ -14,6 +15,7 @@ public class PreBoosterButton: Button
 
   public BoosterType boosterType { get { return _boosterType; } }
   public int count { get { return _count; } set { SetCount(value); } }
+  public bool selected { set { selectedMark.SetActive(value); } }
 
   public void SetBoosterType(BoosterType type)
   {

@@ -22,6 +22,7 @@ public class PreboosterContent : PopupContent
   private const int maxPreBoosterCount = 3;
   private List<PreBoosterButton> preBoosterButtons = new List<PreBoosterButton>();
   private bool useSpecialOfferForPreBoosters = true;
+  private BoosterType selectedBooster = BoosterType.None;
 
   public void Init(GameController controller)
   {
@@ -165,6 +166,7 @@ public class PreboosterContent : PopupContent
 
     if (buttonName == "Play")
     {
+      gameController.UsePreBooster(selectedBooster);
       popup.Close(true, true);
 
       LogUIEvents("Play");
@@ -173,7 +175,16 @@ public class PreboosterContent : PopupContent
 
   void OnPreBoosterButtonUp(PreBoosterButton button)
   {
-    if (button.count > 0) return;
+    if (button.count > 0)
+    {
+      // one booster is taken into the level: a tap chooses it, another tap leaves it
+      selectedBooster = selectedBooster == button.boosterType ? BoosterType.None : button.boosterType;
+      foreach (PreBoosterButton other in preBoosterButtons)
+      {
+        other.selected = selectedBooster != BoosterType.None && other.boosterType == selectedBooster;
+      }
+      return;
+    }
 
     Popup boosterBuyPopup = PopupManager.CreateBoosterBuyPopup(button.boosterType, true, useSpecialOfferForPreBoosters);
     boosterBuyPopup.Show(true, true);

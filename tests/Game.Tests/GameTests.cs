@@ -31,7 +31,7 @@ public class GameTests : IDisposable
     }
 
     // A new player with the first main levels finished goes from the map into the level.
-    static void Open(int level, int finished = 0, bool ninja = false, int swords = 3)
+    internal static void Open(int level, int finished = 0, bool ninja = false, int swords = 3, string booster = null)
     {
         Fresh();
         Data.basicSettings.maxFailedCountInLevel = swords;
@@ -39,7 +39,7 @@ public class GameTests : IDisposable
             Data.LevelCompleted(Level.mainLevelSetName, LevelMode.Casual, i, 1);
         if (ninja)
             Data.userData.LevelSetUnlocked(Level.mainLevelSetName, LevelMode.Ninja, true);
-        Run("wait 1", "tap Play", "wait 2", ninja ? "tap Tab Main Ninja" : "", "wait 1", "tap Level - " + level, "wait 3");
+        Run("wait 1", "tap Play", "wait 2", ninja ? "tap Tab Main Ninja" : "", "wait 1", "tap Level - " + level, "wait 3", booster != null ? "tap " + booster + " Booster" : "", "tap Play", "wait 1");
         Assert.Equal(level, Game.level);
     }
 
@@ -52,7 +52,7 @@ public class GameTests : IDisposable
     }
 
     // A swipe across the shape along x or y = cutAt, missing every star by 0.6; it cuts off the most or the least.
-    static string Cut(bool most = true)
+    internal static string Cut(bool most = true)
     {
         Vector2 min = new Vector2(Shape.shapePoints.Min(p => p.x), Shape.shapePoints.Min(p => p.y));
         Vector2 max = new Vector2(Shape.shapePoints.Max(p => p.x), Shape.shapePoints.Max(p => p.y));
@@ -78,7 +78,7 @@ public class GameTests : IDisposable
     }
 
     // A swipe across the shape through the first star, where it will be when the cut is made.
-    static string Hit()
+    internal static string Hit()
     {
         Star star = Game.stars.First();
         float y = star.position.y + star.velocity.y * 0.08f;
@@ -266,7 +266,7 @@ public class GameTests : IDisposable
         var path = new PathData { points = new List<Vector3> { new Vector3(1f, 1f, 0f), new Vector3(-1f, 1f, 0f) }, positionOnPath = 0.5f };
         var fire = new LevelObjectActionSettings(LevelObjectActionSettings.ActionMode.Fire, 1f, 0f, true);
         first.deathRings = new List<LevelDeathRingData> { new LevelDeathRingData("Still", Vector2.one, 0.5f, 0f, 0f) { pathData = path, settings = fire } };
-        Run("tap Play", "wait 2", "tap Level - 1", "wait 3");
+        Run("tap Play", "wait 2", "tap Level - 1", "wait 3", "tap Play", "wait 1");
         string screen = Screen();
         Assert.Contains("Board/Boundary Shape 1/Others/Death Ring(Clone)/Death Ring Fire(Clone)", screen);
         Assert.Contains("Board/Boundary Shape 1/Others/Dragon(Clone) - Tail", screen);
