@@ -700,7 +700,6 @@ public class GameController : MonoBehaviour {
 		float toCut = 1f - targetPercent;
 		leftPercent = toCut > 0f ? Mathf.Clamp01((shapePercent - targetPercent) / toCut) : 0f;
 		sliceBar.SetPercentage(leftPercent, 0f);
-		levelStats.BoosterUsed(stage, BoosterType.GetBackPiece);
 		isGetBackReady = false;
 	}
 

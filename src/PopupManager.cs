@@ -63,7 +63,7 @@ public static class PopupManager {
 
 	public static Popup CreateEnergyBuyBigPopup(string from) {
 		InGameItem energy = DataManager.Instance.energyItem;
-		return CreateInfo("Energy Buy Popup", Term("ENERGY/TITLE"), "Energy Item Icon", new IconBadgeSettings(IconBadgeType.ItemCount, energy.count), NextEnergyText());
+		return CreateInfo("Energy Buy Popup", Term("ENERGY/TITLE"), "Energy Item Icon", new IconBadgeSettings(IconBadgeType.ItemCount, energy.count), NextEnergyText() + "\n" + Price(energy.settings.cost));
 	}
 
 	public static Popup CreateOutOfEnergyPopup(int cost, string from) {
@@ -96,8 +96,11 @@ public static class PopupManager {
 	public static Popup CreateBoosterBuyPopup(BoosterType type, bool isPreBooster, bool useSpecialOffer) {
 		InGameItem item = DataManager.Instance.GetInGameItem(InGameItemKeys.GetBoosterKey(type));
 		InGameItemCost cost = isPreBooster && useSpecialOffer && item.settings.specialCost != null ? item.settings.specialCost : item.settings.cost;
-		string price = string.Format(Term(cost.coinType == CoinType.Hard ? "STORE/X_GOLD_COIN" : "STORE/X_YING_YANGS"), cost.cost);
-		return CreateInfo("Booster Buy Popup", Booster.GetLocalizedName(type, false), type + " Booster", new IconBadgeSettings(IconBadgeType.ItemCount, item.count), string.Format(Term("BOOSTER/PRICE_X"), price));
+		return CreateInfo("Booster Buy Popup", Booster.GetLocalizedName(type, false), type + " Booster", new IconBadgeSettings(IconBadgeType.ItemCount, item.count), Price(cost));
+	}
+
+	static string Price(InGameItemCost cost) {
+		return string.Format(Term("STORE/PRICE_X"), string.Format(Term(cost.coinType == CoinType.Hard ? "STORE/X_GOLD_COIN" : "STORE/X_YING_YANGS"), cost.cost));
 	}
 	#endregion
 

@@ -276,8 +276,10 @@ public class LevelPopupsTests : IDisposable
         Fresh();
         Data.ChangeInGameItemCount(Data.energyItem, 3, true);
         Run("wait 1", "tap Play", "wait 2", "tap Energy Button", "wait 1");
-        string text = Screen().Single(l => l.StartsWith("Energy Buy Popup/Window/Description: "));
+        string[] screen = Screen();
+        string text = screen.Single(l => l.StartsWith("Energy Buy Popup/Window/Description: "));
         Assert.Matches(@"Next energy in (19:[0-5]\d|20:00)$", text);
+        Assert.Equal("Price: 10 gold coins", screen[Array.IndexOf(screen, text) + 1]);
         Run("tap Continue", "wait 1");
         Data.ChangeInGameItemCount(Data.energyItem, 0, true);
         Run("tap Level - 1", "wait 1");
