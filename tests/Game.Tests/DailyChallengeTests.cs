@@ -97,7 +97,7 @@ public class DailyChallengeTests : IDisposable
     // Taps the popup's play button and wins the level it starts; back on the map the popup plays the part's animation.
     static int PlayAndWin()
     {
-        Run("tap Play", "wait 3");
+        Run("tap Play", "wait 3", "tap Play", "wait 1");
         int level = Game.level;
         Assert.Equal(DailyChallenge.generalSetName, Game.levelSetName);
         for (int i = 0; i < 20 && Game.shapePercent > Game.targetPercent; i++)
@@ -110,7 +110,7 @@ public class DailyChallengeTests : IDisposable
     // Taps the popup's play button and slashes through the stars until no sword is left, then gives up.
     static int PlayAndFail()
     {
-        Run("tap Play", "wait 3");
+        Run("tap Play", "wait 3", "tap Play", "wait 1");
         int level = Game.level;
         for (int i = 0; i < 6 && !Screen().Contains("Extra Sword Buy Popup"); i++) {
             Star star = Game.stars.First();

@@ -16,7 +16,7 @@ public static class GameRun
     }
 
     // Ends whatever runs and clears the engine, the server stand-in's pending answers and the game's statics that a
-    // new process would not have (the scene left for the loader, the server's news, the offer manager); the data folder stays.
+    // new process would not have (the scene left for the loader, the server's news, the offer manager, touch handlers of a popup left open); the data folder stays.
     public static void Restart()
     {
         Engine.Reset();
@@ -25,6 +25,8 @@ public static class GameRun
         foreach (string field in new[] { "sceneNameToLoad", "sceneArguments", "_currentSceneName" })
             typeof(SceneManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(OfferManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        foreach (string field in new[] { "On_TouchStart", "On_TouchDown", "On_TouchUp" })
+            typeof(EasyTouch).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     public static void Start(float seconds = 0.5f)

@@ -31,7 +31,7 @@ public class ShapeObjectsTests : IDisposable
         Run("wait 1", "tap Play", "wait 4");
         if (Screen().Contains("Level Mode Unlocked Popup"))
             Run("tap Close", "wait 2");
-        Run("tap Level - " + level, "wait 3");
+        Run("tap Level - " + level, "wait 3", "tap Play", "wait 1");
         Assert.Equal(level, Game.level);
     }
 
@@ -188,9 +188,9 @@ public class ShapeObjectsTests : IDisposable
         Run("wait 0.5");
         Assert.NotEqual(before, left.position);
 
-        // With no shield left the next hit costs a sword
+        // With no shield left the next hit fails the stage: a sword is lost, or the save-me offer opens when enough is cut
         Run(Swipe(-4f, left.position.y, 4f, left.position.y), "wait 0.2");
-        Assert.EndsWith(": 2", Badge());
+        Assert.True(Badge().EndsWith(": 2") || Screen().Contains("\nSave Me Popup\n"));
     }
 
     [Fact]

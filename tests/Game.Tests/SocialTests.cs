@@ -11,7 +11,7 @@ public class SocialTests : IDisposable
     const string Info = "Menu/Map Menu/Player Info/";
     const string Connect = "Facebook Connect Popup/Window/";
 
-    static string Run(params string[] commands) => GameRun.Capture(() => { foreach (string c in commands) Program.Execute(c); });
+    static string Run(params string[] commands) => GameRun.Capture(() => { foreach (string c in commands) foreach (string line in c.Split('\n')) Program.Execute(line); });
 
     static HashSet<string> Screen() => new HashSet<string>(Run("dump").Split('\n').Select(l => l.TrimEnd('\r')));
 
@@ -38,7 +38,10 @@ public class SocialTests : IDisposable
     }
 
     // Signs in through the avatar's connect popup and closes what opened.
-    static void SignIn() => Run("tap Avatar Button", "wait 1", "tap Facebook", "wait 1", "back", "wait 1", "back", "wait 1");
+    static void SignIn() => Run("tap Avatar Button", "wait 1", "tap Facebook", "wait 1", OpenBox, "tap Collect", "wait 1", "back", "wait 1");
+
+    // Three slashes across the reward box open it.
+    const string OpenBox = "swipe 100 660 620 640\nswipe 620 600 100 620\nswipe 100 640 620 660\nwait 0.5";
 
     static Sprite Picture() => Engine.ActiveObjects().Find(o => o.name == "Avatar").GetComponent<SpriteRenderer>().sprite;
 
@@ -68,10 +71,9 @@ public class SocialTests : IDisposable
         Assert.Equal(new[] { "Facebook Connect Popup", "Level Reward Popup" }, Popups());
 
         DataManager dm = DataManager.Instance;
-        int hard = dm.hardCoin;
-        dm.rewardManager.CollectReward(dm.GetReward(RewardManager.facebookConnectRewardsKey), "Messages");
-        Assert.Equal(hard + 10, dm.hardCoin);
-        Run("back", "wait 1");
+        int hard = dm.hardCoin + dm.GetReward(RewardManager.facebookConnectRewardsKey).hardCoin;
+        Run(OpenBox, "tap Collect", "wait 1");
+        Assert.Equal(hard, dm.hardCoin);
         Assert.DoesNotContain(Connect + "Facebook/Gift", Screen());
 
         Run("tap Facebook", "wait 1");
@@ -84,7 +86,7 @@ public class SocialTests : IDisposable
         Run("tap Facebook", "wait 1");
         Assert.Equal(id, dm.userData.facebookId);
         Assert.Equal(new[] { "Facebook Connect Popup" }, Popups());
-        Assert.Equal(hard + 10, dm.hardCoin);
+        Assert.Equal(hard, dm.hardCoin);
     }
 
     [Fact]
