@@ -14,7 +14,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
         static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
         static string pendingScene;
-        static bool loading, inFrame, quit, pauseSent;
+        static bool quit, pauseSent;
 
         internal static int hold, frameCount;
         internal static double time, unscaledTime, fixedTime, levelLoadTime;
@@ -36,29 +36,24 @@ namespace UnityEngine
 
         static void LoadPending()
         {
-            loading = true;
-            try {
-                while (pendingScene != null) {
-                    string name = pendingScene;
-                    pendingScene = null;
-                    foreach (GameObject root in Roots(false))
-                        if (!root.keep) DestroyNow(root);
-                    objects.RemoveAll(o => o.destroyed);
-                    destroyQueue.RemoveAll(e => !e.Key);
-                    levelLoadTime = time;
-                    hold++;
-                    try {
-                        scenes[name]();
-                    } catch (Exception e) {
-                        Debug.LogException(e);
-                    } finally {
-                        hold--;
-                    }
-                    if (hold == 0)
-                        foreach (GameObject go in ActiveObjects()) SyncOne(go);
+            while (pendingScene != null) {
+                string name = pendingScene;
+                pendingScene = null;
+                foreach (GameObject root in Roots(false))
+                    if (!root.keep) DestroyNow(root);
+                objects.RemoveAll(o => o.destroyed);
+                destroyQueue.RemoveAll(e => !e.Key);
+                levelLoadTime = time;
+                hold++;
+                try {
+                    scenes[name]();
+                } catch (Exception e) {
+                    Debug.LogException(e);
+                } finally {
+                    hold--;
                 }
-            } finally {
-                loading = false;
+                if (hold == 0)
+                    foreach (GameObject go in ActiveObjects()) SyncOne(go);
             }
         }
 
@@ -68,7 +63,6 @@ namespace UnityEngine
         public static void Step()
         {
             if (quit) return;
-            inFrame = true;
             try {
                 frameCount++;
                 unscaledTime += FrameTime;
@@ -101,7 +95,6 @@ namespace UnityEngine
                 FlushDestroys();
             } finally {
                 inFixed = false;
-                inFrame = false;
             }
             if (!quit) LoadPending();
         }
@@ -141,7 +134,7 @@ namespace UnityEngine
             Routines.Clear();
             Resources.Clear();
             pendingScene = null;
-            loading = inFrame = quit = pauseSent = inFixed = false;
+            quit = pauseSent = inFixed = false;
             hold = frameCount = 0;
             time = unscaledTime = fixedTime = levelLoadTime = 0;
             timeScale = 1f;
