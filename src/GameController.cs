@@ -881,7 +881,7 @@ public class GameController : MonoBehaviour {
 		}
 	}
 
-	private T NewObject<T>(string prefabName) where T : Component
+	public T NewObject<T>(string prefabName) where T : Component
 	{
 		return Instantiate(assetManager.GetGameObject(prefabName)).GetComponent<T>();
 	}

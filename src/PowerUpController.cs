@@ -47,7 +47,7 @@ public class PowerUpController : MonoBehaviour
 	// Throws a bonus up from below the screen, in front of the board.
 	public void ThrowBonus(BonusType type)
 	{
-		Bonus bonus = Instantiate(gameController.assetManager.GetGameObject("Bonus")).GetComponent<Bonus>();
+		Bonus bonus = gameController.NewObject<Bonus>("Bonus");
 		Vector3 position = new Vector3(Random.Range(-1.5f, 1.5f), -Device.orthoScreenHeight * 0.5f - 0.5f, -5f);
 		bonus.Throw(type, this, position, new Vector3(Random.Range(-0.5f, 0.5f), throwSpeed, 0f));
 		gameController.levelStats.BonusThrowed(gameController.stage, type);
@@ -82,8 +82,8 @@ public class PowerUpController : MonoBehaviour
 	{
 		activeBonus = BonusType.Buddha;
 		if (buddhaWarning == null) {
-			buddhaWarning = NewObject<BuddhaBonusWarning>("Buddha Bonus Warning");
-			buddhaFx = NewObject<BuddhaFx>("Buddha Fx");
+			buddhaWarning = gameController.NewObject<BuddhaBonusWarning>("Buddha Bonus Warning");
+			buddhaFx = gameController.NewObject<BuddhaFx>("Buddha Fx");
 		}
 		buddhaWarning.Start();
 		buddhaFx.Play();
@@ -91,7 +91,7 @@ public class PowerUpController : MonoBehaviour
 			buddhaTimer.StartTimerWithNewDuration(buddhaDuration);
 			return;
 		}
-		buddhaTimer = NewObject<PowerUpHudTimer>("Power Up Hud Timer");
+		buddhaTimer = gameController.NewObject<PowerUpHudTimer>("Power Up Hud Timer");
 		buddhaTimer.transform.position = hudTimerPosition;
 		buddhaTimer.Init("Buddha Timer", buddhaDuration, gameController.assetManager.GetSprite("Buddha Bonus"), null, this, "OnBuddhaTimerDidEnd", "OnBuddhaTimerDidEnd", null, false);
 	}
@@ -117,12 +117,12 @@ public class PowerUpController : MonoBehaviour
 			return;
 		}
 		if (shieldCounter == null) {
-			shieldCounter = NewObject<PowerUpHudCounter>("Power Up Hud Counter");
+			shieldCounter = gameController.NewObject<PowerUpHudCounter>("Power Up Hud Counter");
 			shieldCounter.transform.position = hudCounterPosition;
 			shieldCounter.Init("Shield Counter", gameController.assetManager.GetSprite("Shield Bonus"), this);
 		}
 		if (shieldInfo == null) {
-			shieldInfo = NewObject<ShieldCounterInfo>("Shield Counter Info");
+			shieldInfo = gameController.NewObject<ShieldCounterInfo>("Shield Counter Info");
 			shieldInfo.Init(gameController, shieldCounter);
 		}
 		shieldCounter.SetCount(count);
@@ -152,11 +152,6 @@ public class PowerUpController : MonoBehaviour
 		if (buddhaTimer != null) {
 			buddhaTimer.ResumeTimer();
 		}
-	}
-
-	private T NewObject<T>(string prefabName) where T : Component
-	{
-		return Instantiate(gameController.assetManager.GetGameObject(prefabName)).GetComponent<T>();
 	}
 
 	private void OnEnable()
