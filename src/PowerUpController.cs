@@ -71,7 +71,7 @@ public class PowerUpController : MonoBehaviour
 				star.Freeze(iceDuration);
 			}
 		} else if (bonus.type == BonusType.Shield) {
-			shieldCount = Mathf.Min(shieldCount + 1, Mathf.Max(DataManager.Instance.powerUpSettings.shieldBoosterMaxUseCountSameTime, 1));
+			shieldCount = Mathf.Min(shieldCount + 1, DataManager.Instance.powerUpSettings.shieldBoosterMaxUseCountSameTime);
 			EventManager.ShieldCountChanged(shieldCount);
 		}
 		EventManager.BonusUsed(bonus);
