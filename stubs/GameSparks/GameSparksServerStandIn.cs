@@ -189,8 +189,9 @@ public static class GameSparksServerStandIn
             if (((Dictionary<string, object>)mode.Value).ContainsKey("progress")) progress[mode.Key] = ((Dictionary<string, object>)mode.Value)["progress"];
         if (progress.Count > 0) p["level_progress"] = progress;
         object sessionData, specialOffers;
-        if (Load(ConfigFile).BaseData.TryGetValue("SessionData", out sessionData)) p["SessionData"] = sessionData;
-        if (Load(ConfigFile).BaseData.TryGetValue("specialOffers", out specialOffers)) p["specialOffers"] = specialOffers;
+        GSData config = Load(ConfigFile);
+        if (config.BaseData.TryGetValue("SessionData", out sessionData)) p["SessionData"] = sessionData;
+        if (config.BaseData.TryGetValue("specialOffers", out specialOffers)) p["specialOffers"] = specialOffers;
         return p;
     }
 
