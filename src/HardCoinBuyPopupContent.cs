@@ -71,14 +71,10 @@ public class HardCoinBuyPopupContent : CoinBuyPopupContent
         UpdateItemList();
 
         // The strip below the list offers the running starter pack, else the coin starter pack.
-        var offerManager = OfferManager.Instance;
-        if (offerManager.isStarterPackActive)
+        var packType = OfferManager.Instance.activePackType;
+        if (packType != OfferManager.PackType.None)
         {
-            starterPackPopup.Init(OfferManager.PackType.StarterPack, this);
-        }
-        else if (offerManager.isCoinStarterPackActive)
-        {
-            starterPackPopup.Init(OfferManager.PackType.CoinStaterPack, this);
+            starterPackPopup.Init(packType, this);
         }
         else
         {

@@ -889,8 +889,7 @@ public class MapMenu : MonoBehaviour
     /// </summary>
     void UpdateStarterPackButton()
     {
-        var starterPacks = OfferManager.Instance;
-        var packType = starterPacks.isStarterPackActive ? OfferManager.PackType.StarterPack : starterPacks.isCoinStarterPackActive ? OfferManager.PackType.CoinStaterPack : OfferManager.PackType.None;
+        var packType = OfferManager.Instance.activePackType;
 
         btnStarterPack.gameObject.SetActive(packType != OfferManager.PackType.None);
         if (packType != OfferManager.PackType.None)

@@ -262,6 +262,13 @@ public class OfferManager {
         }
     }
 
+    // The pack on offer: the running starter pack, else the coin starter pack, else none.
+    public PackType activePackType {
+        get {
+            return isStarterPackActive ? PackType.StarterPack : isCoinStarterPackActive ? PackType.CoinStaterPack : PackType.None;
+        }
+    }
+
     public StarterPackTimer starterPackTimer {
         get {
             return _starterPackTimer;
