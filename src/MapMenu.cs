@@ -1092,13 +1092,14 @@ public class MapMenu : MonoBehaviour
     {
         var popup = PopupManager.CreateLevelModeUnlocked(this, levelSetName, levelMode);
 
-        popup.SetCloseCallBack(this.gameObject, string.IsNullOrEmpty(onCloseMethod) ? "OnLevelModeUnlockedPopupClosed" : onCloseMethod);
+        popup.SetCloseCallBack(this.gameObject, string.IsNullOrEmpty(onCloseMethod) ? "OnMapPopupClosed" : onCloseMethod);
 
         popup.Show();
     }
 
-    // The map's input, turned off before the popup, comes back when no tutorial follows it.
-    void OnLevelModeUnlockedPopupClosed()
+    // The map's input, turned off before an unlock popup (when no tutorial follows it) or the
+    // daily challenge popup that follows a part, comes back when the popup closes.
+    void OnMapPopupClosed()
     {
         mainMap.SetInputEnabled(true);
     }
@@ -1187,14 +1188,8 @@ public class MapMenu : MonoBehaviour
     void ShowDailyChallengePopup()
     {
         var popup = PopupManager.CreateDailyChallengePopup(selectedLevelMode);
-        popup.SetCloseCallBack(this.gameObject, "OnDailyChallengePopupClosed");
+        popup.SetCloseCallBack(this.gameObject, "OnMapPopupClosed");
         popup.Show();
-    }
-
-    // The map's input, turned off before the popup that follows a part, comes back.
-    void OnDailyChallengePopupClosed()
-    {
-        mainMap.SetInputEnabled(true);
     }
 
     Popup ShowSendEnergyToFriendPopup(string refererInfo)
