@@ -237,16 +237,6 @@ public class UserData : UserDataFile
 		return node != null && node.InnerText == "1";
 	}
 
-	// The offers the server sent (none leaves the stored ones), saved.
-	public void SetOffers(Dictionary<string, bool> offers)
-	{
-		if (offers == null)
-			return;
-		foreach (KeyValuePair<string, bool> offer in offers)
-			(FindKeyedNode(offersNode, "k", offer.Key) ?? AddKeyedNode(offersNode, "o", "k", offer.Key)).InnerText = offer.Value ? "1" : "0";
-		base.Save();
-	}
-
 	public void LevelSetUnlocked(string levelSetName, LevelMode levelMode, bool save)
 	{
 		ChangeNodeValue(GetLevelSetNode(levelSetName, levelMode), "u", true);
@@ -296,6 +286,16 @@ public class UserData : UserDataFile
 	{
 		XmlNode node = FindKeyedNode(offersNode, "k", key);
 		return node != null && node.InnerText == "1";
+	}
+
+	// The offers the server sent (none leaves the stored ones), saved.
+	public void SetOffers(Dictionary<string, bool> offers)
+	{
+		if (offers == null)
+			return;
+		foreach (KeyValuePair<string, bool> offer in offers)
+			(FindKeyedNode(offersNode, "k", offer.Key) ?? AddKeyedNode(offersNode, "o", "k", offer.Key)).InnerText = offer.Value ? "1" : "0";
+		base.Save();
 	}
 
 	// The stored state of a special offer, or null.
