@@ -107,7 +107,7 @@ public class DailyChallengeButton : MonoBehaviour {
 			glow.SetActive (false);
 			SetNewBadgeVisible (false);
 			StopVisualTimer ();
-			StartExpireTimer (_dcManager.currentDCExpireTimeInSeconds);
+			StopExpireTimer ();
 
 		}
 			

@@ -195,14 +195,23 @@ public class DailyChallengeTests : IDisposable
         Assert.True(Data.userData.dailyChallengeData.IsDailyChallengeCompleted(DC.currentDCId, LevelMode.Casual));
     }
 
-    [Fact]
-    public void AChallengeThatExpiresWhileTheMapIsShownIsReplacedAndTheTileShowsTheNewOne()
+    // The tile's once-a-second check falls in the very second the challenge ends, when the manager does not yet see it as ended;
+    // a second later the map's check picks the new challenge.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AChallengeThatEndsWhileTheMapIsShownIsReplacedAndTheTileShowsTheNewOne(bool completed)
     {
-        ToMap(true, dc => dc.SetDCExpireTimeInSeconds(Now + 600, false));
+        long end = Now + 2;
+        ToMap(true, dc => { dc.SetDCExpireTimeInSeconds(end, false); if (completed) dc.DailyChallengeCompleted(dc.currentDCId, LevelMode.Casual, false); });
         int id = DC.currentDCId;
-        Assert.Equal("Daily Challenge Active,", TileLook());
-        Data.userData.dailyChallengeData.SetDCExpireTimeInSeconds(Now - 1, false);
-        Run("wait 2");
+        Run("tap Close", "wait 1");
+        Assert.Equal(completed ? "Daily Challenge Passive,Daily Challenge Check" : "Daily Challenge Active,", TileLook());
+        while (Now < end)
+            System.Threading.Thread.Sleep(5);
+        Run("wait 1.2");
+        System.Threading.Thread.Sleep(1000);
+        Run("wait 1.2");
         Assert.Equal(id + 1, DC.currentDCId);
         Assert.True(DC.currentDCExpireTimeInSeconds > Now);
         Assert.Equal("Daily Challenge Active,Daily Challenge Play", TileLook());
