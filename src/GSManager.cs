@@ -518,7 +518,7 @@ public class GSManager : MonoBehaviour
 	}
 
 	// The server checks the receipt before the purchase counts; then the pack's goods are added: a hard coin pack's
-	// coins, a coin starter pack's coins, a starter pack's or a special offer pack's coins and boosters.
+	// coins, a coin starter pack's coins, a starter pack's or a special offer pack's coins and boosters, a special offer pack's infinite energy.
 	void OnBillingPurchaseComplete(PurchasableItem item, string receipt)
 	{
 		var purchase = new DLPurchase(item.Id, receipt);
@@ -528,6 +528,7 @@ public class GSManager : MonoBehaviour
 		HardCoinPurchaseSettings pack = dataManager.hardCoinSettings != null ? HardCoinPurchaseSettings.GetCoinSettings(dataManager.hardCoinSettings, item.Id) : null;
 		int hardCoins = pack != null ? pack.amount : 0;
 		int softCoins = 0;
+		bool infiniteEnergy = false;
 		var boosters = new List<KeyValuePair<BoosterType, int>>();
 		int starterPackId = Array.IndexOf(StarterPack.purchaseKeys, item.Id);
 		StoreOfferPack offerPack = dataManager.storeOfferManager.GetOfferPackForProduct(item.Id);
@@ -541,6 +542,7 @@ public class GSManager : MonoBehaviour
 				boosters.Add(new KeyValuePair<BoosterType, int>(settings.boosters[i], settings.boosterCounts[i]));
 		} else if (offerPack != null) {
 			hardCoins = offerPack.hardCoinCount;
+			infiniteEnergy = offerPack.GetVGood(StoreOfferPack.VGoodType.INFINITE_ENERGY).count > 0;
 			foreach (StoreOfferPack.BoosterItem booster in offerPack.boosters)
 				boosters.Add(new KeyValuePair<BoosterType, int>(booster.type, booster.count));
 		}
@@ -557,6 +559,11 @@ public class GSManager : MonoBehaviour
 					InGameItem inGameItem = dataManager.GetInGameItem(InGameItemKeys.GetBoosterKey(booster.Key));
 					if (inGameItem != null)
 						dataManager.ChangeInGameItemCount(inGameItem, inGameItem.count + booster.Value, true);
+				}
+				if (infiniteEnergy) {
+					dataManager.userData.hasInfiniteEnergy = true;
+					dataManager.userData.Save();
+					EventManager.VGoodsChanged(new[] { Energy.INFINITE_ENERGY_KEY });
 				}
 				if (hardCoins > 0)
 					dataManager.SetHardCoin(dataManager.hardCoin + hardCoins, true);

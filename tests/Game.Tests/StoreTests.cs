@@ -197,6 +197,24 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
+    public void APaidSpecialOfferPackGivesItsInfiniteEnergyWhichTheTopBarShows()
+    {
+        GameRun.Fresh();
+        GameSparksServerStandIn.SetSpecialOffers(new GSData(D("spring", D("name", "premiumPack", "offerId", 1L, "duration", 3600L))));
+        GameRun.Start();
+        Run("wait 1", "tap Play", "wait 2");
+        Assert.Contains(Bar + "Energy/Text: 5/5", Screen());
+        Unibiller.testPaid = true;
+        Run("tap Purchase", "wait 2", "tap Continue", "wait 2");
+        Assert.Equal(210, DataManager.Instance.hardCoin);
+        Assert.DoesNotContain(Screen(), l => l.StartsWith(Bar + "Energy/Text"));
+        Run("quit");
+        GameRun.Restart();
+        GameRun.Start();
+        Assert.True(DataManager.Instance.userData.hasInfiniteEnergy);
+    }
+
+    [Fact]
     public void ASpecialOfferFromTheServerStartsOpensItsPopupOnceAndItsButtonGoesAtItsEnd()
     {
         GameRun.Fresh();
