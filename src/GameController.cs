@@ -269,6 +269,7 @@ public class GameController : MonoBehaviour {
 
 		GameObject shapeGo = new GameObject("Boundary Shape " + (stage + 1));
 		shapeGo.transform.parent = board;
+		shapeGo.layer = board.gameObject.layer;
 		shapeGo.transform.localPosition = Vector3.zero;
 		boundaryShape = shapeGo.AddComponent<BoundaryShape>();
 		boundaryShape.Init(this, assetManager, stageData);

@@ -13,6 +13,8 @@ using UnityEngine;
 
 public static class Program
 {
+	const int boardLayer = 8;
+
 	public static int Main(string[] args)
 	{
 		Start();
@@ -216,6 +218,10 @@ public static class Program
 		game.orthographicCamera = hudCamera;
 		game.perspectiveCamera = boardCamera;
 		game.board = Obj(null, "Board").transform;
+		// The board camera draws the board's layer; the HUD camera draws the rest over it.
+		game.board.gameObject.layer = boardLayer;
+		boardCamera.cullingMask = 1 << boardLayer;
+		hudCamera.cullingMask = ~(1 << boardLayer);
 
 		GameObject hud = Obj(null, "HUD");
 		SliceBar slice = Obj(hud, "Slice Bar").AddComponent<SliceBar>();

@@ -64,7 +64,7 @@ public static class EasyTouch
             handler(finger.Clone());
     }
 
-    // The topmost active object whose enabled collider holds the screen point, seen by the main camera:
+    // The topmost active object whose enabled collider holds the screen point, seen by the main camera (on a layer of its culling mask):
     // 3D colliders by their world bounds, 2D box colliders on their object's plane; nearest hit wins,
     // on a tie the later object (a child, or one made later) wins.
     public static GameObject Pick(Vector2 screenPos)
@@ -77,6 +77,8 @@ public static class EasyTouch
         float bestDist = float.MaxValue;
         foreach (GameObject go in Engine.ActiveObjects()) {
             float dist;
+            if ((cam.cullingMask & (1 << go.layer)) == 0)
+                continue;
             foreach (Collider c in go.GetComponents<Collider>()) {
                 Bounds b = c.bounds;
                 if (c.enabled && !b.Contains(ray.origin) && b.IntersectRay(ray, out dist) && dist <= bestDist) {

@@ -113,7 +113,7 @@ public class LevelPopupsTests : IDisposable
         MeshFilter bar = GameObject.Find("Slice Bar/Bar").GetComponent<MeshFilter>();
         float area = Shape.currentArea, percent = Game.shapePercent, left = Game.leftPercent, barEnd = bar.sharedMesh.vertices[2].x;
         int score = NewScoreKeeper.current.score.totalScore;
-        Run(GameTests.Cut(false), "wait 2");
+        Run(GameTests.Cut(false), "wait 0.5");
         Assert.True(Game.shapePercent < percent && NewScoreKeeper.current.score.totalScore > score && bar.sharedMesh.vertices[2].x < barEnd);
         Assert.Contains("HUD/Get Back Piece", Screen());
 
