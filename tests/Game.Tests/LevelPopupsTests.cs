@@ -44,12 +44,19 @@ public class LevelPopupsTests : IDisposable
     }
 
     [Fact]
-    public void TappingALevelOffersTheBoostersAndPlayStartsItWithTheChosenOneTakenFromTheCount()
+    public void TappingALevelOffersTheBoostersOfItsModeAndPlayStartsItWithTheChosenOneTakenFromTheCount()
     {
+        const string slots = "Pre Booster Popup/Window/Boosters/";
+        Fresh();
+        Run("wait 1", "tap Play", "wait 2", "tap Level - 1", "wait 3");
+        Assert.Contains(slots + "GetBackPiece Booster", Screen());
+        Assert.DoesNotContain(Screen(), l => l.StartsWith(slots + "ExtraSlash Booster"));
+        Run("quit");
+
         Fresh();
         Data.ChangeInGameItemCount(Data.GetInGameItem("PowerSlash"), 0, true);
-        Run("wait 1", "tap Play", "wait 2", "tap Level - 1", "wait 3");
-        const string slots = "Pre Booster Popup/Window/Boosters/";
+        Data.userData.LevelSetUnlocked(Level.mainLevelSetName, LevelMode.Ninja, true);
+        Run("wait 1", "tap Play", "wait 2", "tap Tab Main Ninja", "wait 1", "tap Level - 1", "wait 3");
         string[] screen = Screen();
         Assert.Equal(new[] { "Pre Booster Popup" }, Popups());
         Assert.Contains(slots + "ExtraSlash Booster/Badge/Count: 2", screen);
