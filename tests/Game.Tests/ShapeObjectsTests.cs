@@ -178,6 +178,7 @@ public class ShapeObjectsTests : IDisposable
         Assert.EndsWith(": 3", Badge());
         Assert.Equal(0, PowerUps.shieldCount);
         Assert.DoesNotContain("Shield Counter/Count", Screen());
+        Assert.DoesNotContain("Shield Counter Info(Clone)", Screen());
 
         // The ice breaks into pieces after its time and the star moves again
         Star left = Game.stars.First();
