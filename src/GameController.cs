@@ -131,8 +131,8 @@ public class GameController : MonoBehaviour {
 		sliceBar.Init(Device.orthoScreenWidth - 2f * Config.uiContentMargin);
 		stageBar.Init(levelData.stages, 0);
 
-		EventManager.LevelWillStart(levelSetName, levelMode, level);
 		PrepareLevel();
+		EventManager.LevelWillStart(levelSetName, levelMode, level);
 		isLevelStartPending = true;
 		Popup preBoosterPopup = PopupManager.CreatePreBoosterPopup(this);
 		preBoosterPopup.SetCloseCallBack(gameObject, "ReStartStage");

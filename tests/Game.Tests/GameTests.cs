@@ -365,6 +365,17 @@ public class GameTests : IDisposable
     }
 
     [Fact]
+    public void ALevelFailedThenStartedAgainFromTheMapReportsTheDifficultyItPlaysAtFromItsStart()
+    {
+        Open(1, 0, false, 1);
+        GameSparksServerStandIn.SetLevelStartParameters("Casual", new GSData(new Dictionary<string, object> { { "spem", new List<object> { 0.6 } } }));
+        Run(Hit(), "wait 2", "back", "wait 5", "tap Cancel", "wait 3", "tap Level - 1", "wait 3", "tap Play", "wait 1");
+        Assert.Equal(Game.levelData.stages[0].GetTargetPercent(LevelMode.Casual) * 0.6f, Game.targetPercent, 3);
+        GSData start = GameSparksServerStandIn.ReadEvents().Select(e => e.GetGSData("attributes").GetGSData("UserInfo")).Last(i => i?.GetString("report") == "LevelStart");
+        Assert.Equal(1L, start.GetGSData("levelStats").GetNumber("lastDifficulty"));
+    }
+
+    [Fact]
     public void ThePauseCommandSendsPauseAndResumeAndTheSessionLeavesOutTheTimeAway()
     {
         Open(1);
