@@ -481,6 +481,16 @@ public static class PopupManager {
 		SettingsContent content = root.AddComponent<SettingsContent>();
 		content.btnSound = AddSwitch(window, "Sound", root, new Vector3(-0.8f, 0.5f, -0.1f));
 		content.btnMusic = AddSwitch(window, "Music", root, new Vector3(0.8f, 0.5f, -0.1f));
+		GameObject go = AddObject(window, "Facebook", new Vector3(0f, -2.6f, -0.1f));
+		go.AddComponent<BoxCollider2D>().size = buttonSize;
+		FacebookButton button = content.btnFacebook = go.AddComponent<FacebookButton>();
+		button.buttonName = "Facebook";
+		button.useBroadcast = true;
+		button.receiverGameObject = root;
+		button.bg = AddSprite(go.transform, "Bg", Vector3.zero, "Button Facebook");
+		button.glow = AddGlow(go.transform);
+		button.label = AddLabel(go.transform, "Label", new Vector3(0f, 0f, -0.05f));
+		button.giftIcon = AddSprite(go.transform, "Gift", new Vector3(0.8f, 0f, -0.05f), "Gift").gameObject;
 		return content;
 	}
 

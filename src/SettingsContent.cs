@@ -1,12 +1,14 @@
 using I2.Loc;
 
 /// <summary>
-/// The settings popup of the map: the sound and music switches, kept in DataManager.
+/// The settings popup of the map: the sound and music switches, kept in DataManager, and the
+/// Facebook button, CONNECT or DISCONNECT by the sign-in state.
 /// </summary>
 public class SettingsContent : PopupContent
 {
 	public CircleButton btnMusic;
 	public CircleButton btnSound;
+	public FacebookButton btnFacebook;
 
 	public void Init()
 	{
@@ -14,6 +16,7 @@ public class SettingsContent : PopupContent
 		popup.SetTitleText(LocalizationManager.GetTermTranslation("SETTINGS/TITLE"));
 		btnSound.isOn = dataManager.isSoundEnabled;
 		btnMusic.isOn = dataManager.isMusicEnabled;
+		OnFacebookAuthChange(GSManager.Instance.IsFacebookLoggedIn());
 	}
 
 	void On_ButtonUp(Button button)
@@ -23,12 +26,38 @@ public class SettingsContent : PopupContent
 			dataManager.isSoundEnabled = !dataManager.isSoundEnabled;
 		} else if (button.buttonName == "Music") {
 			dataManager.isMusicEnabled = !dataManager.isMusicEnabled;
+		} else if (button.buttonName == "Facebook") {
+			if (btnFacebook.isConnectButton == true) {
+				GSManager.Instance.FacebookLogin(null);
+			} else {
+				GSManager.Instance.FacebookLogout();
+			}
 		}
+	}
+
+	void OnFacebookAuthChange(bool signedIn)
+	{
+		if (signedIn) {
+			btnFacebook.SetAsDisconnectButton();
+		} else {
+			btnFacebook.SetAsConnectButton();
+		}
+	}
+
+	void OnEnable()
+	{
+		GSEventManager.OnFacebookAuthChange += OnFacebookAuthChange;
+	}
+
+	void OnDisable()
+	{
+		GSEventManager.OnFacebookAuthChange -= OnFacebookAuthChange;
 	}
 
 	public override void OnButtonStatusChanged(bool enabled)
 	{
 		btnMusic.isActive = enabled;
 		btnSound.isActive = enabled;
+		btnFacebook.isActive = enabled;
 	}
 }

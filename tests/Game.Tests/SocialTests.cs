@@ -167,4 +167,26 @@ public class SocialTests : IDisposable
         Assert.Contains(Info + "Messages Badge/Label: 1", Screen());
         Assert.Equal(2, Events("FacebookConnect").Count);
     }
+
+    [Fact]
+    public void TheSettingsPopupSignsASignedInPlayerOutAndInAgain()
+    {
+        ToMap();
+        SignIn();
+        Run("quit");
+        GameRun.Restart();
+        GameRun.Start();
+        Run("wait 1", "tap Play", "wait 2", "tap Settings", "wait 1");
+        Assert.Contains("Settings Popup/Window/Facebook/Label: BUTTON/DISCONNECT", Screen());
+
+        Run("tap Facebook", "wait 1");
+        Assert.False(GSManager.Instance.IsFacebookLoggedIn());
+        Assert.Single(Events("FacebookDisconnect"));
+        Assert.Contains("Settings Popup/Window/Facebook/Label: BUTTON/CONNECT", Screen());
+
+        Run("tap Facebook", "wait 1");
+        Assert.True(GSManager.Instance.IsFacebookLoggedIn());
+        Assert.Equal(3, Events("FacebookConnect").Count);
+        Assert.Contains("Settings Popup/Window/Facebook/Label: BUTTON/DISCONNECT", Screen());
+    }
 }
