@@ -1,8 +1,8 @@
 /*
  * The friend list popup, opened to send energy to friends, to ask them for some or to invite
- * them. It lists the player's friends, each selected at first (or as the preselection says);
- * tapping a friend selects or deselects them. Its button sends the action's message to the
- * selected friends through the server and closes the list.
+ * them. It lists the player's friends in a scroller, each selected at first (or as the
+ * preselection says); tapping a friend selects or deselects them. Its button sends the action's
+ * message to the selected friends through the server and closes the list.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -23,6 +23,7 @@ public class FriendListContent : PopupContent
     [Header("Linked Objects")]
     public TMPro.TextMeshPro descLabel;
     public StandardButton actionButton;
+    public Scroller scroller;
 
     [Header("Prefabs")]
     public GameObject itemPrefab;
@@ -46,10 +47,11 @@ public class FriendListContent : PopupContent
 
         for (int i = 0; i < profiles.Count; i++)
         {
-            var item = Instantiate(itemPrefab);
-            item.transform.SetParent(popup.window, false);
-            item.transform.localPosition = new Vector3(0f, 1.8f - i * 0.7f, -0.1f);
-            var button = item.GetComponentInChildren<StandardButton>();
+            var item = Instantiate(itemPrefab).GetComponent<FriendListItem>();
+            item.transform.SetParent(scroller.transform, false);
+            item.Init(scroller);
+            item.position = new Vector3(0f, (scroller.maskSize.y - item.size.y) * 0.5f - i * item.size.y, 0f);
+            var button = item.button;
             button.name = profiles[i].name;
             button.text = profiles[i].name;
             button.buttonName = profiles[i].facebookId;

@@ -632,12 +632,17 @@ public static class PopupManager {
 		return content;
 	}
 
+	/// <summary>
+	/// The rows scroll as the messages' do, in a mask that ends above Ok, so no row that shows reaches it.
+	/// </summary>
 	static PopupContent BuildFriendList(GameObject root, Transform window) {
 		FriendListContent content = root.AddComponent<FriendListContent>();
 		content.descLabel = AddLabel(window, "Description", new Vector3(0f, 0.5f, -0.1f));
 		content.actionButton = AddButton(window, "Ok", root, new Vector3(0f, -2.6f, -0.1f), buttonSize, true);
+		content.scroller = AddObject(AddObject(window, "Mask", new Vector3(0f, 0.6f, -0.1f)).transform, "Scroller", Vector3.zero).AddComponent<Scroller>();
+		content.scroller.maskSize = new Vector2(5f, 4.4f);
 		content.itemPrefab = Prefab("Friend List Item", prefab => {
-			AddButton(prefab.transform, "Friend", null, Vector3.zero, new Vector2(4.4f, 0.6f), true);
+			prefab.AddComponent<FriendListItem>().button = AddButton(prefab.transform, "Friend", null, Vector3.zero, new Vector2(4.4f, 0.6f), true);
 			AddSprite(prefab.transform, "Check", new Vector3(1.9f, 0f, -0.1f), "Check");
 		});
 		return content;

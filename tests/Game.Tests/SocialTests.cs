@@ -131,7 +131,7 @@ public class SocialTests : IDisposable
         Assert.Equal(new[] { "Friend Invite Popup" }, Popups());
         HashSet<string> screen = Screen();
         foreach (string name in new[] { "Ayla", "Bora", "Cem" })
-            Assert.Contains("Friend Invite Popup/Window/Friend List Item(Clone)/" + name + "/Label: " + name, screen);
+            Assert.Contains("Friend Invite Popup/Window/Mask/Scroller/Friend List Item(Clone)/" + name + "/Label: " + name, screen);
 
         Run("tap Bora", "wait 0.5", "tap Ok", "wait 1");
         Assert.Empty(Popups());
