@@ -46,6 +46,12 @@ public class FacebookConnectContent : PopupContent
 
     void OnLoginDone(bool signedIn)
     {
+        OfferConnectReward(signedIn, source);
+    }
+
+    // After a sign-in, the connect reward while it is uncollected (also from the settings popup's button).
+    public static void OfferConnectReward(bool signedIn, string source)
+    {
         var rewardKey = RewardManager.facebookConnectRewardsKey;
         if (signedIn && !DataManager.Instance.rewardManager.IsRewardCollected(rewardKey))
             PopupManager.CreateLevelRewardPopup(DataManager.Instance.GetReward(rewardKey), source).Show();

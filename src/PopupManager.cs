@@ -481,16 +481,7 @@ public static class PopupManager {
 		SettingsContent content = root.AddComponent<SettingsContent>();
 		content.btnSound = AddSwitch(window, "Sound", root, new Vector3(-0.8f, 0.5f, -0.1f));
 		content.btnMusic = AddSwitch(window, "Music", root, new Vector3(0.8f, 0.5f, -0.1f));
-		GameObject go = AddObject(window, "Facebook", new Vector3(0f, -2.6f, -0.1f));
-		go.AddComponent<BoxCollider2D>().size = buttonSize;
-		FacebookButton button = content.btnFacebook = go.AddComponent<FacebookButton>();
-		button.buttonName = "Facebook";
-		button.useBroadcast = true;
-		button.receiverGameObject = root;
-		button.bg = AddSprite(go.transform, "Bg", Vector3.zero, "Button Facebook");
-		button.glow = AddGlow(go.transform);
-		button.label = AddLabel(go.transform, "Label", new Vector3(0f, 0f, -0.05f));
-		button.giftIcon = AddSprite(go.transform, "Gift", new Vector3(0.8f, 0f, -0.05f), "Gift").gameObject;
+		content.btnFacebook = AddFacebookButton(window, root);
 		return content;
 	}
 
@@ -661,9 +652,15 @@ public static class PopupManager {
 	static PopupContent BuildFacebookConnect(GameObject root, Transform window) {
 		FacebookConnectContent content = root.AddComponent<FacebookConnectContent>();
 		content.descLabel = AddLabel(window, "Description", new Vector3(0f, 0.5f, -0.1f));
+		content.facebookButton = AddFacebookButton(window, root);
+		return content;
+	}
+
+	// The connect/disconnect button of the connect and settings popups, below their content.
+	static FacebookButton AddFacebookButton(Transform window, GameObject root) {
 		GameObject go = AddObject(window, "Facebook", new Vector3(0f, -2.6f, -0.1f));
 		go.AddComponent<BoxCollider2D>().size = buttonSize;
-		FacebookButton button = content.facebookButton = go.AddComponent<FacebookButton>();
+		FacebookButton button = go.AddComponent<FacebookButton>();
 		button.buttonName = "Facebook";
 		button.useBroadcast = true;
 		button.receiverGameObject = root;
@@ -671,7 +668,7 @@ public static class PopupManager {
 		button.glow = AddGlow(go.transform);
 		button.label = AddLabel(go.transform, "Label", new Vector3(0f, 0f, -0.05f));
 		button.giftIcon = AddSprite(go.transform, "Gift", new Vector3(0.8f, 0f, -0.05f), "Gift").gameObject;
-		return content;
+		return button;
 	}
 
 	/// <summary>

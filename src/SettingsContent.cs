@@ -28,7 +28,7 @@ public class SettingsContent : PopupContent
 			dataManager.isMusicEnabled = !dataManager.isMusicEnabled;
 		} else if (button.buttonName == "Facebook") {
 			if (btnFacebook.isConnectButton == true) {
-				GSManager.Instance.FacebookLogin(null);
+				GSManager.Instance.FacebookLogin(signedIn => FacebookConnectContent.OfferConnectReward(signedIn, "Settings"));
 			} else {
 				GSManager.Instance.FacebookLogout();
 			}
