@@ -202,7 +202,7 @@ public class DailyChallengeTests : IDisposable
     [InlineData(true)]
     public void AChallengeThatEndsWhileTheMapIsShownIsReplacedAndTheTileShowsTheNewOne(bool completed)
     {
-        long end = Now + 2;
+        long end = Now + 3;
         ToMap(true, dc => { dc.SetDCExpireTimeInSeconds(end, false); if (completed) dc.DailyChallengeCompleted(dc.currentDCId, LevelMode.Casual, false); });
         int id = DC.currentDCId;
         Run("tap Close", "wait 1");
