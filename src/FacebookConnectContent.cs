@@ -38,19 +38,20 @@ public class FacebookConnectContent : PopupContent
 
     void On_ButtonUp(Button button)
     {
-        if (facebookButton.isConnectButton == true)
-            GSManager.Instance.FacebookLogin(OnLoginDone);
+        SignInOrOut(facebookButton, source);
+    }
+
+    // The button's action, also for the settings popup's button: it signs in, or signs out once signed in.
+    public static void SignInOrOut(FacebookButton button, string source)
+    {
+        if (button.isConnectButton == true)
+            GSManager.Instance.FacebookLogin(signedIn => OfferConnectReward(signedIn, source));
         else
             GSManager.Instance.FacebookLogout();
     }
 
-    void OnLoginDone(bool signedIn)
-    {
-        OfferConnectReward(signedIn, source);
-    }
-
-    // After a sign-in, the connect reward while it is uncollected (also from the settings popup's button).
-    public static void OfferConnectReward(bool signedIn, string source)
+    // After a sign-in, the connect reward while it is uncollected.
+    static void OfferConnectReward(bool signedIn, string source)
     {
         var rewardKey = RewardManager.facebookConnectRewardsKey;
         if (signedIn && !DataManager.Instance.rewardManager.IsRewardCollected(rewardKey))

@@ -700,10 +700,16 @@ public class GameController : MonoBehaviour {
 		}
 		scoreKeeper.RewindOneStepInHistory();
 		shapePercent = boundaryShape.areaPercentage;
-		float toCut = 1f - targetPercent;
-		leftPercent = toCut > 0f ? Mathf.Clamp01((shapePercent - targetPercent) / toCut) : 0f;
+		UpdateLeftPercent();
 		sliceBar.SetPercentage(leftPercent, 0f);
 		isGetBackReady = false;
+	}
+
+	// The part of the stage still to cut, from the shape left and the target.
+	private void UpdateLeftPercent()
+	{
+		float toCut = 1f - targetPercent;
+		leftPercent = toCut > 0f ? Mathf.Clamp01((shapePercent - targetPercent) / toCut) : 0f;
 	}
 
 	private int CountStarsIn(ShapePoint[] polygon)
@@ -725,8 +731,8 @@ public class GameController : MonoBehaviour {
 			levelStats.SetMaxCombo(stage, combo);
 		}
 
+		UpdateLeftPercent();
 		float toCut = 1f - targetPercent;
-		leftPercent = toCut > 0f ? Mathf.Clamp01((shapePercent - targetPercent) / toCut) : 0f;
 
 		levelStats.ShapeSliced(stage, 1, cutPercent);
 		EventManager.ShapeSliced(cutPercent);

@@ -610,14 +610,19 @@ public static class PopupManager {
 	}
 
 	/// <summary>
-	/// The scroller sits at the origin of its mask holder, as ScrollerItem expects.
+	/// A vertical list's scroller; it sits at the origin of its mask holder, as ScrollerItem expects.
 	/// </summary>
+	static Scroller AddScroller(Transform window, float maskHeight) {
+		Transform mask = AddObject(window, "Mask", new Vector3(0f, 0.6f, -0.1f)).transform;
+		Scroller scroller = AddObject(mask, "Scroller", Vector3.zero).AddComponent<Scroller>();
+		scroller.maskSize = new Vector2(5f, maskHeight);
+		scroller.isVertical = true;
+		return scroller;
+	}
+
 	static PopupContent BuildMessages(GameObject root, Transform window) {
 		MessagesContent content = root.AddComponent<MessagesContent>();
-		Transform mask = AddObject(window, "Mask", new Vector3(0f, 0.6f, -0.1f)).transform;
-		content.scroller = AddObject(mask, "Scroller", Vector3.zero).AddComponent<Scroller>();
-		content.scroller.maskSize = new Vector2(5f, 4.8f);
-		content.scroller.isVertical = true;
+		content.scroller = AddScroller(window, 4.8f);
 		content.emptyLabel = AddLabel(window, "Empty", new Vector3(0f, 0.6f, -0.1f));
 		content.itemPrefab = Prefab("Messages Item", prefab => {
 			MessagesContentItem item = prefab.AddComponent<MessagesContentItem>();
@@ -640,8 +645,7 @@ public static class PopupManager {
 		FriendListContent content = root.AddComponent<FriendListContent>();
 		content.descLabel = AddLabel(window, "Description", new Vector3(0f, 0.5f, -0.1f));
 		content.actionButton = AddButton(window, "Ok", root, new Vector3(0f, -2.6f, -0.1f), buttonSize, true);
-		content.scroller = AddObject(AddObject(window, "Mask", new Vector3(0f, 0.6f, -0.1f)).transform, "Scroller", Vector3.zero).AddComponent<Scroller>();
-		content.scroller.maskSize = new Vector2(5f, 4.4f);
+		content.scroller = AddScroller(window, 4.4f);
 		content.itemPrefab = Prefab("Friend List Item", prefab => {
 			prefab.AddComponent<FriendListItem>().button = AddButton(prefab.transform, "Friend", null, Vector3.zero, new Vector2(4.4f, 0.6f), true);
 			AddSprite(prefab.transform, "Check", new Vector3(1.9f, 0f, -0.1f), "Check");

@@ -27,11 +27,7 @@ public class SettingsContent : PopupContent
 		} else if (button.buttonName == "Music") {
 			dataManager.isMusicEnabled = !dataManager.isMusicEnabled;
 		} else if (button.buttonName == "Facebook") {
-			if (btnFacebook.isConnectButton == true) {
-				GSManager.Instance.FacebookLogin(signedIn => FacebookConnectContent.OfferConnectReward(signedIn, "Settings"));
-			} else {
-				GSManager.Instance.FacebookLogout();
-			}
+			FacebookConnectContent.SignInOrOut(btnFacebook, "Settings");
 		}
 	}
 
