@@ -116,10 +116,14 @@ public class CoinBuyPopupItem : MonoBehaviour
                 var scale = (storeBadge.scale != null) ? storeBadge.scale.Value : 1f;
                 infoBadge.Init(badgeText, scale, storeBadge.bgColor, storeBadge.labelColor);
             }
+            else
+            {
+                infoBadge.gameObject.SetActive(false);
+            }
         }
         else
         {
-            // With no matching badge data the info badge is hidden.
+            // With no matching badge data, as with an empty text, the info badge is hidden.
             infoBadge.gameObject.SetActive(false);
         }
 

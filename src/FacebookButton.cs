@@ -105,6 +105,9 @@ public class FacebookButton : Button
     {
         base.SetAttractionAnimation(enabled);
 
+        // Each call replaces the glow's running pulse or shrink, so neither stacks nor hides a
+        // glow that was enabled again.
+        HOTween.Kill(glow.transform);
         Vector3 glowOriScale = new Vector3(1.15f, 0.9f, 1f);
         if (enabled)
         {

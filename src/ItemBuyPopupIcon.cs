@@ -50,8 +50,8 @@ public class ItemBuyPopupIcon : MonoBehaviour {
                 coinCountLabel.gameObject.SetActive(false);
 				break;
 			case IconBadgeType.ItemCount:
-				// A count of 1 or less hides the badge; a count of 3 shows "x3", fitted with
-				// FitTextToWidth to 0.52.
+				// A count of 1 or less hides the badge and the coin count; a count of 3 shows "x3",
+				// fitted with FitTextToWidth to 0.52.
 				if (settings.number > 1) {
 					badge.SetActive(true);
 					badgeRenderer.sprite = numberBadgeSprite;
@@ -62,16 +62,18 @@ public class ItemBuyPopupIcon : MonoBehaviour {
 					Ixtefen.Utils.FitTextToWidth (badgeLabel, 0.52f);
 				} else {
 					badge.SetActive(false);	
+					coinCountLabel.gameObject.SetActive(false);
 				}
 				break;
             case IconBadgeType.CoinCount:
                 // Coin counts use their own label with the badge hidden; a count of 1 or less
-                // hides only that label.
+                // hides that label too.
                 if(settings.number > 1) {
                     badge.SetActive(false);
                     coinCountLabel.gameObject.SetActive(true);
                     coinCountLabel.text = "x" + settings.number;
                 } else {
+                    badge.SetActive(false);
                     coinCountLabel.gameObject.SetActive(false);	
 				}
                 break;

@@ -328,6 +328,9 @@ public class PurchaseButton : Button
     {
         base.SetAttractionAnimation(enabled);
 
+        // Each call replaces the glow's running pulse or shrink, so neither stacks nor hides a
+        // glow that was enabled again.
+        HOTween.Kill(glow.transform);
         Vector3 oldGlowScale = bg.transform.localScale * 0.9f;
         if (enabled)
         {

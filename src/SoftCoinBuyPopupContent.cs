@@ -77,7 +77,7 @@ public class SoftCoinBuyPopupContent : CoinBuyPopupContent {
 			PurchaseViaCoinPopup();
 		}
 		
-		LogEvent("Select", willPurchaseSoftCoinSettings.id);
+		LogEvent("Select", button.buttonName);
 	}
 	
 	private PurchaseStatus PurchaseItem() {

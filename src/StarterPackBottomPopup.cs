@@ -214,7 +214,7 @@ public class StarterPackBottomPopup : BottomPopup
     {
         Popup infoPopup = PopupManager.CreateItemBuyInfoPopup();
         ItemBuyInfoPopupContent content = (ItemBuyInfoPopupContent)infoPopup.content;
-        content.AddItem(I2.Loc.LocalizationManager.GetTermTranslation("STARTERPACK/COIN_PACK/TITLE"), starterPackPurchaseSprite, 
+        content.AddItem(I2.Loc.LocalizationManager.GetTermTranslation(_packType == OfferManager.PackType.CoinStaterPack ? "STARTERPACK/COIN_PACK/TITLE" : DataManager.Instance.starterPackSettings.title), starterPackPurchaseSprite, 
             new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Wait, 1), succesfully, null);
 
         // The coin store may be holding another purchase that needs coins; this decides whether to

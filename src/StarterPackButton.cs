@@ -212,6 +212,12 @@ public class StarterPackButton : MonoBehaviour {
 
     void OnEnable() {
         EventManager.OnLanguageChanged += OnLanguageChanged;
+
+        // OnDisable stopped the timed pack's countdown, and Init with the same type does not
+        // start it again.
+        if (_packType == OfferManager.PackType.StarterPack) {
+            StartTimer();
+        }
     }
 
     void OnDisable() {

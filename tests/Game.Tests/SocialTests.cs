@@ -189,4 +189,22 @@ public class SocialTests : IDisposable
         Assert.Equal(3, Events("FacebookConnect").Count);
         Assert.Contains("Settings Popup/Window/Facebook/Label: BUTTON/DISCONNECT", Screen());
     }
+
+    [Fact]
+    public void TheFacebookButtonsGlowTurnedOffAndOnAgainStaysShownWithOnePulse()
+    {
+        ToMap();
+        Run("tap Settings", "wait 1");
+        FacebookButton button = Engine.ActiveObjects().Find(o => o.name == "Facebook").GetComponent<FacebookButton>();
+        button.SetAttractionAnimation(true);
+        Run("wait 1");
+        button.SetAttractionAnimation(false);
+        Run("wait 1");
+        button.SetAttractionAnimation(true);
+        button.SetAttractionAnimation(false);
+        button.SetAttractionAnimation(true);
+        Run("wait 1");
+        Assert.Contains("Settings Popup/Window/Facebook/Glow", Screen());
+        Assert.Equal(1, Holoville.HOTween.HOTween.Kill(button.glow.transform));
+    }
 }

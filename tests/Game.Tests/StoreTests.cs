@@ -73,6 +73,20 @@ public class StoreTests : IDisposable
     }
 
     [Fact]
+    public void AnAffordableSoftCoinPackTheServerCannotSellShowsTheErrorAndCreditsNothing()
+    {
+        GameRun.Fresh();
+        GameSparksServerStandIn.refused.Add("DeviceAuthenticationRequest");
+        GameRun.Start();
+        Run("wait 1", "tap Play", "wait 2", "tap Store", "wait 1");
+        string output = Run("tap soft_s", "wait 1");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[Analytics] Purchase:SoftCoin:soft_s:Select:", output);
+        Assert.Contains("Error Popup", Popups());
+        Assert.Equal(new[] { 10, 100 }, new[] { DataManager.Instance.hardCoin, DataManager.Instance.softCoin });
+    }
+
+    [Fact]
     public void AfterTheHardCoinsArePaidTheWaitingSoftCoinPurchaseFinishesAndACancelLeadsBackToTheStore()
     {
         DataManager dm = Start();
@@ -86,6 +100,24 @@ public class StoreTests : IDisposable
         Assert.Equal(new[] { "Item Buy Info Popup" }, Popups());
         Run("tap Continue", "wait 1", "tap Continue", "wait 1");
         Assert.Empty(Popups());
+    }
+
+    [Fact]
+    public void APriceButtonsGlowTurnedOffAndOnAgainStaysShownWithOnePulse()
+    {
+        Start();
+        Run("tap Store", "wait 1");
+        PurchaseButton button = Engine.ActiveObjects().Select(o => o.GetComponent<PurchaseButton>()).First(b => b != null && b.buttonName == "soft_s");
+        button.SetAttractionAnimation(true);
+        Run("wait 1");
+        button.SetAttractionAnimation(false);
+        Run("wait 1");
+        button.SetAttractionAnimation(true);
+        button.SetAttractionAnimation(false);
+        button.SetAttractionAnimation(true);
+        Run("wait 1");
+        Assert.True(button.glow.gameObject.activeSelf);
+        Assert.Equal(1, Holoville.HOTween.HOTween.Kill(button.glow.transform));
     }
 
     [Fact]
@@ -153,6 +185,11 @@ public class StoreTests : IDisposable
         Run("wait 1");
         Assert.Equal(0, dm.starterPackCurrentOfferId);
         dm.starterPackStartTime -= dm.starterPackSettings.minTimeBetweenOffers;
+        // Once its time has come the next pack starts with the next level, its button counting down.
+        Finish(5, 5);
+        Run("wait 1");
+        Assert.Equal(1, dm.starterPackCurrentOfferId);
+        Assert.Contains(Screen(), l => Regex.IsMatch(l, "^" + Starter + "Timer: (24:00:00|23:59:..)$"));
         Run("quit");
         GameRun.Restart();
         GameRun.Start();
