@@ -74,7 +74,7 @@ public class BuddhaBonusWarning : MonoBehaviour {
 //////////////////////////////////
 	public void Start () {	SetAlpha(0.65f, 0.2f, true, null);  }
 //////////////////////////////////
-	public void Stop (bool withAnimation = false, OnAnimComplete onAnimCompleteFunc = null) {	SetAlpha(0.0f, 0.5f, true, onAnimCompleteFunc);  }
+	public void Stop (bool withAnimation = false, OnAnimComplete onAnimCompleteFunc = null) {	SetAlpha(0.0f, 0.5f, withAnimation, onAnimCompleteFunc);  }
 //////////////////////////////////
 	public void SetColor (Color color, float forTime = 0.50f) {
 		if (forTime > 0) {

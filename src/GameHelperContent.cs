@@ -311,6 +311,7 @@ public class GameHelperContent : PopupContent {
             }
             else {
 				Debug.LogWarning("User trying purchase Game Helper via Soft Coin!");
+				OnPurchaseError();
                 return PurchaseStatus.Error;
             }
 		}

@@ -427,7 +427,7 @@ public class LevelCompletePopupContent : PopupContent {
                 t.gameObject.SetActive(true);
             }
             
-            if (playingStarAnimIndex > 0) {
+            if (playingStarAnimIndex >= 0) {
                 soundManager.Play(soundStars[playingStarAnimIndex]);
             }
             

@@ -249,6 +249,8 @@ public class LevelRewardContent : PopupContent {
 				
 				if (slashPower <= 0) {
 					slashPower = 0;
+					isBoxShaked = false;
+					boxContainer.transform.localPosition = defaultBoxPosition;
 					return;
 				}
 			}
@@ -323,6 +325,7 @@ public class LevelRewardContent : PopupContent {
 		// Decay in Update can make more slashes necessary.
 		slashPower += 1.0f / rewardManager.levelRewardPopupSlashCountForSlashTheBox;
 		lastSlashTime = Time.unscaledTime;
+		slashCountWithoutFingerUp++;
 		
 		if (slashPower >= 1) {
 			ShapeSlashed();

@@ -111,6 +111,9 @@ public class PowerUpHudTimer: PowerUpHudIcon {
 	//	=== Timer ===
 
 	public void PauseTimer(){
+		if (status != PowerUpTimerStatus.Playing){
+			return;
+		}
 		status = PowerUpTimerStatus.Paused;
 		if (soundEnabled) {
 			PauseSoundFx();

@@ -102,6 +102,9 @@ public class SlashCountWarning : MonoBehaviour
 
         StopBlink();
 
+        if (alphaTweener != null)
+            HOTween.Kill(alphaTweener);
+
         if (withAnimation){
             TweenParms parms = new TweenParms();
             parms.Prop("_alpha", alpha);
@@ -157,6 +160,7 @@ public class SlashCountWarning : MonoBehaviour
         if (_alpha == 0) return;
         _alpha = 0;
         _alphaFactor = 1;
+        type = WarningTypes.None;
         LineVisible(false);
         if (alphaTweener != null){
             HOTween.Kill(alphaTweener);

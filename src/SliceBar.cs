@@ -94,6 +94,7 @@ public class SliceBar : MonoBehaviour
 			glowMaterial = glowMaterial_iPhone;
 			
 			_barOffset = barOffsetInWorldPoint;
+			_barOffsetForLastSlash = lastSlashBarOffsetInWorldPoint;
 		}
 		else	// iPad
 		{
@@ -341,6 +342,11 @@ public class SliceBar : MonoBehaviour
 		
 		if (withAnimation)
 		{
+			if (glowTweener != null)
+			{
+				HOTween.Kill(glowTweener);
+			}
+			
 			glowTweener = HOTween.To(bgGlow.GetComponent<SpriteRenderer>(), 0.2f, new TweenParms().Prop("color", new Color(1f, 1f, 1f, 0f)).OnComplete(OnGlowFadeAnimFinish).UpdateType(UpdateType.Update));
 		}
 		else

@@ -106,7 +106,7 @@ public class StarBar : MonoBehaviour {
     }
 
 	private void SetScore(float score) {
-        SetBarRatio(score / fullBarScore);
+        SetBarRatio(fullBarScore != 0 ? score / fullBarScore : 1f);
 
 		for (int i = 0; i < 3; i++)  {
 			float starScore = starScores[i];
@@ -165,10 +165,17 @@ public class StarBar : MonoBehaviour {
 
     public void Reset()
     {
+        // Before Init there is no bar mesh and nothing to reset.
+        if (mesh == null) {
+            return;
+        }
         HOTween.Kill(this);
         SetBarScore(0f, false);
 
         foreach (var star in stars) {
+            if (star == null) {
+                continue;
+            }
             Transform transform = star.transform;
             HOTween.Kill(transform);
             transform.localScale = Vector3.one;

@@ -42,9 +42,11 @@ namespace TMPro
 		
 		public void Call()
 		{                
-			// A callback added during Call is appended at the tail, so it runs in the same pass.
-			for (LinkedListNode<Action> current = delegates.First; current != null; current = current.Next)
+			// A callback added during Call is appended at the tail, so it runs in the same pass; one that
+			// removes itself lets the pass go on from the node that followed it.
+			for (LinkedListNode<Action> current = delegates.First, next; current != null; current = current.List != null ? current.Next : next)
 			{        
+				next = current.Next;
 				current.Value();   
 			}
 		}
@@ -79,8 +81,9 @@ namespace TMPro
 		
 		public void Call(A a)
 		{                
-			for (LinkedListNode<Action<A>> current = delegates.First; current != null; current = current.Next)
+			for (LinkedListNode<Action<A>> current = delegates.First, next; current != null; current = current.List != null ? current.Next : next)
 			{        
+				next = current.Next;
 				current.Value(a);   
 			}
 		}
@@ -115,8 +118,9 @@ namespace TMPro
 		
 		public void Call(A a, B b)
 		{                
-			for (LinkedListNode<Action<A, B>> current = delegates.First; current != null; current = current.Next)
+			for (LinkedListNode<Action<A, B>> current = delegates.First, next; current != null; current = current.List != null ? current.Next : next)
 			{        
+				next = current.Next;
 				current.Value(a, b);   
 			}
 		}
@@ -148,8 +152,9 @@ namespace TMPro
 		
 		public void Call(A a, B b, C c)
 		{                
-			for (LinkedListNode<Action<A, B, C>> current = delegates.First; current != null; current = current.Next)
+			for (LinkedListNode<Action<A, B, C>> current = delegates.First, next; current != null; current = current.List != null ? current.Next : next)
 			{        
+				next = current.Next;
 				current.Value(a, b, c);   
 			}
 		}

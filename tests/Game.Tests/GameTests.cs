@@ -309,6 +309,83 @@ public class GameTests : IDisposable
         Assert.Equal(new[] { 3, 4, 7 }, new[] { three.score.sliceScore, three.score.extraMoveScore, three.score.totalScore });
     }
     [Fact]
+    public void ACallbackThatRemovesItselfDuringACallLeavesTheLaterOnesToRun()
+    {
+        var action = new TMPro.FastAction();
+        var calls = new List<string>();
+        Action first = null;
+        first = () => { calls.Add("first"); action.Remove(first); };
+        action.Add(first);
+        action.Add(() => calls.Add("second"));
+        action.Call();
+        action.Call();
+        Assert.Equal(new[] { "first", "second", "second" }, calls);
+    }
+
+    [Fact]
+    public void APhoneSizedSliceBarKeepsItsLastSlashOffsetAndItsLowGlowStopsOnceHidden()
+    {
+        Open(1);
+        SliceBar slice = Game.sliceBar;
+        slice.lastSlashBarOffsetInWorldPoint = 0.2f;
+        slice.Init(5.89f);
+        slice.SetPercentage(0f, 1f);
+        float end = slice.bar.GetComponent<MeshFilter>().sharedMesh.vertices[2].x;
+        Assert.Equal(5.89f * (0.2f / slice.transform.localScale.x - 0.5f), end, 3);
+
+        slice.Reset();
+        Run("wait 1.5");
+        slice.SetPercentage(0.05f, 0f);
+        Run("wait 0.5");
+        Assert.True(slice.bgGlow.activeSelf);
+        slice.SetPercentage(0f, 1f);
+        Run("wait 1");
+        Assert.False(slice.bgGlow.activeSelf);
+        Assert.False(Holoville.HOTween.HOTween.IsTweening(slice.bgGlow.GetComponent<SpriteRenderer>()));
+    }
+
+    [Fact]
+    public void TheSlashCountWarningShowsAgainAfterAResetAndFollowsAQuickChangeOfLevel()
+    {
+        Open(1, 0, true);
+        SlashCountWarning warning = Game.slashCountWarning;
+        Func<bool> shown = () => Screen().Contains("HUD/Slash Count Warning/Line");
+        Assert.False(shown());
+        warning.SetWarningType(SlashCountWarning.WarningTypes.High);
+        Run("wait 1");
+        Assert.True(shown());
+        warning.Reset();
+        Assert.False(shown());
+        warning.SetWarningType(SlashCountWarning.WarningTypes.High);
+        Run("wait 1");
+        Assert.True(shown());
+
+        // Off and back to a low warning within the 0.4 s fade
+        warning.SetWarningType(SlashCountWarning.WarningTypes.None);
+        Run("wait 0.2");
+        warning.SetWarningType(SlashCountWarning.WarningTypes.Low);
+        Run("wait 1.5");
+        Assert.True(shown());
+    }
+
+    [Fact]
+    public void AStoppedPowerUpTimerStaysStoppedWhenTheGamePausesAndResumes()
+    {
+        Open(1);
+        Game.powerUpContoller.ThrowBonus(BonusType.Buddha);
+        Run("wait 0.5", "tap Buddha Bonus", "wait 0.5");
+        PowerUpHudTimer timer = UnityEngine.Object.FindObjectOfType<PowerUpHudTimer>();
+        Assert.Equal(BonusType.Buddha, Game.powerUpContoller.activeBonus);
+        timer.StopTimer();
+        Assert.Equal(BonusType.None, Game.powerUpContoller.activeBonus);
+        float time = timer.time;
+        timer.PauseTimer();
+        timer.ResumeTimer();
+        Engine.Step();
+        Assert.Equal(time, timer.time);
+    }
+
+    [Fact]
     public void ASlashAcrossADeathRingHurtsAndFailsTheStageWhileASlashClearOfTheHazardsCuts()
     {
         Open(3, 2);

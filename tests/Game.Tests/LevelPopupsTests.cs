@@ -278,6 +278,23 @@ public class LevelPopupsTests : IDisposable
     }
 
     [Fact]
+    public void ASlashAcrossTheRewardBoxThatLiftsInsideItCountsAsASlashAndNotATap()
+    {
+        Fresh();
+        Run("wait 1", "tap Play", "wait 2");
+        PopupManager.CreateLevelRewardPopup(Data.GetReward(RewardManager.facebookConnectRewardsKey), "Test").Show();
+        Run("wait 1");
+        // Across the box from left to right, back into it and up there
+        foreach (Vector2 at in new[] { new Vector2(100, 660), new Vector2(360, 650), new Vector2(620, 640), new Vector2(360, 640) }) {
+            EasyTouch.HostTouchMove(at);
+            Engine.Step();
+        }
+        EasyTouch.HostTouchEnd(new Vector2(360, 640));
+        Run("wait 0.1");
+        Assert.DoesNotContain(Screen(), l => l.Contains("Level Reward Tutorial"));
+    }
+
+    [Fact]
     public void EnergyOutOfEnergyAndUnlockedPopupsShowTheirEnergyTimeAndMode()
     {
         Fresh();
