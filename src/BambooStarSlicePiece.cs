@@ -41,11 +41,13 @@ public class BambooStarSlicePiece : MonoBehaviour {
 
 			g.AddComponent<Remover>();
 			
+			// Each piece starts from the set force
+			Vector3 force = this.force;
 			force.x *= Random.Range(0.8f, 1.2f);
 			force.y *= Random.Range(0.8f, 1.2f);
 			
-			// Pieces alternate sides: if forceSign starts at 1, the first piece is pushed toward
-			// +x and the next toward -x.
+			// Pieces alternate sides: if forceSign starts at 1, the first piece is pushed along
+			// the set force's x and the next against it.
 			force.x *= forceSign;
 			forceSign *= -1;
 			

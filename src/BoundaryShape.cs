@@ -470,7 +470,7 @@ public class BoundaryShape : DynamicShape {
         int tri = tris[j];
         Vector3 vertex = vertices[tri];
         Vector2 meshUv = meshUvs[tri];
-        GL.Color((j < colors.Length) ? colors[j] * alpha : Color.white * alpha);
+        GL.Color((tri < colors.Length) ? colors[tri] * alpha : Color.white * alpha);
         GL.TexCoord2(meshUv.x, meshUv.y);
         GL.Vertex3(vertex.x, vertex.y, vertex.z);
       }
@@ -523,7 +523,7 @@ public class BoundaryShape : DynamicShape {
     // Add History
     if (_history != null) {
       _history.AddBoundaryShapeHistory(shapePoints1, _meshCreator.GetSnapShot());
-      _history.AddRemovedShapeHistory(null, point1, point2, firstShapeRemaining, firstShapeIsToTheRightOfCut);
+      _history.AddRemovedShapeHistory(shapePoints2, point1, point2, firstShapeRemaining, firstShapeIsToTheRightOfCut);
     }
 
     return removedShape;

@@ -174,6 +174,9 @@ public class DynamicShape : MonoBehaviour
         int pointsLen = _shapePoints.Length;
         float distSqr = 0;
         int i = 0;
+
+        if (_tmpDistances == null)
+            _tmpDistances = new List<float>(pointsLen);
         
         for (int j = 0; j < pointsLen; j++)
         {
@@ -188,17 +191,13 @@ public class DynamicShape : MonoBehaviour
                 for (i = 0; i < intersections.Count; i++)
                     if (distSqr <= _tmpDistances[i])
                         break;
-                
-                if (_tmpDistances == null)
-                    _tmpDistances = new List<float>(pointsLen);
 
                 _tmpDistances.Insert(i, distSqr);
                 intersections.Insert(i, intersection);
             }
         }
 
-        if (i > 0)
-            _tmpDistances.Clear();
+        _tmpDistances.Clear();
     }
 
     public bool GetSegmentIntersectionPoint(Vector2 point1, Vector2 point2, out IntersectionPoint intersection)

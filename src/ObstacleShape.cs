@@ -119,6 +119,9 @@ public class ObstacleShape : DynamicShape
             if (newPolygon1 == null)
             {
                 Debug.Log("--- ERROR");
+                removedObstacle = null;
+                tmpIntersections.Clear();
+                return false;
             }
 
             bool p1SideFirst;
@@ -198,7 +201,7 @@ public class ObstacleShape : DynamicShape
     {
         GetSegmentIntersectionPoints(point1, point2, ref tmpIntersections);
 
-        if (tmpIntersections.Count > 0)
+        if (tmpIntersections.Count > 1)
         {
             IList<IHull> pieces;
             _shatter.Split(slicePlanes, out pieces);
@@ -278,6 +281,7 @@ public class ObstacleShape : DynamicShape
         }
 
         removedShape = null;
+        tmpIntersections.Clear();
         return false;
     }
 }

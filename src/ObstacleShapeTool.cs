@@ -16,7 +16,7 @@ internal static class ObstacleShapeTool
 
         var lA = leftAngle * Mathf.Deg2Rad;
         var rA = rightAngle * Mathf.Deg2Rad;
-        var center = new Vector3(-length * pivot.x, width * pivot.x, (height + radiusHeight) * pivot.z);
+        var center = new Vector3(-length * pivot.x, width * pivot.y, (height + radiusHeight) * pivot.z);
 
         var lU = center;
         var lB = new Vector3(center.x + length, center.y, center.z);

@@ -302,4 +302,19 @@ public class LevelPopupsTests : IDisposable
         Assert.Equal(new[] { "Level Mode Unlocked Popup" }, Popups());
         Assert.Contains("Level Mode Unlocked Popup/Window/Description: Ninja Mode unlocked!", Screen());
     }
+
+    // The piece a get-back brings back is the one the last cut took, points and all.
+    [Fact]
+    public void GetBackPieceBringsBackThePieceWithThePointsTheCutTook()
+    {
+        GameTests.Open(1, 0, false, 3, "GetBackPiece");
+        Run(GameTests.Cut(false), "wait 0.5");
+        float area = Shape.currentArea;
+        Run(GameTests.Cut(false), "wait 0.5");
+        float taken = area - Shape.currentArea;
+        Run("tap Get Back Piece");
+        RegeneratedShape piece = UnityEngine.Object.FindObjectOfType<RegeneratedShape>();
+        Assert.NotNull(piece.shapePoints);
+        Assert.Equal(taken, miraTo.Math.ShapeArea(piece.shapePoints), 3);
+    }
 }

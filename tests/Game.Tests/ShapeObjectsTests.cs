@@ -211,4 +211,57 @@ public class ShapeObjectsTests : IDisposable
         Run(Swipe(-4f, 0f, 4f, 0f), "wait 0.5");
         Assert.DoesNotContain("\nBuddha Bonus\n", Screen());
     }
+
+    // A plane cut of an obstacle whose slash ends inside it crosses one edge: nothing is cut, and the next slash
+    // across it cuts off the piece below.
+    [Fact]
+    public void AnObstaclePlaneCutCrossingOneEdgeCutsNothingAndTheNextSlashAcrossCutsItsPiece()
+    {
+        GameRun.Fresh();
+        ObstacleShape obstacle = new GameObject("Obstacle").AddComponent<ObstacleShape>();
+        obstacle.meshSettings = new MeshCreatorSettings();
+        obstacle.Init(new[] { new Vector3(-1f, 1f), new Vector3(1f, 1f), new Vector3(1f, -1f), new Vector3(-1f, -1f) }, Vector2.zero, 0f);
+        obstacle.InitShatterToolkit();
+        Plane[] planes = { new Plane(Vector3.up, new Vector3(0f, 0.5f, 0f)) };
+        GameObject removed;
+        Assert.False(obstacle.Slice(new Vector2(-2f, 0.5f), new Vector2(0f, 0.5f), planes, null, out removed));
+        Assert.Null(removed);
+
+        var below = new[] { new miraTo.ShapePoint(-1f, 0.5f, miraTo.ShapePointType.Normal, 0), new miraTo.ShapePoint(1f, 0.5f, miraTo.ShapePointType.Normal, 1),
+            new miraTo.ShapePoint(1f, -1f, miraTo.ShapePointType.Normal, 2), new miraTo.ShapePoint(-1f, -1f, miraTo.ShapePointType.Normal, 3) };
+        Assert.True(obstacle.Slice(new Vector2(-2f, 0.5f), new Vector2(2f, 0.5f), planes, below, out removed));
+        Assert.NotNull(removed);
+        Assert.Equal(1f, obstacle.currentArea, 3);
+    }
+
+    // An iron bar made with its pivot at the middle of its top edge lies below the pivot, its mesh as its points.
+    [Fact]
+    public void AnIronBarMadeWithItsPivotAtTheMiddleOfItsTopEdgeLiesBelowIt()
+    {
+        object[] args = { 2f, 1f, 0.2f, 0.05f, 0.05f, 90f, 90f, new Vector3(0.5f, 0f, 0f), null, null };
+        typeof(ObstacleShape).Assembly.GetType("ObstacleShapeTool").GetMethod("Make").Invoke(null, args);
+        float[] ys = ((miraTo.ShapePoint[])args[9]).Select(p => p.y).ToArray();
+        Assert.Equal(0f, ys.Max(), 3);
+        Assert.Equal(-1f, ys.Min(), 3);
+        Bounds bounds = ((Mesh)args[8]).bounds;
+        Assert.Equal(0f, bounds.max.y, 3);
+        Assert.Equal(-1f, bounds.min.y, 3);
+    }
+
+    // The bamboo's slice pieces: each split pushes its pieces to alternate sides with the set force, scaled by 0.8 to 1.2.
+    [Fact]
+    public void ABambooSlicePiecePushesEachSplitsPiecesToAlternateSidesFromItsSetForce()
+    {
+        GameRun.Fresh();
+        BambooStarSlicePiece slicer = new GameObject("Bamboo").AddComponent<BambooStarSlicePiece>();
+        Vector3 set = slicer.force;
+        for (int split = 0; split < 2; split++) {
+            GameObject[] pieces = { new GameObject("A"), new GameObject("B"), new GameObject("C") };
+            slicer.PostSplit(pieces);
+            float[] x = pieces.Select(p => p.GetComponent<Rigidbody>().velocity.x).ToArray();
+            Assert.All(x, v => Assert.InRange(Mathf.Abs(v), 0.8f * Mathf.Abs(set.x) - 0.001f, 1.2f * Mathf.Abs(set.x) + 0.001f));
+            Assert.True(x[0] * x[1] < 0 && x[1] * x[2] < 0);
+            Assert.Equal(set, slicer.force);
+        }
+    }
 }
