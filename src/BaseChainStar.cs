@@ -77,7 +77,7 @@ public class BaseChainStar : Star {
 		if (distanceFromMother > maxDistance) {
 			// Don't let star gorws too far away
 
-			_position += (motherPosition - _position) * (distanceFromMother - maxDistance);
+			_position += (motherPosition - _position).normalized * (distanceFromMother - maxDistance);
 		}
 
 		// Rotate star along movement

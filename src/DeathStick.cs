@@ -466,6 +466,7 @@ public class DeathStick : MoveableObject
 		else 
 		{
 			Debug.LogWarning("Fire Material and Fire Animastion is not setted!");
+			StopActions();
 		}
 	}
 

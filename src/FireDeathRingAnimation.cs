@@ -29,6 +29,7 @@ public class FireDeathRingAnimation : MonoBehaviour {
     public void Play() {
         if (isPlaying) return;
         KillTweens();
+        isDissipating = false;
         isPlaying     = true;
         emitCount     = 0f;
         maxEmitCount  = oMaxEmitCount;

@@ -201,6 +201,7 @@ public class MoveableObject : ObjectOnShape {
 		float oPercentOnPath = this.percentOnPath;
 		float oPositionOnPath = this.positionOnPath;
 		float oRotationAngle = _rotationAngle;
+		Vector3 oPosition = _position;
 		bool startFromBack = false;
 		bool endFromFront = false;
 		
@@ -315,7 +316,7 @@ public class MoveableObject : ObjectOnShape {
 			this.timeOnPath = oTimeOnPath;
 			this.percentOnPath = oPercentOnPath;
 			this.positionOnPath = oPositionOnPath;
-			UpdatePositionAndRotation(this._position, oRotationAngle);
+			UpdatePositionAndRotation(oPosition, oRotationAngle);
 			this._rotationAngle = oRotationAngle;
 		}
 

@@ -375,6 +375,9 @@ public class NewScoreKeeper
 	// bonus score for falling pieces that were saved from the abyss
 	public void AddBonusCaughtScore()
 	{
+		if (currentShapeIndex < 0 || currentShapeIndex >= _numShapes)
+			return;
+
 		// A flat 500 per caught piece, added to the current shape.
 		float pointsBaseFloat = 500f; 
 		_scores[currentShapeIndex].bonusCatchScore += (int)(pointsBaseFloat * mainScoreMultiplier);

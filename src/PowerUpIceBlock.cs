@@ -278,6 +278,7 @@ public class PowerUpIceBlock : StarAddOn {
 
 	void OnDestroy(){
         UnregisterEvents();
+		Destroy(iceMaterial);
 	}
 
 	private void UnregisterEvents() {

@@ -49,7 +49,7 @@ public class RegeneratedShape : DynamicShape
     }
 
     //destropying object before animation will end
-    void OnDestory()
+    void KillAnimation()
     {
         HOTween.Kill(transform);
     }
@@ -65,6 +65,7 @@ public class RegeneratedShape : DynamicShape
     }
     void OnDestroy()
     {
+        KillAnimation();
         UnregisterEvents();
     }
 

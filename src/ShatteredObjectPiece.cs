@@ -43,7 +43,8 @@ public class ShatteredObjectPiece : MonoBehaviour
                 Remover remover = obj.AddComponent<Remover>();
                 remover.onDestroyed = this.onObjectDestroyed;
 
-                //force
+                //force, each piece from the set one
+                Vector3 force = this.force;
                 force.x *= UnityEngine.Random.Range(0.8f, 1.2f);
                 force.y *= UnityEngine.Random.Range(0.8f, 1.2f);
                 force.x *= pushDir;
