@@ -285,6 +285,7 @@ public class DeathRing : MoveableObject {
 
 		} else {
 			Debug.LogWarning ("Fire Material and Fire Animastion is not setted!");
+			StopActions ();
 		}
 	}
 
