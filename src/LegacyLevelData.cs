@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 public class LegacyLevelData
 {
@@ -148,7 +149,7 @@ public class LegacyLevelData
                 string[] bonusesList = xmlNode.InnerText.Split(',');
 
                 for (int i = 0; i < bonusesList.Length; i += 2)
-                    bonuses.Add(new LevelBonusData((BonusType)int.Parse(bonusesList[i]), float.Parse(bonusesList[i + 1]), true));
+                    bonuses.Add(new LevelBonusData((BonusType)int.Parse(bonusesList[i]), float.Parse(bonusesList[i + 1], CultureInfo.InvariantCulture), true));
             }
         }
     }

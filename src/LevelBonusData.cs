@@ -1,3 +1,5 @@
+using System.Globalization;
+
 [System.Serializable]
 public class LevelBonusData
 {
@@ -14,7 +16,7 @@ public class LevelBonusData
 
 	public string GetXMLString(bool forLevelEditor)
 	{
-		return (int)type + "," + percentage;
+		return (int)type + "," + percentage.ToString(CultureInfo.InvariantCulture);
 	}
 
 	public LevelBonusData Clone()

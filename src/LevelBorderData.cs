@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 
 [System.Serializable]
 public class LevelBorderData
@@ -29,10 +30,10 @@ public class LevelBorderData
 					id = int.Parse(node.InnerText);
 					break;
 				case "a":
-					alpha = float.Parse(node.InnerText);
+					alpha = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "s":
-					size = float.Parse(node.InnerText);
+					size = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 			}
 		}
@@ -48,8 +49,8 @@ public class LevelBorderData
 		{
 			var str = "<brd>";
 			str += "<id>" + id + "</id>";
-			str += "<a>" + alpha + "</a>";
-			str += "<s>" + size + "</s>";
+			str += "<a>" + alpha.ToString(CultureInfo.InvariantCulture) + "</a>";
+			str += "<s>" + size.ToString(CultureInfo.InvariantCulture) + "</s>";
 			str += "</brd>";
 			return str;
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 
 [System.Serializable]
@@ -29,13 +30,13 @@ public class LevelDeathRingData : LevelObjectData
 			switch (node.Name)
 			{
 				case "r":
-					radius = float.Parse(node.InnerText);
+					radius = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "a":
-					angle = float.Parse(node.InnerText);
+					angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "s":
-					speed = float.Parse(node.InnerText);
+					speed = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "set":
 					settings = new LevelObjectActionSettings(node.ChildNodes);
@@ -48,9 +49,9 @@ public class LevelDeathRingData : LevelObjectData
 	{
 		string res = "<dr>";
 		res += GetXMLString(false, forLevelEditor);
-		res += "<r>" + radius + "</r>";
-		if (angle > 0) { res += "<a>" + angle + "</a>"; }
-		res += "<s>" + speed + "</s>";
+		res += "<r>" + radius.ToString(CultureInfo.InvariantCulture) + "</r>";
+		if (angle != 0) { res += "<a>" + angle.ToString(CultureInfo.InvariantCulture) + "</a>"; }
+		res += "<s>" + speed.ToString(CultureInfo.InvariantCulture) + "</s>";
 		res += settings.GetXMLString(forLevelEditor);
 		res += "</dr>";
 		return res;

@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 
 [System.Serializable]
@@ -32,19 +33,19 @@ public class LevelDeathStickData : LevelObjectData
 			switch (node.Name)
 			{
 				case "l":
-					length = float.Parse(node.InnerText);
+					length = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "a":
-					angle = float.Parse(node.InnerText);
+					angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "ra":
-					rotationStartAngle = float.Parse(node.InnerText);
+					rotationStartAngle = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "r":
 					rotateType = (MoveableRotateType)(int.Parse(node.InnerText));
 					break;
 				case "s":
-					speed = float.Parse(node.InnerText);
+					speed = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "set":
 					settings = new LevelObjectActionSettings(node.ChildNodes);
@@ -57,11 +58,11 @@ public class LevelDeathStickData : LevelObjectData
 	{
 		string res = "<dr>";
 		res += GetXMLString(false, forLevelEditor);
-		res += "<l>" + length + "</l>";
-		if (angle != 0) { res += "<a>" + angle + "</a>"; }
-	    if (rotationStartAngle != 0) { res += "<ra>" + rotationStartAngle + "</ra>"; }
+		res += "<l>" + length.ToString(CultureInfo.InvariantCulture) + "</l>";
+		if (angle != 0) { res += "<a>" + angle.ToString(CultureInfo.InvariantCulture) + "</a>"; }
+	    if (rotationStartAngle != 0) { res += "<ra>" + rotationStartAngle.ToString(CultureInfo.InvariantCulture) + "</ra>"; }
 		res += "<r>" + (int)rotateType + "</r>";
-		res += "<s>" + speed + "</s>";
+		res += "<s>" + speed.ToString(CultureInfo.InvariantCulture) + "</s>";
 		res += settings.GetXMLString(forLevelEditor);
 		res += "</dr>";
 		return res;

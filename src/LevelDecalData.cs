@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 [System.Serializable]
@@ -33,7 +34,7 @@ public class LevelDecalData : LevelObjectData
 					scale = Ixtefen.Utils.ParseVector2(node.InnerText);
 					break;
 				case "r":
-					rotation = float.Parse(node.InnerText);
+					rotation = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 			}
 		}
@@ -44,8 +45,8 @@ public class LevelDecalData : LevelObjectData
 		var str = "<dcl>";
 		str += "<id>" + id + "</id>";
 		str += GetXMLString(false, forLevelEditor);
-		str += "<s>" + scale.x + "," + scale.y + "</s>";
-		str += "<r>" + rotation + "</r>";
+		str += "<s>" + scale.x.ToString(CultureInfo.InvariantCulture) + "," + scale.y.ToString(CultureInfo.InvariantCulture) + "</s>";
+		str += "<r>" + rotation.ToString(CultureInfo.InvariantCulture) + "</r>";
 		str += "</dcl>";
 		return str;
 	}

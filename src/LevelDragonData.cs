@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 
 [System.Serializable]
@@ -23,7 +24,7 @@ public class LevelDragonData : LevelObjectData
 			switch (node.Name)
 			{
 				case "a":
-					angle = float.Parse(node.InnerText);
+					angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 			}
 		}
@@ -33,7 +34,7 @@ public class LevelDragonData : LevelObjectData
 	{
 		string res = "<drg>";
 		res += GetXMLString(false, forLevelEditor);
-		if (angle > 0) { res += "<a>" + angle + "</a>"; }
+		if (angle != 0) { res += "<a>" + angle.ToString(CultureInfo.InvariantCulture) + "</a>"; }
 		res += "</drg>";
 		return res;
 	}

@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 
 [System.Serializable]
 public class LevelObjectActionSettings
@@ -34,10 +35,10 @@ public class LevelObjectActionSettings
 					actionMode = GetObstacleMode(node.InnerText);
 					break;
 				case "fi":
-					modeInterval = float.Parse(node.InnerText);
+					modeInterval = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "fd":
-					modeDelay = float.Parse(node.InnerText);
+					modeDelay = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "fo":
 					isModeOn = node.InnerText == "1";
@@ -52,8 +53,8 @@ public class LevelObjectActionSettings
 		if (actionMode != ActionMode.None)
 		{
 			str += "<fe>" + (int)actionMode + "</fe>";
-			str += "<fi>" + modeInterval + "</fi>";
-			str += "<fd>" + modeDelay + "</fd>";
+			str += "<fi>" + modeInterval.ToString(CultureInfo.InvariantCulture) + "</fi>";
+			str += "<fd>" + modeDelay.ToString(CultureInfo.InvariantCulture) + "</fd>";
 			str += "<fo>" + (isModeOn ? "1" : "0") + "</fo>";
 		}
 		str += "</set>";

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Ixtefen;
 using UnityEngine;
 
@@ -69,7 +70,7 @@ public class LevelObstacleData : LevelObjectData
 					type = (Obstacle.ObstacleType)int.Parse(node.InnerText);
 					break;
 				case "a":
-					_angle = float.Parse(node.InnerText);
+					_angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "rt":
 					rotateType = (MoveableRotateType)int.Parse(node.InnerText);
@@ -82,7 +83,7 @@ public class LevelObstacleData : LevelObjectData
 						var psArr = ps.Split(',');
 						for (var i = 0; i < psArr.Length; i += 2)
 						{
-							points.Add(new Vector3(float.Parse(psArr[i]), float.Parse(psArr[i + 1]), 0f));
+							points.Add(new Vector3(float.Parse(psArr[i], CultureInfo.InvariantCulture), float.Parse(psArr[i + 1], CultureInfo.InvariantCulture), 0f));
 						}
 					}
 					else
@@ -106,7 +107,7 @@ public class LevelObstacleData : LevelObjectData
 								if (!string.IsNullOrEmpty(s))
 								{
 									var sArr = s.Split(',');
-									shapePresetSize = new Vector3(float.Parse(sArr[0]), float.Parse(sArr[1]));
+									shapePresetSize = new Vector3(float.Parse(sArr[0], CultureInfo.InvariantCulture), float.Parse(sArr[1], CultureInfo.InvariantCulture));
 								}
 								break;
 						}
@@ -261,17 +262,17 @@ public class LevelObstacleData : LevelObjectData
 		var str = "<ob>";
 		str += "<t>" + (int)type + "</t>";
 		str += GetXMLString(false, forLevelEditor);
-		str += "<a>" + _angle + "</a>";
+		str += "<a>" + _angle.ToString(CultureInfo.InvariantCulture) + "</a>";
 		str += "<rt>" + (int)rotateType + "</rt>";
 		str += "<ps>";
-		for (var i = 0; i < points.Count; i++)
+		for (var i = 0; points != null && i < points.Count; i++)
 		{
 			if (i > 0)
 			{
 				str += ",";
 			}
 			Vector3 p = points[i];
-			str += p.x + "," + p.y;
+			str += p.x.ToString(CultureInfo.InvariantCulture) + "," + p.y.ToString(CultureInfo.InvariantCulture);
 		}
 		str += "</ps>";
 		if (forLevelEditor &&
@@ -281,7 +282,7 @@ public class LevelObstacleData : LevelObjectData
 			str += "<t>" + (int)shapePresetType + "</t>";
 			if (shapePresetType == ShapePresetType.Stick)
 			{
-				str += "<s>" + shapePresetSize.x + "," + shapePresetSize.y + "</s>";
+				str += "<s>" + shapePresetSize.x.ToString(CultureInfo.InvariantCulture) + "," + shapePresetSize.y.ToString(CultureInfo.InvariantCulture) + "</s>";
 			}
 			str += "</pst>";
 		}

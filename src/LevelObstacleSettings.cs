@@ -5,6 +5,7 @@
  */
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 [System.Serializable]
 public class LevelObstacleSettings {
@@ -40,10 +41,10 @@ public class LevelObstacleSettings {
 				fireModeEnabled = node.InnerText == "1";
 			}
 			else if (nodeName == "fi") {
-				fireModeInterval = float.Parse(node.InnerText);
+				fireModeInterval = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			}
 			else if (nodeName == "fd") {
-				fireModeDelay = float.Parse(node.InnerText);
+				fireModeDelay = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			}
 			else if (nodeName == "fo") {
 				fireModeOn = node.InnerText == "1";
@@ -62,8 +63,8 @@ public class LevelObstacleSettings {
 		xmlText += "<fe>" + (fireModeEnabled ? "1" : "0") + "</fe>";
 		// A disabled set writes only fe, for example <set><fe>0</fe></set>.
 		if (fireModeEnabled) {
-			xmlText += "<fi>" + fireModeInterval + "</fi>";
-			xmlText += "<fd>" + fireModeDelay + "</fd>";
+			xmlText += "<fi>" + fireModeInterval.ToString(CultureInfo.InvariantCulture) + "</fi>";
+			xmlText += "<fd>" + fireModeDelay.ToString(CultureInfo.InvariantCulture) + "</fd>";
 			xmlText += "<fo>" + (fireModeOn ? "1" : "0") + "</fo>";
 		}
 		

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 [System.Serializable]
 public class LevelStageData
@@ -64,21 +65,21 @@ public class LevelStageData
             else if (paramName == "sc_n")
                 slashCount = int.Parse(xmlNode.InnerText);
             else if (paramName == "p" && gameMode == GameMode.Standard)
-                targetPercents[0] = float.Parse(xmlNode.InnerText);
+                targetPercents[0] = float.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
             else if (paramName == "p_n" && gameMode == GameMode.Standard)
-                targetPercents[1] = float.Parse(xmlNode.InnerText);
+                targetPercents[1] = float.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
             else if (paramName == "os_i")
-                ironObstacleSpeed = float.Parse(xmlNode.InnerText);
+                ironObstacleSpeed = float.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
             else if (paramName == "ors_i")
-                ironObstacleRotationSpeed = float.Parse(xmlNode.InnerText);
+                ironObstacleRotationSpeed = float.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
             else if (paramName == "os_f")
-                flatIronObstacleSpeed = float.Parse(xmlNode.InnerText);
+                flatIronObstacleSpeed = float.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
             else if (paramName == "ors_f")
-                flatIronObstacleRotationSpeed = float.Parse(xmlNode.InnerText);
+                flatIronObstacleRotationSpeed = float.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
             else if (paramName == "os_w")
-                woodObstacleSpeed = float.Parse(xmlNode.InnerText);
+                woodObstacleSpeed = float.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
             else if (paramName == "ors_w")
-                woodObstacleRotationSpeed = float.Parse(xmlNode.InnerText);
+                woodObstacleRotationSpeed = float.Parse(xmlNode.InnerText, CultureInfo.InvariantCulture);
             else if (paramName == "shp")
                 shape = new LevelShapeData(xmlNode.ChildNodes);
             else if (paramName == "boss")
@@ -198,7 +199,7 @@ public class LevelStageData
                 string[] bonusesList = xmlNode.InnerText.Split(',');
 
                 for (int i = 0; i < bonusesList.Length; i += 2)
-                    bonuses.Add(new LevelBonusData((BonusType)int.Parse(bonusesList[i]), float.Parse(bonusesList[i + 1]), true));
+                    bonuses.Add(new LevelBonusData((BonusType)int.Parse(bonusesList[i]), float.Parse(bonusesList[i + 1], CultureInfo.InvariantCulture), true));
             }
         }
     }
@@ -212,28 +213,28 @@ public class LevelStageData
         if (slashCount > 0)
             xmlStr += "<sc_n>" + slashCount + "</sc_n>";
 
-        xmlStr += "<p>" + targetPercents[0] + "</p>";
+        xmlStr += "<p>" + targetPercents[0].ToString(CultureInfo.InvariantCulture) + "</p>";
 
         if (targetPercents[1] > 0)
-            xmlStr += "<p_n>" + targetPercents[1] + "</p_n>";
+            xmlStr += "<p_n>" + targetPercents[1].ToString(CultureInfo.InvariantCulture) + "</p_n>";
 
         if (ironObstacleSpeed > 0)
-            xmlStr += "<os_i>" + ironObstacleSpeed + "</os_i>";
+            xmlStr += "<os_i>" + ironObstacleSpeed.ToString(CultureInfo.InvariantCulture) + "</os_i>";
 
         if (ironObstacleRotationSpeed > 0)
-            xmlStr += "<ors_i>" + ironObstacleRotationSpeed + "</ors_i>";
+            xmlStr += "<ors_i>" + ironObstacleRotationSpeed.ToString(CultureInfo.InvariantCulture) + "</ors_i>";
 
         if (flatIronObstacleSpeed > 0)
-            xmlStr += "<os_f>" + flatIronObstacleSpeed + "</os_f>";
+            xmlStr += "<os_f>" + flatIronObstacleSpeed.ToString(CultureInfo.InvariantCulture) + "</os_f>";
 
         if (flatIronObstacleRotationSpeed > 0)
-            xmlStr += "<ors_f>" + flatIronObstacleRotationSpeed + "</ors_f>";
+            xmlStr += "<ors_f>" + flatIronObstacleRotationSpeed.ToString(CultureInfo.InvariantCulture) + "</ors_f>";
 
         if (woodObstacleSpeed > 0)
-            xmlStr += "<os_w>" + woodObstacleSpeed + "</os_w>";
+            xmlStr += "<os_w>" + woodObstacleSpeed.ToString(CultureInfo.InvariantCulture) + "</os_w>";
 
         if (woodObstacleRotationSpeed > 0)
-            xmlStr += "<ors_w>" + woodObstacleRotationSpeed + "</ors_w>";
+            xmlStr += "<ors_w>" + woodObstacleRotationSpeed.ToString(CultureInfo.InvariantCulture) + "</ors_w>";
 
         int enabledBonusesCount = 0;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 
 [System.Serializable]
@@ -32,10 +33,10 @@ public class LevelStarData : LevelObjectData
                     angleType = (Star.StarAngleType)int.Parse(node.InnerText);
                     break;
                 case "a1":
-                    angle = float.Parse(node.InnerText);
+                    angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                     break;
                 case "a2":
-                    angleStart = float.Parse(node.InnerText);
+                    angleStart = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                     break;
             }
         }
@@ -47,8 +48,8 @@ public class LevelStarData : LevelObjectData
         res += "<t>" + (int)type + "</t>";
         res += GetXMLString(false, forLevelEditor);
         res += "<at>" + (int)angleType + "</at>";
-        res += "<a1>" + angle + "</a1>";
-        res += "<a2>" + angleStart + "</a2>";
+        res += "<a1>" + angle.ToString(CultureInfo.InvariantCulture) + "</a1>";
+        res += "<a2>" + angleStart.ToString(CultureInfo.InvariantCulture) + "</a2>";
         res += "</str>";
         return res;
     }

@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 
 [System.Serializable]
@@ -30,10 +31,10 @@ public class LevelWindBladeData : LevelObjectData
 			switch (node.Name)
 			{
 				case "s":
-					size = float.Parse(node.InnerText);
+					size = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "a":
-					angle = float.Parse(node.InnerText);
+					angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "rt":
 					rotateType = (MoveableRotateType)(int.Parse(node.InnerText));
@@ -49,8 +50,8 @@ public class LevelWindBladeData : LevelObjectData
 	{
 		string res = "<wnd>";
 		res += GetXMLString(false, forLevelEditor);
-		res += "<s>" + size + "</s>";
-		if (angle > 0) { res += "<a>" + angle + "</a>"; }
+		res += "<s>" + size.ToString(CultureInfo.InvariantCulture) + "</s>";
+		if (angle != 0) { res += "<a>" + angle.ToString(CultureInfo.InvariantCulture) + "</a>"; }
 		res += "<bc>" + bladeCount + "</bc>";
 		if (rotateType != MoveableRotateType.DoNotRotate) { res += "<rt>" + (int)rotateType + "</rt>"; }
 		res += "</wnd>";

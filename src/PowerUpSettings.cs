@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 
 public class PowerUpSettings {
 	
@@ -55,16 +56,16 @@ public class PowerUpSettings {
 				_buddhaBonusExtendedDurationMaxUseCount = Int32.Parse(node.InnerText);
 				break;
 			case "buddhaBonusShapeSlicePercentFactor":
-				_buddhaBonusShapeSlicePercentFactor = Single.Parse(node.InnerText);
+				_buddhaBonusShapeSlicePercentFactor = Single.Parse(node.InnerText, CultureInfo.InvariantCulture);
 				break;
 			case "buddhaBonusMaxGainedTimeWhenSlice":
-				_buddhaBonusMaxGainedTimeWhenSlice = Single.Parse(node.InnerText);
+				_buddhaBonusMaxGainedTimeWhenSlice = Single.Parse(node.InnerText, CultureInfo.InvariantCulture);
 				break;
 			case "buddhaBonusGainTimeToStartZenMode":
-				_buddhaBonusGainTimeToStartZenMode = Single.Parse(node.InnerText);
+				_buddhaBonusGainTimeToStartZenMode = Single.Parse(node.InnerText, CultureInfo.InvariantCulture);
 				break;
 			case "buddhaBonusZenModeDuration":
-				_buddhaBonusZenModeDuration = Single.Parse(node.InnerText);
+				_buddhaBonusZenModeDuration = Single.Parse(node.InnerText, CultureInfo.InvariantCulture);
 				break;
 			}
 		}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using GameSparks.Core;
 using System.Xml;
+using System.Globalization;
 
     public class SaveMeSettings
     {
@@ -33,12 +34,12 @@ using System.Xml;
                                         {
                                             case "base":
                                                 {
-                                                    _maxLeftPercentageToOffer = float.Parse(p.InnerText);
+                                                    _maxLeftPercentageToOffer = float.Parse(p.InnerText, CultureInfo.InvariantCulture);
                                                     break;
                                                 }
                                                 
                                             case "boosterUsed":
-                                                _maxLeftPercentageToOfferIfBoosterUsed = float.Parse(p.InnerText);
+                                                _maxLeftPercentageToOfferIfBoosterUsed = float.Parse(p.InnerText, CultureInfo.InvariantCulture);
                                                 break;
                                             case "spendTime":
                                                 {
@@ -50,11 +51,11 @@ using System.Xml;
                                                         int timeIndex = 0;
                                                         foreach (XmlNode timed in p)
                                                         {
-                                                            _maxLeftPercentagesToOfferIfTimeSpends[timeIndex] = float.Parse(timed.InnerText);
+                                                            _maxLeftPercentagesToOfferIfTimeSpends[timeIndex] = float.Parse(timed.InnerText, CultureInfo.InvariantCulture);
                                                             XmlNode levelTimeAttribute = timed.Attributes.GetNamedItem("minTime");
                                                             if (levelTimeAttribute != null)
                                                             {
-                                                                _levelTimesToOffers[timeIndex] = float.Parse(levelTimeAttribute.Value);
+                                                                _levelTimesToOffers[timeIndex] = float.Parse(levelTimeAttribute.Value, CultureInfo.InvariantCulture);
                                                             }
                                                             timeIndex++;
                                                         }
@@ -71,7 +72,7 @@ using System.Xml;
                                         switch(m.Name)
                                         {
                                             case "levelFailByCollideCount":
-                                                _levelFailByCollideCountModifier = float.Parse(m.InnerText);
+                                                _levelFailByCollideCountModifier = float.Parse(m.InnerText, CultureInfo.InvariantCulture);
                                                 XmlNode failCountAttr = m.Attributes.GetNamedItem("minFailCount");
                                                 if (failCountAttr != null)
                                                 {
@@ -80,7 +81,7 @@ using System.Xml;
                                                 break;
 
                                             case "hasEnoughCoin":
-                                                _hasEnoughCoinModifier = float.Parse(m.InnerText);
+                                                _hasEnoughCoinModifier = float.Parse(m.InnerText, CultureInfo.InvariantCulture);
                                                 break;
                                         }
                                     }
@@ -113,12 +114,12 @@ using System.Xml;
                                 case "minNeededPercentageToShow":
                                 {
 
-                                    _rewardedVideoMinNeededPercentageToShow = float.Parse(p.InnerText);
+                                    _rewardedVideoMinNeededPercentageToShow = float.Parse(p.InnerText, CultureInfo.InvariantCulture);
                                     break;
                                 }
                                 case "offerAppearChance":
                                 {
-                                    _rewardedVideoOfferAppearChance = float.Parse(p.InnerText);
+                                    _rewardedVideoOfferAppearChance = float.Parse(p.InnerText, CultureInfo.InvariantCulture);
                                     break;
                                 }
                                 case "dailyCap":

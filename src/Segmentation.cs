@@ -49,6 +49,8 @@ public static class Segmentation
     public static void SegmentDocument(XmlDocument doc, Dictionary<string, string> segmentData)
     {
         segments = segmentData;
+        olds.Clear();
+        news.Clear();
 
         HandleNode(doc);
         

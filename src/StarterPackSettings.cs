@@ -3,10 +3,11 @@
  * into read-only properties. Each constructor walks the node list once and switches on element
  * names: unknown names are ignored, and an absent element leaves its field at the default of null,
  * 0 or a null array. Numbers go through int, long and float Parse, so malformed text throws from
- * the constructor, and float.Parse follows the current culture.
+ * the constructor, and float.Parse reads the invariant culture (a point before the decimals).
  */
 using System;
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 
 [Serializable]
@@ -132,7 +133,7 @@ public class CoinStarterPackSettings {
 						break;
 					}
                 case "discountPercent": {
-                        _discountPercent = float.Parse(node.InnerText);
+                        _discountPercent = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                         break;
                     }
                 case "realPriceIAPKey": {

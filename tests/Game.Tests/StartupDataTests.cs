@@ -1,5 +1,8 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using UnityEngine;
 using Xunit;
@@ -45,32 +48,67 @@ public class StartupDataTests
     [Fact]
     public void ShippedLevelsParseAnswerPerModeAndWriteBackTheSameModel()
     {
-        GameRun.Fresh();
-        GameRun.Start();
-        LevelData[] levels = DataManager.Instance.GetLevels(Level.mainLevelSetName);
-        LevelStageData stage = levels[2].stages[0];
-        Assert.Single(stage.deathRings);
-        Assert.Single(stage.deathSticks);
-        Assert.NotEmpty(levels[1].stages[0].obstacles);
-        Assert.Equal(0.35f, stage.GetTargetPercent(LevelMode.Casual));
-        Assert.Equal(0.25f, stage.GetTargetPercent(LevelMode.Ninja));
-        Assert.Equal(3, stage.GetStars(LevelMode.Casual).Count);
-        Assert.Equal(4, stage.GetStars(LevelMode.Ninja).Count);
+        // On a device whose locale has a decimal comma the settings and levels are still read and written with a point.
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try {
+            GameRun.Fresh();
+            GameRun.Start();
+            Assert.Equal(0.2f, DataManager.Instance.saveMeSettings.maxLeftPercentageToOffer);
+            Assert.Equal(0.5f, DataManager.Instance.powerUpSettings.buddhaBonusShapeSlicePercentFactor);
+            LevelData[] levels = DataManager.Instance.GetLevels(Level.mainLevelSetName);
+            LevelStageData stage = levels[2].stages[0];
+            Assert.Single(stage.deathRings);
+            Assert.Single(stage.deathSticks);
+            Assert.NotEmpty(levels[1].stages[0].obstacles);
+            Assert.Equal(0.35f, stage.GetTargetPercent(LevelMode.Casual));
+            Assert.Equal(0.25f, stage.GetTargetPercent(LevelMode.Ninja));
+            Assert.Equal(3, stage.GetStars(LevelMode.Casual).Count);
+            Assert.Equal(4, stage.GetStars(LevelMode.Ninja).Count);
 
-        LevelStageData boss = levels[3].stages[1];
-        Assert.Equal(GameMode.Boss, boss.gameMode);
-        Assert.Equal(40f, boss.boss.GetBossHp(LevelMode.Casual));
-        Assert.Equal(55f, boss.boss.GetBossHp(LevelMode.Ninja));
-        Assert.Equal(0.6f, boss.GetTargetPercent(LevelMode.Casual), 4);
-        Assert.Equal(60f, new LevelBossData(BossType.Dragon, 2, 0, 0).GetBossHp(LevelMode.Ninja));
+            LevelStageData boss = levels[3].stages[1];
+            Assert.Equal(GameMode.Boss, boss.gameMode);
+            Assert.Equal(40f, boss.boss.GetBossHp(LevelMode.Casual));
+            Assert.Equal(55f, boss.boss.GetBossHp(LevelMode.Ninja));
+            Assert.Equal(0.6f, boss.GetTargetPercent(LevelMode.Casual), 4);
+            Assert.Equal(60f, new LevelBossData(BossType.Dragon, 2, 0, 0).GetBossHp(LevelMode.Ninja));
 
-        foreach (LevelData level in levels) {
-            string xml = level.GetXMLString(false);
-            var doc = new XmlDocument();
-            doc.LoadXml(xml);
-            Assert.Equal(xml, new LevelData(doc.DocumentElement.ChildNodes).GetXMLString(false));
+            // Fractions, negative angles and an obstacle whose point list was empty are written and read back too.
+            stage.deathRings[0].angle = -22.5f;
+            stage.GetStars(LevelMode.Casual)[0].angle = 22.5f;
+            stage.windBlades = new List<LevelWindBladeData> { new LevelWindBladeData("Wind Blade 1", Vector2.zero, MoveableRotateType.CW, 1.25f, -45f, 5) };
+            stage.shape.decals.Add(new LevelDecalData("Decal 1", 1, Vector3.zero, new Vector2(1.5f, 0.5f), 12.5f));
+            levels[6].stages[0].dragons[0].angle = -90f;
+            var noPoints = new XmlDocument();
+            noPoints.LoadXml("<ob><t>1</t><p>0,0</p><a>0</a><rt>0</rt><ps></ps></ob>");
+            levels[1].stages[0].obstacles.Add(new LevelObstacleData(noPoints.DocumentElement.ChildNodes));
+
+            var back = new LevelData[levels.Length];
+            for (int i = 0; i < levels.Length; i++) {
+                string xml = levels[i].GetXMLString(false);
+                var doc = new XmlDocument();
+                doc.LoadXml(xml);
+                back[i] = new LevelData(doc.DocumentElement.ChildNodes);
+                Assert.Equal(xml, back[i].GetXMLString(false));
+            }
+            string written = levels[2].GetXMLString(false);
+            Assert.Contains("<p>0.35</p>", written);
+            Assert.Contains("<a1>22.5</a1>", written);
+            LevelStageData stageBack = back[2].stages[0];
+            Assert.Equal(-22.5f, stageBack.deathRings[0].angle);
+            Assert.Equal(22.5f, stageBack.GetStars(LevelMode.Casual)[0].angle);
+            Assert.Equal(-45f, stageBack.windBlades[0].angle);
+            Assert.Equal(1.25f, stageBack.windBlades[0].size);
+            Assert.Equal(1.5f, stageBack.shape.decals[0].scale.x);
+            Assert.Equal(0.5f, stageBack.shape.decals[0].scale.y);
+            Assert.Equal(12.5f, stageBack.shape.decals[0].rotation);
+            Assert.Equal(-90f, back[6].stages[0].dragons[0].angle);
+            Assert.Equal(levels[1].stages[0].obstacles[0].points, back[1].stages[0].obstacles[0].points);
+            Assert.Null(back[1].stages[0].obstacles.Last().points);
+            Program.Execute("quit");
+        } finally {
+            Thread.CurrentThread.CurrentCulture = culture;
         }
-        Program.Execute("quit");
     }
 
     [Fact]
