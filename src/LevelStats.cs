@@ -524,7 +524,7 @@ public class LevelStats
         levelPlayTime = 0;
         if (clearLevelVariablesAfterLevelStart) {
             levelCompleteTime = 0;
-            clearLevelVariablesAfterLevelStart = true;
+            clearLevelVariablesAfterLevelStart = false;
         }
         //reset
         _saveMeAppearCountBeforeLevelStageFailOrComplete = 0;
@@ -550,7 +550,7 @@ public class LevelStats
         stagePlayTime = 0;
         if (clearStageVariablesAfterLevelStart) {
             stageCompleteTime = 0;
-            clearStageVariablesAfterLevelStart = true;
+            clearStageVariablesAfterLevelStart = false;
         }
         //reset
         _saveMeAppearCountBeforeLevelStageFailOrComplete = 0;
@@ -572,6 +572,8 @@ public class LevelStats
 
 
         UpdateAnalyticsData(stage);
+        ClearCommonData();
+        _currentStage = -1;
     }
 
     private void UpdateAnalyticsData(int stage)

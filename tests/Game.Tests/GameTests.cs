@@ -407,4 +407,21 @@ public class GameTests : IDisposable
             Assert.Equal("Menu", SceneManager.currentSceneName);
         }
     }
+
+    [Fact]
+    public void CompleteTimesRunOnOverFailsUntilTheNextCompleteAndEachStageReachesTheAnalyticsOnce()
+    {
+        Open(4, 3, false, 2);
+        Game.levelStats.ObjectSliced("Bamboo", 1);
+        string log = GameRun.Capture(() => { CutToTarget(); Run("wait 2"); CutToTarget(); });
+        Assert.Contains("[Analytics] Gameplay:Slice:Bamboo = 1", log);
+        Run("wait 8", "tap Restart", "wait 6");
+        float levelTime = Game.levelStats.levelCompleteTime, stageTime = Game.levelStats.stageCompleteTime;
+        Run(Hit(), "wait 2");
+        Assert.True(Game.levelStats.stageCompleteTime > stageTime, "stage complete time");
+        Run(Hit(), "wait 2");
+        Assert.DoesNotContain("Gameplay:SlashCount", GameRun.Capture(() => Run("back", "wait 5")));
+        Run("tap Restart", "wait 3");
+        Assert.True(Game.levelStats.levelCompleteTime > levelTime, "level complete time");
+    }
 }
