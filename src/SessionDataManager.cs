@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 using GameSparks.Core;
 
 public class SessionDataManager
@@ -240,7 +241,7 @@ public class SessionDataManager
             {
                 long nowSeconds = Ixtefen.Utils.GetGMTInSeconds();
 
-                bool minSecondsAchieved = (nowSeconds - lastShownAdSeconds) >= metaData.minSeconds;
+                bool minSecondsAchieved = (nowSeconds - lastShownAdSeconds) >= (adLocationTrackers.Values.All(t => t.numShown == 0) ? metaData.minSecondsFromStart : metaData.minSeconds);
 
 				if (adsDisabledForThisSession || !minSecondsAchieved)
                 {

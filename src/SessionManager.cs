@@ -12,6 +12,7 @@ public class SessionManager : MonoBehaviour {
   //++++ Variables ++++
   long levelPlayTimeLastValue;
   long levelPlayTimeTrackTime;
+  long levelPlayTimeAddedValue;
   long sessionLengthLastValue;
   long sessionLengthTrackTime;
   bool isLevelPlayingNow;
@@ -239,6 +240,9 @@ public class SessionManager : MonoBehaviour {
       SendStatisticsAndGetAdjustments(levelSetName, levelMode, level, levelstats.GetAllDataAsDictionary("LevelFail", true), sessionStats.id, sessionStats.GetAllDataAsDictionary());
     }
 
+    //The failed play is counted: a quit after it adds only the time since
+    ResetLevelPlayTime();
+
     if (showDebugLogs) {
       Debug.Log("[UserLevelData] - Level Failed | Total Fail: " + levelstats.totalFailCount + " - Total Play Time: " + levelstats.totalPlayTime);
       Debug.Log("[SessionData] - Level Failed | Total Fail: " + sessionStats.totalFailCount + " - Total Play Time: " + sessionStats.totalPlayTime + " - Session Length: " + GetSessionLengthInSeconds());
@@ -297,7 +301,9 @@ public class SessionManager : MonoBehaviour {
   void UpdateLevelTotalPlayTime(string levelSetName, LevelMode levelMode, int level, bool save) {
     UserLevelData levelSessions = dataManager.userData.levelData;
     UserLevelStatsData levelstats = levelSessions.GetLevelStats(levelSetName, levelMode, level);
-    levelSessions.SetLevelTotalPlayTime(levelSetName, levelMode, level, levelstats.totalPlayTime + GetLevelPlayTime(), false);
+    long levelPlayTime = GetLevelPlayTime();
+    levelSessions.SetLevelTotalPlayTime(levelSetName, levelMode, level, levelstats.totalPlayTime + levelPlayTime - levelPlayTimeAddedValue, false);
+    levelPlayTimeAddedValue = levelPlayTime;
     if (save) {
       levelSessions.Save();
     }
@@ -314,6 +320,7 @@ public class SessionManager : MonoBehaviour {
   }
   void ResetLevelPlayTime() {
     levelPlayTimeLastValue = 0;
+    levelPlayTimeAddedValue = 0;
     levelPlayTimeTrackTime = (long)Time.realtimeSinceStartup;
   }
 
@@ -500,12 +507,12 @@ public class SessionManager : MonoBehaviour {
   public void RewardedVideoSeen(bool save = true) {
     UserSessionData sessions = dataManager.userData.sessionData;
     UserSessionStatsData sessionStats = sessions.GetLastSession();
-    sessions.SetInterstitialAdImpression(sessionStats.id, sessionStats.interstitialAdImpression + 1, false);
+    sessions.SetRewardedVideoImpression(sessionStats.id, sessionStats.rewardedVideoImpression + 1, false);
     if (save) {
       sessions.Save();
     }
 
-    if (showDebugLogs) { Debug.Log("[SessionData] - Rewarded Video Impression: " + sessionStats.interstitialAdImpression); }
+    if (showDebugLogs) { Debug.Log("[SessionData] - Rewarded Video Impression: " + sessionStats.rewardedVideoImpression); }
   }
 
   void OnUserChanged(string userId, UserData userData) {

@@ -7,8 +7,10 @@ public class UserDailyChallengeData
 	string _playerId;
 	public UserDailyChallengeData (string playerId)
 	{
-		if (string.IsNullOrEmpty (playerId))
+		if (string.IsNullOrEmpty (playerId)) {
+			CreateXMLDoc ();
 			return;
+		}
 		_playerId = playerId;
 		bool loadOK = Load (playerId);
 		if (!loadOK) {
@@ -167,7 +169,7 @@ public class UserDailyChallengeData
 
 	public void SetDailyChallengeProgressVersion (long version, bool save = true)
 	{
-		if (_dailyChallengeProgressVersion <= version)
+		if (_dailyChallengeProgressVersion >= version)
 			return;
 
 		_dailyChallengeProgressVersion = version;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -127,7 +128,7 @@ public class UserLevelDifficultyData
                             this.shapePercentageMults = new List<float>(parsedText.Length);
                             for (int i = 0; i < parsedText.Length; i++)
                             {
-                                this.shapePercentageMults.Add(float.Parse(parsedText[i]));
+                                this.shapePercentageMults.Add(float.Parse(parsedText[i], CultureInfo.InvariantCulture));
                             }
                         }
                     }
@@ -155,8 +156,8 @@ public class UserLevelDifficultyData
                                         }
 
                                         bonusModifiersPerStage[bonusType] = new BonusModifier(
-                                            float.Parse(parsedText[i + 1]),
-                                            float.Parse(parsedText[i + 2]),
+                                            float.Parse(parsedText[i + 1], CultureInfo.InvariantCulture),
+                                            float.Parse(parsedText[i + 2], CultureInfo.InvariantCulture),
                                             long.Parse(parsedText[i + 3]));
                                     }
 
@@ -179,8 +180,8 @@ public class UserLevelDifficultyData
                                 if (parsedText.Length >= 2)
                                 {
                                     this.physicsModifiers.Add(new PhysicsModifier(
-                                        float.Parse(parsedText[0]),
-                                        float.Parse(parsedText[1])));
+                                        float.Parse(parsedText[0], CultureInfo.InvariantCulture),
+                                        float.Parse(parsedText[1], CultureInfo.InvariantCulture)));
                                 }
                             }
                         }

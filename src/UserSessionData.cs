@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;// Required when Using Dictionary.
 using System;
 using System.Xml;
+using System.Globalization;
 using Ixtefen;
 
 
@@ -450,7 +451,7 @@ public class UserSessionData
 					{
 						tmp += ",";
 					}
-					tmp += shapePercentageMults[t];
+					tmp += shapePercentageMults[t].ToString(CultureInfo.InvariantCulture);
 				}
 				AppendValueToParent(diffNode, "spd", tmp);
 			}
@@ -470,7 +471,7 @@ public class UserSessionData
 						{
 							tmp += ",";
 						}
-						tmp += pair.Key.ToString() + "," + bonusModifier.thresholdMultiplier + "," + bonusModifier.weightMultiplier + "," + bonusModifier.cap;
+						tmp += pair.Key.ToString() + "," + bonusModifier.thresholdMultiplier.ToString(CultureInfo.InvariantCulture) + "," + bonusModifier.weightMultiplier.ToString(CultureInfo.InvariantCulture) + "," + bonusModifier.cap;
 						t++;
 					}
 					AppendValueToParent(bmNode, "stg", tmp);
@@ -483,7 +484,7 @@ public class UserSessionData
 				XmlNode pmNode = AppendValueToParent(diffNode, "pm", null);
 				foreach(UserLevelDifficultyData.PhysicsModifier physicsModifier in physicsModifiers)
 				{
-					AppendValueToParent(pmNode, "stg", physicsModifier.haMult + "," + physicsModifier.sMult);
+					AppendValueToParent(pmNode, "stg", physicsModifier.haMult.ToString(CultureInfo.InvariantCulture) + "," + physicsModifier.sMult.ToString(CultureInfo.InvariantCulture));
 				}
 			}
 

@@ -65,7 +65,7 @@ public class UserSessionStatsData
                     break;
                 
                 case "cls":
-                    string[] completedLevels = childNode.InnerText.Split(',');
+                    string[] completedLevels = childNode.InnerText.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
                     if (completedLevels.Length > 0)
                         this.completedLevels = new List<string>(completedLevels);
                     break;

@@ -168,6 +168,60 @@ public class ServerTests
     }
 
     [Fact]
+    public void AFirstPurchaseInALevelAndAFailedLevelLeftToTheMapCountThePlayTimeOnce()
+    {
+        GameRun.Fresh();
+        GameRun.Start();
+        StartLevel(LevelMode.Casual, 1, 10);
+        EventManager.VGoodPurchased("Bomb", 1, CoinType.Hard);
+        Engine.Run(10);
+        EventManager.LevelFailed(main, LevelMode.Casual, 1);
+        Assert.Equal(20, DataManager.Instance.userData.levelData.GetLevelStats(main, LevelMode.Casual, 1).totalPlayTime);
+        Engine.Run(5);
+        EventManager.LevelQuit(main, LevelMode.Casual, 1, MapMenu.ShowReason.PlayerFailedLevel.ToString());
+        Assert.Equal(25, DataManager.Instance.userData.levelData.GetLevelStats(main, LevelMode.Casual, 1).totalPlayTime);
+        Assert.Equal(25, DataManager.Instance.userData.sessionData.GetLastSession().totalPlayTime);
+        Program.Execute("quit");
+    }
+
+    [Fact]
+    public void PlayerFilesKeepFractionsInAnyLocaleANewerProgressVersionAndStartEmptyWhenCorruptOrNameless()
+    {
+        GameRun.Fresh();
+        Directory.CreateDirectory(GameRun.dataDir);
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        try {
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            var parms = new GSManager.LevelStartParameters { levelNumber = 2, spem = new List<float> { 0.9f, 0.8f },
+                sbm = new List<Dictionary<string, GSManager.LevelStartParameters.BonusModifier>> { new Dictionary<string, GSManager.LevelStartParameters.BonusModifier> { { "Ice", new GSManager.LevelStartParameters.BonusModifier { thresholdMultiplier = 1.5f, weightMultiplier = 0.5f, cap = 2 } } } },
+                spm = new List<GSManager.LevelStartParameters.PhysicsModifier> { new GSManager.LevelStartParameters.PhysicsModifier { haMult = 1.25f, sMult = 0.75f } } };
+            new UserSessionData("p").AddLevelDifficulty(main, LevelMode.Casual, parms);
+            UserLevelDifficultyData stored = new UserSessionData("p").GetLevelDifficulty(main, LevelMode.Casual);
+            Assert.Equal(new List<float> { 0.9f, 0.8f }, stored.shapePercentageMults);
+            Assert.Equal(new object[] { 1.5f, 0.5f, 2L }, new object[] { stored.bonusModifiers[0][BonusType.Ice].thresholdMultiplier, stored.bonusModifiers[0][BonusType.Ice].weightMultiplier, stored.bonusModifiers[0][BonusType.Ice].cap });
+            Assert.Equal(new[] { 1.25f, 0.75f }, new[] { stored.physicsModifiers[0].haMult, stored.physicsModifiers[0].sMult });
+        } finally {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
+
+        var dc = new UserDailyChallengeData("p");
+        dc.SetDailyChallengeProgressVersion(2);
+        dc.SetDailyChallengeProgressVersion(1);
+        Assert.Equal(new[] { 2L, 2L }, new[] { dc.dailyChallengeProgressVersion, new UserDailyChallengeData("p").dailyChallengeProgressVersion });
+        var nameless = new UserDailyChallengeData("");
+        nameless.SetCurrentDCId(3, false);
+        Assert.Equal(3, nameless.currentDCId);
+
+        foreach (string file in new[] { "UserSessionData_q", "UserDCData_q" })
+            File.WriteAllText(Path.Combine(GameRun.dataDir, file), "<broken");
+        var sessions = new UserSessionData("q");
+        sessions.CreateNewSession();
+        Assert.Equal(1, new UserSessionData("q").GetTotalSessionCount());
+        new UserDailyChallengeData("q").SetCurrentDCId(4);
+        Assert.Equal(4, new UserDailyChallengeData("q").currentDCId);
+    }
+
+    [Fact]
     public void SignInFillsServerDataAndTheSessionDataWithItsEvents()
     {
         GameRun.Fresh();
@@ -219,6 +273,8 @@ public class ServerTests
         Assert.True(ask("Map"));
         load(D("adsDisabled", true));
         Assert.False(ask("Map"));
+        SessionManager.Instance.RewardedVideoSeen();
+        Assert.Equal(new[] { 0, 1 }, new[] { Saved().GetLastSession().interstitialAdImpression, Saved().GetLastSession().rewardedVideoImpression });
         Program.Execute("quit");
     }
 
