@@ -249,7 +249,7 @@ public class DailyChallengeButton : MonoBehaviour {
 		while (true) {
 			long diff = expireTime - Ixtefen.Utils.GetGMTInSeconds ();
 
-			if (diff <= 0) {
+			if (diff < 0) {
 				DailyChallengeExpired ();
 			}
 			yield return StartCoroutine (Ixtefen.Utils.WaitForSecondsIgnoreTimeScale (1f));
@@ -337,6 +337,7 @@ public class DailyChallengeButton : MonoBehaviour {
 	void OnDisable () {
 		UnsubscribeEvent ();
 		StopVisualTimer ();
+		StopExpireTimer ();
 	}
 
 	void OnDestroy () {

@@ -33,6 +33,7 @@ public class DailyChallengeManager
     private UserDailyChallengeData _userDailyChallengeData;
     private DailyChallengeSettings _settings;
     private bool isReady;
+    private bool isWaitingForHandShake;
 
     public const int totalPart = 3;
 
@@ -126,7 +127,7 @@ public class DailyChallengeManager
         }
 
         //Check does current daily challenge data is expired
-        if (this.DoesNeedCreateNewDailyChallengeData())
+        if (!this.isWaitingForHandShake && this.DoesNeedCreateNewDailyChallengeData())
         {
             this.CreateNewDailyChallengeData();
         }
@@ -288,6 +289,7 @@ public class DailyChallengeManager
         }
 
         int nextDcId = this._userDailyChallengeData.currentDCId + 1;
+        this.isWaitingForHandShake = true;
         GSManager.Instance.DailyLevelDataHandShake(nextDcId.ToString(), Ixtefen.Utils.ConvertToString(dcLevelIds),
                         rewardInXML, GetNextExpireTimeForDailyChallenge(),
                         result =>
@@ -300,6 +302,8 @@ public class DailyChallengeManager
 
     private void DailyLevelHandShakeResult(DailyLevelData data)
     {
+        this.isWaitingForHandShake = false;
+
         if (data != null)
         {
             int newDCId;

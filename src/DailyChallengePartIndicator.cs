@@ -86,6 +86,10 @@ public class DailyChallengePartIndicator : MonoBehaviour
             if (!withAnimation)
             {
                 ChangeSkinToCompleted();
+                if (onAnimComplete != null)
+                {
+                    onAnimComplete();
+                }
             }
             else
             {
@@ -97,6 +101,10 @@ public class DailyChallengePartIndicator : MonoBehaviour
             if (!withAnimation)
             {
                 ChangeSkinToFailed();
+                if (onAnimComplete != null)
+                {
+                    onAnimComplete();
+                }
             }
             else
             {

@@ -21,13 +21,13 @@ public class LevelModeWaitContent : PopupContent {
 
 	public void Init(string levelSetName, LevelMode levelMode, long expireTime){
 		buttonOk.text = I2.Loc.LocalizationManager.GetTermTranslation("BUTTON/OK");
+		txtDesc = I2.Loc.LocalizationManager.GetTermTranslation("LEVEL_MODE/DAILY_CHALLENGE/NEW_LEVELS_SOON_DESC_XX_YY");
 
 		if(levelSetName == Level.mainLevelSetName){
 			imageRenderer.sprite = spriteNinjaMode;
 		} else if(levelSetName == DailyChallenge.generalSetName){
 			popup.SetTitleText(I2.Loc.LocalizationManager.GetTermTranslation("LEVEL_MODE/SOON_TITLE"));
 			labelTitle.text = I2.Loc.LocalizationManager.GetTermTranslation("LEVEL_MODE/DAILY_CHALLENGE/TITLE");
-			txtDesc = I2.Loc.LocalizationManager.GetTermTranslation("LEVEL_MODE/DAILY_CHALLENGE/NEW_LEVELS_SOON_DESC_XX_YY");
 			imageRenderer.sprite = null;
 
 			GameObject dailyChallengeImageObj = (GameObject)Instantiate(prefabDailyChallengeImage);

@@ -147,6 +147,12 @@ public class DailyChallengeTests : IDisposable
         const string countdown = "Level Mode Wait Popup/Window/Text: New levels in ";
         long shown = (long)TimeSpan.Parse(screen.Single(l => l.StartsWith(countdown)).Substring(countdown.Length)).TotalSeconds;
         Assert.InRange(shown, DC.currentDCExpireTimeInSeconds - Now, DC.currentDCExpireTimeInSeconds - Now + 3);
+
+        // The same popup for the ninja mode's new levels counts down too.
+        Run("tap Ok", "wait 1");
+        PopupManager.CreateLevelModeWaitPopup(Level.mainLevelSetName, LevelMode.Ninja, Now + 600).Show();
+        Run("wait 1");
+        Assert.Contains(Screen(), l => l.StartsWith(countdown + "00:"));
     }
 
     [Fact]
@@ -195,8 +201,8 @@ public class DailyChallengeTests : IDisposable
         Assert.True(Data.userData.dailyChallengeData.IsDailyChallengeCompleted(DC.currentDCId, LevelMode.Casual));
     }
 
-    // The tile's once-a-second check falls in the very second the challenge ends, when the manager does not yet see it as ended;
-    // a second later the map's check picks the new challenge.
+    // In the very second the challenge ends neither the tile's once-a-second check nor the map's sees it as ended; a second
+    // later they pick the new challenge.
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -220,6 +226,55 @@ public class DailyChallengeTests : IDisposable
         string[] screen = Screen();
         Assert.Contains("Daily Challenge Popup", screen);
         Assert.DoesNotContain("Error Popup", screen);
+    }
+
+    // A part won, then the challenge ends while the map shows it (a level finished meanwhile refreshes the tile).
+    [Fact]
+    public void AChallengeThatEndsAfterAPartIsWonIsReplacedOnTheMap()
+    {
+        OpenChallenge();
+        PlayAndWin();
+        Run("tap Close", "wait 1");
+        int id = DC.currentDCId;
+        long end = Now + 2;
+        Data.userData.dailyChallengeData.SetDCExpireTimeInSeconds(end, false);
+        Data.LevelCompleted(Level.mainLevelSetName, LevelMode.Casual, 1, 3);
+        while (Now < end)
+            System.Threading.Thread.Sleep(5);
+        Run("wait 1.2");
+        System.Threading.Thread.Sleep(1000);
+        Run("wait 1.2");
+        Assert.Equal(id + 1, DC.currentDCId);
+        Assert.Equal("Daily Challenge Active,Daily Challenge Play", TileLook());
+    }
+
+    // A new challenge asked for when the last one ended is asked for once until the server answers, however often the manager
+    // is checked meanwhile; the answer brings the new challenge.
+    [Fact]
+    public void AnEndedChallengeIsAskedForOnceUntilTheServerAnswers()
+    {
+        ToMap();
+        Run("tap Close", "wait 1");
+        Func<int> asked = () => GameSparksServerStandIn.ReadEvents().Count(e => e.GetString("eventKey") == "DailyLevelHandShake");
+        int before = asked();
+        Data.userData.dailyChallengeData.SetDCExpireTimeInSeconds(Now - 1, false);
+        DC.Update();
+        DC.Update();
+        Run("wait 0.5");
+        Assert.Equal(before + 1, asked());
+        Assert.True(DC.currentDCExpireTimeInSeconds > Now);
+    }
+
+    // A part's indicator set without animation calls back as with it.
+    [Fact]
+    public void APartSetCompletedOrFailedWithoutAnimationCallsBack()
+    {
+        OpenChallenge();
+        var indicator = GameObject.Find(Strip + "Part 3").GetComponent<DailyChallengePartIndicator>();
+        int calls = 0;
+        indicator.SetStatus(DailyChallengePartIndicator.Status.Completed, false, () => calls++);
+        indicator.SetStatus(DailyChallengePartIndicator.Status.Failed, false, () => calls++);
+        Assert.Equal(2, calls);
     }
 
     [Fact]
