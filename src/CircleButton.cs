@@ -122,6 +122,11 @@ public class CircleButton : Button
 	
 	void SelectNextItem()
 	{
+		if (items.Count == 0)
+		{
+			return;
+		}
+		
 		// Wraps back to the first item. For example, with three items, index 2 goes to (2 + 1) % 3
 		// = 0.
 		SetItemIndex((itemIndex + 1) % items.Count);

@@ -230,6 +230,8 @@ public class Dashboard : MonoBehaviour
         if(_status == DashboardStatus.WillVisible || _status == DashboardStatus.Visible)
             return;
         
+        // A hide slide still running would end the bar hidden after this show.
+        HOTween.Kill(transform);
         // Runs before the tween so the board is active and the cells are filled during the slide.
         OnWillVisible();
         
@@ -255,6 +257,8 @@ public class Dashboard : MonoBehaviour
 		if(_status == DashboardStatus.WillInvisible || _status == DashboardStatus.Invisible)
 			return;
         
+        // A show slide still running would mark the bar Visible after this hide.
+        HOTween.Kill(transform);
         // The board stays active until OnInvisible, so the content remains drawn while the bar
         // slides away.
         OnWillInvisible();

@@ -174,19 +174,20 @@ public class DashboardCell : MonoBehaviour
     {
         float bgSide = (longBg ? longBgSprite.bounds.size.x : bgSprite.bounds.size.x) * 0.5f;
 
-        return Mathf.Max(iconSprite.bounds.size.x * 0.5f + bgSide + iconPadding, bgSide)
-                + Mathf.Max(button.size.x * 0.5f + bgSide + buttonPadding, bgSide) * transform.localScale.x;
+        return (Mathf.Max(iconSprite.bounds.size.x * 0.5f + bgSide + iconPadding, bgSide)
+                + Mathf.Max(button.size.x * 0.5f / transform.localScale.x + bgSide + buttonPadding, bgSide)) * transform.localScale.x;
     }
 
     void UpdateScene()
     {
         float side = (usesLongBg ? longBgSprite.bounds.size.x : bgSprite.bounds.size.x) * 0.5f;
-        float w = GetWidth(usesLongBg);
+        // The children are placed in the cell's own units, so the width is taken unscaled.
+        float w = GetWidth(usesLongBg) / transform.localScale.x;
         
         Vector3 bgPos = bg.transform.localPosition;
-        // With a lossy scale of 1, this puts the icon's centre at -w/2 + iconWidth/2, so the
-        // icon's left edge lands on the cell's left edge.
-        bgPos.x = -w * 0.5f + iconSprite.bounds.size.x * 0.5f * transform.lossyScale.x + iconPadding + side;
+        // This puts the icon's centre at -w/2 + iconWidth/2, so the icon's left edge lands on the
+        // cell's left edge.
+        bgPos.x = -w * 0.5f + iconSprite.bounds.size.x * 0.5f + iconPadding + side;
         bg.transform.localPosition = bgPos;
 
         Vector3 pos = icon.transform.localPosition;

@@ -24,6 +24,7 @@ public class DashboardTimer : MonoBehaviour
     /// </summary>
     private bool isVisible = true;
     [System.NonSerialized] public float _alpha = 1.0f;
+    private Tweener fadeOutTweener;
     
     private Color oBgColor = new Color(0.168f, 0.0705f, 0.015f, 0.85f);
     private Color oTextColor = Color.white;
@@ -155,6 +156,9 @@ public class DashboardTimer : MonoBehaviour
         if(isVisible)
             return;
         
+        // A fade-out still running would switch the board and the component off after this show.
+        if(fadeOutTweener != null)
+            HOTween.Kill(fadeOutTweener);
         // Re-enabling fires OnEnable, which rereads the timer and resubscribes before the fade
         // starts.
         enabled = true;
@@ -186,7 +190,7 @@ public class DashboardTimer : MonoBehaviour
 
         if(withAnimation)
         {
-            HOTween.To(this,
+            fadeOutTweener = HOTween.To(this,
                        0.25f,
                        new TweenParms().Prop("_alpha", 0.0f)
                                        .OnUpdate(UpdateColors)

@@ -551,7 +551,7 @@ public class MapMenu : MonoBehaviour
 
             btnSpecialOffer.transform.localScale = new Vector3(screenScale, screenScale, 1f);
             btnDailyChallenge.transform.localScale = new Vector3(screenScale, screenScale, 1f);
-            btnDojo.SetScale(btnDojo.transform.localScale.x * screenScale);
+            btnDojo.SetScale(screenScale);
             playerInfo.transform.localScale = new Vector3(screenScale, screenScale, 1f);
         }
 

@@ -46,11 +46,12 @@ public class MapPiece : MonoBehaviour
 
     public void Load(bool asyncLoad = true)
     {
+        // Also while a load runs: an unload asked for meanwhile no longer holds.
+        willUnload = false;
         if (!_init || _isReady || _isLoading)
         { return; }
 
         _isLoading = true;
-        willUnload = false;
         if (asyncLoad && spritesToLoad != null)
         {
             loadIndex = 0;

@@ -65,6 +65,8 @@ public class MusicManager : MonoBehaviour
 		if(clip == null)
 			return;
 
+		// A fade-out of the track before would otherwise go on lowering and then stop this one.
+		Holoville.HOTween.HOTween.Kill(this);
 		source.clip = clip;
 		source.loop = loop;
 		
@@ -87,6 +89,7 @@ public class MusicManager : MonoBehaviour
 			SetVolume(0f);
 			Holoville.HOTween.HOTween.To(this, fadeInDuration,
 				new Holoville.HOTween.TweenParms().Prop("_volume", targetVolume).OnUpdate(UpdateVolume));
+			source.Play();
 		}
 	}
 

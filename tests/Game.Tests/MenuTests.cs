@@ -182,6 +182,72 @@ public class MenuTests : IDisposable
         Assert.Equal(new[] { "Energy Buy Popup" }, Popups());
     }
 
+    [Fact]
+    public void TopBarAndItsTimerShownAgainWhileTheyGoAwayStayShownAndTheCellsKeepTheirLayoutWhenScaled()
+    {
+        DataManager dm = Start();
+        ToMap();
+        Dashboard bar = Dashboard.Instance;
+        bar.Hide();
+        bar.Show();
+        Run("wait 1");
+        Assert.True(bar.status == Dashboard.DashboardStatus.Visible && bar.board.activeSelf);
+        bar.Hide(false);
+        bar.Show();
+        bar.Hide();
+        Run("wait 1");
+        Assert.True(bar.status == Dashboard.DashboardStatus.Invisible && !bar.board.activeSelf);
+        bar.Show(false);
+
+        // Energy back to the maximum and spent again at once: the countdown fades out and in again.
+        dm.ChangeInGameItemCount(dm.energyItem, 2, true);
+        Run("wait 0.5");
+        dm.ChangeInGameItemCount(dm.energyItem, 5, true);
+        dm.ChangeInGameItemCount(dm.energyItem, 4, true);
+        Run("wait 1");
+        Assert.Contains(Screen(), l => l.StartsWith(Bar + "Energy Timer/Board/Time/Label: "));
+
+        // A cell shrunk for a narrow screen: the icon starts at its left edge and the button ends at its right edge.
+        DashboardCell cell = bar.energyCell;
+        cell.transform.localScale = new Vector3(0.8f, 0.8f, 1f);
+        cell.SetLongBg(false);
+        float half = cell.currentWidth * 0.5f, x = cell.transform.position.x;
+        Assert.Equal(x - half, cell.icon.bounds.min.x, 3);
+        Assert.Equal(x + half, cell.button.GetComponent<SpriteRenderer>().bounds.max.x, 3);
+    }
+
+    // A piece scrolled out of view and back in while it still loads ends loaded.
+    [Fact]
+    public void AMapPieceAskedForAgainWhileItLoadsEndsLoaded()
+    {
+        Start();
+        ToMap();
+        MapPiece piece = Find<MapPiece>("Piece 1");
+        piece.Unload();
+        piece.Load();
+        Assert.True(piece.isLoading);
+        piece.Unload();
+        piece.Load();
+        Run("wait 0.5");
+        Assert.True(piece.isReady);
+    }
+
+    [Fact]
+    public void OnANarrowScreenTheDojoButtonKeepsItsSizeEachTimeTheMapShows()
+    {
+        FieldInfo scale = typeof(Device).GetField("_contentScale", BindingFlags.NonPublic | BindingFlags.Static);
+        object old = scale.GetValue(null);
+        try {
+            Start();
+            scale.SetValue(null, 0.8f);
+            ToMap();
+            Run("tap Home", "wait 1", "tap Play", "wait 2");
+            Assert.Equal(0.8f, Find<Transform>("Dojo").localScale.x, 3);
+        } finally {
+            scale.SetValue(null, old);
+        }
+    }
+
     class Receiver : MonoBehaviour
     {
         public readonly List<string> messages = new List<string>();
@@ -294,6 +360,19 @@ public class MenuTests : IDisposable
         Assert.Empty(Playing(music.gameObject));
         dm.isMusicEnabled = true;
         Assert.Equal(new[] { "Level Complete" }, Playing(music.gameObject));
+
+        // A track faded in plays from the start; one asked for while the last fades out keeps playing.
+        music.Stop();
+        music.Play("Level Complete", -1f, 1f);
+        Assert.Equal(new[] { "Level Complete" }, Playing(music.gameObject));
+        music.musics = music.musics.Concat(new[] { new MusicManager.MusicItem { name = "Other", sound = new AudioClip { name = "Other" } } }).ToArray();
+        Run("wait 1.5");
+        music.Stop(1f);
+        Run("wait 0.5");
+        music.Play("Other");
+        Run("wait 1.5");
+        Assert.Equal(new[] { "Other" }, Playing(music.gameObject));
+        Assert.True(music.GetComponent<AudioSource>().volume > 0.5f);
     }
 
     [Fact]
