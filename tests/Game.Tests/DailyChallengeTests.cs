@@ -49,6 +49,16 @@ public class DailyChallengeTests : IDisposable
 
     static long Now => Ixtefen.Utils.GetGMTInSeconds();
 
+    // Waits on the wall clock for the end's very second, runs frames in it, and again a second later.
+    static void RunPastTheEnd(long end)
+    {
+        while (Now < end)
+            System.Threading.Thread.Sleep(5);
+        Run("wait 1.2");
+        System.Threading.Thread.Sleep(1000);
+        Run("wait 1.2");
+    }
+
     static int PartLevel(int part) => DC.GetLevelNumber(DC.levelsInCurrentDC[part]);
 
     // The tile's image and icon, by their placeholders' names.
@@ -213,11 +223,7 @@ public class DailyChallengeTests : IDisposable
         int id = DC.currentDCId;
         Run("tap Close", "wait 1");
         Assert.Equal(completed ? "Daily Challenge Passive,Daily Challenge Check" : "Daily Challenge Active,", TileLook());
-        while (Now < end)
-            System.Threading.Thread.Sleep(5);
-        Run("wait 1.2");
-        System.Threading.Thread.Sleep(1000);
-        Run("wait 1.2");
+        RunPastTheEnd(end);
         Assert.Equal(id + 1, DC.currentDCId);
         Assert.True(DC.currentDCExpireTimeInSeconds > Now);
         Assert.Equal("Daily Challenge Active,Daily Challenge Play", TileLook());
@@ -239,11 +245,7 @@ public class DailyChallengeTests : IDisposable
         long end = Now + 2;
         Data.userData.dailyChallengeData.SetDCExpireTimeInSeconds(end, false);
         Data.LevelCompleted(Level.mainLevelSetName, LevelMode.Casual, 1, 3);
-        while (Now < end)
-            System.Threading.Thread.Sleep(5);
-        Run("wait 1.2");
-        System.Threading.Thread.Sleep(1000);
-        Run("wait 1.2");
+        RunPastTheEnd(end);
         Assert.Equal(id + 1, DC.currentDCId);
         Assert.Equal("Daily Challenge Active,Daily Challenge Play", TileLook());
     }

@@ -35,6 +35,19 @@ public static class GameRun
         Engine.Run(seconds);
     }
 
+    // A button's attraction glow turned on, off, then on again at once, off and on, with a second of game time between.
+    public static void ToggleAttractionAnimation(Button button)
+    {
+        button.SetAttractionAnimation(true);
+        Engine.Run(1f);
+        button.SetAttractionAnimation(false);
+        Engine.Run(1f);
+        button.SetAttractionAnimation(true);
+        button.SetAttractionAnimation(false);
+        button.SetAttractionAnimation(true);
+        Engine.Run(1f);
+    }
+
     public static string Capture(Action run)
     {
         TextWriter old = Console.Out;

@@ -196,14 +196,7 @@ public class SocialTests : IDisposable
         ToMap();
         Run("tap Settings", "wait 1");
         FacebookButton button = Engine.ActiveObjects().Find(o => o.name == "Facebook").GetComponent<FacebookButton>();
-        button.SetAttractionAnimation(true);
-        Run("wait 1");
-        button.SetAttractionAnimation(false);
-        Run("wait 1");
-        button.SetAttractionAnimation(true);
-        button.SetAttractionAnimation(false);
-        button.SetAttractionAnimation(true);
-        Run("wait 1");
+        GameRun.ToggleAttractionAnimation(button);
         Assert.Contains("Settings Popup/Window/Facebook/Glow", Screen());
         Assert.Equal(1, Holoville.HOTween.HOTween.Kill(button.glow.transform));
     }

@@ -108,14 +108,7 @@ public class StoreTests : IDisposable
         Start();
         Run("tap Store", "wait 1");
         PurchaseButton button = Engine.ActiveObjects().Select(o => o.GetComponent<PurchaseButton>()).First(b => b != null && b.buttonName == "soft_s");
-        button.SetAttractionAnimation(true);
-        Run("wait 1");
-        button.SetAttractionAnimation(false);
-        Run("wait 1");
-        button.SetAttractionAnimation(true);
-        button.SetAttractionAnimation(false);
-        button.SetAttractionAnimation(true);
-        Run("wait 1");
+        GameRun.ToggleAttractionAnimation(button);
         Assert.True(button.glow.gameObject.activeSelf);
         Assert.Equal(1, Holoville.HOTween.HOTween.Kill(button.glow.transform));
     }
