@@ -4,7 +4,7 @@
  * Subclasses report a purchase through PurchaseCompleted, which replaces any previous result popup
  * with a new info popup and raises the static completed or failed event with both popups. After a
  * successful purchase while another item waits for coins, the store stays open until
- * ItemPurchaseSuccessfuly or ItemPurchaseFailed chains to the stored info popup and closes.
+ * ItemPurchaseSuccessfully or ItemPurchaseFailed chains to the stored info popup and closes.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -69,7 +69,7 @@ public class CoinBuyPopupContent : PopupContent {
         
     }
 
-    protected void PurchaseCompleted(bool succesfully, string coinPopupTitle, Sprite coinPurchaseSprite) {
+    protected void PurchaseCompleted(bool successfully, string coinPopupTitle, Sprite coinPurchaseSprite) {
         // Keeps only one result popup alive.
         if (infoPopup != null) {
             infoPopup.Destroy();
@@ -78,9 +78,9 @@ public class CoinBuyPopupContent : PopupContent {
         infoPopup = PopupManager.CreateItemBuyInfoPopup();
 
         ItemBuyInfoPopupContent content = (ItemBuyInfoPopupContent)infoPopup.content;
-        content.AddItem(coinPopupTitle, coinPurchaseSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed, 1), succesfully);        
+        content.AddItem(coinPopupTitle, coinPurchaseSprite, new IconBadgeSettings(successfully ? IconBadgeType.Ok : IconBadgeType.Failed, 1), successfully);        
 
-        if (succesfully) {
+        if (successfully) {
             RaisePurchaseCompletedEvent(infoPopup);            
         }
         else {
@@ -91,9 +91,9 @@ public class CoinBuyPopupContent : PopupContent {
 
         // Waiting and success keeps the store open; waiting and failure, or no waiting item,
         // closes it and shows the info popup next.
-        if (!_isOtherItemWaitingForPurchase || !succesfully) {
+        if (!_isOtherItemWaitingForPurchase || !successfully) {
             popup.SetNextPopup(infoPopup);
-            popup.Close(succesfully, true);
+            popup.Close(successfully, true);
         }
      }
 
@@ -101,10 +101,10 @@ public class CoinBuyPopupContent : PopupContent {
     /// The info popup is already built, so this only stores it and raises events without closing
     /// the store.
     /// </summary>
-    public void OnStarterPackPurchaseCompleted(bool succesfully, Popup anInfoPopup) {
+    public void OnStarterPackPurchaseCompleted(bool successfully, Popup anInfoPopup) {
         infoPopup = anInfoPopup;
 
-        if (succesfully) {
+        if (successfully) {
             RaisePurchaseCompletedEvent(infoPopup);
         }
         else {
@@ -114,7 +114,7 @@ public class CoinBuyPopupContent : PopupContent {
 
         
 
-    public bool isOtherItemWaitingForPuchase {
+    public bool isOtherItemWaitingForPurchase {
         get {
             return _isOtherItemWaitingForPurchase;
         }
@@ -124,7 +124,7 @@ public class CoinBuyPopupContent : PopupContent {
         _isOtherItemWaitingForPurchase = true;
     }
 
-    public void ItemPurchaseSuccessfuly() {
+    public void ItemPurchaseSuccessfully() {
         // Uses the info popup stored by PurchaseCompleted or OnStarterPackPurchaseCompleted.
         popup.SetNextPopup(infoPopup);
         popup.Close(true, true);

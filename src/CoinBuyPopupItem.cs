@@ -21,7 +21,7 @@ public class CoinBuyPopupItem : MonoBehaviour
     public SpriteRenderer icon = null;
     public TextMeshPro countLabel = null;
 
-    public StandardButton standartButton = null;
+    public StandardButton standardButton = null;
     public PurchaseButton purchaseButton = null;
 
     public static readonly string notAvailableString = "N/A";
@@ -39,7 +39,7 @@ public class CoinBuyPopupItem : MonoBehaviour
     public TextBadge infoBadge;
     public TextBadge discountBadge;
 
-    public void SetAsHardCoin(Sprite iconSprite, int amount, PurchasableItem purchaseableItem, string coinKey, GameObject container)
+    public void SetAsHardCoin(Sprite iconSprite, int amount, PurchasableItem purchasableItem, string coinKey, GameObject container)
     {
         _coinKey = coinKey;
 
@@ -49,25 +49,25 @@ public class CoinBuyPopupItem : MonoBehaviour
         countLabel.characterSpacing = 0.02f;
         countLabel.text = amount.ToString();
 
-        standartButton.gameObject.SetActive(true);
+        standardButton.gameObject.SetActive(true);
 
         // The container tells entries apart only by this button name, so each entry's coinKey
         // identifies which pack was tapped.
-        standartButton.buttonName = coinKey;
-        SetHardCoinCost(purchaseableItem);
+        standardButton.buttonName = coinKey;
+        SetHardCoinCost(purchasableItem);
 
-        standartButton.useBroadcast = true;
-        standartButton.receiverGameObject = container;
+        standardButton.useBroadcast = true;
+        standardButton.receiverGameObject = container;
 
         UpdateBadges();
     }
 
     public void SetHardCoinCost(PurchasableItem item)
     {
-        standartButton.SetPrice(item);
+        standardButton.SetPrice(item);
         // The cost is read back from the button's text after SetPrice, so it holds the displayed
         // price string rather than a number.
-        _hardCoinCost = standartButton.text;
+        _hardCoinCost = standardButton.text;
     }
 
     public void SetAsSoftCoin(Sprite iconSprite, int amount, int cost, string coinKey, GameObject container)
@@ -96,7 +96,7 @@ public class CoinBuyPopupItem : MonoBehaviour
     /// </summary>
     public void SetActive(bool active)
     {
-        standartButton.isActive = active;
+        standardButton.isActive = active;
         purchaseButton.isActive = active;
     }
 

@@ -30,7 +30,7 @@ public class CoinStarterPackContent : PopupContent
     public TextBadge discountBadge;
 
     [Header("Sprite")]
-    public Sprite spriteStaterPackSprite;
+    public Sprite starterPackSprite;
 
     private void Awake()
     {
@@ -105,13 +105,13 @@ public class CoinStarterPackContent : PopupContent
         return true;
     }
 
-    private void PurchaseCompleted(bool succesfully)
+    private void PurchaseCompleted(bool successfully)
     {
         var itemPopup = PopupManager.CreateItemBuyInfoPopup();
         var itemContent = (ItemBuyInfoPopupContent)itemPopup.content;
-        itemContent.AddItem(I2.Loc.LocalizationManager.GetTermTranslation("STARTERPACK/COIN_PACK/TITLE"), spriteStaterPackSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed, 1), succesfully, null);
+        itemContent.AddItem(I2.Loc.LocalizationManager.GetTermTranslation("STARTERPACK/COIN_PACK/TITLE"), starterPackSprite, new IconBadgeSettings(successfully ? IconBadgeType.Ok : IconBadgeType.Failed, 1), successfully, null);
 
-        if (!succesfully)
+        if (!successfully)
         {
             // On failure the item popup reopens this screen afterwards so the user can retry; on
             // success the chain ends at the item popup.
@@ -120,7 +120,7 @@ public class CoinStarterPackContent : PopupContent
 
         popup.SetNextPopup(itemPopup);
 
-        popup.Close(succesfully, true);
+        popup.Close(successfully, true);
     }
 
     private void LogEvent(string eventName)
@@ -135,8 +135,8 @@ public class CoinStarterPackContent : PopupContent
         switch (buttonName)
         {
             case "Purchase":
-                var succesfully = PurchaseStarterPack();
-                if (!succesfully)
+                var successfully = PurchaseStarterPack();
+                if (!successfully)
                 {
                     ShowErrorPopup();
                     LogEvent("PurchaseNotReady");

@@ -350,7 +350,7 @@ public class GameHelperContent : PopupContent {
 				if (coinBuyInfoPopup != null) {     // If no coin purchase did occur, information popup will be not exist.
 					coinBuyInfoPopup.SetCloseCallBack(this.gameObject, "ClosePopup");				
                 }                
-                coinBuyPopup.ItemPurchaseSuccessfuly();
+                coinBuyPopup.ItemPurchaseSuccessfully();
             }            
 		}
 

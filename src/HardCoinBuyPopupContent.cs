@@ -107,7 +107,7 @@ public class HardCoinBuyPopupContent : CoinBuyPopupContent
         {
             // The button name is used as the store product id, and also as the coin key in GetItem
             // and the settings lookup.
-            var purchaseItem = Unibiller.GetPurchasableItemById(item.standartButton.buttonName);
+            var purchaseItem = Unibiller.GetPurchasableItemById(item.standardButton.buttonName);
 
             if (purchaseItem != null)
             {

@@ -329,7 +329,7 @@ public static class PopupManager {
 		content.priceTag = AddPriceTag(window, new Vector3(0f, -1.5f, -0.1f));
 		content.purchaseButton = AddButton(window, "Purchase", root, new Vector3(0f, -2.6f, -0.1f), buttonSize, true);
 		content.discountBadge = AddTextBadge(window, "Discount Badge", new Vector3(2f, 2.6f, -0.2f));
-		content.spriteStaterPackSprite = NewSprite("Starter Pack Purchased");
+		content.starterPackSprite = NewSprite("Starter Pack Purchased");
 		return content;
 	}
 
@@ -340,7 +340,7 @@ public static class PopupManager {
 		content.priceTag = AddPriceTag(window, new Vector3(0f, -1.5f, -0.1f));
 		content.purchaseButton = AddButton(window, "Purchase", root, new Vector3(0f, -2.6f, -0.1f), buttonSize, true);
 		content.discountBadge = AddTextBadge(window, "Discount Badge", new Vector3(2f, 2.6f, -0.2f));
-		content.spriteStaterPackSprite = NewSprite("Coin Starter Pack Purchased");
+		content.starterPackSprite = NewSprite("Coin Starter Pack Purchased");
 		return content;
 	}
 
@@ -354,9 +354,9 @@ public static class PopupManager {
 		content.titleLabel = AddLabel(window, "Offer Title", new Vector3(0f, 3.1f, -0.1f));
 		content.discountBadge = AddTextBadge(window, "Discount Badge", new Vector3(2f, 2.6f, -0.2f));
 		content.discountBadge.gameObject.SetActive(false);
-		content.tagCointainer = AddSprite(window, "Tag", new Vector3(-2f, 2.6f, -0.2f), "Offer Tag").gameObject;
-		content.tagCointainer.SetActive(false);
-		content.tagLabel = AddLabel(content.tagCointainer.transform, "Label", new Vector3(0f, 0f, -0.05f));
+		content.tagContainer = AddSprite(window, "Tag", new Vector3(-2f, 2.6f, -0.2f), "Offer Tag").gameObject;
+		content.tagContainer.SetActive(false);
+		content.tagLabel = AddLabel(content.tagContainer.transform, "Label", new Vector3(0f, 0f, -0.05f));
 		content.sloganLabel = AddLabel(window, "Slogan", new Vector3(0f, 2.4f, -0.1f));
 		content.bigIconContainer = AddObject(window, "Big Icons", new Vector3(0f, 1.2f, -0.1f)).transform;
 		content.descLabel = AddLabel(window, "Description", new Vector3(0f, 0.1f, -0.1f));
@@ -707,8 +707,8 @@ public static class PopupManager {
 			CoinBuyPopupItem item = prefab.AddComponent<CoinBuyPopupItem>();
 			item.icon = AddSprite(prefab.transform, "Icon", new Vector3(-1.7f, 0f, -0.05f), null);
 			item.countLabel = AddLabel(prefab.transform, "Count", new Vector3(-0.6f, 0f, -0.05f));
-			item.standartButton = AddButton(prefab.transform, "Buy", null, new Vector3(1.3f, 0f, -0.05f), new Vector2(1.8f, 0.7f), true);
-			item.standartButton.gameObject.SetActive(false);
+			item.standardButton = AddButton(prefab.transform, "Buy", null, new Vector3(1.3f, 0f, -0.05f), new Vector2(1.8f, 0.7f), true);
+			item.standardButton.gameObject.SetActive(false);
 			item.purchaseButton = AddPurchaseButton(prefab.transform, "Buy With Coins", null, new Vector3(1.3f, 0f, -0.05f));
 			item.purchaseButton.gameObject.SetActive(false);
 			item.infoBadge = AddTextBadge(prefab.transform, "Info Badge", new Vector3(-2.2f, 0.35f, -0.1f));
@@ -889,7 +889,7 @@ public static class PopupManager {
 	static void NameCoinItems(HardCoinBuyPopupContent content) {
 		foreach (CoinBuyPopupItem item in content.GetComponentsInChildren<CoinBuyPopupItem>(true)) {
 			item.name = item.coinKey;
-			item.standartButton.name = item.coinKey;
+			item.standardButton.name = item.coinKey;
 			item.purchaseButton.name = item.coinKey;
 		}
 	}

@@ -118,7 +118,7 @@ public class SoftCoinBuyPopupContent : CoinBuyPopupContent {
 		else {
 			if (coinBuyPopup != null) {
 				((ItemBuyInfoPopupContent) coinBuyInfoPopup.content).AddItem(string.Format(LocalizationManager.GetTermTranslation("STORE/X_YING_YANGS", false, 0), willPurchaseSoftCoinSettings.amount), purchasedCoinSprite, new IconBadgeSettings(IconBadgeType.Ok, 1), true, null);
-				coinBuyPopup.ItemPurchaseSuccessfuly();
+				coinBuyPopup.ItemPurchaseSuccessfully();
 			}
 			RaisePurchaseCompletedEvent(coinBuyInfoPopup);
 			popup.Destroy();

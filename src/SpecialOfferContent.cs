@@ -18,7 +18,7 @@ public class SpecialOfferContent : PopupContent
     [Header("Linked Objects")]
     public TMPro.TextMeshPro titleLabel;
     public TextBadge discountBadge;
-    public GameObject tagCointainer;
+    public GameObject tagContainer;
     public TMPro.TextMeshPro tagLabel;
     public TMPro.TextMeshPro sloganLabel;
     public TMPro.TextMeshPro descLabel;
@@ -116,7 +116,7 @@ public class SpecialOfferContent : PopupContent
 
         if (!string.IsNullOrEmpty(pullText))
         {
-            tagCointainer.SetActive(true);
+            tagContainer.SetActive(true);
             tagLabel.text = pullText.ToUpper();
         }
 
@@ -215,24 +215,24 @@ public class SpecialOfferContent : PopupContent
                 }
                 else if (type == "COINS")
                 {
-                    int cointCount = packData.hardCoinCount;
-                    if (cointCount > 0)
+                    int coinCount = packData.hardCoinCount;
+                    if (coinCount > 0)
                     {
-                        if (cointCount > 1)
+                        if (coinCount > 1)
                         {
                             description = AppendDescription(
-                            string.Format(I2.Loc.LocalizationManager.GetTermTranslation("CURRENCY/X_COINS"), cointCount),
+                            string.Format(I2.Loc.LocalizationManager.GetTermTranslation("CURRENCY/X_COINS"), coinCount),
                                 description);
                         }
                         else
                         {
                             description = AppendDescription(
-                            string.Format(I2.Loc.LocalizationManager.GetTermTranslation("CURRENCY/X_COIN"), cointCount),
+                            string.Format(I2.Loc.LocalizationManager.GetTermTranslation("CURRENCY/X_COIN"), coinCount),
                                 description);
                         }
 
                         var item = GameObject.Instantiate(iconPrefab).GetComponent<StoreOfferIcon>();
-                        item.Init(coinsSprite, cointCount, StoreOfferIcon.LabelColor.Brown);
+                        item.Init(coinsSprite, coinCount, StoreOfferIcon.LabelColor.Brown);
                         icons.Add(item);
                     }
                 }
@@ -579,7 +579,7 @@ public class SpecialOfferContent : PopupContent
         UpdatePrices();
     }
 
-    private void PurchaseCompleted(bool succesfully)
+    private void PurchaseCompleted(bool successfully)
     {
         var popup = PopupManager.CreateItemBuyInfoPopup();
         var content = (ItemBuyInfoPopupContent)popup.content;
@@ -587,8 +587,8 @@ public class SpecialOfferContent : PopupContent
         content.AddItem(
             I2.Loc.LocalizationManager.GetTermTranslation(offerPackData.name), 
             purchaseSprite,
-            new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed),
-            succesfully);
+            new IconBadgeSettings(successfully ? IconBadgeType.Ok : IconBadgeType.Failed),
+            successfully);
 
         popup.Show();
     }

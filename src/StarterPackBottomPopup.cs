@@ -210,23 +210,23 @@ public class StarterPackBottomPopup : BottomPopup
         return true;
     }
 
-    private void PurchaseCompleted(bool succesfully)
+    private void PurchaseCompleted(bool successfully)
     {
         Popup infoPopup = PopupManager.CreateItemBuyInfoPopup();
         ItemBuyInfoPopupContent content = (ItemBuyInfoPopupContent)infoPopup.content;
         content.AddItem(I2.Loc.LocalizationManager.GetTermTranslation(_packType == OfferManager.PackType.CoinStaterPack ? "STARTERPACK/COIN_PACK/TITLE" : DataManager.Instance.starterPackSettings.title), starterPackPurchaseSprite, 
-            new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Wait, 1), succesfully, null);
+            new IconBadgeSettings(successfully ? IconBadgeType.Ok : IconBadgeType.Wait, 1), successfully, null);
 
         // The coin store may be holding another purchase that needs coins; this decides whether to
         // keep the coin popup open.
-        bool isItemWaitingForPurchase = hardCoinContent.isOtherItemWaitingForPuchase;
+        bool isItemWaitingForPurchase = hardCoinContent.isOtherItemWaitingForPurchase;
         bool closeRoutine = true;
 
-        if (succesfully && isItemWaitingForPurchase)
+        if (successfully && isItemWaitingForPurchase)
         {
-            int needloteCoinCount = hardCoinContent.neededCoin;
+            int neededCoinCount = hardCoinContent.neededCoin;
 
-            if (needloteCoinCount > 0)
+            if (neededCoinCount > 0)
             {
                 // Kullanıcıda bu miktarda Coin yok zaten, paketi satın almış olması 
                 // purchaseDone popupın gösterilmesini engellemiyor.
@@ -237,7 +237,7 @@ public class StarterPackBottomPopup : BottomPopup
                 // If the pack's coins still fall short of what the waiting purchase needs, only
                 // the info popup is shown and the coin popup stays open; when it closes,
                 // CheckPopupStatus closes this popup if the offer has ended.
-                if (hardCoinCount < needloteCoinCount)
+                if (hardCoinCount < neededCoinCount)
                 {
                     infoPopup.SetCloseCallBack(gameObject, "CheckPopupStatus");
                     infoPopup.Show(true, true);
@@ -248,13 +248,13 @@ public class StarterPackBottomPopup : BottomPopup
 
         if (closeRoutine)
         {
-            hardCoinContent.OnStarterPackPurchaseCompleted(succesfully, infoPopup);
+            hardCoinContent.OnStarterPackPurchaseCompleted(successfully, infoPopup);
 
             // Closing the coin popup happens unless a successful purchase now covers the waiting
             // item, where OnStarterPackPurchaseCompleted handles the flow.
-            if (!isItemWaitingForPurchase || !succesfully)
+            if (!isItemWaitingForPurchase || !successfully)
             {
-                if (!succesfully)
+                if (!successfully)
                 {
                     // On a pending result the coin popup comes back after the info popup so the
                     // player can retry.
@@ -262,7 +262,7 @@ public class StarterPackBottomPopup : BottomPopup
                 }
 
                 hardCoinContent.popup.SetNextPopup(infoPopup);
-                hardCoinContent.popup.Close(succesfully, true);
+                hardCoinContent.popup.Close(successfully, true);
             }
         }
     }

@@ -48,7 +48,7 @@ public class StarterPackContent : PopupContent
     public TextBadge discountBadge;
 
     [HeaderAttribute("Sprite")]
-    public Sprite spriteStaterPackSprite;
+    public Sprite starterPackSprite;
 
     private void Awake()
     {
@@ -206,21 +206,21 @@ public class StarterPackContent : PopupContent
         return true;
     }
 
-    private void PurchaseCompleted(bool succesfully)
+    private void PurchaseCompleted(bool successfully)
     {
         Popup infoPopup = PopupManager.CreateItemBuyInfoPopup();
         ItemBuyInfoPopupContent content = (ItemBuyInfoPopupContent)infoPopup.content;
-        content.AddItem(I2.Loc.LocalizationManager.GetTermTranslation(dataManager.starterPackSettings.title), spriteStaterPackSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Wait, 1), succesfully, null);
+        content.AddItem(I2.Loc.LocalizationManager.GetTermTranslation(dataManager.starterPackSettings.title), starterPackSprite, new IconBadgeSettings(successfully ? IconBadgeType.Ok : IconBadgeType.Wait, 1), successfully, null);
 
         // On a pending result the info popup reopens this popup after it closes, so the player can
         // retry.
-        if (!succesfully)
+        if (!successfully)
         {
             infoPopup.SetNextPopup(popup);
         }
 
         popup.SetNextPopup(infoPopup);
-        popup.Close(succesfully, true);
+        popup.Close(successfully, true);
     }
 
     private void LogEvent(string eventName)

@@ -1,7 +1,7 @@
 /*
  * The store popup. Its coins tab (the only one) is the hard coin pack list with its in-app
  * purchases, so it is that popup content with a tab; the purchase events and the
- * ItemPurchaseSuccessfuly / ItemPurchaseFailed hand-over come from CoinBuyPopupContent. The soft
+ * ItemPurchaseSuccessfully / ItemPurchaseFailed hand-over come from CoinBuyPopupContent. The soft
  * coin packs, bought with hard coins, are listed beside them by their own content, which shares
  * this popup.
  */
