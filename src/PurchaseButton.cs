@@ -350,9 +350,9 @@ public class PurchaseButton : Button
                 glow.gameObject.SetActive(true);
                 glow.sprite = assetManager.GetSprite(glowName);
 
-                Color ca = new Color(1f, 1f, 0.309f, 0.4f);
-                glow.color = ca;
-                HOTween.From(glow, 0.25f, new TweenParms().Prop("color", new Color(ca.r, ca.g, ca.b, 0f)).Ease(EaseType.EaseOutSine));
+                Color glowColor = new Color(1f, 1f, 0.309f, 0.4f);
+                glow.color = glowColor;
+                HOTween.From(glow, 0.25f, new TweenParms().Prop("color", new Color(glowColor.r, glowColor.g, glowColor.b, 0f)).Ease(EaseType.EaseOutSine));
 
                 glow.transform.localScale = oldGlowScale * 2f;
                 HOTween.From(glow.transform, 0.75f, new TweenParms()

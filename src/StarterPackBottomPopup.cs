@@ -320,8 +320,8 @@ public class StarterPackBottomPopup : BottomPopup
 
     private void ShowErrorPopup()
     {
-        Popup powerupPopup = PopupManager.CreateError();
-        powerupPopup.Show(true, true);
+        Popup errorPopup = PopupManager.CreateError();
+        errorPopup.Show(true, true);
     }
 
     protected override void OnExitScreen()

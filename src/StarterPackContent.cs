@@ -259,8 +259,8 @@ public class StarterPackContent : PopupContent
 
     private void ShowErrorPopup()
     {
-        Popup powerupPopup = PopupManager.CreateError();
-        powerupPopup.Show(true, true);
+        Popup errorPopup = PopupManager.CreateError();
+        errorPopup.Show(true, true);
     }
 
     public override void OnExitScreen()
