@@ -44,7 +44,7 @@ public class SoftCoinBuyPopupContent : CoinBuyPopupContent {
 			// Only packs larger than the needed amount are listed, stacked downward 1.29 units
 			// apart.
 			if (settings.amount > neededCoin) {
-				GameObject listItemObject = (GameObject) Instantiate(listItemPrefab);
+				GameObject listItemObject = Instantiate(listItemPrefab);
 				
 				listItemObject.transform.parent = transform;
 				listItemObject.transform.localPosition = new Vector3(0, 2.18f - itemCount*1.29f, -0.1f);
