@@ -90,8 +90,8 @@ public class CoinStarterPackSettings {
 		}
 	}
 
-    public CoinStarterPackSettings(XmlNodeList xmlNode) {
-        foreach (XmlNode node in xmlNode) {
+    public CoinStarterPackSettings(XmlNodeList xmlNodes) {
+        foreach (XmlNode node in xmlNodes) {
             string nodeName = node.Name;
             switch (nodeName) {
                 case "title": {
@@ -245,9 +245,9 @@ public class StarterPackSettings {
 		}
 	}
 
-    public StarterPackSettings(XmlNodeList xmlNode) {
+    public StarterPackSettings(XmlNodeList xmlNodes) {
 
-        foreach (XmlNode node in xmlNode) {
+        foreach (XmlNode node in xmlNodes) {
             string nodeName = node.Name;
             switch (nodeName) {
                 case "title": { 
@@ -261,11 +261,11 @@ public class StarterPackSettings {
                 case "offerLevels": { 
                         // "5,20" gives [5, 20]; int.Parse accepts surrounding spaces but an empty
                         // entry throws.
-                        string[] stringArray = node.InnerText.Split(','); 
+                        string[] levels = node.InnerText.Split(','); 
 
-                        _offerLevels = new int[stringArray.Length];
-                        for(int i = 0; i < stringArray.Length; i++) {
-                            _offerLevels[i] = int.Parse(stringArray[i]);
+                        _offerLevels = new int[levels.Length];
+                        for(int i = 0; i < levels.Length; i++) {
+                            _offerLevels[i] = int.Parse(levels[i]);
                         }
                         break;
                     }
@@ -288,10 +288,10 @@ public class StarterPackSettings {
 									}
 								// Pairs of count then type: "3,0,2,1" gives count 3 of type 0 and
 								// count 2 of type 1; an odd-length list throws when reading
-								// stringArray[i + 1] for the last pair.
+								// values[i + 1] for the last pair.
 								case "boosters": { 							
-										string[] stringArray = subNode.InnerText.Split(',');	
-										int arraySize = stringArray.Length / 2;
+										string[] values = subNode.InnerText.Split(',');	
+										int arraySize = values.Length / 2;
 
 										_boosterCounts = new int[arraySize];
 										_boosters = new BoosterType[arraySize];									
@@ -300,14 +300,14 @@ public class StarterPackSettings {
 										// values themselves.
 										int boosterTypeCount = Enum.GetValues(typeof(BoosterType)).Length;
 										int j = 0;
-										for (int i = 0; i < stringArray.Length; i += 2) {
-											int boosterType = int.Parse(stringArray[i + 1]);
+										for (int i = 0; i < values.Length; i += 2) {
+											int boosterType = int.Parse(values[i + 1]);
 
 											// Skipped pairs do not advance j, so the arrays keep
 											// their full size with trailing slots left at count 0
 											// and the default booster type.
 											if (boosterType < boosterTypeCount) {																																
-												_boosterCounts[j] = int.Parse(stringArray[i]);
+												_boosterCounts[j] = int.Parse(values[i]);
 												_boosters[j] = (BoosterType)boosterType;
 												j++;
 											}
