@@ -819,10 +819,10 @@ public class MapMenu : MonoBehaviour
         levelModeButtonCtrl.SetButtonActive(Level.mainLevelSetName, LevelMode.Ninja, true);
         levelModeButtonCtrl.UnlockButton(Level.mainLevelSetName, LevelMode.Ninja);
 
-        StartCoroutine(StarterNinjaModeTutorailAction(1f));
+        StartCoroutine(StartNinjaModeTutorialAction(1f));
     }
 
-    IEnumerator StarterNinjaModeTutorailAction(float delay)
+    IEnumerator StartNinjaModeTutorialAction(float delay)
     {
         yield return new WaitForSeconds(delay);
 
@@ -1065,7 +1065,7 @@ public class MapMenu : MonoBehaviour
     /// </summary>
     void ShowLevelModeRequirementsPopup(string levelSetName, LevelMode levelMode)
     {
-        var popup = PopupManager.CreateLevelModeRequiretments(levelSetName, levelMode);
+        var popup = PopupManager.CreateLevelModeRequirements(levelSetName, levelMode);
         popup.Show();
 
         AnalyticsManager.LogEvent("UI:Map:LevelMode:NinjaRequirementPopup");
@@ -1239,7 +1239,7 @@ public class MapMenu : MonoBehaviour
 
         if (offerPack != null)
         {
-            popup = PopupManager.CreateSpeicalOfferPopup(offerPack);
+            popup = PopupManager.CreateSpecialOfferPopup(offerPack);
         }
 
         return popup;
@@ -1419,7 +1419,7 @@ public class MapMenu : MonoBehaviour
     /// The offer is marked expired in the manager first, so the refresh below no longer finds it
     /// active.
     /// </summary>
-    public void OnSpeicalOfferExpired(string offerId)
+    public void OnSpecialOfferExpired(string offerId)
     {
         offerManager.SpecialOfferExpired(offerId, true);
         UpdateSpecialOfferButtons();

@@ -242,7 +242,7 @@ public class MapSpecialOfferButton : MonoBehaviour
 
         if (_mapMenu != null)
         {
-            _mapMenu.OnSpeicalOfferExpired(_offerId);
+            _mapMenu.OnSpecialOfferExpired(_offerId);
         }
     }
 

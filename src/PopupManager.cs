@@ -93,7 +93,7 @@ public static class PopupManager {
 		return string.Format(Term("ENERGY/NEXT_IN_X"), string.Format("{0:D2}:{1:D2}", hours * 60 + minutes, seconds));
 	}
 
-	public static Popup CreateSpeicalOfferPopup(StoreOfferPack offerPack) {
+	public static Popup CreateSpecialOfferPopup(StoreOfferPack offerPack) {
 		return Create<SpecialOfferContent>("Special Offer Popup", PopupType.FullScreen, BuildSpecialOffer, content => content.Init(offerPack));
 	}
 
@@ -153,7 +153,7 @@ public static class PopupManager {
 	#endregion
 
 	#region Map and social
-	public static Popup CreateLevelModeRequiretments(string levelSetName, LevelMode levelMode) {
+	public static Popup CreateLevelModeRequirements(string levelSetName, LevelMode levelMode) {
 		return Create<LevelModeReqContent>("Level Mode Requirements Popup", PopupType.Standard, BuildLevelModeReq, content => content.Init(levelSetName, levelMode));
 	}
 
