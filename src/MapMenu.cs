@@ -104,7 +104,7 @@ public class MapMenu : MonoBehaviour
     /// True only when the public ShowMap disallowed start popups and no offer popup was queued.
     /// News that arrives later may then open on its own.
     /// </summary>
-    bool canOpensNewsPopupInIdle = false;
+    bool canOpenNewsPopupInIdle = false;
 
     /// <summary>
     /// Mirrors the set and mode the visible map shows. The private ShowMap updates it only when the
@@ -223,7 +223,7 @@ public class MapMenu : MonoBehaviour
         ShowMap(levelSetName, levelMode, levelToShow, !offerPopupVisible && allowPopupAtStart, true);
 
         // Idle news may open later only if nothing else was allowed to pop up at start.
-        canOpensNewsPopupInIdle = !allowPopupAtStart && !offerPopupVisible;
+        canOpenNewsPopupInIdle = !allowPopupAtStart && !offerPopupVisible;
 
         var adManager = AdManager.Instance;
 
@@ -1029,14 +1029,14 @@ public class MapMenu : MonoBehaviour
         {
             ShowDojoButton();
 
-            var positon = btnDailyChallenge.transform.position;
+            var position = btnDailyChallenge.transform.position;
 
             if (btnSpecialOffer.gameObject.activeSelf)
-                positon.y = btnSpecialOffer.transform.position.y - 1.7f;
+                position.y = btnSpecialOffer.transform.position.y - 1.7f;
             else
-                positon.y = btnDailyChallenge.transform.position.y - 1.7f;
+                position.y = btnDailyChallenge.transform.position.y - 1.7f;
             
-            btnDojo.transform.position = positon;
+            btnDojo.transform.position = position;
         }
         else
         {
@@ -1489,7 +1489,7 @@ public class MapMenu : MonoBehaviour
     /// </summary>
     void OnNewsDataUpdated()
     {
-        if (isAnyNewsShowed || isPopupLayerVisible || !canOpensNewsPopupInIdle || newsPopupOpenStatus != PopupOpenStatus.None)
+        if (isAnyNewsShowed || isPopupLayerVisible || !canOpenNewsPopupInIdle || newsPopupOpenStatus != PopupOpenStatus.None)
             return;
 
         var newsManager = NewsManager.Instance;
@@ -1554,12 +1554,12 @@ public class MapMenu : MonoBehaviour
     List<string> GetJustUnlockedSpecialEvents()
     {
         var userData = dataManager.userData;
-        var bigestLevelStarCount = dataManager.GetBigestLevelStarCountInSet(Level.mainLevelSetName);
+        var biggestLevelStarCount = dataManager.GetBigestLevelStarCountInSet(Level.mainLevelSetName);
         var justUnlockedSpecialEvents = new List<string>();
 
         foreach (var se in dataManager.specialEvents)
         {
-            if (se.isActive && se.requiredLevelStars <= bigestLevelStarCount && !userData.IsLevelSetUnlocked(se.eventName, LevelMode.Casual))
+            if (se.isActive && se.requiredLevelStars <= biggestLevelStarCount && !userData.IsLevelSetUnlocked(se.eventName, LevelMode.Casual))
             {
                 justUnlockedSpecialEvents.Add(se.eventName);
             }

@@ -207,21 +207,21 @@ public class NewsContent: PopupContent
     gsManager.MakeIAP(purchaseId);
   }
 
-  private void PurchaseCompleted(bool succesfully)
+  private void PurchaseCompleted(bool successfully)
   {
     Popup itemBuyInfoPopup = PopupManager.CreateItemBuyInfoPopup();
 
     ItemBuyInfoPopupContent itemBuyInfo = (ItemBuyInfoPopupContent)itemBuyInfoPopup.content;
     itemBuyInfo.AddItem(_newsItem.title, purchaseIconSprite,
-      new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed, 1), succesfully, null);
+      new IconBadgeSettings(successfully ? IconBadgeType.Ok : IconBadgeType.Failed, 1), successfully, null);
 
-    if (!succesfully)
+    if (!successfully)
     {
       itemBuyInfoPopup.SetNextPopup(popup, true);
     }
 
     popup.SetNextPopup(itemBuyInfoPopup, true);
-    popup.Close(succesfully, true);
+    popup.Close(successfully, true);
   }
 
   //

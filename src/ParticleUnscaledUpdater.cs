@@ -15,7 +15,7 @@ public class ParticleUnscaledUpdater : MonoBehaviour
 
     public bool pauseWhenGamePaused = true;
     public bool autoDestruct;
-    private bool emitionStarted;
+    private bool emissionStarted;
     private bool paused;
 
     private void Awake()
@@ -63,9 +63,9 @@ public class ParticleUnscaledUpdater : MonoBehaviour
             int particleCount = this.particleSystem.particleCount;
             if (particleCount > 0)
             {
-                this.emitionStarted = true;
+                this.emissionStarted = true;
             }
-            else if (this.emitionStarted && particleCount == 0)
+            else if (this.emissionStarted && particleCount == 0)
             {
                 UnityEngine.Object.Destroy(base.gameObject);
             }

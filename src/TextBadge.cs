@@ -29,14 +29,14 @@ public class TextBadge : MonoBehaviour
 		transform.localScale = new Vector3 (scale, scale, 1.0f);
 	}
 
-	public void StartShaking(bool fromButtom = true, float delayBetweenAnimation = 1.0f)
+	public void StartShaking(bool fromBottom = true, float delayBetweenAnimation = 1.0f)
 	{
 		if (tweenSeqs != null)
 			return;
 		
 		tweenSeqs = new Holoville.HOTween.Sequence[2];
 		
-		if(fromButtom) {
+		if(fromBottom) {
 			// The position captured here is where every loop returns, so it should be the badge's
 			// rest position when this runs.
 			Vector3 pastP = transform.localPosition;
@@ -58,7 +58,7 @@ public class TextBadge : MonoBehaviour
 		// swells to 110% width and 115% height. A 2 by 2 badge pulses to 1.8 by 2.2, or to 2.2 by
 		// 2.3, before easing back.
 		Vector3 p = transform.localScale;
-		Holoville.HOTween.Tweener s1 = Holoville.HOTween.HOTween.To(transform, 0.2f, new Holoville.HOTween.TweenParms().Prop("localScale", fromButtom ? new Vector3(p.x * 0.9f, p.y * 1.1f, 1.0f) : new Vector3(p.x * 1.1f, p.y * 1.15f, 1.0f)).Ease(Holoville.HOTween.EaseType.EaseOutQuad));
+		Holoville.HOTween.Tweener s1 = Holoville.HOTween.HOTween.To(transform, 0.2f, new Holoville.HOTween.TweenParms().Prop("localScale", fromBottom ? new Vector3(p.x * 0.9f, p.y * 1.1f, 1.0f) : new Vector3(p.x * 1.1f, p.y * 1.15f, 1.0f)).Ease(Holoville.HOTween.EaseType.EaseOutQuad));
 		Holoville.HOTween.Tweener s2 = Holoville.HOTween.HOTween.To(transform, 0.5f, new Holoville.HOTween.TweenParms().Prop("localScale", p).Ease(Holoville.HOTween.EaseType.EaseOutBack));	
 
 		tweenSeqs[1] = new Holoville.HOTween.Sequence();
