@@ -459,20 +459,20 @@ public class MapMenu : MonoBehaviour
 
         if (specialEventData != null)
         {
-            var mapObj = Instantiate(eventMapPrefab).GetComponent<EventMap>();
-            mapObj.name = "Map " + specialEventData.eventName;
-            mapObj.transform.parent = transform;
-            mapObj.transform.position = Vector3.zero;
+            var map = Instantiate(eventMapPrefab).GetComponent<EventMap>();
+            map.name = "Map " + specialEventData.eventName;
+            map.transform.parent = transform;
+            map.transform.position = Vector3.zero;
 
             // Registered before Init, so a map that becomes ready during Init can still report it.
-            mapObj.SetMapReadyCallback(this.gameObject, "OnMapReady");
-            var success = mapObj.Init(specialEventData, levelMode, assetManager, this, Camera.main.GetComponent<CC_GradientRamp>());
+            map.SetMapReadyCallback(this.gameObject, "OnMapReady");
+            var success = map.Init(specialEventData, levelMode, assetManager, this, Camera.main.GetComponent<CC_GradientRamp>());
 
             if (success)
-                return mapObj;
+                return map;
             else
             {
-                Destroy(mapObj.gameObject);
+                Destroy(map.gameObject);
             }
         }
         return null;
@@ -697,9 +697,9 @@ public class MapMenu : MonoBehaviour
             // longer listed.
             if (levelSetName != Level.mainLevelSetName)
             {
-                var findButton = specialEvents == null ? null : specialEvents.Find(x => x.eventName == levelSetName);
+                var specialEvent = specialEvents == null ? null : specialEvents.Find(x => x.eventName == levelSetName);
 
-                if (findButton == null)
+                if (specialEvent == null)
                     levelModeButtonCtrl.RemoveButton(levelSetName, LevelMode.Casual);
             }
         }
@@ -1447,10 +1447,10 @@ public class MapMenu : MonoBehaviour
     /// </summary>
     void OnUserChanged(string playerId, UserData userData)
     {
-        var hasCompletedLevelSet = IsThereAnyLevelSetUnlocked(out _justUnlockedSpecialEvents);
+        var isAnyLevelSetUnlocked = IsThereAnyLevelSetUnlocked(out _justUnlockedSpecialEvents);
         ShowMap(userData.currentLevelSetName, userData.currentLevelMode, -1, false);
 
-        if (hasCompletedLevelSet)
+        if (isAnyLevelSetUnlocked)
             CheckUnlockedLevelSets();
     }
 

@@ -50,8 +50,8 @@ public class MapPlayerInfo : MonoBehaviour
     public void UpdateBadge()
     {
         int msgCount = 0;
-        var serving = SocialManager.Instance;
-        foreach (var msg in serving.messages)
+        var socialManager = SocialManager.Instance;
+        foreach (var msg in socialManager.messages)
         {
             if (!msg.messageStartedProcessing && !msg.messageCompletedProcessing)
             {

@@ -153,10 +153,10 @@ public class MusicManager : MonoBehaviour
 	}
 
 	private AudioClip GetMusic(string name) {
-		MusicItem[] array = musics;
-		for (int i = 0; i < array.Length; i++)
+		MusicItem[] items = musics;
+		for (int i = 0; i < items.Length; i++)
 		{
-			MusicItem item = array[i];
+			MusicItem item = items[i];
 			if(item.name == name) {
 				return item.sound;
 			}

@@ -35,7 +35,7 @@ public class ParticleUnscaledUpdater : MonoBehaviour
         float realtimeSinceStartup = Time.realtimeSinceStartup;
         // lastTime still advances while paused, so resuming does not jump ahead by the paused
         // time.
-        float num = realtimeSinceStartup - (float)this.lastTime;
+        float elapsed = realtimeSinceStartup - (float)this.lastTime;
         this.lastTime = realtimeSinceStartup;
         if (this.paused)
         {
@@ -43,12 +43,12 @@ public class ParticleUnscaledUpdater : MonoBehaviour
         }
         if (this.delayTime <= 0f)
         {
-            // With restart false, each call adds num seconds to the current state.
-            this.particleSystem.Simulate(num, true, false);
+            // With restart false, each call adds elapsed seconds to the current state.
+            this.particleSystem.Simulate(elapsed, true, false);
         }
         else
         {
-            this.delayTime -= num;
+            this.delayTime -= elapsed;
         }
     }
 
