@@ -133,7 +133,7 @@ public class MapPiece : MonoBehaviour
 
     private void SetBg()
     {
-        container = Instantiate(prefab) as GameObject;
+        container = Instantiate(prefab);
         var t = container.transform;
         t.parent = transform;
         t.localPosition = Vector3.zero;

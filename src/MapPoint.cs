@@ -164,7 +164,7 @@ public class MapPoint : Button
 
     public void Unlock(object onCompleteArg)
     {
-        GameObject anim = Instantiate(_map.assetManager.GetGameObject("Map Point Unlock")) as GameObject;
+        GameObject anim = Instantiate(_map.assetManager.GetGameObject("Map Point Unlock"));
         Vector3 pos = transform.position;
         pos.y += 0.2f;
         pos.z -= 0.25f;
@@ -196,7 +196,7 @@ public class MapPoint : Button
 
         if (current)
         {
-            currentPointAnim = Instantiate(_map.assetManager.GetGameObject("Map Point Current")) as GameObject;
+            currentPointAnim = Instantiate(_map.assetManager.GetGameObject("Map Point Current"));
             currentPointAnim.transform.parent = transform;
             currentPointAnim.transform.localPosition = new Vector3(0, -0.17f, 0.1f);
         }

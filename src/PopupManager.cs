@@ -228,7 +228,7 @@ public static class PopupManager {
 	}
 
 	static Popup Instantiate(string name, PopupType type, Func<GameObject, Transform, PopupContent> build) {
-		GameObject go = (GameObject)Object.Instantiate(Prefab(name, root => BuildPopup(root, type, build)));
+		GameObject go = Object.Instantiate(Prefab(name, root => BuildPopup(root, type, build)));
 		go.name = name;
 		return go.GetComponent<Popup>();
 	}
