@@ -104,7 +104,7 @@ public class MapMenu : MonoBehaviour
     /// True only when the public ShowMap disallowed start popups and no offer popup was queued.
     /// News that arrives later may then open on its own.
     /// </summary>
-    bool canOpensNewsPopupInIdle = false;
+    bool canOpenNewsPopupInIdle = false;
 
     /// <summary>
     /// Mirrors the set and mode the visible map shows. The private ShowMap updates it only when the
@@ -223,7 +223,7 @@ public class MapMenu : MonoBehaviour
         ShowMap(levelSetName, levelMode, levelToShow, !offerPopupVisible && allowPopupAtStart, true);
 
         // Idle news may open later only if nothing else was allowed to pop up at start.
-        canOpensNewsPopupInIdle = !allowPopupAtStart && !offerPopupVisible;
+        canOpenNewsPopupInIdle = !allowPopupAtStart && !offerPopupVisible;
 
         var adManager = AdManager.Instance;
 
@@ -459,20 +459,20 @@ public class MapMenu : MonoBehaviour
 
         if (specialEventData != null)
         {
-            var mapObj = Instantiate(eventMapPrefab).GetComponent<EventMap>();
-            mapObj.name = "Map " + specialEventData.eventName;
-            mapObj.transform.parent = transform;
-            mapObj.transform.position = Vector3.zero;
+            var map = Instantiate(eventMapPrefab).GetComponent<EventMap>();
+            map.name = "Map " + specialEventData.eventName;
+            map.transform.parent = transform;
+            map.transform.position = Vector3.zero;
 
             // Registered before Init, so a map that becomes ready during Init can still report it.
-            mapObj.SetMapReadyCallback(this.gameObject, "OnMapReady");
-            var success = mapObj.Init(specialEventData, levelMode, assetManager, this, Camera.main.GetComponent<CC_GradientRamp>());
+            map.SetMapReadyCallback(this.gameObject, "OnMapReady");
+            var success = map.Init(specialEventData, levelMode, assetManager, this, Camera.main.GetComponent<CC_GradientRamp>());
 
             if (success)
-                return mapObj;
+                return map;
             else
             {
-                Destroy(mapObj.gameObject);
+                Destroy(map.gameObject);
             }
         }
         return null;
@@ -697,9 +697,9 @@ public class MapMenu : MonoBehaviour
             // longer listed.
             if (levelSetName != Level.mainLevelSetName)
             {
-                var findButton = specialEvents == null ? null : specialEvents.Find(x => x.eventName == levelSetName);
+                var specialEvent = specialEvents == null ? null : specialEvents.Find(x => x.eventName == levelSetName);
 
-                if (findButton == null)
+                if (specialEvent == null)
                     levelModeButtonCtrl.RemoveButton(levelSetName, LevelMode.Casual);
             }
         }
@@ -819,10 +819,10 @@ public class MapMenu : MonoBehaviour
         levelModeButtonCtrl.SetButtonActive(Level.mainLevelSetName, LevelMode.Ninja, true);
         levelModeButtonCtrl.UnlockButton(Level.mainLevelSetName, LevelMode.Ninja);
 
-        StartCoroutine(StarterNinjaModeTutorailAction(1f));
+        StartCoroutine(StartNinjaModeTutorialAction(1f));
     }
 
-    IEnumerator StarterNinjaModeTutorailAction(float delay)
+    IEnumerator StartNinjaModeTutorialAction(float delay)
     {
         yield return new WaitForSeconds(delay);
 
@@ -1029,14 +1029,14 @@ public class MapMenu : MonoBehaviour
         {
             ShowDojoButton();
 
-            var positon = btnDailyChallenge.transform.position;
+            var position = btnDailyChallenge.transform.position;
 
             if (btnSpecialOffer.gameObject.activeSelf)
-                positon.y = btnSpecialOffer.transform.position.y - 1.7f;
+                position.y = btnSpecialOffer.transform.position.y - 1.7f;
             else
-                positon.y = btnDailyChallenge.transform.position.y - 1.7f;
+                position.y = btnDailyChallenge.transform.position.y - 1.7f;
             
-            btnDojo.transform.position = positon;
+            btnDojo.transform.position = position;
         }
         else
         {
@@ -1065,7 +1065,7 @@ public class MapMenu : MonoBehaviour
     /// </summary>
     void ShowLevelModeRequirementsPopup(string levelSetName, LevelMode levelMode)
     {
-        var popup = PopupManager.CreateLevelModeRequiretments(levelSetName, levelMode);
+        var popup = PopupManager.CreateLevelModeRequirements(levelSetName, levelMode);
         popup.Show();
 
         AnalyticsManager.LogEvent("UI:Map:LevelMode:NinjaRequirementPopup");
@@ -1239,7 +1239,7 @@ public class MapMenu : MonoBehaviour
 
         if (offerPack != null)
         {
-            popup = PopupManager.CreateSpeicalOfferPopup(offerPack);
+            popup = PopupManager.CreateSpecialOfferPopup(offerPack);
         }
 
         return popup;
@@ -1419,7 +1419,7 @@ public class MapMenu : MonoBehaviour
     /// The offer is marked expired in the manager first, so the refresh below no longer finds it
     /// active.
     /// </summary>
-    public void OnSpeicalOfferExpired(string offerId)
+    public void OnSpecialOfferExpired(string offerId)
     {
         offerManager.SpecialOfferExpired(offerId, true);
         UpdateSpecialOfferButtons();
@@ -1447,10 +1447,10 @@ public class MapMenu : MonoBehaviour
     /// </summary>
     void OnUserChanged(string playerId, UserData userData)
     {
-        var hasCompletedLevelSet = IsThereAnyLevelSetUnlocked(out _justUnlockedSpecialEvents);
+        var isAnyLevelSetUnlocked = IsThereAnyLevelSetUnlocked(out _justUnlockedSpecialEvents);
         ShowMap(userData.currentLevelSetName, userData.currentLevelMode, -1, false);
 
-        if (hasCompletedLevelSet)
+        if (isAnyLevelSetUnlocked)
             CheckUnlockedLevelSets();
     }
 
@@ -1489,7 +1489,7 @@ public class MapMenu : MonoBehaviour
     /// </summary>
     void OnNewsDataUpdated()
     {
-        if (isAnyNewsShowed || isPopupLayerVisible || !canOpensNewsPopupInIdle || newsPopupOpenStatus != PopupOpenStatus.None)
+        if (isAnyNewsShowed || isPopupLayerVisible || !canOpenNewsPopupInIdle || newsPopupOpenStatus != PopupOpenStatus.None)
             return;
 
         var newsManager = NewsManager.Instance;
@@ -1554,12 +1554,12 @@ public class MapMenu : MonoBehaviour
     List<string> GetJustUnlockedSpecialEvents()
     {
         var userData = dataManager.userData;
-        var bigestLevelStarCount = dataManager.GetBigestLevelStarCountInSet(Level.mainLevelSetName);
+        var biggestLevelStarCount = dataManager.GetBigestLevelStarCountInSet(Level.mainLevelSetName);
         var justUnlockedSpecialEvents = new List<string>();
 
         foreach (var se in dataManager.specialEvents)
         {
-            if (se.isActive && se.requiredLevelStars <= bigestLevelStarCount && !userData.IsLevelSetUnlocked(se.eventName, LevelMode.Casual))
+            if (se.isActive && se.requiredLevelStars <= biggestLevelStarCount && !userData.IsLevelSetUnlocked(se.eventName, LevelMode.Casual))
             {
                 justUnlockedSpecialEvents.Add(se.eventName);
             }
