@@ -145,8 +145,8 @@ public class BoundaryShape : DynamicShape {
 
     // Set Materials
     Texture mainTexture = null;
-    string quailtySubFix = GetTextureSubFixForQuailtySettings();
-    Material mainMat = anAssetManager.GetMaterial(settingsData.materialName + quailtySubFix);
+    string qualitySuffix = GetTextureSuffixForQualitySettings();
+    Material mainMat = anAssetManager.GetMaterial(settingsData.materialName + qualitySuffix);
     Material[] materials = new Material[3];
     if (!isDemo) {
       mainTexture = Resources.Load<Texture>("Textures/" + settingsData.textureName);
@@ -158,11 +158,11 @@ public class BoundaryShape : DynamicShape {
       // Base
       materials[1] = (Material)Instantiate(mainMat);
       // Side
-      materials[2] = anAssetManager.GetMaterial(settingsData.insideMaterialName + quailtySubFix);
+      materials[2] = anAssetManager.GetMaterial(settingsData.insideMaterialName + qualitySuffix);
 
       _meshSettings = shapeData.meshSettings;
     } else {
-      materials[0] = materials[1] = materials[2] = anAssetManager.GetMaterial(settingsData.menuMaterialName + quailtySubFix);
+      materials[0] = materials[1] = materials[2] = anAssetManager.GetMaterial(settingsData.menuMaterialName + qualitySuffix);
       _meshSettings = new MeshCreatorSettings(0.25f, 0.25f, 0.01f, 0.0175f, 0.2f, 0f);
     }
 
@@ -248,7 +248,7 @@ public class BoundaryShape : DynamicShape {
     }
   }
 
-  private string GetTextureSubFixForQuailtySettings() {
+  private string GetTextureSuffixForQualitySettings() {
     if (QualityManager.qualitySettings.materialQuality == QualityManager.QualityLevel.High) {
       return string.Empty;
     } else if (QualityManager.qualitySettings.materialQuality == QualityManager.QualityLevel.Medium) {
@@ -588,9 +588,9 @@ public class BoundaryShape : DynamicShape {
     return DrawPath(points, material, endCapName, width, pathData.spline, isClosedPath);
   }
 
-  private VectorLine DrawPath(Vector3[] points, Material material, string endCapName, float width, bool isSplide, bool closed) {
+  private VectorLine DrawPath(Vector3[] points, Material material, string endCapName, float width, bool isSpline, bool closed) {
     VectorLine line = null;
-    if (isSplide) {
+    if (isSpline) {
       float length = miraTo.Math.LineLength(points);
       if (closed) {
         length += Vector3.Distance(points[0], points[points.Length - 1]);
@@ -720,18 +720,18 @@ public class BoundaryShape : DynamicShape {
   }
   #endregion
 
-  public void Shake(float magnitude, float time, float maxMagnituteTime = 0f, bool useUnscaledTime = false) {
+  public void Shake(float magnitude, float time, float maxMagnitudeTime = 0f, bool useUnscaledTime = false) {
     if (_shake == null) {
       _shake = gameObject.AddComponent<Shake>();
     }
-    _shake.StartShake(magnitude, time, maxMagnituteTime, useUnscaledTime);
+    _shake.StartShake(magnitude, time, maxMagnitudeTime, useUnscaledTime);
   }
 
   public void Rotate(float ratio) {
     transform.rotation = Quaternion.Euler(0, MAX_ROTATE_ANGLE * ratio, 0); 
   }
 
-  public void SetPoistion(Vector3 position) {
+  public void SetPosition(Vector3 position) {
     transform.position = position;
     if (_shadow) {
       _shadow.position = position - _shadowOffset;
@@ -768,12 +768,12 @@ public class BoundaryShape : DynamicShape {
     }
     
     BoundaryShapeState currentShapeState;
-    bool backInShapeHistorySccessfully = _history.BackInShapeHistory(out currentShapeState);
+    bool backInShapeHistorySuccessfully = _history.BackInShapeHistory(out currentShapeState);
 
     RemovedShapeState removedShapeState;
     bool backInRemovedShapeHistorySuccessfully = _history.BackInRemovedShapeHistory(out removedShapeState);
 
-    if (!backInShapeHistorySccessfully && !backInRemovedShapeHistorySuccessfully) {
+    if (!backInShapeHistorySuccessfully && !backInRemovedShapeHistorySuccessfully) {
       return false;
     }
 
@@ -874,7 +874,7 @@ public class BoundaryShape : DynamicShape {
   public void SwipeInAnimation(float time, float delay = 0) {
     Vector3 position = transform.position;
     Vector3 newPos = new Vector3(Device.orthoScreenWidth * 0.5f / Device.contentScale + bounds.size.x * 0.5f + 0.25f, position.y, position.z);
-    SetPoistion(newPos);
+    SetPosition(newPos);
 
     TweenParms parms = new TweenParms();
     parms.OnPlay(OnSwipeInAnimationPlay);

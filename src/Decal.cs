@@ -28,7 +28,7 @@ public class Decal : MonoBehaviour
 
         transform.parent = null;
         
-        Deatch();
+        Detach();
 
         gameObject.AddComponent<Remover>();
 
@@ -39,7 +39,7 @@ public class Decal : MonoBehaviour
         rigidbody.AddTorque(torque, ForceMode.Impulse);
     }
 
-    public void Deatch()
+    public void Detach()
     {
         if (boundaryShape != null)
             boundaryShape.DetachObject(this);

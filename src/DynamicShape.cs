@@ -90,18 +90,18 @@ public class DynamicShape : MonoBehaviour
         UpdateMaterials();
     }
 
-    protected void CutShape(ShapePoint[] remaingShapePoints, ShapePoint[] removedShapePoints, Vector2 p1, Vector2 p2,
+    protected void CutShape(ShapePoint[] remainingShapePoints, ShapePoint[] removedShapePoints, Vector2 p1, Vector2 p2,
                                                 bool usingFirstShape, bool firstShapeIsToTheRightOfCut, MeshCreator mainMeshCreator = null)
     {
-        int len = remaingShapePoints.Length;
+        int len = remainingShapePoints.Length;
 
         Vector3[] downVertices = new Vector3[len];
         int[] vertsType = new int[len];
 
         for (int i = 0; i < len; i++)
         {
-            downVertices[i] = new Vector3(remaingShapePoints[i].x, remaingShapePoints[i].y, 0);
-            vertsType[i] = remaingShapePoints[i].cut;
+            downVertices[i] = new Vector3(remainingShapePoints[i].x, remainingShapePoints[i].y, 0);
+            vertsType[i] = remainingShapePoints[i].cut;
         }
 
         _meshCreator.Cut(downVertices, removedShapePoints, vertsType, p1, p2, usingFirstShape, firstShapeIsToTheRightOfCut, null);
@@ -111,26 +111,26 @@ public class DynamicShape : MonoBehaviour
 
     protected void UpdateMaterials()
     {
-        List<MeshCreator.MCMaterialType> mateiralTypes = _meshCreator.materialTypes;
-        if (mateiralTypes.Count == _meshRenderer.sharedMaterials.Length)
+        List<MeshCreator.MCMaterialType> materialTypes = _meshCreator.materialTypes;
+        if (materialTypes.Count == _meshRenderer.sharedMaterials.Length)
             return;
 
-        Material[] newMats = new Material[mateiralTypes.Count];
+        Material[] newMats = new Material[materialTypes.Count];
 
         int index = 0;
-        if (mateiralTypes.Contains(MeshCreator.MCMaterialType.Bottom))
+        if (materialTypes.Contains(MeshCreator.MCMaterialType.Bottom))
         {
             newMats[index] = _shapeMaterials[0];
             index++;
         }
 
-        if (mateiralTypes.Contains(MeshCreator.MCMaterialType.Top))
+        if (materialTypes.Contains(MeshCreator.MCMaterialType.Top))
         {
             newMats[index] = _shapeMaterials[1];
             index++;
         }
 
-        if (mateiralTypes.Contains(MeshCreator.MCMaterialType.Cut))
+        if (materialTypes.Contains(MeshCreator.MCMaterialType.Cut))
         {
             newMats[index] = _shapeMaterials[2];
             index++;
@@ -296,8 +296,8 @@ public class DynamicShape : MonoBehaviour
             }
         }
 
-        ClearDublicatePoints(ref _tmpSlicePoints1);
-        ClearDublicatePoints(ref _tmpSlicePoints2);
+        ClearDuplicatePoints(ref _tmpSlicePoints1);
+        ClearDuplicatePoints(ref _tmpSlicePoints2);
 
         slices1 = _tmpSlicePoints1.ToArray();
         slices2 = _tmpSlicePoints2.ToArray();
@@ -308,7 +308,7 @@ public class DynamicShape : MonoBehaviour
         return true;
     }
 
-    void ClearDublicatePoints(ref List<ShapePoint> array)
+    void ClearDuplicatePoints(ref List<ShapePoint> array)
     {
         if (array.Count <= 1)
             return;

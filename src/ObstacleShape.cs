@@ -11,7 +11,7 @@ public class ObstacleShape : DynamicShape
 
     Vector3 _position;
     float _angle;
-    float _orginalArea;
+    float _originalArea;
     float _currentArea;
     protected ShatterTool _shatter;
 
@@ -32,9 +32,9 @@ public class ObstacleShape : DynamicShape
     public Material insideMaterialLow;
 
     public Vector3 position { get { return _position; } }
-    public float orginalArea { get { return _orginalArea; } }
+    public float originalArea { get { return _originalArea; } }
     public float currentArea { get { return _currentArea; } }
-    public float areaPercentage { get { return _currentArea / _orginalArea; } }
+    public float areaPercentage { get { return _currentArea / _originalArea; } }
     public ShatterTool shatter { get { return _shatter; } }
 
     public ObstacleShape Init(Vector3[] points, Vector2 position, float angle)
@@ -66,7 +66,7 @@ public class ObstacleShape : DynamicShape
         oShapePoints = (ShapePoint[])_shapePoints.Clone();
         UpdateShapePointsByPositionAndAngle(position, angle);
 
-        _orginalArea = _currentArea = Math.ShapeArea(_shapePoints);
+        _originalArea = _currentArea = Math.ShapeArea(_shapePoints);
 
         return this;
     }

@@ -43,7 +43,7 @@ public class PowerUpIceBlock : StarAddOn {
 	private bool isShatterStarted;
 
 	// Constants
-	private const float freezedStarScale = 0.95f;
+	private const float frozenStarScale = 0.95f;
 
 	void Awake(){
 		soundPlayer = GetComponent<GameSoundPlayer>();
@@ -65,7 +65,7 @@ public class PowerUpIceBlock : StarAddOn {
 		star._SetInnerCoreSpeedFactor(0, star.currentSpeed/breakSpeed);
 
 		iceHeight = iceRenderer.bounds.size.z;
-		starZ = star.boundaryShape.frontZ - offset.z * freezedStarScale - iceHeight * scale.z * 0.5f;
+		starZ = star.boundaryShape.frontZ - offset.z * frozenStarScale - iceHeight * scale.z * 0.5f;
 
 		// === Scale ===
 		transform.localScale = scale * 1.5f;
@@ -89,7 +89,7 @@ public class PowerUpIceBlock : StarAddOn {
 			star.transform, 
 			0.1f, 
 			new TweenParms()
-				.Prop("localScale", new Vector3(freezedStarScale, freezedStarScale, freezedStarScale))
+				.Prop("localScale", new Vector3(frozenStarScale, frozenStarScale, frozenStarScale))
 				.Ease(EaseType.EaseInSine)
 			);
 

@@ -23,7 +23,7 @@ public struct ShatterConfig
         uvSquare = square; uvCenterMeshOrigo = center;
     }
 
-    public static ShatterConfig standart
+    public static ShatterConfig standard
     {
         get
         {
