@@ -269,12 +269,12 @@ public class DeathRing : MoveableObject {
 
 			this.fireMaterialInstance.SetFloat("_Blend", UnityEngine.Random.Range(0.0f, 1.0f));
 
-			Transform animationGameObject = Transform.Instantiate (this.fireAnimPrefab).transform;
-			animationGameObject.parent = transform;
-			animationGameObject.localPosition = Vector3.zero;
-			animationGameObject.localRotation = Quaternion.identity;
+			Transform animationTransform = Transform.Instantiate (this.fireAnimPrefab).transform;
+			animationTransform.parent = transform;
+			animationTransform.localPosition = Vector3.zero;
+			animationTransform.localRotation = Quaternion.identity;
 
-			this.fireAnim = animationGameObject.GetComponent <FireDeathRingAnimation> ();
+			this.fireAnim = animationTransform.GetComponent <FireDeathRingAnimation> ();
 			this.fireAnim.Init (ring, this._radius, THICKNESS);
 
 			if (isOn) {

@@ -448,13 +448,13 @@ public class DeathStick : MoveableObject
 				fireMaterialInstance = _shape.meshRenderer.materials[index];
 				fireMaterialInstance.SetFloat("_Blend", UnityEngine.Random.Range(0f, 1f));
 
-				var fireAnimGo = Instantiate(fireAnimPrefab).transform;
+				var fireAnimTransform = Instantiate(fireAnimPrefab).transform;
 
-				fireAnimGo.parent = transform;
-				fireAnimGo.localPosition = Vector3.zero;
-				fireAnimGo.localRotation = Quaternion.identity;
+				fireAnimTransform.parent = transform;
+				fireAnimTransform.localPosition = Vector3.zero;
+				fireAnimTransform.localRotation = Quaternion.identity;
 
-				fireAnim = fireAnimGo.GetComponent<FireObstacleAnimation>();
+				fireAnim = fireAnimTransform.GetComponent<FireObstacleAnimation>();
 				fireAnim.Init(_shape, new Vector3(0, 0, 0.1f));
 
 				if (isOn)

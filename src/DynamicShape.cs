@@ -11,7 +11,7 @@ public class DynamicShape : MonoBehaviour
     protected MeshFilter _meshFilter;
     protected Material[] _shapeMaterials;
     protected GameObject _shapeColliderHost;
-    protected Collider _currentShapeColliderType;
+    protected Collider _currentShapeCollider;
 
     protected ShapePoint[] _shapePoints;
     public GameObject shape { get { return _shape; } }
@@ -357,7 +357,7 @@ public class DynamicShape : MonoBehaviour
 
     public void AddCollider(ShapeColliderType colliderType, Mesh mesh = null, bool isTrigger = false)
     {
-        if (_currentShapeColliderType != null || colliderType == ShapeColliderType.None)
+        if (_currentShapeCollider != null || colliderType == ShapeColliderType.None)
             return;
 
         if (colliderType == ShapeColliderType.BoxCollider)
@@ -376,7 +376,7 @@ public class DynamicShape : MonoBehaviour
         }
         boxCollider.isTrigger = isTrigger;
 
-        _currentShapeColliderType = boxCollider;        
+        _currentShapeCollider = boxCollider;        
     }
 
     void AddMeshCollider(Mesh mesh, bool isTrigger = false, bool convex = true)
@@ -386,18 +386,18 @@ public class DynamicShape : MonoBehaviour
         meshCollider.convex = convex;
         meshCollider.isTrigger = isTrigger;
 
-        _currentShapeColliderType = meshCollider;
+        _currentShapeCollider = meshCollider;
     }
 
     public void UpdateCollider()
     {
-        if(_currentShapeColliderType is MeshCollider)
+        if(_currentShapeCollider is MeshCollider)
         {
-            ((MeshCollider)_currentShapeColliderType).sharedMesh = _meshFilter.sharedMesh;
+            ((MeshCollider)_currentShapeCollider).sharedMesh = _meshFilter.sharedMesh;
         }
-        else if(_currentShapeColliderType is BoxCollider)
+        else if(_currentShapeCollider is BoxCollider)
         {
-            BoxCollider boxCollider = (BoxCollider)_currentShapeColliderType;
+            BoxCollider boxCollider = (BoxCollider)_currentShapeCollider;
             Bounds bounds = _meshFilter.sharedMesh.bounds;
 
             boxCollider.center = bounds.center;

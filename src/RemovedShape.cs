@@ -51,7 +51,7 @@ public class RemovedShape : DynamicShape
 
     public void EnableCollider(bool enable, float duration)
     {
-        _currentShapeColliderType.enabled = enable;
+        _currentShapeCollider.enabled = enable;
 
         if (duration > 0)
             StartCoroutine(EnableColliderWithDelay(!enable, duration));
@@ -61,7 +61,7 @@ public class RemovedShape : DynamicShape
     {
         yield return StartCoroutine(Utils.WaitForSecondsIgnoreTimeScale(delay));
 
-        _currentShapeColliderType.enabled = enable;
+        _currentShapeCollider.enabled = enable;
     }
 
     #region Bonuses handle
