@@ -95,7 +95,7 @@ public class DeathStick : MoveableObject
 			new ShapePoint (-width * 0.5f, height * 0.5f, ShapePointType.Normal, 4, 0) 
 		};
 
-		l = length * 1.15f;
+		nudgeLength = length * 1.15f;
 
 		Init (controller, shape, parent, position, velocityAngle, rotationAngle, rotateType, pathData, true);
 	}
@@ -185,8 +185,8 @@ public class DeathStick : MoveableObject
 
 			Vector2 size;
 			float ang = angle * Mathf.Deg2Rad;
-			size.x = Mathf.Abs (l * Mathf.Cos (ang));
-			size.y = Mathf.Abs (l * Mathf.Sin (ang));
+			size.x = Mathf.Abs (nudgeLength * Mathf.Cos (ang));
+			size.y = Mathf.Abs (nudgeLength * Mathf.Sin (ang));
 
 			if (shapePointIndex != lastCollidedPointIndex) 
 			{
@@ -245,7 +245,7 @@ public class DeathStick : MoveableObject
 
 	private int lastCollidedPointIndex = -1;
 
-	private float l;
+	private float nudgeLength;
 
 	private bool GetShapeIntersection(ShapePoint[] points, out IntersectionPoint intersection, out int shapePointIndex)
 	{

@@ -52,8 +52,8 @@ public class FireDeathRingAnimation : MonoBehaviour {
 
     private void Update() {
         if (isDissipating) {
-            var arr = new ParticleSystem.Particle[ps.particleCount];
-            int count = ps.GetParticles(arr);
+            var particles = new ParticleSystem.Particle[ps.particleCount];
+            int count = ps.GetParticles(particles);
             float amount = (dragonBreathDirection == miraTo.Direction.right ? 7.5f : -7.5f) * Time.deltaTime;
 
             float zRot = (360 - transform.rotation.eulerAngles.z) * Mathf.Deg2Rad;
@@ -61,20 +61,20 @@ public class FireDeathRingAnimation : MonoBehaviour {
             float ay = amount * Mathf.Sin(zRot);
 
             for (int i = 0; i < count; i++) {
-                Vector3 vel = arr[i].velocity;
+                Vector3 vel = particles[i].velocity;
                 vel.x += ax;
                 vel.y += ay;
-                arr[i].velocity = vel;
+                particles[i].velocity = vel;
             }
-            ps.SetParticles(arr, count);
+            ps.SetParticles(particles, count);
         }
         if (maxEmitCount > 0f) {
             float sec = Time.deltaTime;
             emitCount += maxEmitCount * sec;
             if (emitCount > 0f) {
-                int num = (int)emitCount;
-                emitCount -= num;
-                EmitFire(num);
+                int toEmit = (int)emitCount;
+                emitCount -= toEmit;
+                EmitFire(toEmit);
             }
         }
     }

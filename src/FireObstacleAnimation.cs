@@ -67,9 +67,9 @@ public class FireObstacleAnimation : MonoBehaviour {
 		}
 		if (maxEmitCount > 0f) {
 			emitCount += maxEmitCount * Time.deltaTime;
-			int num = (int)emitCount;
-			emitCount -= num;
-			EmitFire(num);
+			int toEmit = (int)emitCount;
+			emitCount -= toEmit;
+			EmitFire(toEmit);
 		}
 	}
 

@@ -89,7 +89,7 @@ public class IronEdge : BaseObstacle
 
         var boundaryPivot = new Vector3(center.x, center.y, center.z);
         
-        var points2 = new[]
+        var edgePoints = new[]
         {
             new Vector3(boundaryPivot.x, boundaryPivot.y, boundaryPivot.z),
             new Vector3(boundaryPivot.x + length, boundaryPivot.y, boundaryPivot.z),
@@ -99,7 +99,7 @@ public class IronEdge : BaseObstacle
         //OBSTACLE ICIN TEK YONLU BIR DUZLEM!!
         var aR = (ang + 90) * Mathf.Deg2Rad;
         var p = new Vector2((cur_v.x + next_v.x) * 0.5f - Mathf.Cos(aR) * h * 0.5f, (cur_v.y + next_v.y) * 0.5f - Mathf.Sin(aR) * h * 0.5f);
-		Init(controller, boundaryShape, parent, points2, p, ang, MoveableRotateType.DoNotRotate);
+		Init(controller, boundaryShape, parent, edgePoints, p, ang, MoveableRotateType.DoNotRotate);
 
         if (bevelAngle != 0)
         {

@@ -402,7 +402,7 @@ public class MoveableObject : ObjectOnShape {
 		float oTimeOnPath = 0;
 		float oPositionOnPath = 0;
 		float oPercentOnPath = 0;
-		float oPercentOnPath2 = 0;
+		float previousPercent = 0;
 
 		do 
 		{
@@ -433,7 +433,7 @@ public class MoveableObject : ObjectOnShape {
 				break;
 
 			position = oPositionOnPath;
-			oPercentOnPath2 = percent;
+			previousPercent = percent;
 			percent = oPercentOnPath;
 			time = oTimeOnPath;
 		} while (oTimeOnPath < this.durationOnPath && this._speed > 0f);
@@ -446,7 +446,7 @@ public class MoveableObject : ObjectOnShape {
 				dX = worldPosition2.x - worldPosition.x;
 				dY = worldPosition2.y - worldPosition.y;
 			} else {
-				Vector3 worldPosition2 = this.isSpline ? iTween.PointOnPath(this.path, oPercentOnPath2) : miraTo.Math.PointOnLine(this.path, this.pathTotalLength, oPercentOnPath2);
+				Vector3 worldPosition2 = this.isSpline ? iTween.PointOnPath(this.path, previousPercent) : miraTo.Math.PointOnLine(this.path, this.pathTotalLength, previousPercent);
 				dX = worldPosition.x - worldPosition2.x;
 				dY = worldPosition.y - worldPosition2.y;
 			}

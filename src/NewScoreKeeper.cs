@@ -60,16 +60,16 @@ public class NewScoreKeeper
 		for (int i=0; i<_numShapes; i++) {
 
 			_scores[i].Reset();
-			// Slash counts outside 5 to 7 are pulled into that range. So num is the slash count
+			// Slash counts outside 5 to 7 are pulled into that range. So sliceCount is the slash count
 			// plus one, or the slash count itself in ninja mode: 5 slashes give a quantum of 1/6,
 			// or 0.2 in ninja mode.
 			_shapeParameters[i].targetSlashCount = Mathf.Clamp(_shapeParameters[i].targetSlashCount, 5, 7);
 			int slashes = _shapeParameters[i].targetSlashCount;
-			float num = (slashes > 1) ? (slashes+1f) : slashes;
-			if (_shapeParameters[i].isNinjaMode && num > 1) {
-				num -= 1f;
+			float sliceCount = (slashes > 1) ? (slashes+1f) : slashes;
+			if (_shapeParameters[i].isNinjaMode && sliceCount > 1) {
+				sliceCount -= 1f;
 			}
-			_shapeParameters[i].sliceQuantum = (1f / num);
+			_shapeParameters[i].sliceQuantum = (1f / sliceCount);
 
 			int guaranteedScore = 0;
 			if (overrideBaseScore.HasValue)

@@ -135,17 +135,17 @@ public class ObstacleShape : DynamicShape
                 p1SideFirst = true;
             }
 
-            ShapePoint[] pR = null;
+            ShapePoint[] removedPoints = null;
 
             if (p1SideFirst)
             {
                 _shapePoints = newPolygon1;
-                pR = newPolygon2;
+                removedPoints = newPolygon2;
             }
             else
             {
                 _shapePoints = newPolygon2;
-                pR = newPolygon1;
+                removedPoints = newPolygon1;
             }
 
             _currentArea = Math.ShapeArea(_shapePoints);
@@ -164,22 +164,22 @@ public class ObstacleShape : DynamicShape
                 oShapePoints[i] = ShapePoint.Rotate(_shapePoints[i] - start, -_angle);
             }
 
-            int c2 = pR.Length;
+            int c2 = removedPoints.Length;
             for (int i = 0; i < c2; i++)
             {
-                pR[i] = ShapePoint.Rotate(pR[i] - start, -_angle);
+                removedPoints[i] = ShapePoint.Rotate(removedPoints[i] - start, -_angle);
             }
 
             Vector2 point3 = Math.RotateVector(point1 - start, -_angle);
             Vector2 point4 = Math.RotateVector(point2 - start, -_angle);
 
-            CutShape(oShapePoints, pR, point3, point4, p1SideFirst, isCircular);
+            CutShape(oShapePoints, removedPoints, point3, point4, p1SideFirst, isCircular);
 
             var removed = new GameObject("_Removed_Piece");
             removed.layer = gameObject.layer;
 
             removedObstacle = removed.AddComponent<RemovedObstacle>();
-            removedObstacle.Init(pR, _shapeMaterials, meshSettings, _meshCreator);
+            removedObstacle.Init(removedPoints, _shapeMaterials, meshSettings, _meshCreator);
 
             removedObstacle.gameObject.layer = gameObject.layer;
 

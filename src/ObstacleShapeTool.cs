@@ -32,26 +32,26 @@ internal static class ObstacleShapeTool
 
 
         //BEVEL POINTS
-        var pA = (180 - leftAngle) * 0.5f * Mathf.Deg2Rad;
-        var FA = rA * 0.5f;
-        var PA = (180 - rightAngle) * 0.5f * Mathf.Deg2Rad;
-        var fA = lA * 0.5f;
+        var lUBevelAngle = (180 - leftAngle) * 0.5f * Mathf.Deg2Rad;
+        var lBBevelAngle = rA * 0.5f;
+        var rUBevelAngle = (180 - rightAngle) * 0.5f * Mathf.Deg2Rad;
+        var rBBevelAngle = lA * 0.5f;
 
-        var lBand = new Vector3(lUC.x + 1 / Mathf.Tan(pA) * radiusWidth, lUC.y - radiusWidth, lUC.z - radiusHeight);
-        var rBand = new Vector3(lBC.x - 1 / Mathf.Tan(FA) * radiusWidth, lBC.y - radiusWidth, lBC.z - radiusHeight);
-        var rBard = new Vector3(rUC.x - 1 / Mathf.Tan(PA) * radiusWidth, rUC.y + radiusWidth, rUC.z - radiusHeight);
-        var lBarul = new Vector3(rBC.x + 1 / Mathf.Tan(fA) * radiusWidth, rBC.y + radiusWidth, rBC.z - radiusHeight);
+        var lUBevel = new Vector3(lUC.x + 1 / Mathf.Tan(lUBevelAngle) * radiusWidth, lUC.y - radiusWidth, lUC.z - radiusHeight);
+        var lBBevel = new Vector3(lBC.x - 1 / Mathf.Tan(lBBevelAngle) * radiusWidth, lBC.y - radiusWidth, lBC.z - radiusHeight);
+        var rUBevel = new Vector3(rUC.x - 1 / Mathf.Tan(rUBevelAngle) * radiusWidth, rUC.y + radiusWidth, rUC.z - radiusHeight);
+        var rBBevel = new Vector3(rBC.x + 1 / Mathf.Tan(rBBevelAngle) * radiusWidth, rBC.y + radiusWidth, rBC.z - radiusHeight);
 
         MeshTools.BuildQuad(mb, rB, rU, lB, lU);
         MeshTools.BuildQuad(mb, lU, lB, lBC, lUC);
-        MeshTools.BuildQuad(mb, lUC, lBC, rBand, lBand);
+        MeshTools.BuildQuad(mb, lUC, lBC, lBBevel, lUBevel);
         MeshTools.BuildQuad(mb, lB, rU, rUC, lBC);
-        MeshTools.BuildQuad(mb, lBC, rUC, rBard, rBand);
+        MeshTools.BuildQuad(mb, lBC, rUC, rUBevel, lBBevel);
         MeshTools.BuildQuad(mb, rU, rB, rBC, rUC);
-        MeshTools.BuildQuad(mb, rUC, rBC, lBarul, rBard);
+        MeshTools.BuildQuad(mb, rUC, rBC, rBBevel, rUBevel);
         MeshTools.BuildQuad(mb, rB, lU, lUC, rBC);
-        MeshTools.BuildQuad(mb, rBC, lUC, lBand, lBarul);
-        MeshTools.BuildQuad(mb, lBand, rBand, rBard, lBarul);
+        MeshTools.BuildQuad(mb, rBC, lUC, lUBevel, rBBevel);
+        MeshTools.BuildQuad(mb, lUBevel, lBBevel, rUBevel, rBBevel);
 
         shapePoints = new ShapePoint[]
     {

@@ -170,37 +170,37 @@ public class PowerUpIceBlock : StarAddOn {
 
 	private void Explode(){
 		int len = explodePieces.Length;
-		Vector3 bd = iceRenderer.bounds.size;
-		float radius = (bd.x + bd.y) * 0.5f;
+		Vector3 iceSize = iceRenderer.bounds.size;
+		float radius = (iceSize.x + iceSize.y) * 0.5f;
 		Vector3 pos = transform.position;
-		Vector3 _scale = transform.localScale;
+		Vector3 blockScale = transform.localScale;
 
 		for (int i=0; i<15; i++){
 			
 			GameObject piece = (GameObject)Instantiate(explodePieces[i % len]);
 			Transform pieceTransform = piece.transform;
 
-			Vector3 _pos = pos + new Vector3(
+			Vector3 piecePosition = pos + new Vector3(
 				radius * 0.5f - Random.Range(0f,radius),
 				radius * 0.5f - Random.Range(0f,radius),
 				0
 			);
-			pieceTransform.position = _pos;
+			pieceTransform.position = piecePosition;
 
 			float rndScale = Random.Range(0.7f,1f);
 			Vector3 scale = pieceTransform.localScale;
 			pieceTransform.localScale = new Vector3(
-				_scale.x * scale.x * rndScale,
-				_scale.y * scale.y * rndScale,
-				_scale.z * scale.z * rndScale
+				blockScale.x * scale.x * rndScale,
+				blockScale.y * scale.y * rndScale,
+				blockScale.z * scale.z * rndScale
 			);
 
 			piece.AddComponent<Remover>();
 			Rigidbody rb = piece.AddComponent<Rigidbody>();
 
 			float power = Random.Range(4f, 6f);
-			float dx = _pos.x - pos.x;
-			float dy = _pos.y - pos.y;
+			float dx = piecePosition.x - pos.x;
+			float dy = piecePosition.y - pos.y;
 			float angle = Math.Angle2D(1, 0, dx, dy) * Mathf.Deg2Rad;
 			rb.AddForce(new Vector3(
 				Mathf.Cos(angle) * power,

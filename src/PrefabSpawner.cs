@@ -24,18 +24,18 @@ public class PrefabSpawner
 {
     public static PrefabSpawnerResult Spawn(PrefabSpawnerObject spawnObject)
     {
-        GameObject obj = UnityEngine.Object.Instantiate<GameObject>(spawnObject.prefab);
-        Transform transform = obj.transform;
-        string text = spawnObject.name;
+        GameObject instance = UnityEngine.Object.Instantiate<GameObject>(spawnObject.prefab);
+        Transform transform = instance.transform;
+        string instanceName = spawnObject.name;
         // A null or empty name keeps the instance's default name, and that default is still
         // reported in the result.
-        if (text != null && text != string.Empty)
+        if (instanceName != null && instanceName != string.Empty)
         {
-            obj.name = text;
+            instance.name = instanceName;
         }
         else
         {
-            text = obj.name;
+            instanceName = instance.name;
         }
         if (spawnObject.parent != null)
         {
@@ -45,7 +45,7 @@ public class PrefabSpawner
         }
         transform.localPosition = spawnObject.position;
         transform.localScale = spawnObject.scale;
-        return new PrefabSpawnerResult(text, obj);
+        return new PrefabSpawnerResult(instanceName, instance);
     }
 
     public static List<PrefabSpawnerResult> Spawn(List<PrefabSpawnerObject> objects)

@@ -25,22 +25,22 @@ public class ShatteredObjectPiece : MonoBehaviour
 
         int pushDir = UnityEngine.Random.Range(0, 2) == 0 ? 1 : -1;
 
-        foreach (GameObject obj in newGameObjects)
+        foreach (GameObject piece in newGameObjects)
         {
-            if (obj.transform.parent == null)
+            if (piece.transform.parent == null)
             {
-                Rigidbody rigidbody = obj.GetComponent<Rigidbody>();
+                Rigidbody rigidbody = piece.GetComponent<Rigidbody>();
                 if (rigidbody == null)
                 {
-                    rigidbody = obj.AddComponent<Rigidbody>();
+                    rigidbody = piece.AddComponent<Rigidbody>();
                 }
 
-                if (obj.GetComponent<Collider>() == null)
+                if (piece.GetComponent<Collider>() == null)
                 {
-                    obj.AddComponent<BoxCollider>();
+                    piece.AddComponent<BoxCollider>();
                 }
 
-                Remover remover = obj.AddComponent<Remover>();
+                Remover remover = piece.AddComponent<Remover>();
                 remover.onDestroyed = this.onObjectDestroyed;
 
                 //force, each piece from the set one
