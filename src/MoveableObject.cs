@@ -2,8 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-using Go = Holoville.HOTween.HOTween;
-using Pp = Holoville.HOTween.TweenParms;
+using Holoville.HOTween;
 using miraTo;
 
 public class MoveableObject : ObjectOnShape {
@@ -475,26 +474,26 @@ public class MoveableObject : ObjectOnShape {
 
 	public void SetCoreSpeedFactor(float to, float time, string onCompleteFunc = null) {
 		to = Mathf.Clamp (to, 0f, 1f);
-		Pp parms = new Pp();
+		TweenParms parms = new TweenParms();
 		parms.IntId(Config.tweenIdGame);
 		parms.Prop("coreSpeedFactor", to);
 		parms.UpdateType(Holoville.HOTween.UpdateType.Update);
 		if (onCompleteFunc != null && onCompleteFunc != string.Empty) {
 			parms.OnComplete(gameObject, onCompleteFunc);
 		}
-		Go.To (this, time, parms);
+		HOTween.To (this, time, parms);
 	}
 
 	public void _SetInnerCoreSpeedFactor(float to, float time, string onCompleteFunc = null) {
 		to = Mathf.Clamp (to, 0f, 1f);
-		Pp parms = new Pp();
+		TweenParms parms = new TweenParms();
 		parms.IntId(Config.tweenIdGame);
 		parms.Prop("_innerCoreSpeedFactor", to);
 		parms.UpdateType(Holoville.HOTween.UpdateType.Update);
 		if (onCompleteFunc != null && onCompleteFunc != string.Empty) {
 			parms.OnComplete(gameObject, onCompleteFunc);
 		}
-		Go.To (this, time, parms);
+		HOTween.To (this, time, parms);
 	}
 
 	public void SetMovementSpeedMultiplier(float multiplier) {
