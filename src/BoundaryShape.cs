@@ -152,11 +152,11 @@ public class BoundaryShape : DynamicShape {
       mainTexture = Resources.Load<Texture>("Textures/" + settingsData.textureName);
 
       // Main Face
-      Material mainFaceMat = (Material)Instantiate(mainMat);
+      Material mainFaceMat = Instantiate(mainMat);
       mainFaceMat.mainTexture = mainTexture;
       materials[0] = mainFaceMat;
       // Base
-      materials[1] = (Material)Instantiate(mainMat);
+      materials[1] = Instantiate(mainMat);
       // Side
       materials[2] = anAssetManager.GetMaterial(settingsData.insideMaterialName + qualitySuffix);
 
@@ -219,11 +219,11 @@ public class BoundaryShape : DynamicShape {
       // Set Path End Caps
       if (!_isLineCapInit) {
         _isLineCapInit = true;
-        Material capMat = (Material)Instantiate(anAssetManager.GetMaterial("Shape Path Cap"));
+        Material capMat = Instantiate(anAssetManager.GetMaterial("Shape Path Cap"));
         capMat.SetColor("_Color", settingsData.decalColor);
         VectorLine.SetEndCap("ShapePathEndCap", EndCap.Mirror, capMat, anAssetManager.GetTexture2D("Shape Path Cap"));
       }
-      Material pathMat = (Material)Instantiate(anAssetManager.GetMaterial("Shape Path"));
+      Material pathMat = Instantiate(anAssetManager.GetMaterial("Shape Path"));
       pathMat.SetColor("_Color", settingsData.decalColor);
       materials[1].mainTexture = CreateTextureWithPaths(mainTexture, pathMat);
 
@@ -831,7 +831,7 @@ public class BoundaryShape : DynamicShape {
 
   private void ShowRegenerationAnim(Vector3 point1, Vector3 point2) {
     if (_regFx == null) {
-      Transform regFxT = ((GameObject)Instantiate(_assetManager.GetGameObject("Shape Regeneration Fx"))).transform;
+      Transform regFxT = Instantiate(_assetManager.GetGameObject("Shape Regeneration Fx")).transform;
       regFxT.parent = fxContainer;
       regFxT.localPosition = Vector3.zero;
       regFxT.localRotation = Quaternion.identity;

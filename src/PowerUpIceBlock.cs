@@ -177,7 +177,7 @@ public class PowerUpIceBlock : StarAddOn {
 
 		for (int i=0; i<15; i++){
 			
-			GameObject piece = (GameObject)Instantiate(explodePieces[i % len]);
+			GameObject piece = Instantiate(explodePieces[i % len]);
 			Transform pieceTransform = piece.transform;
 
 			Vector3 piecePosition = pos + new Vector3(
@@ -218,7 +218,7 @@ public class PowerUpIceBlock : StarAddOn {
 
 		}
 
-		GameObject explodeSmokeObject = (GameObject)Instantiate(explodeSmokePrefab);
+		GameObject explodeSmokeObject = Instantiate(explodeSmokePrefab);
 		Transform explodeSmokeTransform = explodeSmokeObject.transform;
 		explodeSmokeTransform.position = pos;
 
