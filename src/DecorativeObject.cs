@@ -34,8 +34,7 @@ public class DecorativeObject : ObjectOnShape
 
     public bool CollidesSegment(Vector2 point1, Vector2 point2)
     {
-        bool collides = Math.CircleCollidesSegment(transform.position, radius, point1, point2);
-        return collides;
+        return Math.CircleCollidesSegment(transform.position, radius, point1, point2);
     }
 
     public bool Slice(Vector2 point1, Vector2 point2, Plane[] slicePlanes, out GameObject removedShape)

@@ -350,8 +350,7 @@ public class DynamicShape : MonoBehaviour
 
     public bool PointIsInside(Vector2 point)
     {
-        bool isInside = Math.PointInPolygon(point, _shapePoints);
-        return isInside;
+        return Math.PointInPolygon(point, _shapePoints);
     }
 
 
