@@ -35,7 +35,7 @@ public class DeathRing : MoveableObject {
 	// Fire Mode
 	private bool _isBurning;
 	private bool _isDragonBreathActive;
-	private bool _isBurningWhenDragonBreathActived;
+	private bool _isBurningWhenDragonBreathActivated;
 	private float _dragonBreathBreakTime;
 
 	[NonSerialized]
@@ -339,7 +339,7 @@ public class DeathRing : MoveableObject {
 
 				this._isDragonBreathActive = false;
 
-				if (this._isBurningWhenDragonBreathActived) {
+				if (this._isBurningWhenDragonBreathActivated) {
 					this._isBurning = true;
 					this.ShowFire (1.0f);
 				}
@@ -411,7 +411,7 @@ public class DeathRing : MoveableObject {
 			this._dragonBreathBreakTime = BoosterController.dragonBreathObstacleFireBreakTime;
 			this._actionModeTime = 0.0f;
 
-			this._isBurningWhenDragonBreathActived = this._isBurning;
+			this._isBurningWhenDragonBreathActivated = this._isBurning;
 			this._isBurning = false;
 
 			this._actionModeChangeStatus = ActionModeChangeStatus.None;

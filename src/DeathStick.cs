@@ -29,7 +29,7 @@ public class DeathStick : MoveableObject
 	private bool _isBurning;
 
 	private bool _isDragonBreathActive;
-	private bool _isBurningWhenDragonBreathActived;
+	private bool _isBurningWhenDragonBreathActivated;
 	private float _dragonBreathBreakTime;
 
 	protected const int COLLIDE_ITERATION = 5;
@@ -527,7 +527,7 @@ public class DeathStick : MoveableObject
 				_dragonBreathBreakTime = 0;
 				_isDragonBreathActive = false;
 
-				if (_isBurningWhenDragonBreathActived)
+				if (_isBurningWhenDragonBreathActivated)
 				{
 					_isBurning = true;
 
@@ -653,7 +653,7 @@ public class DeathStick : MoveableObject
 			_dragonBreathBreakTime = BoosterController.dragonBreathObstacleFireBreakTime;
 
 			_actionModeTime = 0;
-			_isBurningWhenDragonBreathActived = _isBurning;
+			_isBurningWhenDragonBreathActivated = _isBurning;
 			_isBurning = false;
 
 			_actionModeChangeStatus = ActionModeChangeStatus.None;
