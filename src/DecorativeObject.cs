@@ -50,14 +50,14 @@ public class DecorativeObject : ObjectOnShape
 
             if (results.Count > 1)
             {
-                IHull remIHull = results[0];
-                IHull remIHull2 = results[1];
+                IHull remainingHull = results[0];
+                IHull removedHull = results[1];
                         
-                Mesh mesh1 = remIHull.GetMesh();
-                Mesh mesh2 = remIHull2.GetMesh();
+                Mesh mesh1 = remainingHull.GetMesh();
+                Mesh mesh2 = removedHull.GetMesh();
                 
                 this.meshFilter.sharedMesh = mesh1;
-                shatter.SetNewHull(remIHull);
+                shatter.SetNewHull(remainingHull);
 
                 removedShape = new GameObject("Decorative_Removed");
                 removedShape.layer = gameObject.layer;
