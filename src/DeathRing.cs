@@ -35,7 +35,7 @@ public class DeathRing : MoveableObject {
 	// Fire Mode
 	private bool _isBurning;
 	private bool _isDragonBreathActive;
-	private bool _isBurningWhenDragonBreathActived;
+	private bool _isBurningWhenDragonBreathActivated;
 	private float _dragonBreathBreakTime;
 
 	[NonSerialized]
@@ -269,12 +269,12 @@ public class DeathRing : MoveableObject {
 
 			this.fireMaterialInstance.SetFloat("_Blend", UnityEngine.Random.Range(0.0f, 1.0f));
 
-			Transform animationGameObject = Transform.Instantiate (this.fireAnimPrefab).transform;
-			animationGameObject.parent = transform;
-			animationGameObject.localPosition = Vector3.zero;
-			animationGameObject.localRotation = Quaternion.identity;
+			Transform animationTransform = Transform.Instantiate (this.fireAnimPrefab).transform;
+			animationTransform.parent = transform;
+			animationTransform.localPosition = Vector3.zero;
+			animationTransform.localRotation = Quaternion.identity;
 
-			this.fireAnim = animationGameObject.GetComponent <FireDeathRingAnimation> ();
+			this.fireAnim = animationTransform.GetComponent <FireDeathRingAnimation> ();
 			this.fireAnim.Init (ring, this._radius, THICKNESS);
 
 			if (isOn) {
@@ -339,7 +339,7 @@ public class DeathRing : MoveableObject {
 
 				this._isDragonBreathActive = false;
 
-				if (this._isBurningWhenDragonBreathActived) {
+				if (this._isBurningWhenDragonBreathActivated) {
 					this._isBurning = true;
 					this.ShowFire (1.0f);
 				}
@@ -411,7 +411,7 @@ public class DeathRing : MoveableObject {
 			this._dragonBreathBreakTime = BoosterController.dragonBreathObstacleFireBreakTime;
 			this._actionModeTime = 0.0f;
 
-			this._isBurningWhenDragonBreathActived = this._isBurning;
+			this._isBurningWhenDragonBreathActivated = this._isBurning;
 			this._isBurning = false;
 
 			this._actionModeChangeStatus = ActionModeChangeStatus.None;

@@ -29,7 +29,7 @@ public class DeathStick : MoveableObject
 	private bool _isBurning;
 
 	private bool _isDragonBreathActive;
-	private bool _isBurningWhenDragonBreathActived;
+	private bool _isBurningWhenDragonBreathActivated;
 	private float _dragonBreathBreakTime;
 
 	protected const int COLLIDE_ITERATION = 5;
@@ -95,7 +95,7 @@ public class DeathStick : MoveableObject
 			new ShapePoint (-width * 0.5f, height * 0.5f, ShapePointType.Normal, 4, 0) 
 		};
 
-		l = length * 1.15f;
+		nudgeLength = length * 1.15f;
 
 		Init (controller, shape, parent, position, velocityAngle, rotationAngle, rotateType, pathData, true);
 	}
@@ -185,8 +185,8 @@ public class DeathStick : MoveableObject
 
 			Vector2 size;
 			float ang = angle * Mathf.Deg2Rad;
-			size.x = Mathf.Abs (l * Mathf.Cos (ang));
-			size.y = Mathf.Abs (l * Mathf.Sin (ang));
+			size.x = Mathf.Abs (nudgeLength * Mathf.Cos (ang));
+			size.y = Mathf.Abs (nudgeLength * Mathf.Sin (ang));
 
 			if (shapePointIndex != lastCollidedPointIndex) 
 			{
@@ -245,7 +245,7 @@ public class DeathStick : MoveableObject
 
 	private int lastCollidedPointIndex = -1;
 
-	private float l;
+	private float nudgeLength;
 
 	private bool GetShapeIntersection(ShapePoint[] points, out IntersectionPoint intersection, out int shapePointIndex)
 	{
@@ -448,13 +448,13 @@ public class DeathStick : MoveableObject
 				fireMaterialInstance = _shape.meshRenderer.materials[index];
 				fireMaterialInstance.SetFloat("_Blend", UnityEngine.Random.Range(0f, 1f));
 
-				var fireAnimGo = Instantiate(fireAnimPrefab).transform;
+				var fireAnimTransform = Instantiate(fireAnimPrefab).transform;
 
-				fireAnimGo.parent = transform;
-				fireAnimGo.localPosition = Vector3.zero;
-				fireAnimGo.localRotation = Quaternion.identity;
+				fireAnimTransform.parent = transform;
+				fireAnimTransform.localPosition = Vector3.zero;
+				fireAnimTransform.localRotation = Quaternion.identity;
 
-				fireAnim = fireAnimGo.GetComponent<FireObstacleAnimation>();
+				fireAnim = fireAnimTransform.GetComponent<FireObstacleAnimation>();
 				fireAnim.Init(_shape, new Vector3(0, 0, 0.1f));
 
 				if (isOn)
@@ -527,7 +527,7 @@ public class DeathStick : MoveableObject
 				_dragonBreathBreakTime = 0;
 				_isDragonBreathActive = false;
 
-				if (_isBurningWhenDragonBreathActived)
+				if (_isBurningWhenDragonBreathActivated)
 				{
 					_isBurning = true;
 
@@ -653,7 +653,7 @@ public class DeathStick : MoveableObject
 			_dragonBreathBreakTime = BoosterController.dragonBreathObstacleFireBreakTime;
 
 			_actionModeTime = 0;
-			_isBurningWhenDragonBreathActived = _isBurning;
+			_isBurningWhenDragonBreathActivated = _isBurning;
 			_isBurning = false;
 
 			_actionModeChangeStatus = ActionModeChangeStatus.None;

@@ -34,8 +34,7 @@ public class DecorativeObject : ObjectOnShape
 
     public bool CollidesSegment(Vector2 point1, Vector2 point2)
     {
-        bool collides = Math.CircleCollidesSegment(transform.position, radius, point1, point2);
-        return collides;
+        return Math.CircleCollidesSegment(transform.position, radius, point1, point2);
     }
 
     public bool Slice(Vector2 point1, Vector2 point2, Plane[] slicePlanes, out GameObject removedShape)
@@ -51,14 +50,14 @@ public class DecorativeObject : ObjectOnShape
 
             if (results.Count > 1)
             {
-                IHull remIHull = results[0];
-                IHull remIHull2 = results[1];
+                IHull remainingHull = results[0];
+                IHull removedHull = results[1];
                         
-                Mesh mesh1 = remIHull.GetMesh();
-                Mesh mesh2 = remIHull2.GetMesh();
+                Mesh mesh1 = remainingHull.GetMesh();
+                Mesh mesh2 = removedHull.GetMesh();
                 
                 this.meshFilter.sharedMesh = mesh1;
-                shatter.SetNewHull(remIHull);
+                shatter.SetNewHull(remainingHull);
 
                 removedShape = new GameObject("Decorative_Removed");
                 removedShape.layer = gameObject.layer;

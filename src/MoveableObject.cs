@@ -2,8 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-using Go = Holoville.HOTween.HOTween;
-using Pp = Holoville.HOTween.TweenParms;
+using Holoville.HOTween;
 using miraTo;
 
 public class MoveableObject : ObjectOnShape {
@@ -402,7 +401,7 @@ public class MoveableObject : ObjectOnShape {
 		float oTimeOnPath = 0;
 		float oPositionOnPath = 0;
 		float oPercentOnPath = 0;
-		float oPercentOnPath2 = 0;
+		float previousPercent = 0;
 
 		do 
 		{
@@ -433,7 +432,7 @@ public class MoveableObject : ObjectOnShape {
 				break;
 
 			position = oPositionOnPath;
-			oPercentOnPath2 = percent;
+			previousPercent = percent;
 			percent = oPercentOnPath;
 			time = oTimeOnPath;
 		} while (oTimeOnPath < this.durationOnPath && this._speed > 0f);
@@ -446,7 +445,7 @@ public class MoveableObject : ObjectOnShape {
 				dX = worldPosition2.x - worldPosition.x;
 				dY = worldPosition2.y - worldPosition.y;
 			} else {
-				Vector3 worldPosition2 = this.isSpline ? iTween.PointOnPath(this.path, oPercentOnPath2) : miraTo.Math.PointOnLine(this.path, this.pathTotalLength, oPercentOnPath2);
+				Vector3 worldPosition2 = this.isSpline ? iTween.PointOnPath(this.path, previousPercent) : miraTo.Math.PointOnLine(this.path, this.pathTotalLength, previousPercent);
 				dX = worldPosition.x - worldPosition2.x;
 				dY = worldPosition.y - worldPosition2.y;
 			}
@@ -475,26 +474,26 @@ public class MoveableObject : ObjectOnShape {
 
 	public void SetCoreSpeedFactor(float to, float time, string onCompleteFunc = null) {
 		to = Mathf.Clamp (to, 0f, 1f);
-		Pp parms = new Pp();
+		TweenParms parms = new TweenParms();
 		parms.IntId(Config.tweenIdGame);
 		parms.Prop("coreSpeedFactor", to);
 		parms.UpdateType(Holoville.HOTween.UpdateType.Update);
 		if (onCompleteFunc != null && onCompleteFunc != string.Empty) {
 			parms.OnComplete(gameObject, onCompleteFunc);
 		}
-		Go.To (this, time, parms);
+		HOTween.To (this, time, parms);
 	}
 
 	public void _SetInnerCoreSpeedFactor(float to, float time, string onCompleteFunc = null) {
 		to = Mathf.Clamp (to, 0f, 1f);
-		Pp parms = new Pp();
+		TweenParms parms = new TweenParms();
 		parms.IntId(Config.tweenIdGame);
 		parms.Prop("_innerCoreSpeedFactor", to);
 		parms.UpdateType(Holoville.HOTween.UpdateType.Update);
 		if (onCompleteFunc != null && onCompleteFunc != string.Empty) {
 			parms.OnComplete(gameObject, onCompleteFunc);
 		}
-		Go.To (this, time, parms);
+		HOTween.To (this, time, parms);
 	}
 
 	public void SetMovementSpeedMultiplier(float multiplier) {

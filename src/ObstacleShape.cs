@@ -11,7 +11,7 @@ public class ObstacleShape : DynamicShape
 
     Vector3 _position;
     float _angle;
-    float _orginalArea;
+    float _originalArea;
     float _currentArea;
     protected ShatterTool _shatter;
 
@@ -32,9 +32,9 @@ public class ObstacleShape : DynamicShape
     public Material insideMaterialLow;
 
     public Vector3 position { get { return _position; } }
-    public float orginalArea { get { return _orginalArea; } }
+    public float originalArea { get { return _originalArea; } }
     public float currentArea { get { return _currentArea; } }
-    public float areaPercentage { get { return _currentArea / _orginalArea; } }
+    public float areaPercentage { get { return _currentArea / _originalArea; } }
     public ShatterTool shatter { get { return _shatter; } }
 
     public ObstacleShape Init(Vector3[] points, Vector2 position, float angle)
@@ -66,7 +66,7 @@ public class ObstacleShape : DynamicShape
         oShapePoints = (ShapePoint[])_shapePoints.Clone();
         UpdateShapePointsByPositionAndAngle(position, angle);
 
-        _orginalArea = _currentArea = Math.ShapeArea(_shapePoints);
+        _originalArea = _currentArea = Math.ShapeArea(_shapePoints);
 
         return this;
     }
@@ -135,17 +135,17 @@ public class ObstacleShape : DynamicShape
                 p1SideFirst = true;
             }
 
-            ShapePoint[] pR = null;
+            ShapePoint[] removedPoints = null;
 
             if (p1SideFirst)
             {
                 _shapePoints = newPolygon1;
-                pR = newPolygon2;
+                removedPoints = newPolygon2;
             }
             else
             {
                 _shapePoints = newPolygon2;
-                pR = newPolygon1;
+                removedPoints = newPolygon1;
             }
 
             _currentArea = Math.ShapeArea(_shapePoints);
@@ -164,22 +164,22 @@ public class ObstacleShape : DynamicShape
                 oShapePoints[i] = ShapePoint.Rotate(_shapePoints[i] - start, -_angle);
             }
 
-            int c2 = pR.Length;
+            int c2 = removedPoints.Length;
             for (int i = 0; i < c2; i++)
             {
-                pR[i] = ShapePoint.Rotate(pR[i] - start, -_angle);
+                removedPoints[i] = ShapePoint.Rotate(removedPoints[i] - start, -_angle);
             }
 
             Vector2 point3 = Math.RotateVector(point1 - start, -_angle);
             Vector2 point4 = Math.RotateVector(point2 - start, -_angle);
 
-            CutShape(oShapePoints, pR, point3, point4, p1SideFirst, isCircular);
+            CutShape(oShapePoints, removedPoints, point3, point4, p1SideFirst, isCircular);
 
             var removed = new GameObject("_Removed_Piece");
             removed.layer = gameObject.layer;
 
             removedObstacle = removed.AddComponent<RemovedObstacle>();
-            removedObstacle.Init(pR, _shapeMaterials, meshSettings, _meshCreator);
+            removedObstacle.Init(removedPoints, _shapeMaterials, meshSettings, _meshCreator);
 
             removedObstacle.gameObject.layer = gameObject.layer;
 
