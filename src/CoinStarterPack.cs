@@ -13,7 +13,7 @@ public static class CoinStarterPack
     /// </summary>
     public static string GetGoodsTitle()
     {
-        var settings = DataManager.Instance.coinStaterPackSettings;
+        var settings = DataManager.Instance.coinStarterPackSettings;
         var title = string.Format(LocalizationManager.GetTermTranslation("CURRENCY/X_COINS"), settings.hardCoinCount);
 
         if (settings.softCoinCount > 0)

@@ -147,7 +147,7 @@ public class DailyChallengeManager
         {
             return DCStatus.Error;
         }
-        else if (dataManager.GetBigestLevelStarCountInSet(Level.mainLevelSetName) < this._settings.requiredLevelStars && !dataManager.userData.IsLevelSetUnlocked(DailyChallenge.generalSetName, LevelMode.Casual))
+        else if (dataManager.GetBiggestLevelStarCountInSet(Level.mainLevelSetName) < this._settings.requiredLevelStars && !dataManager.userData.IsLevelSetUnlocked(DailyChallenge.generalSetName, LevelMode.Casual))
         {
             return DCStatus.Locked;
         }

@@ -63,7 +63,7 @@ public class DataManager : MonoBehaviour
 	RewardManager _rewardManager;
 	StoreOfferManager _storeOfferManager;
 
-	bool _shouldPromtUpdateDialog;
+	bool _shouldPromptUpdateDialog;
 
 	// ==============================================================
 	// LIFE
@@ -195,7 +195,7 @@ public class DataManager : MonoBehaviour
 		get { return _softCoinSettings; }
 	}
 
-	public CoinStarterPackSettings coinStaterPackSettings
+	public CoinStarterPackSettings coinStarterPackSettings
 	{
 		get { return _coinStarterPackSettings; }
 	}
@@ -640,7 +640,7 @@ public class DataManager : MonoBehaviour
 	}
 
 	// The larger of the set's star counts in the two modes.
-	public int GetBigestLevelStarCountInSet(string levelSetName)
+	public int GetBiggestLevelStarCountInSet(string levelSetName)
 	{
 		return Mathf.Max(GetLevelStarCount(levelSetName, LevelMode.Casual), GetLevelStarCount(levelSetName, LevelMode.Ninja));
 	}
@@ -673,7 +673,7 @@ public class DataManager : MonoBehaviour
 		if (levelMode == LevelMode.Casual)
 			return true;
 		if (levelSetName == Level.mainLevelSetName)
-			return GetBigestLevelStarCountInSet(levelSetName) >= _basicSettings.ninjaModeReqLevelStars;
+			return GetBiggestLevelStarCountInSet(levelSetName) >= _basicSettings.ninjaModeReqLevelStars;
 		return _userData.IsLevelSetUnlocked(levelSetName, levelMode);
 	}
 
@@ -758,10 +758,10 @@ public class DataManager : MonoBehaviour
 		set { _userData.currentLevelMode = value; }
 	}
 
-	public bool shouldPromtUpdateDialog
+	public bool shouldPromptUpdateDialog
 	{
-		get { return _shouldPromtUpdateDialog; }
-		set { _shouldPromtUpdateDialog = value; }
+		get { return _shouldPromptUpdateDialog; }
+		set { _shouldPromptUpdateDialog = value; }
 	}
 
 	public long welcomeSocialPopupLastShowTime
@@ -828,7 +828,7 @@ public class DataManager : MonoBehaviour
 
 	void OnAppUpdateRecommended()
 	{
-		_shouldPromtUpdateDialog = true;
+		_shouldPromptUpdateDialog = true;
 	}
 
 	void OnHandShakeCompleted(bool status)

@@ -533,8 +533,8 @@ public class GSManager : MonoBehaviour
 		int starterPackId = Array.IndexOf(StarterPack.purchaseKeys, item.Id);
 		StoreOfferPack offerPack = dataManager.storeOfferManager.GetOfferPackForProduct(item.Id);
 		if (item.Id == CoinStarterPack.purchaseKey) {
-			hardCoins = dataManager.coinStaterPackSettings.hardCoinCount;
-			softCoins = dataManager.coinStaterPackSettings.softCoinCount;
+			hardCoins = dataManager.coinStarterPackSettings.hardCoinCount;
+			softCoins = dataManager.coinStarterPackSettings.softCoinCount;
 		} else if (starterPackId >= 0) {
 			StarterPackSettings settings = dataManager.starterPackSettings;
 			hardCoins = settings.hardCoinCount;

@@ -16,7 +16,7 @@ public class LevelModeReqContent : PopupContent {
     
     public void Init(string levelSetName, LevelMode levelMode) {
         DataManager dataManager = DataManager.Instance;
-        int totalLevelStar = dataManager.GetBigestLevelStarCountInSet(Level.mainLevelSetName);
+        int totalLevelStar = dataManager.GetBiggestLevelStarCountInSet(Level.mainLevelSetName);
         
         if (levelSetName == Level.mainLevelSetName) {
             int requiredLevelStar = dataManager.basicSettings.ninjaModeReqLevelStars - totalLevelStar;

@@ -292,11 +292,11 @@ public class MapMenu : MonoBehaviour
             return true;
         }
 
-        if (mapShowReason == ShowReason.PlayerStartsGame && dataManager.shouldPromtUpdateDialog)
+        if (mapShowReason == ShowReason.PlayerStartsGame && dataManager.shouldPromptUpdateDialog)
         {
             popup = ShowUpdatePopup();
             // Cleared right away, so the chained re-entry moves on past the update notes.
-            dataManager.shouldPromtUpdateDialog = false;
+            dataManager.shouldPromptUpdateDialog = false;
         }
         else if ((mapShowReason == ShowReason.PlayerStartsGame || mapShowReason == ShowReason.PlayerQuitLevel || mapShowReason == ShowReason.PlayerFailedLevel)
             && NewsManager.Instance.ShouldShowNews())
@@ -1548,13 +1548,13 @@ public class MapMenu : MonoBehaviour
 
     /// <summary>
     /// An event counts as just unlocked when it is active, still locked, and needs no more stars
-    /// than GetBigestLevelStarCountInSet returns for the main set. Example: required 30 and a count
+    /// than GetBiggestLevelStarCountInSet returns for the main set. Example: required 30 and a count
     /// of 32 includes it; a count of 28 does not.
     /// </summary>
     List<string> GetJustUnlockedSpecialEvents()
     {
         var userData = dataManager.userData;
-        var bigestLevelStarCount = dataManager.GetBigestLevelStarCountInSet(Level.mainLevelSetName);
+        var bigestLevelStarCount = dataManager.GetBiggestLevelStarCountInSet(Level.mainLevelSetName);
         var justUnlockedSpecialEvents = new List<string>();
 
         foreach (var se in dataManager.specialEvents)

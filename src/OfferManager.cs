@@ -121,7 +121,7 @@ public class OfferManager {
         get {
             // Needs readiness, a highest main-level progress at or above minLevel, and the server
             // key; with minLevel 10 and highest level 9 this is false.
-            return _isOfferManagerReady && dataManager.coinStaterPackSettings.minLevel <= dataManager.HighestCurrentLevelInAllModes(Level.mainLevelSetName) && dataManager.userData.IsOfferAvailable(coinStarterPackKey);
+            return _isOfferManagerReady && dataManager.coinStarterPackSettings.minLevel <= dataManager.HighestCurrentLevelInAllModes(Level.mainLevelSetName) && dataManager.userData.IsOfferAvailable(coinStarterPackKey);
         }
     }
 
@@ -130,7 +130,7 @@ public class OfferManager {
 
     public float coinStarterPackDiscountPercent {
         get {
-            return dataManager.coinStaterPackSettings.discountPercent;
+            return dataManager.coinStarterPackSettings.discountPercent;
         } 
     }
 

@@ -231,7 +231,7 @@ public class StarterPackBottomPopup : BottomPopup
                 // Kullanıcıda bu miktarda Coin yok zaten, paketi satın almış olması 
                 // purchaseDone popupın gösterilmesini engellemiyor.
                 int hardCoinCount = _packType == OfferManager.PackType.CoinStaterPack ? 
-                    DataManager.Instance.coinStaterPackSettings.hardCoinCount : 
+                    DataManager.Instance.coinStarterPackSettings.hardCoinCount : 
                     DataManager.Instance.starterPackSettings.hardCoinCount;
 
                 // If the pack's coins still fall short of what the waiting purchase needs, only

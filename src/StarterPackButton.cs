@@ -94,7 +94,7 @@ public class StarterPackButton : MonoBehaviour {
 
     void UpdateLabels() {
         if (_packType == OfferManager.PackType.CoinStaterPack) {
-            titleLabel.text = I2.Loc.LocalizationManager.GetTermTranslation(DataManager.Instance.coinStaterPackSettings.buttonTitle);
+            titleLabel.text = I2.Loc.LocalizationManager.GetTermTranslation(DataManager.Instance.coinStarterPackSettings.buttonTitle);
         }
         else {
             titleLabel.text = I2.Loc.LocalizationManager.GetTermTranslation(DataManager.Instance.starterPackSettings.buttonTitle);
