@@ -82,7 +82,7 @@ public class ExtraSwordBuyContent : GameHelperContent
 		//save purchase time
 		UserData userData = dataManager.userData;
 		userData.SetOutOfSwordOfferDismissCountAfterLastUse (0, false);
-		userData.SetOutOfSwordfLastPurchaseTime (Ixtefen.Utils.GetGMTInSeconds (), false);
+		userData.SetOutOfSwordOfferLastPurchaseTime (Ixtefen.Utils.GetGMTInSeconds (), false);
 	}
 
 	protected override void OnItemPurchaseDismissed ()

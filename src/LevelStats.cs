@@ -18,7 +18,7 @@ public class LevelStats
     private Dictionary<BossType, int> bossAttackCount = new Dictionary<BossType, int>(2);
 
     private int[] _sliceCounts, _slashCounts, _maxCombos, _stageFailCounts;
-	private float[] _remaningShapePercentages;
+	private float[] _remainingShapePercentages;
 	private int[] _remainingSlashCounts;
     private BonusType[] _activeBonusesWhenStageComplete;
     private BoosterType[] _activeBoostersWhenStageComplete;
@@ -61,7 +61,7 @@ public class LevelStats
 		_maxCombos = new int[stageCount];
 		_stageFailCounts = new int[stageCount];
 		_remainingSlashCounts = new int[stageCount];
-		_remaningShapePercentages = new float[stageCount];
+		_remainingShapePercentages = new float[stageCount];
 		_boosterUseCount = new Dictionary<BoosterType, int>[stageCount];
 		_bonusThrowCounts = new Dictionary<BonusType, int>[stageCount];
 		_bonusUseCounts = new Dictionary<BonusType, int>[stageCount];
@@ -73,7 +73,7 @@ public class LevelStats
 			_sliceCounts [i] = 0;
 			_slashCounts [i] = 0;
 			_maxCombos [i] = 0;
-			_remaningShapePercentages [i] = 1;
+			_remainingShapePercentages [i] = 1;
 			_remainingSlashCounts [i] = 0;
 			_stageFailCounts [i] = 0;
 
@@ -200,7 +200,7 @@ public class LevelStats
 	}
 		
 	public float GetRemainingShapePercentage (int stage) {
-		return _remaningShapePercentages [stage];
+		return _remainingShapePercentages [stage];
 	}
 
 	public void SetMaxCombo (int stage, int combo) {
@@ -419,7 +419,7 @@ public class LevelStats
 
 	public void StageComplete (int stage, int remainingSlashCount, float remainingShapePercent, BonusType activeBonus, BoosterType activeBooster) {
 		_remainingSlashCounts [stage] = remainingSlashCount;
-		_remaningShapePercentages [stage] = remainingShapePercent;
+		_remainingShapePercentages [stage] = remainingShapePercent;
         _activeBonusesWhenStageComplete[stage] = activeBonus;
         _activeBoostersWhenStageComplete[stage] = activeBooster;
     }
@@ -651,7 +651,7 @@ public class LevelStats
             _sliceCounts[i] = 0;
             _slashCounts[i] = 0;
             _maxCombos[i] = 0;
-            _remaningShapePercentages[i] = 1;
+            _remainingShapePercentages[i] = 1;
             _remainingSlashCounts[i] = 0;
             _stageFailCounts[i] = 0;
             _activeBonusesWhenStageComplete[i] = BonusType.None;

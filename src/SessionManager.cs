@@ -222,7 +222,7 @@ public class SessionManager : MonoBehaviour {
     UserLevelData levels = dataManager.userData.levelData;
     UserLevelStatsData levelstats = levels.GetLevelStats(levelSetName, levelMode, level);
     UpdateLevelTotalPlayTime(levelSetName, levelMode, level, false);
-    levels.SetTotalTotalFailCount(levelSetName, levelMode, level, levelstats.totalFailCount + 1, false);
+    levels.SetLevelTotalFailCount(levelSetName, levelMode, level, levelstats.totalFailCount + 1, false);
     levels.Save();
 
     //Session Data

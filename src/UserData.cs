@@ -365,7 +365,7 @@ public class UserData : UserDataFile
 		get { return GetInt("outOfSwordDismissCount", 0); }
 	}
 
-	public void SetOutOfSwordfLastPurchaseTime(long time, bool save)
+	public void SetOutOfSwordOfferLastPurchaseTime(long time, bool save)
 	{
 		SetLong("outOfSwordLastPurchase", time);
 		if (save)

@@ -194,7 +194,7 @@ public class UserLevelData
 		}
 	}
 
-	public void SetTotalTotalFailCount(string levelSetName, LevelMode levelMode, int level, int totalFailCount, bool save)
+	public void SetLevelTotalFailCount(string levelSetName, LevelMode levelMode, int level, int totalFailCount, bool save)
 	{
 		var levelStats = GetLevelStats(levelSetName, levelMode, level);
 		levelStats.totalFailCount = totalFailCount;

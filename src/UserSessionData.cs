@@ -381,13 +381,13 @@ public class UserSessionData
 		return null;
 	}
 
-	private XmlNode CreateSessionStatsNode(string sessionId, long starTime)
+	private XmlNode CreateSessionStatsNode(string sessionId, long startTime)
 	{
 		XmlNode newSessionStatsNode = xmlDoc.CreateNode(XmlNodeType.Element, "s", string.Empty);
 		sessionStatsRootNode.AppendChild(newSessionStatsNode);
 		ChangeNodeValue(newSessionStatsNode, "id", sessionId);
-		ChangeNodeValue(newSessionStatsNode, "st", starTime);
-		ChangeNodeValue(newSessionStatsNode, "lat", starTime);
+		ChangeNodeValue(newSessionStatsNode, "st", startTime);
+		ChangeNodeValue(newSessionStatsNode, "lat", startTime);
 		sessionStatsNodes[sessionId] = newSessionStatsNode;
 		return newSessionStatsNode;
 	}

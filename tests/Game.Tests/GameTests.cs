@@ -471,7 +471,7 @@ public class GameTests : IDisposable
     {
         foreach (string skip in new[] { "back", "tap Skip" }) {
             Open(1, 0, false, 1);
-            Data.userData.SetOutOfSwordfLastPurchaseTime(skip == "back" ? 0 : 1, false);
+            Data.userData.SetOutOfSwordOfferLastPurchaseTime(skip == "back" ? 0 : 1, false);
             Data.currentLevelSetName = DailyChallenge.generalSetName;
             SceneManager.LoadGame(1);
             Run("wait 3", "tap Play", "wait 1");
