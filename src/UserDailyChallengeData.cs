@@ -308,14 +308,14 @@ public class UserDailyChallengeData
 		if (string.IsNullOrEmpty (playerId))
 			return false;
 
-		string stringArea = UserDataIO.LoadFile (GetFilename ());
-		if (string.IsNullOrEmpty (stringArea))
+		string xmlString = UserDataIO.LoadFile (GetFilename ());
+		if (string.IsNullOrEmpty (xmlString))
 			return false;
 
 		xmlDoc = new XmlDocument ();
 		xmlDoc.XmlResolver = null;
 		try {
-			xmlDoc.LoadXml (stringArea);
+			xmlDoc.LoadXml (xmlString);
 		} catch (System.Exception er) {
 			Debug.Log ("User Daily Challenge Data XML Parse Error: " + er);
 			xmlDoc = null;

@@ -285,41 +285,41 @@ public class UserLevelData
 		}
 	}
 	
-	public void SetLevelDamageCountBeforeVGoodUse(string levelSetName, LevelMode levelMode, int level, int failCount, bool save)
+	public void SetLevelDamageCountBeforeVGoodUse(string levelSetName, LevelMode levelMode, int level, int damageCount, bool save)
 	{
 		var levelStats = GetLevelStats(levelSetName, levelMode, level);
-		levelStats.damageCountBeforeVGoodUse = failCount;
+		levelStats.damageCountBeforeVGoodUse = damageCount;
 		
 		var levelStatsNode = GetLevelStatsNode(levelSetName, levelMode, level);
 		if(levelStatsNode != null)
 		{
-			ChangeNodeValue(levelStatsNode, "dcbvg", failCount);
+			ChangeNodeValue(levelStatsNode, "dcbvg", damageCount);
 			if(save) Save();
 		}
 	}
 	
-	public void SetLevelDamageCountBeforeHardCoinPurchase(string levelSetName, LevelMode levelMode, int level, int failCount, bool save)
+	public void SetLevelDamageCountBeforeHardCoinPurchase(string levelSetName, LevelMode levelMode, int level, int damageCount, bool save)
 	{
 		var levelStats = GetLevelStats(levelSetName, levelMode, level);
-		levelStats.damageCountBeforeHardCoinPurchase = failCount;
+		levelStats.damageCountBeforeHardCoinPurchase = damageCount;
 		
 		var levelStatsNode = GetLevelStatsNode(levelSetName, levelMode, level);
 		if(levelStatsNode != null)
 		{
-			ChangeNodeValue(levelStatsNode, "dcbhp", failCount);
+			ChangeNodeValue(levelStatsNode, "dcbhp", damageCount);
 			if(save) Save();
 		}
 	}
 	
-	public void SetLevelDamageCountBeforeIAP(string levelSetName, LevelMode levelMode, int level, int failCount, bool save)
+	public void SetLevelDamageCountBeforeIAP(string levelSetName, LevelMode levelMode, int level, int damageCount, bool save)
 	{
 		var levelStats = GetLevelStats(levelSetName, levelMode, level);
-		levelStats.damageCountBeforeIAP = failCount;
+		levelStats.damageCountBeforeIAP = damageCount;
 		
 		var levelStatsNode = GetLevelStatsNode(levelSetName, levelMode, level);
 		if(levelStatsNode != null)
 		{
-			ChangeNodeValue(levelStatsNode, "dcbiap", failCount);
+			ChangeNodeValue(levelStatsNode, "dcbiap", damageCount);
 			if(save) Save();
 		}
 	}
