@@ -223,9 +223,9 @@ public class EventManager : MonoBehaviour
 	/// One event reports both directions of the change: handlers receive the object and branch on
 	/// the bool for visible or hidden, and for fire status on or off.
 	/// </summary>
-	public delegate void ObjectVisibleAction(MoveableObject obj, bool visible);
+	public delegate void ObjectVisibleAction(MoveableObject moveableObject, bool visible);
 	public static event ObjectVisibleAction OnObjectActionVisibilityChanged;
-	public delegate void ObjectFireStatusAction(MoveableObject obj, bool fireStatus);
+	public delegate void ObjectFireStatusAction(MoveableObject moveableObject, bool fireStatus);
 	public static event ObjectFireStatusAction OnObjectActionFireStatusChanged;
 
 	public static void PlayerCollided()
@@ -347,16 +347,16 @@ public class EventManager : MonoBehaviour
 	/// <summary>
 	/// The same MoveableObject reference and flag reach every handler in turn.
 	/// </summary>
-	public static void ObjectActionVisibilityChanged(MoveableObject obj, bool visible)
+	public static void ObjectActionVisibilityChanged(MoveableObject moveableObject, bool visible)
 	{
 		if (OnObjectActionVisibilityChanged != null)
-			OnObjectActionVisibilityChanged(obj, visible);
+			OnObjectActionVisibilityChanged(moveableObject, visible);
 	}
 
-	public static void ObjectActionFireStatusChanged(MoveableObject obj, bool fireStatus)
+	public static void ObjectActionFireStatusChanged(MoveableObject moveableObject, bool fireStatus)
 	{
 		if (OnObjectActionFireStatusChanged != null)
-			OnObjectActionFireStatusChanged(obj, fireStatus);
+			OnObjectActionFireStatusChanged(moveableObject, fireStatus);
 	}
 
 	////////////////////////////////////////

@@ -206,7 +206,7 @@ public class SessionManager : MonoBehaviour {
     //Send Statistics to GS
     if (levelSetName == Level.mainLevelSetName && !isCurrentLevelFinishedBefore) {
       isAdjustmentsFresh = false;
-      GSManager.Instance.ReportLevelComplete(levelMode.ToString(), level, levelstats.GetAllDataAsDictionary("LevelComplete"), delegate (GSManager.LevelStartParameters obj) { OnReceivedLevelStartParameters(levelSetName, levelMode, level, obj); });
+      GSManager.Instance.ReportLevelComplete(levelMode.ToString(), level, levelstats.GetAllDataAsDictionary("LevelComplete"), delegate (GSManager.LevelStartParameters parameters) { OnReceivedLevelStartParameters(levelSetName, levelMode, level, parameters); });
     }
 
     isCurrentLevelFinishedBefore = true;
@@ -522,7 +522,7 @@ public class SessionManager : MonoBehaviour {
 
   //+++++ Level Start Parameters +++++
   void SendStatisticsAndGetAdjustments(string levelSetName, LevelMode levelMode, int level, Dictionary<string, object> levelStatistics, string sessionId, Dictionary<string, object> sessionStatistics) {
-    GSManager.Instance.ReportCurrentStateAndGetAdjustments(levelMode.ToString(), level, levelStatistics, sessionId, sessionStatistics, delegate (GSManager.LevelStartParameters obj) { OnReceivedLevelStartParameters(levelSetName, levelMode, level, obj); });
+    GSManager.Instance.ReportCurrentStateAndGetAdjustments(levelMode.ToString(), level, levelStatistics, sessionId, sessionStatistics, delegate (GSManager.LevelStartParameters parameters) { OnReceivedLevelStartParameters(levelSetName, levelMode, level, parameters); });
   }
   public void OnReceivedLevelStartParameters(string levelSetName, LevelMode levelMode, int level, GSManager.LevelStartParameters parms) {
     UserSessionData sessions = dataManager.userData.sessionData;
