@@ -129,20 +129,18 @@ namespace GameSparks.Api.Responses{
 		public GSEnumerable<_LeaderboardEntry_HighestCompletedLevel> Data_HighestCompletedLevel{
 			// Each read builds a new GSEnumerable over the "data" list, and the lambda turns every
 			// raw element into a _LeaderboardEntry_HighestCompletedLevel. Nothing is cached, so
-			// store the result in a local if you walk it more than once. The explicit cast throws
-			// InvalidCastException if GetObjectList returns something that is not a List<object>;
-			// a null passes through the cast unchanged.
-			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>((System.Collections.Generic.List<object>)response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
+			// store the result in a local if you walk it more than once.
+			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>(response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
 		}
 		/// <summary>
 		/// Same mapping over the "first" list, the list that pairs with the request's includeFirst
 		/// field.
 		/// </summary>
 		public GSEnumerable<_LeaderboardEntry_HighestCompletedLevel> First_HighestCompletedLevel{
-			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>((System.Collections.Generic.List<object>)response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>(response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_HighestCompletedLevel> Last_HighestCompletedLevel{
-			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>((System.Collections.Generic.List<object>)response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>(response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
 		}
 	}
 
@@ -155,13 +153,13 @@ namespace GameSparks.Api.Responses{
 	{
 		public AroundMeLeaderboardResponse_HighestCompletedLevel(GSData data) : base(data){}
 		public GSEnumerable<_LeaderboardEntry_HighestCompletedLevel> Data_HighestCompletedLevel{
-			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>((System.Collections.Generic.List<object>)response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>(response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_HighestCompletedLevel> First_HighestCompletedLevel{
-			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>((System.Collections.Generic.List<object>)response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>(response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_HighestCompletedLevel> Last_HighestCompletedLevel{
-			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>((System.Collections.Generic.List<object>)response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>(response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
 		}
 	}
 }
@@ -339,13 +337,13 @@ namespace GameSparks.Api.Responses{
 	{
 		public LeaderboardDataResponse_LevelProgress(GSData data) : base(data){}
 		public GSEnumerable<_LeaderboardEntry_LevelProgress> Data_LevelProgress{
-			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>((System.Collections.Generic.List<object>)response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>(response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_LevelProgress> First_LevelProgress{
-			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>((System.Collections.Generic.List<object>)response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>(response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_LevelProgress> Last_LevelProgress{
-			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>((System.Collections.Generic.List<object>)response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>(response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
 		}
 	}
 
@@ -357,13 +355,13 @@ namespace GameSparks.Api.Responses{
 	{
 		public AroundMeLeaderboardResponse_LevelProgress(GSData data) : base(data){}
 		public GSEnumerable<_LeaderboardEntry_LevelProgress> Data_LevelProgress{
-			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>((System.Collections.Generic.List<object>)response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>(response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_LevelProgress> First_LevelProgress{
-			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>((System.Collections.Generic.List<object>)response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>(response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_LevelProgress> Last_LevelProgress{
-			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>((System.Collections.Generic.List<object>)response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>(response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace GameSparks.Api.Requests{
 
 		protected override GSTypedResponse BuildResponse(GSObject response)
 		{
-			return new LogEventResponse((GSData)response);
+			return new LogEventResponse(response);
 		}
 		
 		public LogEventRequest_DailyLevelHandShake Set_DailyLevelReward( string value )
