@@ -402,8 +402,7 @@ namespace GameSparks.Api.Messages {
 		/// NotifyListeners can then be called on it.
 		/// </summary>
 		private static ScriptMessage_GameUpdateNotification Create(GSData data) {
-			ScriptMessage_GameUpdateNotification response = new ScriptMessage_GameUpdateNotification(data);
-			return response;
+			return new ScriptMessage_GameUpdateNotification(data);
 		}
 		
 		/// <summary>
@@ -439,8 +438,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_LevelEasierNotification Create(GSData data) {
-			ScriptMessage_LevelEasierNotification response = new ScriptMessage_LevelEasierNotification(data);
-			return response;
+			return new ScriptMessage_LevelEasierNotification(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -471,8 +469,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_LifeRequestMessage Create(GSData data) {
-			ScriptMessage_LifeRequestMessage response = new ScriptMessage_LifeRequestMessage(data);
-			return response;
+			return new ScriptMessage_LifeRequestMessage(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -503,8 +500,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_LifeSentMessage Create(GSData data) {
-			ScriptMessage_LifeSentMessage response = new ScriptMessage_LifeSentMessage(data);
-			return response;
+			return new ScriptMessage_LifeSentMessage(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -535,8 +531,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_RamadanEventNotification Create(GSData data) {
-			ScriptMessage_RamadanEventNotification response = new ScriptMessage_RamadanEventNotification(data);
-			return response;
+			return new ScriptMessage_RamadanEventNotification(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -567,8 +562,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_RewardNotification Create(GSData data) {
-			ScriptMessage_RewardNotification response = new ScriptMessage_RewardNotification(data);
-			return response;
+			return new ScriptMessage_RewardNotification(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -599,8 +593,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_RoadPassRequestMessage Create(GSData data) {
-			ScriptMessage_RoadPassRequestMessage response = new ScriptMessage_RoadPassRequestMessage(data);
-			return response;
+			return new ScriptMessage_RoadPassRequestMessage(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -630,8 +623,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_RoadPassSentMessage Create(GSData data) {
-			ScriptMessage_RoadPassSentMessage response = new ScriptMessage_RoadPassSentMessage(data);
-			return response;
+			return new ScriptMessage_RoadPassSentMessage(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -662,8 +654,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_WeeklyEventNotification Create(GSData data) {
-			ScriptMessage_WeeklyEventNotification response = new ScriptMessage_WeeklyEventNotification(data);
-			return response;
+			return new ScriptMessage_WeeklyEventNotification(data);
 		}
 		
 		/// <summary>
