@@ -129,20 +129,18 @@ namespace GameSparks.Api.Responses{
 		public GSEnumerable<_LeaderboardEntry_HighestCompletedLevel> Data_HighestCompletedLevel{
 			// Each read builds a new GSEnumerable over the "data" list, and the lambda turns every
 			// raw element into a _LeaderboardEntry_HighestCompletedLevel. Nothing is cached, so
-			// store the result in a local if you walk it more than once. The explicit cast throws
-			// InvalidCastException if GetObjectList returns something that is not a List<object>;
-			// a null passes through the cast unchanged.
-			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>((System.Collections.Generic.List<object>)response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
+			// store the result in a local if you walk it more than once.
+			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>(response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
 		}
 		/// <summary>
 		/// Same mapping over the "first" list, the list that pairs with the request's includeFirst
 		/// field.
 		/// </summary>
 		public GSEnumerable<_LeaderboardEntry_HighestCompletedLevel> First_HighestCompletedLevel{
-			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>((System.Collections.Generic.List<object>)response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>(response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_HighestCompletedLevel> Last_HighestCompletedLevel{
-			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>((System.Collections.Generic.List<object>)response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>(response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
 		}
 	}
 
@@ -155,13 +153,13 @@ namespace GameSparks.Api.Responses{
 	{
 		public AroundMeLeaderboardResponse_HighestCompletedLevel(GSData data) : base(data){}
 		public GSEnumerable<_LeaderboardEntry_HighestCompletedLevel> Data_HighestCompletedLevel{
-			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>((System.Collections.Generic.List<object>)response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>(response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_HighestCompletedLevel> First_HighestCompletedLevel{
-			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>((System.Collections.Generic.List<object>)response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>(response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_HighestCompletedLevel> Last_HighestCompletedLevel{
-			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>((System.Collections.Generic.List<object>)response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_HighestCompletedLevel>(response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_HighestCompletedLevel(data);});}
 		}
 	}
 }
@@ -339,13 +337,13 @@ namespace GameSparks.Api.Responses{
 	{
 		public LeaderboardDataResponse_LevelProgress(GSData data) : base(data){}
 		public GSEnumerable<_LeaderboardEntry_LevelProgress> Data_LevelProgress{
-			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>((System.Collections.Generic.List<object>)response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>(response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_LevelProgress> First_LevelProgress{
-			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>((System.Collections.Generic.List<object>)response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>(response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_LevelProgress> Last_LevelProgress{
-			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>((System.Collections.Generic.List<object>)response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>(response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
 		}
 	}
 
@@ -357,13 +355,13 @@ namespace GameSparks.Api.Responses{
 	{
 		public AroundMeLeaderboardResponse_LevelProgress(GSData data) : base(data){}
 		public GSEnumerable<_LeaderboardEntry_LevelProgress> Data_LevelProgress{
-			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>((System.Collections.Generic.List<object>)response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>(response.GetObjectList("data"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_LevelProgress> First_LevelProgress{
-			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>((System.Collections.Generic.List<object>)response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>(response.GetObjectList("first"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
 		}
 		public GSEnumerable<_LeaderboardEntry_LevelProgress> Last_LevelProgress{
-			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>((System.Collections.Generic.List<object>)response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
+			get{return new GSEnumerable<_LeaderboardEntry_LevelProgress>(response.GetObjectList("last"), (data) => {return new _LeaderboardEntry_LevelProgress(data);});}
 		}
 	}
 }
@@ -404,8 +402,7 @@ namespace GameSparks.Api.Messages {
 		/// NotifyListeners can then be called on it.
 		/// </summary>
 		private static ScriptMessage_GameUpdateNotification Create(GSData data) {
-			ScriptMessage_GameUpdateNotification response = new ScriptMessage_GameUpdateNotification(data);
-			return response;
+			return new ScriptMessage_GameUpdateNotification(data);
 		}
 		
 		/// <summary>
@@ -441,8 +438,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_LevelEasierNotification Create(GSData data) {
-			ScriptMessage_LevelEasierNotification response = new ScriptMessage_LevelEasierNotification(data);
-			return response;
+			return new ScriptMessage_LevelEasierNotification(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -473,8 +469,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_LifeRequestMessage Create(GSData data) {
-			ScriptMessage_LifeRequestMessage response = new ScriptMessage_LifeRequestMessage(data);
-			return response;
+			return new ScriptMessage_LifeRequestMessage(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -505,8 +500,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_LifeSentMessage Create(GSData data) {
-			ScriptMessage_LifeSentMessage response = new ScriptMessage_LifeSentMessage(data);
-			return response;
+			return new ScriptMessage_LifeSentMessage(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -537,8 +531,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_RamadanEventNotification Create(GSData data) {
-			ScriptMessage_RamadanEventNotification response = new ScriptMessage_RamadanEventNotification(data);
-			return response;
+			return new ScriptMessage_RamadanEventNotification(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -569,8 +562,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_RewardNotification Create(GSData data) {
-			ScriptMessage_RewardNotification response = new ScriptMessage_RewardNotification(data);
-			return response;
+			return new ScriptMessage_RewardNotification(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -601,8 +593,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_RoadPassRequestMessage Create(GSData data) {
-			ScriptMessage_RoadPassRequestMessage response = new ScriptMessage_RoadPassRequestMessage(data);
-			return response;
+			return new ScriptMessage_RoadPassRequestMessage(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -632,8 +623,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_RoadPassSentMessage Create(GSData data) {
-			ScriptMessage_RoadPassSentMessage response = new ScriptMessage_RoadPassSentMessage(data);
-			return response;
+			return new ScriptMessage_RoadPassSentMessage(data);
 		}
 		
 		public override void NotifyListeners() {
@@ -664,8 +654,7 @@ namespace GameSparks.Api.Messages {
 		}
 		
 		private static ScriptMessage_WeeklyEventNotification Create(GSData data) {
-			ScriptMessage_WeeklyEventNotification response = new ScriptMessage_WeeklyEventNotification(data);
-			return response;
+			return new ScriptMessage_WeeklyEventNotification(data);
 		}
 		
 		/// <summary>
