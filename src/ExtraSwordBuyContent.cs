@@ -9,7 +9,7 @@ public class ExtraSwordBuyContent : GameHelperContent
 	public Transform blacksmith;
 
 	[Header("Prefabs - Extra Sword")]
-	public GameObject dialyChallengePartsPrefab;
+	public GameObject dailyChallengePartsPrefab;
 
 	
 	public void Init(GameController gameCtrl)
@@ -56,10 +56,10 @@ public class ExtraSwordBuyContent : GameHelperContent
 
 			DailyChallengeManager dailyChallengeManager = dataManager.dailyChallengeManager;
 			int currentPart = dailyChallengeManager.GetCurrentPart(gameCtrl.levelMode);
-			DailyChallengeParts challegeParts = Instantiate(dialyChallengePartsPrefab).GetComponent<DailyChallengeParts>();
-			challegeParts.transform.parent = transform;
-			challegeParts.transform.localPosition = new Vector3(0f, 2.03f, -0.1f);
-			challegeParts.Init (dailyChallengeManager, popup, currentPart, gameCtrl.levelMode);
+			DailyChallengeParts challengeParts = Instantiate(dailyChallengePartsPrefab).GetComponent<DailyChallengeParts>();
+			challengeParts.transform.parent = transform;
+			challengeParts.transform.localPosition = new Vector3(0f, 2.03f, -0.1f);
+			challengeParts.Init (dailyChallengeManager, popup, currentPart, gameCtrl.levelMode);
 
 			int levelLeft = 3 - (currentPart + 1);
 			if (levelLeft == 0) {
@@ -73,9 +73,9 @@ public class ExtraSwordBuyContent : GameHelperContent
 	}
 
 
-	protected override void OnItemSuccesfulyPurchased ()
+	protected override void OnItemSuccessfullyPurchased ()
 	{
-		base.OnItemSuccesfulyPurchased ();
+		base.OnItemSuccessfullyPurchased ();
 
 		gameController.OnExtraSwordPurchasedOnHelperPopup (popup);
 

@@ -32,7 +32,7 @@ public class GameController : MonoBehaviour {
 	public SwordButton swordButton;
 	public SlashCountWarning slashCountWarning;
 	public AssetManager assetManager;
-	public PowerUpController powerUpContoller;
+	public PowerUpController powerUpController;
 	public Button getBackPieceButton;		// shown while a removed piece can come back
 
 	[Header("Settings")]
@@ -104,10 +104,10 @@ public class GameController : MonoBehaviour {
 		if (assetManager == null) {
 			assetManager = AssetManager.Instance;
 		}
-		if (powerUpContoller == null) {
-			powerUpContoller = gameObject.AddComponent<PowerUpController>();
+		if (powerUpController == null) {
+			powerUpController = gameObject.AddComponent<PowerUpController>();
 		}
-		powerUpContoller.Init(this);
+		powerUpController.Init(this);
 	}
 
 	private void Start()
@@ -348,7 +348,7 @@ public class GameController : MonoBehaviour {
 		if (slashBudget > 0) {
 			scoreKeeper.AddNinjaScoreFromExtraMoves(slashBudget, slashesLeft);
 		}
-		levelStats.StageComplete(stage, slashesLeft, shapePercent, powerUpContoller.activeBonus, activeBooster);
+		levelStats.StageComplete(stage, slashesLeft, shapePercent, powerUpController.activeBonus, activeBooster);
 		EventManager.StageCompleted(levelSetName, levelMode, level, stage);
 		scoreKeeper.CurrentShapeFinished();
 
@@ -613,7 +613,7 @@ public class GameController : MonoBehaviour {
 		bool powerSlash = isPowerSlashReady;
 		if (collided && !powerSlash) {
 			EventManager.PlayerCollided();
-			if (!powerUpContoller.UseShield()) {
+			if (!powerUpController.UseShield()) {
 				FailStage();
 				return;
 			}
@@ -769,7 +769,7 @@ public class GameController : MonoBehaviour {
 			}
 			if (1f - shapePercent >= threshold) {
 				bonusesToThrow.Remove(bonus);
-				powerUpContoller.ThrowBonus(bonus.type);
+				powerUpController.ThrowBonus(bonus.type);
 			}
 		}
 	}

@@ -109,7 +109,7 @@ public class GameHelperContent : PopupContent {
     private bool buttonDown = false;
 
     /// <summary>
-    /// Set by SetInterractions during a purchase; while false, OnButtonStatusChanged cannot
+    /// Set by SetInteractions during a purchase; while false, OnButtonStatusChanged cannot
     /// re-enable the buttons and taps don't dismiss.
     /// </summary>
     private bool interactionEnabled = true;
@@ -231,7 +231,7 @@ public class GameHelperContent : PopupContent {
 	/// Locks or unlocks the buttons and remembers the choice, so outside status changes cannot undo
 	/// it mid-purchase.
 	/// </summary>
-	protected void SetInterractions(bool enabled) {
+	protected void SetInteractions(bool enabled) {
         interactionEnabled = enabled;
 		SetButtonsEnabled(enabled);
 	}
@@ -256,7 +256,7 @@ public class GameHelperContent : PopupContent {
     private void OnPurchaseButtonPressed() {
 		// The buttons stay locked until a callback unlocks them, and the countdown is stopped so
 		// it cannot dismiss the popup while a server call or the coin store is pending.
-		SetInterractions(false);
+		SetInteractions(false);
 
 		if (dataManager.basicSettings.forceUserToPurchase == BasicGameSettings.ForcePurchaseType.Timer) {
 			StopTimer();
@@ -339,7 +339,7 @@ public class GameHelperContent : PopupContent {
 	/// info popup closes.
 	/// </summary>
 	private void OnPurchaseSucceed(GSManager.HTResult result) {
-		OnItemSuccesfulyPurchased();
+		OnItemSuccessfullyPurchased();
 
 		if (!isWaitingCoinPurchase) {
             StartCoroutine(ClosePopup(0.3f));
@@ -369,7 +369,7 @@ public class GameHelperContent : PopupContent {
 	/// info popup instead of an error popup being shown.
 	/// </summary>
 	private void OnPurchaseFailed(GSManager.HTResult result) {
-		SetInterractions(true);
+		SetInteractions(true);
 
 		if (!isWaitingCoinPurchase) {
 			ShowErrorPopup();
@@ -393,7 +393,7 @@ public class GameHelperContent : PopupContent {
 	/// Reached when no request was sent; recovery follows the same steps as OnPurchaseFailed.
 	/// </summary>
 	private void OnPurchaseError() {
-		SetInterractions(true);
+		SetInteractions(true);
 
 		if (!isWaitingCoinPurchase) {
 			// Show error popup
@@ -441,12 +441,12 @@ public class GameHelperContent : PopupContent {
 	/// stopped.
 	/// </summary>
 	private void OnCoinPurchaseFailed(Popup coinPopup, Popup infoPopup) {
-		SetInterractions(true);
+		SetInteractions(true);
 		ResumeTimer();
 	}
 
 	private void OnCoinPurchaseCanceled(Popup coinPopup) {
-		SetInterractions(true);
+		SetInteractions(true);
 		ResumeTimer();
 	}
 
@@ -474,7 +474,7 @@ public class GameHelperContent : PopupContent {
 	/// <summary>
 	/// Called when Game Helper, which was purchased by Hardcoin or Ad Video, is purchased successfuly.
 	/// </summary>
-	protected virtual void OnItemSuccesfulyPurchased() {}
+	protected virtual void OnItemSuccessfullyPurchased() {}
 
 	/// <summary>
 	/// Called when Game Helper popup is dismissed.

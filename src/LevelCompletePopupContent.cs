@@ -162,11 +162,11 @@ public class LevelCompletePopupContent : PopupContent {
     
     private void ShowScoreAnimation(int from, int to) {
         scoreAnimScore = from;
-        OnScreAnimationUpdate();
-        HOTween.To(this, scoreAnimTime * 1.2f, new TweenParms().Prop("scoreAnimScore", to).OnUpdate(OnScreAnimationUpdate).OnComplete(gameObject, "OnScoreAnimationDidFinish"));
+        OnScoreAnimationUpdate();
+        HOTween.To(this, scoreAnimTime * 1.2f, new TweenParms().Prop("scoreAnimScore", to).OnUpdate(OnScoreAnimationUpdate).OnComplete(gameObject, "OnScoreAnimationDidFinish"));
     }
     
-    private void OnScreAnimationUpdate() {
+    private void OnScoreAnimationUpdate() {
         scoreLabel.text = scoreAnimScore.ToString("n0");
     }
     

@@ -123,7 +123,7 @@ public class LevelRewardContent : PopupContent {
 		
 		// Once the helper button has been shown the configured number of times, it appears
 		// immediately on every later reward.
-		if (rewardManager.levelRewardPopupHelperButtonShowCount >= rewardManager.levelRewardPopupHelperButtonShowCountForPermenant) {
+		if (rewardManager.levelRewardPopupHelperButtonShowCount >= rewardManager.levelRewardPopupHelperButtonShowCountForPermanent) {
 			ShowOpenTheBoxButton();
 		}
 		
@@ -210,7 +210,7 @@ public class LevelRewardContent : PopupContent {
 	/// Moves the box and glow up to make room for a button below. Because defaultBoxPosition is
 	/// also overwritten, later shakes centre on the new height.
 	/// </summary>
-	private void VerticalyAlginContentForButton() {
+	private void VerticallyAlignContentForButton() {
 		defaultBoxPosition.y = 0.11f;
 		boxContainer.localPosition = defaultBoxPosition;
 		
@@ -400,12 +400,12 @@ public class LevelRewardContent : PopupContent {
 		return newSlashRay;
 	}
 	
-	private void ShakeBox(float magtitute) {
+	private void ShakeBox(float magnitude) {
 		shakeTime = 0;
 		
 		boxContainer.transform.localPosition = new Vector3(
-			defaultBoxPosition.x + magtitute * Random.Range(.75f, 1.0f) * (Random.Range(0, 2) == 0 ? 1 : -1),
-			defaultBoxPosition.y + magtitute * Random.Range(.75f, 1.0f) * (Random.Range(0, 2) == 0 ? 1 : -1),
+			defaultBoxPosition.x + magnitude * Random.Range(.75f, 1.0f) * (Random.Range(0, 2) == 0 ? 1 : -1),
+			defaultBoxPosition.y + magnitude * Random.Range(.75f, 1.0f) * (Random.Range(0, 2) == 0 ? 1 : -1),
 			defaultBoxPosition.z
 		);
 		
@@ -419,12 +419,12 @@ public class LevelRewardContent : PopupContent {
 	}
 	
 	void OnTouchDown(Gesture gesture) {
-		HangleTouch(GetTouchPosition(gesture.position));
+		HandleTouch(GetTouchPosition(gesture.position));
 	}
 	
 	void OnTouchUp(Gesture gesture) {
 		Vector3 touchUpPosition = GetTouchPosition(gesture.position);
-		HangleTouch(touchUpPosition);
+		HandleTouch(touchUpPosition);
 		// Zero vectors and zero intersections act as "no previous point" markers below.
 		touchPosition = lastTouchPosition = Vector3.zero;
 		lastIntersection = miraTo.IntersectionPoint.zero;
@@ -445,7 +445,7 @@ public class LevelRewardContent : PopupContent {
 		return cam.ScreenToWorldPoint(new Vector3(position.x, position.y, 10));
 	}
 	
-	private void HangleTouch(Vector3 pos) {
+	private void HandleTouch(Vector3 pos) {
 		lastTouchPosition = touchPosition;
 		touchPosition = pos;
 		
@@ -604,7 +604,7 @@ public class LevelRewardContent : PopupContent {
 		rewardManager.SetLevelRewardPopupHelperButtonShowCount(showCount, true);
 		
 		// Equality means this event is logged only on the show that crosses the threshold.
-		if (showCount == rewardManager.levelRewardPopupHelperButtonShowCountForPermenant) {
+		if (showCount == rewardManager.levelRewardPopupHelperButtonShowCountForPermanent) {
 			LogEvent("HelperButtonIsPermenant");
 		}
 		
@@ -627,7 +627,7 @@ public class LevelRewardContent : PopupContent {
 		tmpParticle.transform.parent = transform;
 		tmpParticle.transform.position = rewardIcon.transform.position;
 		
-		VerticalyAlginContentForButton();
+		VerticallyAlignContentForButton();
 	}
 	
 	private void PlayBoxOpenAnimation() {
@@ -677,7 +677,7 @@ public class LevelRewardContent : PopupContent {
 		buttonOpenBox.gameObject.SetActive(true);
 		buttonOpenBox.text = LocalizationManager.GetTermTranslation("LEVEL_REWARD/OPEN_THE_BOX", false, 0);
 		
-		VerticalyAlginContentForButton();
+		VerticallyAlignContentForButton();
 	}
 	
 	#region Button Action

@@ -245,7 +245,7 @@ public class LevelStats
 
     private void OnPlayerCollided()
     {
-        if(gameController.powerUpContoller.shieldCount <= 0)
+        if(gameController.powerUpController.shieldCount <= 0)
         {
             _stageFailCounts[_currentStage]++;
         }

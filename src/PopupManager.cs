@@ -442,7 +442,7 @@ public static class PopupManager {
 		ExtraSwordBuyContent content = BuildGameHelper<ExtraSwordBuyContent>(root, window);
 		content.labelDesc = AddLabel(window, "Description", new Vector3(0f, 2.1f, -0.1f));
 		content.blacksmith = AddSprite(window, "Blacksmith", new Vector3(0f, 0.4f, -0.1f), "Blacksmith").transform;
-		content.dialyChallengePartsPrefab = DailyChallengePartsPrefab();
+		content.dailyChallengePartsPrefab = DailyChallengePartsPrefab();
 		return content;
 	}
 

@@ -48,11 +48,11 @@ public class PowerUpHudTimer: PowerUpHudIcon {
 	public float duration { get { return _duration; }}
 
 	// Init Methods
-	public void Init(string timerName, float timerDuration, Sprite iconSprite, AudioClip soundFx, PowerUpController powerUpController, string timerEndMehtod, string timerInterruptedMethod, string timerRewindMethod, bool quickAppearAnimation){
+	public void Init(string timerName, float timerDuration, Sprite iconSprite, AudioClip soundFx, PowerUpController powerUpController, string timerEndMethod, string timerInterruptedMethod, string timerRewindMethod, bool quickAppearAnimation){
 		Init(timerName, iconSprite, powerUpController);
 		dataManager = DataManager.Instance;
 		_duration = timerDuration;
-		onTimerEndMethod = timerEndMehtod;
+		onTimerEndMethod = timerEndMethod;
 		onTimerInterruptedMethod = timerInterruptedMethod;
 		onTimerRewindMethod = timerRewindMethod;
 		playQuickAppearAnimation = quickAppearAnimation;

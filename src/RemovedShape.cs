@@ -42,7 +42,7 @@ public class RemovedShape : DynamicShape
         ShapeRemover remover = _shape.AddComponent<ShapeRemover>();
         remover.gameObjectWillDestroy = gameObject;
 
-		if (controller.powerUpContoller.activeBonus == BonusType.Buddha)
+		if (controller.powerUpController.activeBonus == BonusType.Buddha)
 		{
 			ChangeAlpha(buddhaAlpha, 0.25f);
 		}

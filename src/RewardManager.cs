@@ -9,7 +9,7 @@ public class RewardManager
 	const string collectedKeyPrefix = "RewardCollected_";
 	const string helperButtonShowCountKey = "LevelRewardHelperButtonShowCount";
 
-	public int levelRewardPopupHelperButtonShowCountForPermenant = 3;
+	public int levelRewardPopupHelperButtonShowCountForPermanent = 3;
 	public float levelRewardPopupSlashCountForSlashTheBox = 3f;
 	public int levelRewardPopupSlashCountForHelperButton = 5;
 	public int levelRewardPopupTouchCountForHelperButton = 3;

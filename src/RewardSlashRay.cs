@@ -9,7 +9,7 @@ public class RewardSlashRay : MonoBehaviour
 	protected Vector2 scale = Vector2.one;
 	public Vector2 minScale = new Vector2(0.5f, 0.5f);
 	public Vector2 maxScale = new Vector2(0.0f, 0.0f);
-	public Vector2 scaleFacor = new Vector2(0.25f, 0.25f);
+	public Vector2 scaleFactor = new Vector2(0.25f, 0.25f);
 
 	public virtual void Init(Vector2 point1, Vector2 point2)
 	{
@@ -17,8 +17,8 @@ public class RewardSlashRay : MonoBehaviour
 
 		angle = GetAngle(point1, point2);
 
-		scale.x = Mathf.Max(minScale.x, length * scaleFacor.x);
-		scale.y = Mathf.Max(minScale.y, length * scaleFacor.y);
+		scale.x = Mathf.Max(minScale.x, length * scaleFactor.x);
+		scale.y = Mathf.Max(minScale.y, length * scaleFactor.y);
 
 		if (maxScale.x>0.0f)
 		{

@@ -14,9 +14,9 @@ public class SaveMeBuyContent : GameHelperContent
 		Init(gameCtrl, title, buyText, LocalizationManager.GetTermTranslation("BUTTON/GIVE_UP"), inGameItemKey, GameHelperOfferTypes.Standard);
 	}
 
-	protected override void OnItemSuccesfulyPurchased()
+	protected override void OnItemSuccessfullyPurchased()
 	{
-		base.OnItemSuccesfulyPurchased();
+		base.OnItemSuccessfullyPurchased();
 
 		gameController.OnSaveMePurchasedOnHelperPopup(popup);
 		dataManager.userData.SetSaveMeOfferDismissCountAfterLastUse(0, false);

@@ -14,7 +14,7 @@ public class ShieldCounterInfo : GameHudInfo {
 	// Events
 	// The hit is reported before its shield is used (LevelStats counts a fail when none is left), so one left is the last.
 	private void OnPlayerGetDamage(){
-		if (gameController.powerUpContoller.shieldCount <= 1) {
+		if (gameController.powerUpController.shieldCount <= 1) {
 			Hide();
 		}
 	}

@@ -304,11 +304,11 @@ public class SliceBar : MonoBehaviour
 	
 	#region GLOW_EFFECT
 	
-	protected void CheckGlow(float remaingPercentage)
+	protected void CheckGlow(float remainingPercentage)
 	{
-		if (remaingPercentage <= 0.075f && remaingPercentage > 0f)
+		if (remainingPercentage <= 0.075f && remainingPercentage > 0f)
 		{
-			ShowGlow(remaingPercentage);
+			ShowGlow(remainingPercentage);
 		}
 		else
 		{

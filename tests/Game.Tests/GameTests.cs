@@ -372,12 +372,12 @@ public class GameTests : IDisposable
     public void AStoppedPowerUpTimerStaysStoppedWhenTheGamePausesAndResumes()
     {
         Open(1);
-        Game.powerUpContoller.ThrowBonus(BonusType.Buddha);
+        Game.powerUpController.ThrowBonus(BonusType.Buddha);
         Run("wait 0.5", "tap Buddha Bonus", "wait 0.5");
         PowerUpHudTimer timer = UnityEngine.Object.FindObjectOfType<PowerUpHudTimer>();
-        Assert.Equal(BonusType.Buddha, Game.powerUpContoller.activeBonus);
+        Assert.Equal(BonusType.Buddha, Game.powerUpController.activeBonus);
         timer.StopTimer();
-        Assert.Equal(BonusType.None, Game.powerUpContoller.activeBonus);
+        Assert.Equal(BonusType.None, Game.powerUpController.activeBonus);
         float time = timer.time;
         timer.PauseTimer();
         timer.ResumeTimer();

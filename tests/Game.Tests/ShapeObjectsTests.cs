@@ -9,7 +9,7 @@ public class ShapeObjectsTests : IDisposable
 {
     static GameController Game => UnityEngine.Object.FindObjectOfType<GameController>();
     static BoundaryShape Shape => UnityEngine.Object.FindObjectOfType<BoundaryShape>();
-    static PowerUpController PowerUps => Game.powerUpContoller;
+    static PowerUpController PowerUps => Game.powerUpController;
 
     static void Run(params string[] commands) => Array.ForEach(commands, c => Program.Execute(c));
     static string Screen() => GameRun.Capture(() => Program.Execute("dump"));
