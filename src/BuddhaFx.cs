@@ -64,9 +64,9 @@ public class BuddhaFx : MonoBehaviour {
 			this.emitCount						+= this.maxEmitCount * dt;
 
 			if (this.emitCount > 0) {
-				var ec							= (int) this.emitCount;
-				this.emitCount					-= ec;
-				this.Emit(ec);
+				var count							= (int) this.emitCount;
+				this.emitCount					-= count;
+				this.Emit(count);
 			}
 		} else if (_isCheckParticleToFinish && ps.particleCount == 0) {
 			_isCheckParticleToFinish		= false;

@@ -901,9 +901,9 @@ public class GameController : MonoBehaviour {
 	}
 
 	// The object has left the board (kicked, exploded or sliced) and is no longer the game's.
-	public void DetachObject(MoveableObject obj)
+	public void DetachObject(MoveableObject detachedObject)
 	{
-		Star star = obj as Star;
+		Star star = detachedObject as Star;
 		if (star != null) {
 			_stars.Remove(star);
 		}

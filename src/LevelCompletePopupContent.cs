@@ -69,24 +69,24 @@ public class LevelCompletePopupContent : PopupContent {
         AssetManager assetManager = (AssetManager) FindObjectOfType(typeof(AssetManager));
                                                                                 
         LevelStats levelStats = gameController.levelStats;
-        NewScoreKeeper.NewScore sc = scoreKeeper.score;
+        NewScoreKeeper.NewScore score = scoreKeeper.score;
         
         popup.SetTitleText(string.Format(LocalizationManager.GetTermTranslation("GAMEPLAY/LEVEL_X"), level));
         rewardTitleLabel.text = LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/REWARDS");
         btnNext.text = LocalizationManager.GetTermTranslation("BUTTON/NEXT").ToUpper();
         btnNext.SetAttractionAnimation(true, true);
 
-        AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/SLASH"), sc.sliceScore);
-        if (sc.bonusCatchScore > 0) AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/BONUS_CATCH"), sc.bonusCatchScore);
-        if (sc.comboScore > 0) AddScoreAnimation(string.Format(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/X_COMBO"), levelStats.GetMaxComboInLevel()), sc.comboScore);
-        if (sc.lastSliceScore > 0) AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/LAST_SLASH"), sc.lastSliceScore);
-        if (sc.extraMoveScore > 0) AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/EXTRA_MOVE"), sc.extraMoveScore);
+        AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/SLASH"), score.sliceScore);
+        if (score.bonusCatchScore > 0) AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/BONUS_CATCH"), score.bonusCatchScore);
+        if (score.comboScore > 0) AddScoreAnimation(string.Format(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/X_COMBO"), levelStats.GetMaxComboInLevel()), score.comboScore);
+        if (score.lastSliceScore > 0) AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/LAST_SLASH"), score.lastSliceScore);
+        if (score.extraMoveScore > 0) AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/EXTRA_MOVE"), score.extraMoveScore);
         
         foreach (GameObject star in stars) {
             star.SetActive(false);
         }
         
-        totalScore = sc.totalScore;
+        totalScore = score.totalScore;
         
         totalStarCount = scoreKeeper.numStars;
         totalCoinRewards = levelStats.totalLevelCoinRewards;
@@ -140,14 +140,14 @@ public class LevelCompletePopupContent : PopupContent {
     }
     
     private void FadeScoreTitle(float from, float to, string onCompleteFunction) {
-        Color c = scoreTitleLabel.color;
-        c.a = from;
-        scoreTitleLabel.color = c;
+        Color fromColor = scoreTitleLabel.color;
+        fromColor.a = from;
+        scoreTitleLabel.color = fromColor;
         
-        Color c2 = c;
-        c2.a = to;
+        Color toColor = fromColor;
+        toColor.a = to;
         
-        HOTween.To(scoreTitleLabel, scoreTitleAnimTime * 1.5f, new TweenParms().Prop("color", c2).OnComplete(gameObject, onCompleteFunction));
+        HOTween.To(scoreTitleLabel, scoreTitleAnimTime * 1.5f, new TweenParms().Prop("color", toColor).OnComplete(gameObject, onCompleteFunction));
         if (from < to) {
             HOTween.From(scoreTitleLabel.transform, scoreTitleAnimTime * 1.5f, new TweenParms().Prop("localScale", new Vector3(1.3f, 1.3f, 1f)));
         }

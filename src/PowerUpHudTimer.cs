@@ -59,8 +59,8 @@ public class PowerUpHudTimer: PowerUpHudIcon {
 		audioSource = GetComponent<AudioSource>();
 		audioSource.clip = soundFx;
 
-		TutorialManager tm = powerUpController.gameController.tutorialManager;
-        if (tm.hasActiveTutorial && tm.currentTutorialName == Tutorial.TUTORIAL_POWER_SLASH_BOOSTER) {
+		TutorialManager tutorialManager = powerUpController.gameController.tutorialManager;
+        if (tutorialManager.hasActiveTutorial && tutorialManager.currentTutorialName == Tutorial.TUTORIAL_POWER_SLASH_BOOSTER) {
         	isTutorialEnabled = true;
         }
 	}

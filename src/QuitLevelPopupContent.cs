@@ -22,13 +22,13 @@ public class QuitLevelPopupContent : PopupContent
 	public void Init (GameController controller) {
 		gameController = controller;
 
-		DataManager Data = DataManager.Instance;
-		AssetManager Asset = gameController.assetManager;
+		DataManager dataManager = DataManager.Instance;
+		AssetManager assetManager = gameController.assetManager;
 
 		titleLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TITLE");
 		descLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TEXT_ARE_YOU_SURE");
 		// Master level mode shows the Master Quit sprite, and every other mode shows Ninja Quit.
-		master.sprite = Data.currentLevelMode == LevelMode.Casual ? Asset.GetSprite("Master Quit") : Asset.GetSprite("Ninja Quit");
+		master.sprite = dataManager.currentLevelMode == LevelMode.Casual ? assetManager.GetSprite("Master Quit") : assetManager.GetSprite("Ninja Quit");
 
 		buttonOk.text = LocalizationManager.GetTermTranslation("BUTTON/GIVE_UP");
 		buttonCancel.text = LocalizationManager.GetTermTranslation("BUTTON/PLAY_ON");
@@ -39,14 +39,14 @@ public class QuitLevelPopupContent : PopupContent
 	}
 	
 	private void On_ButtonUp (StandardButton button) {
-		string tag = button.buttonName;
+		string buttonName = button.buttonName;
 		
 		// Buttons are matched by buttonName, and any name other than Ok or Cancel does nothing.
-		if (tag == "Ok") {
+		if (buttonName == "Ok") {
 			gameController.GoBackToMap();
 			LogEvent("Ok");
 		}
-		else if (tag == "Cancel") {
+		else if (buttonName == "Cancel") {
 			popup.Close(true, true);
 			LogEvent("Cancel");
 		}

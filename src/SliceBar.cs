@@ -195,25 +195,25 @@ public class SliceBar : MonoBehaviour
 		
 		Mesh meshRemoved = meshBuilderRemoved.CreateMesh();
 		
-		GameObject newObj = new GameObject("RemovedSliceBar_" + removedSliceBarCount);
+		GameObject removedBarGo = new GameObject("RemovedSliceBar_" + removedSliceBarCount);
 		
-		newObj.layer = gameObject.layer;
-		RemovedSliceBar script = newObj.AddComponent<RemovedSliceBar>();
-		script.Init(meshRemoved, meshRenderer.material);
+		removedBarGo.layer = gameObject.layer;
+		RemovedSliceBar removedBar = removedBarGo.AddComponent<RemovedSliceBar>();
+		removedBar.Init(meshRemoved, meshRenderer.material);
 		
 		Vector3 newPosition = transform.position;
 		newPosition.z -= 0.1f;
 
-		Transform newObjTransform = newObj.transform;
-		newObjTransform.position = newPosition;
-		newObjTransform.localScale = transform.localScale;
+		Transform removedBarTransform = removedBarGo.transform;
+		removedBarTransform.position = newPosition;
+		removedBarTransform.localScale = transform.localScale;
 
-		script.rigidbody.AddForce(
+		removedBar.rigidbody.AddForce(
 			new Vector3(Mathf.Lerp(sliceForceMin.x, sliceForceMax.x, slicePower),
 			Mathf.Lerp(sliceForceMin.y, sliceForceMax.y, slicePower), 
 			Mathf.Lerp(sliceForceMin.z, sliceForceMax.z, slicePower)), ForceMode.Impulse);
 
-		script.rigidbody.AddTorque(
+		removedBar.rigidbody.AddTorque(
 			new Vector3(Mathf.Lerp(sliceTorqueMin.x, sliceTorqueMax.x, slicePower),
 			Mathf.Lerp(sliceTorqueMin.y, sliceTorqueMax.y, slicePower), 
 			Mathf.Lerp(sliceTorqueMin.z, sliceTorqueMax.z, slicePower)), ForceMode.Impulse);
@@ -229,7 +229,7 @@ public class SliceBar : MonoBehaviour
 		
 		removedSliceBarCount++;
 		
-		return script;
+		return removedBar;
 	}
 
 	protected void Enlarge(float percentage)
@@ -256,14 +256,14 @@ public class SliceBar : MonoBehaviour
 		
 		Mesh meshRemoved = meshBuilderRemoved.CreateMesh();
 		
-		GameObject bar = new GameObject("EnlargedSliceBarGlow");
-		bar.layer = gameObject.layer;
-		RemovedSliceBarGlow script = bar.AddComponent<RemovedSliceBarGlow>();
+		GameObject glowGo = new GameObject("EnlargedSliceBarGlow");
+		glowGo.layer = gameObject.layer;
+		RemovedSliceBarGlow glowScript = glowGo.AddComponent<RemovedSliceBarGlow>();
 		
-		script .Init(meshRemoved, glowMaterial);
-		script.renderer.material.color = new Color(1f, 0.988f, 0.666f);
+		glowScript .Init(meshRemoved, glowMaterial);
+		glowScript.renderer.material.color = new Color(1f, 0.988f, 0.666f);
 
-		Transform enlargedBarTransform = bar.transform;
+		Transform enlargedBarTransform = glowGo.transform;
 		enlargedBarTransform.position = transform.position;
 		enlargedBarTransform.localScale = transform.localScale;
 	}

@@ -53,14 +53,14 @@ public class StageBar : MonoBehaviour
             if (i > 0) width += margin;
         }
         
-        float a = -width * 0.5f;
+        float left = -width * 0.5f;
 
         for (int i = 0; i < count; i++)
         {
-            float x = points[i].bounds.size.x;
-            points[i].transform.localPosition = new Vector3(a + (x * 0.5f), 0, 0);
+            float pointWidth = points[i].bounds.size.x;
+            points[i].transform.localPosition = new Vector3(left + (pointWidth * 0.5f), 0, 0);
             
-            a += x + margin;
+            left += pointWidth + margin;
         }
         
         SetCurrentStage(aCurrentStage);

@@ -150,13 +150,13 @@ public class StarBar : MonoBehaviour {
         if (withAnimation && status) {
     		if (star != null) {
     			Transform transform = star.transform;
-                Tweener anim1 = HOTween.To(transform, .2f,
+                Tweener scaleUpTween = HOTween.To(transform, .2f,
                     new TweenParms().Prop("localScale", new Vector3(1.45f, 1.45f, 1)).Ease(EaseType.EaseOutSine));
-                Tweener anim2 = HOTween.To(transform, .2f,
+                Tweener scaleDownTween = HOTween.To(transform, .2f,
                     new TweenParms().Prop("localScale", new Vector3(1, 1, 1)).Ease(EaseType.EaseOutSine));
                 Sequence seq = new Sequence();
-                seq.Append(anim1);
-                seq.Append(anim2);
+                seq.Append(scaleUpTween);
+                seq.Append(scaleDownTween);
                 seq.Play();
     		}
         }
