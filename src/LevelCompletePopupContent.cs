@@ -255,12 +255,12 @@ public class LevelCompletePopupContent : PopupContent {
     }
     
     void OnScoreStarRotationAnimUpdate(TweenEvent data) {
-        Transform t = (Transform)((object[])data.parms)[0];
+        Transform t = (Transform)data.parms[0];
         t.localRotation = Quaternion.Euler(0f, 0f, starAnimRotation);
     }
     
     void OnScoreStarAnimDidFinish(TweenEvent data) {
-        int index = (int)((object[])data.parms)[0];
+        int index = (int)data.parms[0];
         
         // Play particle
         starParticles[index].gameObject.SetActive(true);

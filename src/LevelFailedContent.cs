@@ -51,7 +51,7 @@ public class LevelFailedContent : PopupContent {
             energyCountWillChange = true;
             
             if (dataManager.EnergyCountForStartLevel(gameController.levelSetName, gameController.level) > 0) {
-                brokenHeartAnim = ((GameObject) Instantiate(brokenHeartPrefab)).GetComponent<BrokenHeartAnimation>();
+                brokenHeartAnim = Instantiate(brokenHeartPrefab).GetComponent<BrokenHeartAnimation>();
                 brokenHeartAnim.transform.position = new Vector3(UnityEngine.Random.Range(-1.5f, -1.75f), 0f, popup.transform.position.z - 2.5f);
                 brokenHeartAnim.transform.localScale = base.transform.lossyScale;
                 

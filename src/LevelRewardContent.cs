@@ -373,7 +373,7 @@ public class LevelRewardContent : PopupContent {
 	}
 	
 	private RewardSlashRay CreateSlashRay() {
-		GameObject tmpSlashGo = (GameObject) Instantiate(slashPrefab);
+		GameObject tmpSlashGo = Instantiate(slashPrefab);
 		tmpSlashGo.transform.parent = transform;
 		
 		RewardSlashRay slashRay = tmpSlashGo.GetComponent<RewardSlashRay>();
@@ -556,7 +556,7 @@ public class LevelRewardContent : PopupContent {
 			return;
 		}
 		
-		Transform tutorialTransform = ((GameObject) Instantiate(tutorialPrefab)).transform;
+		Transform tutorialTransform = Instantiate(tutorialPrefab).transform;
 		tutorialTransform.parent = transform;
 		tutorialTransform.localPosition = new Vector3(0, 0, -0.3f);
 		
@@ -622,7 +622,7 @@ public class LevelRewardContent : PopupContent {
 	private void OnRewardWillVisible() {
 		ShowReward(rewardData);
 		
-		GameObject tmpParticle = (GameObject) Instantiate(boxOpenParticlePrefab);
+		GameObject tmpParticle = Instantiate(boxOpenParticlePrefab);
 		
 		tmpParticle.transform.parent = transform;
 		tmpParticle.transform.position = rewardIcon.transform.position;

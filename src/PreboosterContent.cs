@@ -102,7 +102,7 @@ public class PreboosterContent : PopupContent
 
   private PreBoosterButton AddPreBoosterButton(BoosterType type)
   {
-    GameObject boosterBtnInstance = GameObject.Instantiate(boosterBtnPrefab) as GameObject;
+    GameObject boosterBtnInstance = GameObject.Instantiate(boosterBtnPrefab);
     boosterBtnInstance.transform.parent = boosterContainer;
     boosterBtnInstance.transform.localPosition = new Vector3(0f, -0.8f, -0.1f);
     PreBoosterButton booster = boosterBtnInstance.GetComponent<PreBoosterButton>();
