@@ -61,7 +61,7 @@ public class ExtraSwordBuyContent : GameHelperContent
 			challengeParts.transform.localPosition = new Vector3(0f, 2.03f, -0.1f);
 			challengeParts.Init (dailyChallengeManager, popup, currentPart, gameCtrl.levelMode);
 
-			int levelLeft = 3 - (currentPart + 1);
+			int levelLeft = DailyChallengeManager.totalPart - (currentPart + 1);
 			if (levelLeft == 0) {
 				labelDesc.text = LocalizationManager.GetTermTranslation("GAME_HELPER/DAILY_CHALLENGE/0_FINAL_LEVEL");
 			} else if (levelLeft == 1) {

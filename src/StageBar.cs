@@ -46,7 +46,7 @@ public class StageBar : MonoBehaviour
             point.transform.localScale = Vector3.one;
             
             points[i] = point.GetComponent<SpriteRenderer>();
-            points[i].sprite = stages[i].gameMode == 0 ? passiveSprite : GetBossSprite(stages[i].boss.type);
+            points[i].sprite = stages[i].gameMode == GameMode.Standard ? passiveSprite : GetBossSprite(stages[i].boss.type);
 
             width += points[i].sprite.bounds.size.x;
 
@@ -77,7 +77,7 @@ public class StageBar : MonoBehaviour
         {
             SpriteRenderer p = points[i];
             
-            if (stages[i].gameMode == 0)
+            if (stages[i].gameMode == GameMode.Standard)
             {
                 if (i < number)
                 {
