@@ -60,8 +60,8 @@ public class LevelRewardContent : PopupContent {
 	private miraTo.IntersectionPoint lastIntersection;
 	
 	List<miraTo.IntersectionPoint> intersections = new List<miraTo.IntersectionPoint>(25);
-	List<miraTo.IntersectionPoint> intersections1 = new List<miraTo.IntersectionPoint>(10);
-	List<miraTo.IntersectionPoint> intersections2 = new List<miraTo.IntersectionPoint>(10);
+	List<miraTo.IntersectionPoint> moveIntersections = new List<miraTo.IntersectionPoint>(10);
+	List<miraTo.IntersectionPoint> entryIntersections = new List<miraTo.IntersectionPoint>(10);
 	
 	List<RewardSlashRay> slashRays;
 	
@@ -452,9 +452,9 @@ public class LevelRewardContent : PopupContent {
 		// Ignores zero-length moves, which cannot cross an edge.
 		if (touchPosition.x - lastTouchPosition.x != 0 || touchPosition.y - lastTouchPosition.y != 0) {
 			intersections.Clear();
-			GetSegmentIntersectionPoints(lastTouchPosition, touchPosition, ref intersections1);
+			GetSegmentIntersectionPoints(lastTouchPosition, touchPosition, ref moveIntersections);
 			
-			int intersections1Count = intersections1.Count;
+			int moveIntersectionCount = moveIntersections.Count;
 			
 			// If the finger is already inside the box after an earlier crossing, that entry point
 			// starts the slash chain. A swipe that began earlier therefore completes when it
@@ -462,32 +462,32 @@ public class LevelRewardContent : PopupContent {
 			if (lastIntersection.x != 0 || lastIntersection.y != 0) {
 				intersections.Add(lastIntersection);
 	
-				GetSegmentIntersectionPoints(new Vector2(lastIntersection.x, lastIntersection.y), touchPosition, ref intersections2);
+				GetSegmentIntersectionPoints(new Vector2(lastIntersection.x, lastIntersection.y), touchPosition, ref entryIntersections);
 	
-				int intersections2Count = intersections2.Count;
-				if (intersections2Count > 0) {
-					miraTo.IntersectionPoint lastIntersectionFromIntersections1 = intersections1Count > 0 ? intersections1[intersections1Count - 1] : miraTo.IntersectionPoint.zero;
+				int entryIntersectionCount = entryIntersections.Count;
+				if (entryIntersectionCount > 0) {
+					miraTo.IntersectionPoint lastMoveIntersection = moveIntersectionCount > 0 ? moveIntersections[moveIntersectionCount - 1] : miraTo.IntersectionPoint.zero;
 					
-					for (int i = 0; i < intersections2Count; i++) {
-						miraTo.IntersectionPoint intersection2 = intersections2[i];
+					for (int i = 0; i < entryIntersectionCount; i++) {
+						miraTo.IntersectionPoint entryIntersection = entryIntersections[i];
 
 						// Skips edges already recorded as the entry point or as the latest new
 						// crossing. A coordinate of zero on either axis is treated as empty.
-						if (intersection2.index != lastIntersection.index && lastIntersectionFromIntersections1.index != intersection2.index && intersection2.x != 0 && intersection2.y != 0) {
-							intersections.Add(intersection2);
+						if (entryIntersection.index != lastIntersection.index && lastMoveIntersection.index != entryIntersection.index && entryIntersection.x != 0 && entryIntersection.y != 0) {
+							intersections.Add(entryIntersection);
 						}
 					}
 					
-					intersections2.Clear();
+					entryIntersections.Clear();
 				}
 			}
 			
-			if (intersections1Count > 0) {
-				for (int i = 0; i < intersections1Count; i++) {
-					intersections.Add(intersections1[i]);
+			if (moveIntersectionCount > 0) {
+				for (int i = 0; i < moveIntersectionCount; i++) {
+					intersections.Add(moveIntersections[i]);
 				}
 				
-				intersections1.Clear();
+				moveIntersections.Clear();
 			}
 			
 			int intersectionsCount = intersections.Count;
