@@ -69,24 +69,24 @@ public class LevelCompletePopupContent : PopupContent {
         AssetManager assetManager = (AssetManager) FindObjectOfType(typeof(AssetManager));
                                                                                 
         LevelStats levelStats = gameController.levelStats;
-        NewScoreKeeper.NewScore sc = scoreKeeper.score;
+        NewScoreKeeper.NewScore score = scoreKeeper.score;
         
         popup.SetTitleText(string.Format(LocalizationManager.GetTermTranslation("GAMEPLAY/LEVEL_X"), level));
         rewardTitleLabel.text = LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/REWARDS");
         btnNext.text = LocalizationManager.GetTermTranslation("BUTTON/NEXT").ToUpper();
         btnNext.SetAttractionAnimation(true, true);
 
-        AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/SLASH"), sc.sliceScore);
-        if (sc.bonusCatchScore > 0) AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/BONUS_CATCH"), sc.bonusCatchScore);
-        if (sc.comboScore > 0) AddScoreAnimation(string.Format(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/X_COMBO"), levelStats.GetMaxComboInLevel()), sc.comboScore);
-        if (sc.lastSliceScore > 0) AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/LAST_SLASH"), sc.lastSliceScore);
-        if (sc.extraMoveScore > 0) AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/EXTRA_MOVE"), sc.extraMoveScore);
+        AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/SLASH"), score.sliceScore);
+        if (score.bonusCatchScore > 0) AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/BONUS_CATCH"), score.bonusCatchScore);
+        if (score.comboScore > 0) AddScoreAnimation(string.Format(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/X_COMBO"), levelStats.GetMaxComboInLevel()), score.comboScore);
+        if (score.lastSliceScore > 0) AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/LAST_SLASH"), score.lastSliceScore);
+        if (score.extraMoveScore > 0) AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/EXTRA_MOVE"), score.extraMoveScore);
         
         foreach (GameObject star in stars) {
             star.SetActive(false);
         }
         
-        totalScore = sc.totalScore;
+        totalScore = score.totalScore;
         
         totalStarCount = scoreKeeper.numStars;
         totalCoinRewards = levelStats.totalLevelCoinRewards;
@@ -140,14 +140,14 @@ public class LevelCompletePopupContent : PopupContent {
     }
     
     private void FadeScoreTitle(float from, float to, string onCompleteFunction) {
-        Color c = scoreTitleLabel.color;
-        c.a = from;
-        scoreTitleLabel.color = c;
+        Color fromColor = scoreTitleLabel.color;
+        fromColor.a = from;
+        scoreTitleLabel.color = fromColor;
         
-        Color c2 = c;
-        c2.a = to;
+        Color toColor = fromColor;
+        toColor.a = to;
         
-        HOTween.To(scoreTitleLabel, scoreTitleAnimTime * 1.5f, new TweenParms().Prop("color", c2).OnComplete(gameObject, onCompleteFunction));
+        HOTween.To(scoreTitleLabel, scoreTitleAnimTime * 1.5f, new TweenParms().Prop("color", toColor).OnComplete(gameObject, onCompleteFunction));
         if (from < to) {
             HOTween.From(scoreTitleLabel.transform, scoreTitleAnimTime * 1.5f, new TweenParms().Prop("localScale", new Vector3(1.3f, 1.3f, 1f)));
         }
@@ -162,11 +162,11 @@ public class LevelCompletePopupContent : PopupContent {
     
     private void ShowScoreAnimation(int from, int to) {
         scoreAnimScore = from;
-        OnScreAnimationUpdate();
-        HOTween.To(this, scoreAnimTime * 1.2f, new TweenParms().Prop("scoreAnimScore", to).OnUpdate(OnScreAnimationUpdate).OnComplete(gameObject, "OnScoreAnimationDidFinish"));
+        OnScoreAnimationUpdate();
+        HOTween.To(this, scoreAnimTime * 1.2f, new TweenParms().Prop("scoreAnimScore", to).OnUpdate(OnScoreAnimationUpdate).OnComplete(gameObject, "OnScoreAnimationDidFinish"));
     }
     
-    private void OnScreAnimationUpdate() {
+    private void OnScoreAnimationUpdate() {
         scoreLabel.text = scoreAnimScore.ToString("n0");
     }
     
@@ -255,12 +255,12 @@ public class LevelCompletePopupContent : PopupContent {
     }
     
     void OnScoreStarRotationAnimUpdate(TweenEvent data) {
-        Transform t = (Transform)((object[])data.parms)[0];
+        Transform t = (Transform)data.parms[0];
         t.localRotation = Quaternion.Euler(0f, 0f, starAnimRotation);
     }
     
     void OnScoreStarAnimDidFinish(TweenEvent data) {
-        int index = (int)((object[])data.parms)[0];
+        int index = (int)data.parms[0];
         
         // Play particle
         starParticles[index].gameObject.SetActive(true);

@@ -60,8 +60,8 @@ public class LevelRewardContent : PopupContent {
 	private miraTo.IntersectionPoint lastIntersection;
 	
 	List<miraTo.IntersectionPoint> intersections = new List<miraTo.IntersectionPoint>(25);
-	List<miraTo.IntersectionPoint> intersections1 = new List<miraTo.IntersectionPoint>(10);
-	List<miraTo.IntersectionPoint> intersections2 = new List<miraTo.IntersectionPoint>(10);
+	List<miraTo.IntersectionPoint> moveIntersections = new List<miraTo.IntersectionPoint>(10);
+	List<miraTo.IntersectionPoint> entryIntersections = new List<miraTo.IntersectionPoint>(10);
 	
 	List<RewardSlashRay> slashRays;
 	
@@ -123,7 +123,7 @@ public class LevelRewardContent : PopupContent {
 		
 		// Once the helper button has been shown the configured number of times, it appears
 		// immediately on every later reward.
-		if (rewardManager.levelRewardPopupHelperButtonShowCount >= rewardManager.levelRewardPopupHelperButtonShowCountForPermenant) {
+		if (rewardManager.levelRewardPopupHelperButtonShowCount >= rewardManager.levelRewardPopupHelperButtonShowCountForPermanent) {
 			ShowOpenTheBoxButton();
 		}
 		
@@ -210,7 +210,7 @@ public class LevelRewardContent : PopupContent {
 	/// Moves the box and glow up to make room for a button below. Because defaultBoxPosition is
 	/// also overwritten, later shakes centre on the new height.
 	/// </summary>
-	private void VerticalyAlginContentForButton() {
+	private void VerticallyAlignContentForButton() {
 		defaultBoxPosition.y = 0.11f;
 		boxContainer.localPosition = defaultBoxPosition;
 		
@@ -373,7 +373,7 @@ public class LevelRewardContent : PopupContent {
 	}
 	
 	private RewardSlashRay CreateSlashRay() {
-		GameObject tmpSlashGo = (GameObject) Instantiate(slashPrefab);
+		GameObject tmpSlashGo = Instantiate(slashPrefab);
 		tmpSlashGo.transform.parent = transform;
 		
 		RewardSlashRay slashRay = tmpSlashGo.GetComponent<RewardSlashRay>();
@@ -400,12 +400,12 @@ public class LevelRewardContent : PopupContent {
 		return newSlashRay;
 	}
 	
-	private void ShakeBox(float magtitute) {
+	private void ShakeBox(float magnitude) {
 		shakeTime = 0;
 		
 		boxContainer.transform.localPosition = new Vector3(
-			defaultBoxPosition.x + magtitute * Random.Range(.75f, 1.0f) * (Random.Range(0, 2) == 0 ? 1 : -1),
-			defaultBoxPosition.y + magtitute * Random.Range(.75f, 1.0f) * (Random.Range(0, 2) == 0 ? 1 : -1),
+			defaultBoxPosition.x + magnitude * Random.Range(.75f, 1.0f) * (Random.Range(0, 2) == 0 ? 1 : -1),
+			defaultBoxPosition.y + magnitude * Random.Range(.75f, 1.0f) * (Random.Range(0, 2) == 0 ? 1 : -1),
 			defaultBoxPosition.z
 		);
 		
@@ -419,12 +419,12 @@ public class LevelRewardContent : PopupContent {
 	}
 	
 	void OnTouchDown(Gesture gesture) {
-		HangleTouch(GetTouchPosition(gesture.position));
+		HandleTouch(GetTouchPosition(gesture.position));
 	}
 	
 	void OnTouchUp(Gesture gesture) {
 		Vector3 touchUpPosition = GetTouchPosition(gesture.position);
-		HangleTouch(touchUpPosition);
+		HandleTouch(touchUpPosition);
 		// Zero vectors and zero intersections act as "no previous point" markers below.
 		touchPosition = lastTouchPosition = Vector3.zero;
 		lastIntersection = miraTo.IntersectionPoint.zero;
@@ -445,16 +445,16 @@ public class LevelRewardContent : PopupContent {
 		return cam.ScreenToWorldPoint(new Vector3(position.x, position.y, 10));
 	}
 	
-	private void HangleTouch(Vector3 pos) {
+	private void HandleTouch(Vector3 pos) {
 		lastTouchPosition = touchPosition;
 		touchPosition = pos;
 		
 		// Ignores zero-length moves, which cannot cross an edge.
 		if (touchPosition.x - lastTouchPosition.x != 0 || touchPosition.y - lastTouchPosition.y != 0) {
 			intersections.Clear();
-			GetSegmentIntersectionPoints(lastTouchPosition, touchPosition, ref intersections1);
+			GetSegmentIntersectionPoints(lastTouchPosition, touchPosition, ref moveIntersections);
 			
-			int intersections1Count = intersections1.Count;
+			int moveIntersectionCount = moveIntersections.Count;
 			
 			// If the finger is already inside the box after an earlier crossing, that entry point
 			// starts the slash chain. A swipe that began earlier therefore completes when it
@@ -462,32 +462,32 @@ public class LevelRewardContent : PopupContent {
 			if (lastIntersection.x != 0 || lastIntersection.y != 0) {
 				intersections.Add(lastIntersection);
 	
-				GetSegmentIntersectionPoints(new Vector2(lastIntersection.x, lastIntersection.y), touchPosition, ref intersections2);
+				GetSegmentIntersectionPoints(new Vector2(lastIntersection.x, lastIntersection.y), touchPosition, ref entryIntersections);
 	
-				int intersections2Count = intersections2.Count;
-				if (intersections2Count > 0) {
-					miraTo.IntersectionPoint lastIntersectionFromIntersections1 = intersections1Count > 0 ? intersections1[intersections1Count - 1] : miraTo.IntersectionPoint.zero;
+				int entryIntersectionCount = entryIntersections.Count;
+				if (entryIntersectionCount > 0) {
+					miraTo.IntersectionPoint lastMoveIntersection = moveIntersectionCount > 0 ? moveIntersections[moveIntersectionCount - 1] : miraTo.IntersectionPoint.zero;
 					
-					for (int i = 0; i < intersections2Count; i++) {
-						miraTo.IntersectionPoint intersection2 = intersections2[i];
+					for (int i = 0; i < entryIntersectionCount; i++) {
+						miraTo.IntersectionPoint entryIntersection = entryIntersections[i];
 
 						// Skips edges already recorded as the entry point or as the latest new
 						// crossing. A coordinate of zero on either axis is treated as empty.
-						if (intersection2.index != lastIntersection.index && lastIntersectionFromIntersections1.index != intersection2.index && intersection2.x != 0 && intersection2.y != 0) {
-							intersections.Add(intersection2);
+						if (entryIntersection.index != lastIntersection.index && lastMoveIntersection.index != entryIntersection.index && entryIntersection.x != 0 && entryIntersection.y != 0) {
+							intersections.Add(entryIntersection);
 						}
 					}
 					
-					intersections2.Clear();
+					entryIntersections.Clear();
 				}
 			}
 			
-			if (intersections1Count > 0) {
-				for (int i = 0; i < intersections1Count; i++) {
-					intersections.Add(intersections1[i]);
+			if (moveIntersectionCount > 0) {
+				for (int i = 0; i < moveIntersectionCount; i++) {
+					intersections.Add(moveIntersections[i]);
 				}
 				
-				intersections1.Clear();
+				moveIntersections.Clear();
 			}
 			
 			int intersectionsCount = intersections.Count;
@@ -556,7 +556,7 @@ public class LevelRewardContent : PopupContent {
 			return;
 		}
 		
-		Transform tutorialTransform = ((GameObject) Instantiate(tutorialPrefab)).transform;
+		Transform tutorialTransform = Instantiate(tutorialPrefab).transform;
 		tutorialTransform.parent = transform;
 		tutorialTransform.localPosition = new Vector3(0, 0, -0.3f);
 		
@@ -604,7 +604,7 @@ public class LevelRewardContent : PopupContent {
 		rewardManager.SetLevelRewardPopupHelperButtonShowCount(showCount, true);
 		
 		// Equality means this event is logged only on the show that crosses the threshold.
-		if (showCount == rewardManager.levelRewardPopupHelperButtonShowCountForPermenant) {
+		if (showCount == rewardManager.levelRewardPopupHelperButtonShowCountForPermanent) {
 			LogEvent("HelperButtonIsPermenant");
 		}
 		
@@ -622,12 +622,12 @@ public class LevelRewardContent : PopupContent {
 	private void OnRewardWillVisible() {
 		ShowReward(rewardData);
 		
-		GameObject tmpParticle = (GameObject) Instantiate(boxOpenParticlePrefab);
+		GameObject tmpParticle = Instantiate(boxOpenParticlePrefab);
 		
 		tmpParticle.transform.parent = transform;
 		tmpParticle.transform.position = rewardIcon.transform.position;
 		
-		VerticalyAlginContentForButton();
+		VerticallyAlignContentForButton();
 	}
 	
 	private void PlayBoxOpenAnimation() {
@@ -677,7 +677,7 @@ public class LevelRewardContent : PopupContent {
 		buttonOpenBox.gameObject.SetActive(true);
 		buttonOpenBox.text = LocalizationManager.GetTermTranslation("LEVEL_REWARD/OPEN_THE_BOX", false, 0);
 		
-		VerticalyAlginContentForButton();
+		VerticallyAlignContentForButton();
 	}
 	
 	#region Button Action

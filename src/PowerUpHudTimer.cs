@@ -48,19 +48,19 @@ public class PowerUpHudTimer: PowerUpHudIcon {
 	public float duration { get { return _duration; }}
 
 	// Init Methods
-	public void Init(string timerName, float timerDuration, Sprite iconSprite, AudioClip soundFx, PowerUpController powerUpController, string timerEndMehtod, string timerInterruptedMethod, string timerRewindMethod, bool quickAppearAnimation){
+	public void Init(string timerName, float timerDuration, Sprite iconSprite, AudioClip soundFx, PowerUpController powerUpController, string timerEndMethod, string timerInterruptedMethod, string timerRewindMethod, bool quickAppearAnimation){
 		Init(timerName, iconSprite, powerUpController);
 		dataManager = DataManager.Instance;
 		_duration = timerDuration;
-		onTimerEndMethod = timerEndMehtod;
+		onTimerEndMethod = timerEndMethod;
 		onTimerInterruptedMethod = timerInterruptedMethod;
 		onTimerRewindMethod = timerRewindMethod;
 		playQuickAppearAnimation = quickAppearAnimation;
 		audioSource = GetComponent<AudioSource>();
 		audioSource.clip = soundFx;
 
-		TutorialManager tm = powerUpController.gameController.tutorialManager;
-        if (tm.hasActiveTutorial && tm.currentTutorialName == Tutorial.TUTORIAL_POWER_SLASH_BOOSTER) {
+		TutorialManager tutorialManager = powerUpController.gameController.tutorialManager;
+        if (tutorialManager.hasActiveTutorial && tutorialManager.currentTutorialName == Tutorial.TUTORIAL_POWER_SLASH_BOOSTER) {
         	isTutorialEnabled = true;
         }
 	}

@@ -46,21 +46,21 @@ public class StageBar : MonoBehaviour
             point.transform.localScale = Vector3.one;
             
             points[i] = point.GetComponent<SpriteRenderer>();
-            points[i].sprite = stages[i].gameMode == 0 ? passiveSprite : GetBossSprite(stages[i].boss.type);
+            points[i].sprite = stages[i].gameMode == GameMode.Standard ? passiveSprite : GetBossSprite(stages[i].boss.type);
 
             width += points[i].sprite.bounds.size.x;
 
             if (i > 0) width += margin;
         }
         
-        float a = -width * 0.5f;
+        float left = -width * 0.5f;
 
         for (int i = 0; i < count; i++)
         {
-            float x = points[i].bounds.size.x;
-            points[i].transform.localPosition = new Vector3(a + (x * 0.5f), 0, 0);
+            float pointWidth = points[i].bounds.size.x;
+            points[i].transform.localPosition = new Vector3(left + (pointWidth * 0.5f), 0, 0);
             
-            a += x + margin;
+            left += pointWidth + margin;
         }
         
         SetCurrentStage(aCurrentStage);
@@ -77,7 +77,7 @@ public class StageBar : MonoBehaviour
         {
             SpriteRenderer p = points[i];
             
-            if (stages[i].gameMode == 0)
+            if (stages[i].gameMode == GameMode.Standard)
             {
                 if (i < number)
                 {
