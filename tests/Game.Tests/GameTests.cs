@@ -18,6 +18,11 @@ public class GameTests : IDisposable
     static void Run(params string[] commands) => Array.ForEach(commands, c => Program.Execute(c));
     static string Screen() => GameRun.Capture(() => Program.Execute("dump"));
 
+    // The stars' random starts and turns, the same in every run.
+    public GameTests()
+    {
+        UnityEngine.Random.InitState(11);
+    }
 
     public void Dispose()
     {
