@@ -14,13 +14,13 @@ public class LevelEditorSettings
 
 	public static Color defaultButtonColor;
 	public static readonly Color defaultWinAddButtonColor = Color.green;
-	public static readonly Color defaultWinDublicateButtonColor = Color.white;
+	public static readonly Color defaultWinDuplicateButtonColor = Color.white;
 	public static readonly Color defaultWinDeleteButtonColor = new Color(0.97f, 0.43f, 0.43f);	// Pastel red
 	public static readonly Color defaultInsDeleteButtonColor = Color.white;
 
 	public static readonly Color defaultShapePointSelectButtonColorActive = Color.yellow;
 	public static readonly Color defaultShapePointSelectButtonColorPassive = Color.yellow;
-	public static readonly Color defaultShapePointModifiyButtonColor = Color.green;
+	public static readonly Color defaultShapePointModifyButtonColor = Color.green;
 	public static readonly Color defaultStarSelectButtonColor = new Color(0, 0, 0, 0);
 	public static readonly Color defaultObstacleSelectButtonColor = Color.yellow;
 	public static readonly Color defaultDecalSelectButtonColor = Color.yellow;
