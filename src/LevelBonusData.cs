@@ -7,10 +7,10 @@ public class LevelBonusData
 	public float percentage;
 	public bool enabled = true;
 
-	public LevelBonusData(BonusType aType, float aPercantage, bool anEnabled = true)
+	public LevelBonusData(BonusType aType, float aPercentage, bool anEnabled = true)
 	{
 		type = aType;
-		percentage = aPercantage;
+		percentage = aPercentage;
 		enabled = anEnabled;
 	}
 

@@ -75,20 +75,20 @@ public class LevelEditorFileHelper
 	{
 		if (levels.Count == 0) { return; }
 
-		int leveslCount = 0;
+		int levelsCount = 0;
 		if (forLevelEditor)
 		{
-			leveslCount = levels.Count;
+			levelsCount = levels.Count;
 		}
 		else
 		{
 			foreach (var l in levels)
 			{
-				if (!l.isDisabled) leveslCount++;
+				if (!l.isDisabled) levelsCount++;
 			}
 		}
 
-		var str = new string[leveslCount + 7];
+		var str = new string[levelsCount + 7];
 		str[0] = "<?xml version=\"1.0\" encoding=\"UTF-8\" ?>";
 		str[1] = "<data>";
 		str[2] = "<version>" + version + "</version>";
@@ -106,8 +106,8 @@ public class LevelEditorFileHelper
 				str[lineIdx++] += levels[i].GetXMLString(forLevelEditor);
 			}
 		}
-		str[leveslCount + 5] = "</levels>";
-		str[leveslCount + 6] = "</data>";
+		str[levelsCount + 5] = "</levels>";
+		str[levelsCount + 6] = "</data>";
 		File.WriteAllLines(filename, str);
 	}
 }
