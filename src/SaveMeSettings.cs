@@ -129,7 +129,7 @@ using System.Globalization;
                                 }
                                 case "failBeforeLevelCap":
                                 {
-                                    _rewardedVideofailBeforeLevelCap = int.Parse(p.InnerText);
+                                    _rewardedVideoFailBeforeLevelCap = int.Parse(p.InnerText);
                                     break;
                                 }
                             }
@@ -158,7 +158,7 @@ using System.Globalization;
 		private float _rewardedVideoOfferAppearChance;         //What is the chance a video appears?
 		private float _rewardedVideoMinNeededPercentageToShow; //Minimum completed percentage of the level before a rewarded video is offered
 		private int _rewardedVideoDailyCap;                    //How many times you can see reward video in a day.
-		private int _rewardedVideofailBeforeLevelCap;          //How many fails are allowed before a level
+		private int _rewardedVideoFailBeforeLevelCap;          //How many fails are allowed before a level
 
 		public bool isEnabled
 		{
@@ -256,11 +256,11 @@ using System.Globalization;
         	}
         }
 
-        public int rewardedVideofailBeforeLevelCap
+        public int rewardedVideoFailBeforeLevelCap
         {
 			get
 			{
-				return _rewardedVideofailBeforeLevelCap;
+				return _rewardedVideoFailBeforeLevelCap;
 			}
         }
     }
