@@ -359,7 +359,7 @@ public class DailyChallengeManager
         return Ixtefen.Utils.GetTimeStampInSeconds(new DateTime(now.Year, now.Month, now.Day, 0, 0, 0));
     }
 
-    private int GetRandomLevelId(int part, List<int> expept)
+    private int GetRandomLevelId(int part, List<int> except)
     {
         List<LevelData> levels = this.FindLevelsForPart(part);
 
@@ -371,7 +371,7 @@ public class DailyChallengeManager
         List<int> levelIds = new List<int>(levels.Count);
         foreach (LevelData data in levels)
         {
-            if (expept == null || !expept.Contains(data.id))
+            if (except == null || !except.Contains(data.id))
             {
                 levelIds.Add(data.id);
             }
@@ -392,7 +392,7 @@ public class DailyChallengeManager
         return GetStatus(LevelMode.Casual) == DailyChallengeManager.DCStatus.Active && !dataManager.userData.IsLevelSetUnlocked(DailyChallenge.generalSetName, LevelMode.Casual);
     }
 
-    public void UnlockDailyChallege(bool save=true)
+    public void UnlockDailyChallenge(bool save=true)
     {
         dataManager.userData.LevelSetUnlocked(DailyChallenge.generalSetName, LevelMode.Casual, false);
         dataManager.userData.LevelSetUnlocked(DailyChallenge.generalSetName, LevelMode.Ninja, save);
@@ -451,9 +451,9 @@ public class DailyChallengeManager
     public void DailyChallengeCompleted(LevelMode levelMode)
     {
         string analyticsItemName = "DailyChallenge";
-        DailyChallengeReward dcRevard = new DailyChallengeReward(this._userDailyChallengeData.rewardDataInXML);
-        int hardCoin = dcRevard.hardCoinCount;
-        int softCoin = dcRevard.softCoinCount;
+        DailyChallengeReward dcReward = new DailyChallengeReward(this._userDailyChallengeData.rewardDataInXML);
+        int hardCoin = dcReward.hardCoinCount;
+        int softCoin = dcReward.softCoinCount;
 
         if(hardCoin > 0)
         {
@@ -469,9 +469,9 @@ public class DailyChallengeManager
                                                     AnalyticsManager.ResourceItemType.Gift, analyticsItemName);
         }
 
-        if (dcRevard.vGoods != null)
+        if (dcReward.vGoods != null)
         {
-            foreach (var vGoodKeyValue in dcRevard.vGoods)
+            foreach (var vGoodKeyValue in dcReward.vGoods)
             {
                 string key = vGoodKeyValue.Key;
                 int val = vGoodKeyValue.Value;
@@ -497,7 +497,7 @@ public class DailyChallengeManager
         string dailyChallengeIdInString =
             UserDailyChallengeData.GetDailyChallengeStringId(this._userDailyChallengeData.currentDCId, levelMode);
 
-        GSManager.Instance.DailyLevelComplete(dailyChallengeIdInString, hardCoin, softCoin, dcRevard.vGoods, null);
+        GSManager.Instance.DailyLevelComplete(dailyChallengeIdInString, hardCoin, softCoin, dcReward.vGoods, null);
 
         this._userDailyChallengeData.DailyChallengeCompleted(dailyChallengeIdInString, true);
 

@@ -37,11 +37,11 @@ public class DailyChallengeParts : MonoBehaviour
         currentPart     = currentPartNumber;
         levelMode       = currentLevelMode;
 
-        InitIndicatiors(currentPartNumber);
+        InitIndicators(currentPartNumber);
     }
 
     #region Utilities
-    private void InitIndicatiors(int current)
+    private void InitIndicators(int current)
     {
         for (int i = 0; i < indicators.Length; ++i)
         {
@@ -142,7 +142,7 @@ public class DailyChallengeParts : MonoBehaviour
     IEnumerator ShowPartCompleteAnimation(float delay)
     {
         yield return StartCoroutine(Utils.WaitForSecondsIgnoreTimeScale(delay));
-        InitIndicatiors(currentPart);
+        InitIndicators(currentPart);
         indicators[currentPart].SetStatus(DailyChallengePartIndicator.Status.Completed, true, OnPartCompleteAnimDidFinish);
         if (onPartCompleteStart != null)
         {
@@ -185,7 +185,7 @@ public class DailyChallengeParts : MonoBehaviour
     IEnumerator ShowPartFailedAnimation(float delay)
     {
         yield return StartCoroutine(Utils.WaitForSecondsIgnoreTimeScale(delay));
-        InitIndicatiors(currentPart);
+        InitIndicators(currentPart);
         indicators[currentPart].SetStatus(DailyChallengePartIndicator.Status.Failed, true, OnPartFailedAnimationDidFinish);
         if (onPartFailAnimStart != null)
         {

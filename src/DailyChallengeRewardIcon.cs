@@ -6,7 +6,7 @@ public class DailyChallengeRewardIcon : MonoBehaviour
     public delegate void OnAnimationDidFinish();
 
     #region Private variables
-    private Popup                   parrentPopup;
+    private Popup                   parentPopup;
     private OnAnimationDidFinish    onCollectAnimDidFinish;    
     private AudioClip               soundFx;
 
@@ -41,7 +41,7 @@ public class DailyChallengeRewardIcon : MonoBehaviour
         {
             label.gameObject.SetActive(false);
         }
-        parrentPopup = popup;
+        parentPopup = popup;
         StartIdleAnimation();
     }
     #endregion
@@ -124,9 +124,9 @@ public class DailyChallengeRewardIcon : MonoBehaviour
 
     private void OnCollectAnimDidFinish()
     {
-        if (parrentPopup != null)
+        if (parentPopup != null)
         {
-            parrentPopup.Shake(0.035f, 0.2f, 0f);
+            parentPopup.Shake(0.035f, 0.2f, 0f);
         }
         if (onCollectAnimDidFinish != null)
         {

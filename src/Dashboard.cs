@@ -466,13 +466,13 @@ public class Dashboard : MonoBehaviour
 		// Spawns the effect from the asset manager 1.25 units below the energy cell, flying to the
 		// cell's icon. The finish callback is passed as a method name in a string, so renaming
 		// OnCollectedEnergyAnimDidFinish breaks the link and leaves the flag set.
-		CollectedEnergyUse celctedEnergyUse = Instantiate(assetManager.GetGameObject("Collected Energy Use")).GetComponent<CollectedEnergyUse>();
+		CollectedEnergyUse collectedEnergyUse = Instantiate(assetManager.GetGameObject("Collected Energy Use")).GetComponent<CollectedEnergyUse>();
 		Vector3 startPosition = energyCell.transform.position;
         startPosition.y -= 1.25f;
 
         Vector3 endPosition = energyCell.icon.transform.position;
         
-        celctedEnergyUse.Init(startPosition, endPosition, 0.8f, 101,
+        collectedEnergyUse.Init(startPosition, endPosition, 0.8f, 101,
                               gameObject, null, "OnCollectedEnergyAnimDidFinish");
     }
 

@@ -98,7 +98,7 @@ public class DashboardTimer : MonoBehaviour
 
 			if(energyTimer.isRunning)
 			{
-                StarTimer();
+                StartTimer();
 			}
 			else
 			{
@@ -111,7 +111,7 @@ public class DashboardTimer : MonoBehaviour
 		}
 	}
     
-    void StarTimer()
+    void StartTimer()
     {
         if(isTimerRunning)
             return;

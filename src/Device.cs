@@ -188,7 +188,7 @@ public class Device
     /// Reads android.os.Build.VERSION.SDK_INT through Unity's Java bridge, so it is meant for
     /// Android players. The using block disposes the Java class reference.
     /// </summary>
-    public static int GetAndoridSDKLevel()
+    public static int GetAndroidSDKLevel()
     {
         using (AndroidJavaClass version = new AndroidJavaClass("android.os.Build$VERSION"))
         {

@@ -42,14 +42,14 @@ public class FacebookButton : Button
     {
         _isConnectButton = true;
         UpdateButtonText();
-        UpdateGiftIconVisiblity();
+        UpdateGiftIconVisibility();
     }
 
     public void SetAsDisconnectButton()
     {
         _isConnectButton = false;
         UpdateButtonText();
-        UpdateGiftIconVisiblity();
+        UpdateGiftIconVisibility();
     }
 
     void UpdateButtonText()
@@ -57,13 +57,13 @@ public class FacebookButton : Button
         label.text = LocalizationManager.GetTermTranslation(_isConnectButton.Value ? "BUTTON/CONNECT" : "BUTTON/DISCONNECT");
     }
 
-    void UpdateGiftIconVisiblity()
+    void UpdateGiftIconVisibility()
     {
         bool showGiftIcon = _isConnectButton.Value && !DataManager.Instance.rewardManager.IsRewardCollected(RewardManager.facebookConnectRewardsKey);
-        SetGiftIconVisiblity(showGiftIcon);
+        SetGiftIconVisibility(showGiftIcon);
     }
 
-    void SetGiftIconVisiblity(bool visible)
+    void SetGiftIconVisibility(bool visible)
     {
         giftIcon.SetActive(visible);
         Vector3 pos = label.transform.localPosition;
@@ -76,7 +76,7 @@ public class FacebookButton : Button
 
     void OnUserRewardsChanged()
     {
-        UpdateGiftIconVisiblity();
+        UpdateGiftIconVisibility();
     }
 
     void OnLanguageChanged()
@@ -160,7 +160,7 @@ public class FacebookButton : Button
         if (_isConnectButton.HasValue)
         {
             UpdateButtonText();
-            UpdateGiftIconVisiblity();
+            UpdateGiftIconVisibility();
         }
     }
 

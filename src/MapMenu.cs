@@ -1540,7 +1540,7 @@ public class MapMenu : MonoBehaviour
         if (dcManager.CanUnlockDailyChallenge())
         {
             btnDailyChallenge.UnlockWithAnimation(actionDelay);
-            dcManager.UnlockDailyChallege(); // updates that daily challenge is unlocked, so which mode etc.
+            dcManager.UnlockDailyChallenge(); // updates that daily challenge is unlocked, so which mode etc.
 
             StartCoroutine(ShowLevelModeUnlockedPopup(DailyChallenge.generalSetName, LevelMode.Casual, actionDelay + 1.5f));
         }

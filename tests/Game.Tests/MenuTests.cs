@@ -276,7 +276,7 @@ public class MenuTests : IDisposable
     {
         DataManager dm = Start(4);
         dm.userData.LevelSetUnlocked(Level.mainLevelSetName, LevelMode.Ninja, true);
-        dm.dailyChallengeManager.UnlockDailyChallege();
+        dm.dailyChallengeManager.UnlockDailyChallenge();
         ToMap();
         Receiver receiver = Find<MapMenu>("Map Menu").gameObject.AddComponent<Receiver>();
         Vector2 home = Camera.main.WorldToScreenPoint(Find<Collider2D>("Home").bounds.center);
