@@ -532,11 +532,11 @@ public class DailyChallengeManager
     {
         LevelData[] levelData = dataManager.GetLevels(DailyChallenge.generalSetName);
 
-        foreach (LevelData a in levelData)
+        foreach (LevelData data in levelData)
         {
-            if (a.id == id)
+            if (data.id == id)
             {
-                return a;
+                return data;
             }
         }
 

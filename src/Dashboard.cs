@@ -168,11 +168,11 @@ public class Dashboard : MonoBehaviour
         // and the first gap stay.
         if(gap > 0.5f)
         {
-            float gap2 = (visibleWidth - (energyCell.GetWidth(true) + softCoinCell.GetWidth(true) + hardCoinCell.GetWidth(true) + storeButtonW) - margin * 2.0f) / 3.0f;
+            float longBgGap = (visibleWidth - (energyCell.GetWidth(true) + softCoinCell.GetWidth(true) + hardCoinCell.GetWidth(true) + storeButtonW) - margin * 2.0f) / 3.0f;
             
-            if(gap2 > 0.2f)
+            if(longBgGap > 0.2f)
             {
-                gap = gap2;
+                gap = longBgGap;
                 
                 energyCell.SetLongBg(true);
                 softCoinCell.SetLongBg(true);
@@ -196,12 +196,12 @@ public class Dashboard : MonoBehaviour
         // Must run after dataManager is set in Init.
         UpdateStoreBadge();
 
-        Vector3 nextCellPos2 = hardCoinCell.transform.position;
+        Vector3 hardCoinCellPos = hardCoinCell.transform.position;
         // Placing the hard-coin cell from the button side leaves the space between the soft and
         // hard cells as whatever remains. That space equals gap unless gap was clamped to zero, in
         // which case the cells overlap there.
-        nextCellPos2.x = buttonPos.x - gap - storeButtonW * 0.5f - hardCoinCell.currentWidth * 0.5f;
-        hardCoinCell.transform.position = nextCellPos2;
+        hardCoinCellPos.x = buttonPos.x - gap - storeButtonW * 0.5f - hardCoinCell.currentWidth * 0.5f;
+        hardCoinCell.transform.position = hardCoinCellPos;
 
         Vector3 timerPos = energyTimer.transform.position;
         // The timer is aligned from the energy cell's right edge, so it follows the cell when long

@@ -112,18 +112,18 @@ public class Device
         float height = Screen.height;
 
         // Check screen
-        float k5 = 4 / 3f;
-        float k4 = 3 / 2f;
-        float k4Wide = 1.775f;
+        float iPadRatio = 4 / 3f;
+        float iPhone4Ratio = 3 / 2f;
+        float iPhone5Ratio = 1.775f;
         float pixelCountHD = 2048 * 1536;
 
         float imageArea = width * height;
         float imageRatio = height / width;
-        float imageRatioToK4 = k4Wide / imageRatio;
+        float iPhone5RatioToImageRatio = iPhone5Ratio / imageRatio;
         // For example, a 1080×2340 portrait screen gives a ratio of 2.167 and 1.775 / 2.167 =
         // 0.819, so contentScale is 0.819 and contentScaleMax is 0.9. Any ratio up to about 1.79
         // gives 1.
-        _contentScale = (imageRatioToK4 > 0.99f) ? 1 : imageRatioToK4;
+        _contentScale = (iPhone5RatioToImageRatio > 0.99f) ? 1 : iPhone5RatioToImageRatio;
         _contentScaleMax = (_contentScale < 0.9f) ? 0.9f : _contentScale;
         _screenMargin = new ScreenMargin(0, 0, 0, 0);
 
@@ -131,39 +131,39 @@ public class Device
         // the first counts as HD. This flag is checked only for the 4/3 match.
         bool isHD = pixelCountHD / imageArea < 1.25f;
 
-        List<float> ksID = new List<float>(2);
-        ksID.Add(k4);
-        ksID.Add(k4Wide);
-        ksID.Add(k5);
+        List<float> ratios = new List<float>(2);
+        ratios.Add(iPhone4Ratio);
+        ratios.Add(iPhone5Ratio);
+        ratios.Add(iPadRatio);
 
         // The nearest of 1.5, 1.775 and 4/3 wins, and a tie keeps the earlier entry. A landscape
         // screen such as ratio 0.5625 (under 1) always lands on 4/3.
-        int k = -1;
+        int nearest = -1;
         float minDiff = 100;
-        for (int i = 0; i < ksID.Count; ++ i)
+        for (int i = 0; i < ratios.Count; ++ i)
         {
-            float diff = Mathf.Abs(ksID[i] - imageRatio);
+            float diff = Mathf.Abs(ratios[i] - imageRatio);
             if (diff < minDiff)
             {
-                k = i;
+                nearest = i;
                 minDiff = diff;
             }
         }
 
         // Iphone 4
-        if (k == 0)
+        if (nearest == 0)
         {
             _imageSuffix = string.Empty;
             _imageSetType = ImageSetType.IPhoneFour;
         }
         // Iphone 5
-        else if (k == 1)
+        else if (nearest == 1)
         {
             _imageSuffix = string.Empty;
             _imageSetType = ImageSetType.IPhoneFive;
         }
         // Ipad retina
-        else if (k == 2)
+        else if (nearest == 2)
         {
             if (isHD)
             {

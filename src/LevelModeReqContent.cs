@@ -50,8 +50,8 @@ public class LevelModeReqContent : PopupContent {
             DailyChallengeImage dcImage = dcImageObject.GetComponent<DailyChallengeImage>();
             dcImage.Init(levelMode);
         } else {
-            SpecialEventData dcSettings = dataManager.GetSpecialEvent(levelSetName);
-            int requiredLevelStar = dcSettings.requiredLevelStars - totalLevelStar;
+            SpecialEventData eventData = dataManager.GetSpecialEvent(levelSetName);
+            int requiredLevelStar = eventData.requiredLevelStars - totalLevelStar;
             if (requiredLevelStar < 0) requiredLevelStar = 0;
             
             textLabel.text = string.Format(
