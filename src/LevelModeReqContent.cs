@@ -44,7 +44,7 @@ public class LevelModeReqContent : PopupContent {
             popup.SetTitleText(I2.Loc.LocalizationManager.GetTermTranslation("LEVEL_MODE/LOCKED_TITLE"));
             imageRenderer.sprite = null;
             
-            GameObject dcImageObject = (GameObject) Instantiate(prefabDailyChallengeImage);
+            GameObject dcImageObject = Instantiate(prefabDailyChallengeImage);
             dcImageObject.transform.parent = this.transform;
             dcImageObject.transform.localPosition = new Vector3(-1.288f, 0.05f, 0f);
             DailyChallengeImage dcImage = dcImageObject.GetComponent<DailyChallengeImage>();

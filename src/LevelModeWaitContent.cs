@@ -30,7 +30,7 @@ public class LevelModeWaitContent : PopupContent {
 			labelTitle.text = I2.Loc.LocalizationManager.GetTermTranslation("LEVEL_MODE/DAILY_CHALLENGE/TITLE");
 			imageRenderer.sprite = null;
 
-			GameObject dailyChallengeImageObj = (GameObject)Instantiate(prefabDailyChallengeImage);
+			GameObject dailyChallengeImageObj = Instantiate(prefabDailyChallengeImage);
 			dailyChallengeImageObj.transform.parent = transform;
 			dailyChallengeImageObj.transform.localPosition = new Vector3(-1.288f, 0.05f, 0f);
 
