@@ -20,11 +20,11 @@ public class AverageFPSChecker : MonoBehaviour
 
     public delegate void OnCheckCompleted(float avgFPS);
 
-    public void Init(OnCheckCompleted onCompleteFuncion)
+    public void Init(OnCheckCompleted onCompleteFunction)
     {
         // Kept alive across scene loads, so the count and mean carry over.
         DontDestroyOnLoad(gameObject);
-        onCheckMethods = onCompleteFuncion;
+        onCheckMethods = onCompleteFunction;
     }
 
     void Update()
