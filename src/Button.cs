@@ -42,7 +42,7 @@ public class Button : MonoBehaviour
 	public bool useBroadcast = false;
 	public GameObject receiverGameObject;
 	public Broadcast messageMode = Broadcast.SendMessage;
-	public bool useSpecificalMethod = false;
+	public bool useSpecificMethod = false;
 	public string downMethodName;
 	public string upMethodName;
 
@@ -235,11 +235,11 @@ public class Button : MonoBehaviour
 				string methodName = msg.ToString();
 				
 				// Specifical method
-				if (msg == MessageName.On_ButtonDown && downMethodName != string.Empty && useSpecificalMethod)
+				if (msg == MessageName.On_ButtonDown && downMethodName != string.Empty && useSpecificMethod)
 				{
 					methodName = downMethodName;
 				}
-				if (msg == MessageName.On_ButtonUp && upMethodName != string.Empty && useSpecificalMethod)
+				if (msg == MessageName.On_ButtonUp && upMethodName != string.Empty && useSpecificMethod)
 				{
 					methodName = upMethodName;
 				}

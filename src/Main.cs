@@ -93,7 +93,7 @@ public static class Program
 			animator.AddClipEvents("Decrease", "OnUpdateContentText");
 		}
 		dash.storeButton = Btn<Button>(dash.board, "Store", "Store", dashGo);
-		dash.storeButton.useSpecificalMethod = true;
+		dash.storeButton.useSpecificMethod = true;
 		dash.storeButton.upMethodName = "OnButtonPressed";
 		dash.badge = Badge(dash.board);
 		dash.infiniteEnergySprite = new Sprite();
@@ -197,7 +197,7 @@ public static class Program
 		info.playerAvatar.picRenderer = avatar.AddComponent<SpriteRenderer>();
 		info.playerBadge = (NumberBadge)Flex<NumberBadge>(infoGo, "Messages Badge");
 		info.avatarButton = Btn<Button>(infoGo, "Avatar Button", "Avatar", infoGo);
-		info.avatarButton.useSpecificalMethod = true;
+		info.avatarButton.useSpecificMethod = true;
 		info.avatarButton.upMethodName = "OnAvatarButtonUp";
 		info.starContainer = Obj(infoGo, "Stars").transform;
 		info.starLabel = Label(info.starContainer.gameObject, "Star Count");

@@ -250,7 +250,7 @@ public static class PopupManager {
 		AddSprite(popup.window, "Frame", new Vector3(0f, 0f, -0.05f), "Popup Frame").transform.localScale = new Vector3(5.4f, 7f, 1f);
 		popup.titleLabel = AddLabel(popup.window, "Title", new Vector3(0f, 3.1f, -0.2f));
 		popup.closeButton = AddButton(popup.window, "Close", root, new Vector3(2.35f, 3.1f, -0.2f), new Vector2(0.6f, 0.6f), false);
-		popup.closeButton.useSpecificalMethod = true;
+		popup.closeButton.useSpecificMethod = true;
 		popup.closeButton.upMethodName = "OnCloseButtonUp";
 
 		if (build != null) {

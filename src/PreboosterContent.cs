@@ -119,7 +119,7 @@ public class PreboosterContent : PopupContent
 
       // for helping the tutorial
       booster.useBroadcast = true;
-      booster.useSpecificalMethod = true;
+      booster.useSpecificMethod = true;
       booster.receiverGameObject = gameObject;
       booster.upMethodName = "OnPreBoosterButtonUp";
     }

@@ -36,7 +36,7 @@ public class SpriteButton : MonoBehaviour
     public GameObject receiverGameObject;
     public SpriteButton.Broadcast messageMode = SpriteButton.Broadcast.SendMessage;
 
-    public bool useSpecificalMethod = false;
+    public bool useSpecificMethod = false;
 
     public string downMethodName;
     public string upMethodName;
@@ -220,12 +220,12 @@ public class SpriteButton : MonoBehaviour
                 //Broadcast Message
                 string methodName = msg.ToString();
 
-                if (msg == SpriteButton.MessageName.On_ButtonDown && downMethodName != string.Empty && useSpecificalMethod)
+                if (msg == SpriteButton.MessageName.On_ButtonDown && downMethodName != string.Empty && useSpecificMethod)
                 {
                     methodName = downMethodName;
                 }
 
-                if (msg == SpriteButton.MessageName.On_ButtonUp && upMethodName != string.Empty && useSpecificalMethod)
+                if (msg == SpriteButton.MessageName.On_ButtonUp && upMethodName != string.Empty && useSpecificMethod)
                 {
                     methodName = upMethodName;
                 }
