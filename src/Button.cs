@@ -234,7 +234,7 @@ public class Button : MonoBehaviour
 			{
 				string methodName = msg.ToString();
 				
-				// Specifical method
+				// Specific method
 				if (msg == MessageName.On_ButtonDown && downMethodName != string.Empty && useSpecificMethod)
 				{
 					methodName = downMethodName;
